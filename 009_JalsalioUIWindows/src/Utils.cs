@@ -1,0 +1,34 @@
+using Jalsalio.UI.Windows.DllExports;
+
+using System.Globalization;
+using System.Threading;
+
+namespace Jalsalio.UI.Windows
+{
+    /// <summary>
+    /// Threading helpers for the current thread.
+    /// </summary>
+    public class Utils
+    {
+        /// <summary>
+        /// Affects only the calling thread's UI culture, which drives resource lookup. The
+        /// formatting culture, CurrentCulture, is unchanged. A null argument sets the invariant
+        /// culture.
+        /// </summary>
+        public static void SetCurrentThreadUICulture(CultureInfo cultureInfo = null)
+        {
+            if (cultureInfo == null)
+            {
+                cultureInfo = CultureInfo.InvariantCulture;
+            }
+            // Microsoft documentation says:
+            // Note: Although the .NET Framework supports creating a CultureInfo object based on the language
+            // identifier of a specific neutral (non-language) culture, using this identifier may not
+            // retrieve a CultureInfo object that is expected or desired.For example, retrieving the value
+            // of the TextInfo.OEMCodePage property of a CultureInfo object that is based on a neutral
+            // culture may not be valid.
+            // Use specific culture!
+            Thread.CurrentThread.CurrentUICulture = cultureInfo;
+        }
+    }
+}
