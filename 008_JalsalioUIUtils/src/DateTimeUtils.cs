@@ -2,7 +2,7 @@ using System;
 
 namespace Jalsalio.UI.Utils
 {
-    public class DateTimeUtils
+    public static class DateTimeUtils
     {
         public static readonly DateTime UnixEpoch = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
         /// <summary>
@@ -51,7 +51,7 @@ namespace Jalsalio.UI.Utils
 		/// A Local or Unspecified kind is converted from local time; a Utc value passes through
 		/// unchanged.
 		/// </summary>
-		public static long LocalDateTimeToUnixTimeMs(DateTime dt)
+		public static long LocalDateTimeToUnixTimeMs(this DateTime dt)
 		{
 			var dto = new DateTimeOffset(dt.ToUniversalTime());
 			return dto.ToUnixTimeMilliseconds();
@@ -65,7 +65,7 @@ namespace Jalsalio.UI.Utils
 			return dt.DateTime;
 		}
 
-		public static DateTime UnixTimeMsToLocalDateTime(long unixTimeMilliseconds)
+		public static DateTime UnixTimeMsToLocalDateTime(this long unixTimeMilliseconds)
 		{
 			ValidateUnixTimestampMiliseconds(unixTimeMilliseconds);
 			var dt = DateTimeOffset.FromUnixTimeMilliseconds(unixTimeMilliseconds);

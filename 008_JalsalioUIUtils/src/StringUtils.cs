@@ -5,7 +5,7 @@ using System.Security.Principal;
 
 namespace Jalsalio.UI.Utils
 {
-	public class StringUtils
+	public static class StringUtils
 	{
         /// <summary>
         /// .NET format strings; the quoted slashes in the en-US patterns stop the culture's date
@@ -177,7 +177,7 @@ namespace Jalsalio.UI.Utils
         /// <summary>
         /// "Doc (2)" becomes "Doc (3)"; a name without a numeric suffix gets " (1)".
         /// </summary>
-        public static string GetNextName(string name)
+        public static string GetNextName(this string name)
         {
             if  (name.EndsWith(")"))
             {
@@ -190,7 +190,7 @@ namespace Jalsalio.UI.Utils
             return name + " (1)";
         }
 
-        public static string CapitalizeStart(string s)
+        public static string CapitalizeStart(this string s)
         {
             if (string.IsNullOrEmpty(s))
 				return string.Empty;
@@ -203,7 +203,7 @@ namespace Jalsalio.UI.Utils
 		/// Leaves the string unchanged when its first two characters are both upper case, so "ID"
 		/// stays "ID"; an empty string is returned as is.
 		/// </summary>
-		public static string UncapitalizeStart(string s)
+		public static string UncapitalizeStart(this string s)
 		{
 			if (s.Length == 1)
 				return char.ToLower(s[0]) + s.Substring(1);
@@ -224,7 +224,7 @@ namespace Jalsalio.UI.Utils
 		    return str.Substring(0, Math.Min(charactersCount - 1, str.Length - 1)).Trim() + "…";
 	    }
 
-        public static string GetOrdinal(int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast)
+        public static string GetOrdinal(this int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast)
         {
 			if (cardinal == cardinalLast)
 				return last;
@@ -297,7 +297,7 @@ namespace Jalsalio.UI.Utils
 		/// Matching is against upper-cased entries, so existing entries need to be upper case
 		/// already for duplicates to be skipped.
 		/// </summary>
-		public static void AppendStrings(IList<string> strings, IList<string> additionalStrings)
+		public static void AppendStrings(this IList<string> strings, IList<string> additionalStrings)
 		{
 			foreach (string str in additionalStrings)
 			{
