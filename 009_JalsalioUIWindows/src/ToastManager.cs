@@ -1,5 +1,5 @@
 using Jalsalio.UI.Utils;
-using Jalsalio.UI.Windows.Development;
+using Jalsalio.UI.Windows.Diagnostics;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Microsoft.Win32;
 using System;

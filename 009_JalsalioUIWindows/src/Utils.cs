@@ -1,7 +1,10 @@
+using Jalsalio.UI.Windows.Diagnostics;
 using Jalsalio.UI.Windows.DllExports;
 
+using System;
 using System.Globalization;
 using System.Threading;
+using System.Windows;
 
 namespace Jalsalio.UI.Windows
 {
@@ -29,6 +32,30 @@ namespace Jalsalio.UI.Windows
             // culture may not be valid.
             // Use specific culture!
             Thread.CurrentThread.CurrentUICulture = cultureInfo;
+        }
+
+        /// <summary>
+        /// Calls a function of the named native library and returns its result. A missing library
+        /// passes on as DllNotFoundException; any other failure is logged, errorMessage (if given)
+        /// is shown, and the result is null.
+        /// </summary>
+        public static object InvokeDllFunction(string dllFileName, Func<object> function, string errorMessage = null)
+        {
+            object result = null;
+            try
+            {
+                DllExport.ExecuteExported(dllFileName, () => result = function());
+            }
+            catch (Exception ex) when (!(ex is DllNotFoundException))
+            {
+                DebugLogger.Instance.Log(ex);
+                if (errorMessage != null)
+                {
+                    MessageBox.Show(errorMessage, dllFileName, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                return null;
+            }
+            return result;
         }
     }
 }

@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 
-namespace Jalsalio.UI.Windows.Development
+namespace Jalsalio.UI.Windows.Diagnostics
 {
   /// <summary>
   /// Lazily created singleton that appends text lines to one log file per executable and user SID.
@@ -25,7 +25,7 @@ namespace Jalsalio.UI.Windows.Development
     /// Only the setter is public. The getter is read once, when Instance first builds the
     /// singleton.
     /// </summary>
-    public static string LogFolderPath
+    public static string PredefinedDirPath
     {
       private get;
       set;
@@ -33,7 +33,7 @@ namespace Jalsalio.UI.Windows.Development
 
     private static string _appExeFileName = null;
 
-    public static int Level
+    public static LogLevel Level
     {
       get
       {
@@ -49,7 +49,7 @@ namespace Jalsalio.UI.Windows.Development
     /// <summary>
     /// Messages below this level are dropped. At the default of All (0), every level passes.
     /// </summary>
-    private static int _Level = (int)LogLevel.All;
+    private static LogLevel _Level = LogLevel.All;
 
     public enum LogLevel
     {
@@ -61,13 +61,37 @@ namespace Jalsalio.UI.Windows.Development
       Data = 10,
       Development = 20,
       Testing = 30,
+      Info = 40,
+      Notice = 50,
+      Notification = Notice,
+      Warning = 60,
+      Warn = Warning,
+      Error = 70,
+      error = Error,
+      RELEASE_4_PREVIEW = 80,
+      // The most detailed setting: as Level, it lets every message pass.
+      trace = All,
+      EventLogLevelLocalDebug = Data,
     }
 
-    public bool IsOn
+    /// <summary>
+    /// Categories some callers log under; each one is written at the level of the same name.
+    /// </summary>
+    public enum DebugCategory
+    {
+      Information = LogLevel.Info,
+    }
+
+    public static bool IsOn
     {
       get;
       set;
     }
+
+    /// <summary>
+    /// True once Instance has built the singleton; PredefinedDirPath must be set before that.
+    /// </summary>
+    public static bool IsInitialized => _instance != null;
 
     public string LogDirPath
     {
@@ -92,7 +116,7 @@ namespace Jalsalio.UI.Windows.Development
       {
         if (_instance == null)
         {
-          _instance = new DebugLogger(LogFolderPath);
+          _instance = new DebugLogger(PredefinedDirPath);
           if (!string.IsNullOrEmpty(_instance.LogFileName))
           {
             FileInfo info = new FileInfo(_instance.LogFileName);
@@ -208,7 +232,7 @@ namespace Jalsalio.UI.Windows.Development
 
       if (execFileFullName == null)
       {
-        execFileFullName = Utils.GetProcessExecutableFilePath(Process.GetCurrentProcess());
+        execFileFullName = FileSystem.GetProcessExecutableFilePath(Process.GetCurrentProcess());
         if (execFileFullName == null)
         {
           // This assignment replaces any earlier failure text instead of appending to it.
@@ -297,9 +321,24 @@ namespace Jalsalio.UI.Windows.Development
       var instance = Instance;
     }
 
-    public void Log(string s, int level = (int)LogLevel.Testing)
+    public void Log(string s, LogLevel level = LogLevel.Testing)
     {
-      if (!IsOn || level < Level)
+      LogLine(s, (int)level);
+    }
+
+    public void Log(string s, DebugCategory category)
+    {
+      LogLine(s, (int)category);
+    }
+
+    public void Log(string s, int level)
+    {
+      LogLine(s, level);
+    }
+
+    private void LogLine(string s, int level)
+    {
+      if (!IsOn || level < (int)Level)
         return;
 
       FileStream writeStream = null;
@@ -317,9 +356,9 @@ namespace Jalsalio.UI.Windows.Development
             }
 
             StackTrace st = new StackTrace();
-            // Frame 1 is the method that called Log and frame 2 is its caller. Calling through
+            // Frame 2 is the method that called Log and frame 3 is its caller. Calling through
             // another helper shifts both names.
-            WriteToEnd(writeStream, Environment.NewLine + (_id + " ").TrimStart(new char[] { }) + DateTime.Now.ToString("HH:mm:ss:fff") + " " + st.GetFrame(2).GetMethod().Name + "() -> " + st.GetFrame(1).GetMethod().Name + "(): " + s);
+            WriteToEnd(writeStream, Environment.NewLine + (_id + " ").TrimStart(new char[] { }) + DateTime.Now.ToString("HH:mm:ss:fff") + " " + st.GetFrame(3).GetMethod().Name + "() -> " + st.GetFrame(2).GetMethod().Name + "(): " + s);
           }
         }
       }
@@ -331,7 +370,7 @@ namespace Jalsalio.UI.Windows.Development
 
     private void LogCatch(Exception exception, bool isDetailed = false, int level = (int)LogLevel.Testing)
     {
-      if (!IsOn || level < Level)
+      if (!IsOn || level < (int)Level)
         return;
 
       if (isDetailed)
@@ -384,9 +423,14 @@ namespace Jalsalio.UI.Windows.Development
       }
     }
 
-    public void Log(Exception exception, bool isDetailed = false, int level = (int)LogLevel.Testing)
+    public void Log(Exception exception, bool printStackTrace = false, LogLevel logLevel = LogLevel.Testing)
     {
-      if (!IsOn || level < Level)
+      Log(exception, printStackTrace, (int)logLevel);
+    }
+
+    public void Log(Exception exception, bool isDetailed, int level)
+    {
+      if (!IsOn || level < (int)Level)
         return;
 
       if (isDetailed)
@@ -516,6 +560,11 @@ namespace Jalsalio.UI.Windows.Development
 
     public void Try(Action tryClause, Func<Exception, bool> catchClause, Action finallyClause = null)
     {
+      Try(tryClause, catchClause, LogLevel.Testing, finallyClause);
+    }
+
+    public void Try(Action tryClause, Func<Exception, bool> catchClause, LogLevel logLevel, Action finallyClause = null)
+    {
       CultureInfo currentThreadCultureInfo = Thread.CurrentThread.CurrentUICulture;
       bool doLog = true;
 
@@ -544,27 +593,27 @@ namespace Jalsalio.UI.Windows.Development
             {
               // Unlike the other overloads, this logs the summary form rather than the detailed
               // one.
-              Log(ex);
+              Log(ex, false, logLevel);
               if (ex.InnerException != null)
               {
-                Log("Inner exception:");
-                Log(ex.InnerException);
+                Log("Inner exception:", logLevel);
+                Log(ex.InnerException, false, logLevel);
               }
               if (innerEx != null)
               {
-                Log("Exception thrown during the execution of 'catch' clause of the previous exception:");
-                Log(innerEx);
+                Log("Exception thrown during the execution of 'catch' clause of the previous exception:", logLevel);
+                Log(innerEx, false, logLevel);
               }
             }
           }
         }
         else
         {
-          LogCatch(ex, true);
+          LogCatch(ex, true, (int)logLevel);
           if (ex.InnerException != null)
           {
-            Log("Inner exception:");
-            Log(ex.InnerException);
+            Log("Inner exception:", logLevel);
+            Log(ex.InnerException, false, logLevel);
           }
         }
       }
@@ -577,8 +626,8 @@ namespace Jalsalio.UI.Windows.Development
         }
         catch (Exception ex)
         {
-          Log("Exception thrown during the execution of 'finally' clause:");
-          Log(ex);
+          Log("Exception thrown during the execution of 'finally' clause:", logLevel);
+          Log(ex, false, logLevel);
         }
         finally
         {
@@ -654,6 +703,90 @@ namespace Jalsalio.UI.Windows.Development
         finally
         {
           Utils.SetCurrentThreadUICulture(currentThreadCultureInfo);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Catches only TException; any other exception passes on to the caller once finallyClause
+    /// has run. A catchClause returning false suppresses logging.
+    /// </summary>
+    public void Try<TException>(Action tryClause, Func<TException, bool> catchClause = null, Action finallyClause = null, LogLevel level = LogLevel.Testing)
+      where TException : Exception
+    {
+      Try<TException, TException>(tryClause, catchClause, null, finallyClause, level);
+    }
+
+    /// <summary>
+    /// Catches only TException1 and TException2, each handed to its own catch clause (the first
+    /// type that matches wins); any other exception passes on to the caller.
+    /// </summary>
+    public void Try<TException1, TException2>(Action tryClause, Func<TException1, bool> catchClause1 = null, Func<TException2, bool> catchClause2 = null, Action finallyClause = null, LogLevel level = LogLevel.Testing)
+      where TException1 : Exception
+      where TException2 : Exception
+    {
+      CultureInfo currentThreadCultureInfo = Thread.CurrentThread.CurrentUICulture;
+
+      try
+      {
+        Utils.SetCurrentThreadUICulture();
+        if (tryClause != null)
+          tryClause();
+      }
+      catch (TException1 ex)
+      {
+        LogCaught(ex, catchClause1, level);
+      }
+      catch (TException2 ex)
+      {
+        LogCaught(ex, catchClause2, level);
+      }
+      finally
+      {
+        try
+        {
+          if (finallyClause != null)
+            finallyClause();
+        }
+        catch (Exception ex)
+        {
+          Log("Exception thrown during the execution of 'finally' clause:", level);
+          Log(ex, false, level);
+        }
+        finally
+        {
+          Utils.SetCurrentThreadUICulture(currentThreadCultureInfo);
+        }
+      }
+    }
+
+    private void LogCaught<TException>(TException ex, Func<TException, bool> catchClause, LogLevel level)
+      where TException : Exception
+    {
+      bool doLog = true;
+      Exception innerEx = null;
+      try
+      {
+        if (catchClause != null)
+          doLog = catchClause(ex);
+      }
+      catch (Exception cex)
+      {
+        innerEx = cex;
+      }
+
+      if (doLog)
+      {
+        LogCatch(ex, true, (int)level);
+        if (ex.InnerException != null)
+        {
+          Log("Inner exception:", level);
+          Log(ex.InnerException, false, level);
+        }
+        if (innerEx != null)
+        {
+          Log("Exception thrown during the execution of 'catch' clause of the previous exception:", level);
+          Log(innerEx, false, level);
         }
       }
     }

@@ -36,7 +36,7 @@ namespace Jalsalio.UI.Windows.WPF
 			if (_mutex.WaitOne(TimeSpan.Zero))
 				return;
 
-			if (!Utils.ShowExistingWindow(_processName))
+			if (!WindowUtils.ShowProcessMainWindow(_processName))
 			{
 				Logger.Instance.Log("Process " + _processName + " is already running without a main window or with higher startup privileges");
 				if (_processWithoutWindowExistsFunction != null)
