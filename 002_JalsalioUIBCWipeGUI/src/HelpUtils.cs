@@ -66,9 +66,9 @@ namespace Jalsalio.UI.BCWipeGUI
         public static void ShowHtmlHelp(HelpFile helpFile, HelpTopic helpTopic)
         {
             string helpFilePath = null;
-            // A null result from TryExecute means resolving the path failed and the error box was
+            // A null result from Try means resolving the path failed and the error box was
             // already shown, so no help is opened.
-            if (Logger.Instance.TryExecute(
+            if (Logger.Instance.Try(
                 () =>
                 {
                     helpFilePath = ResolveHelpFilePath(helpFile);

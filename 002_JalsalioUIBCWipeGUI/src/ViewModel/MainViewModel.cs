@@ -2856,7 +2856,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReady));
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReadyAndNotJcmManaged));
 
-            Logger.Instance.TryExecute(
+            Logger.Instance.Try(
                 () => { ServiceModel.SendSaveTransparentWiping(ViewModelId, twTask, options); },
                 null,
                 () => { RaisePropertyChanged(nameof(OperationInProgress)); });
@@ -2953,7 +2953,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             sfeTask.Body.RandomOnStart = SwapFileEncryptionViewModel.RandomOnStart;
             sfeTask.Body.EncryptionAlgorithm = Model.DAL.JsonUtils.GetEncryptionAlgorithmFromJson(SwapFileEncryptionViewModel.EncryptionAlgorithmName);
 
-            Logger.Instance.TryExecute(
+            Logger.Instance.Try(
                 () => { ServiceModel.SendSaveSwapFileEncryption(ViewModelId, sfeTask); },
                 null,
                 () => { RaisePropertyChanged(nameof(OperationInProgress)); });
@@ -3446,7 +3446,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             // Bit 0 of JCM_flags blocks manual runs. When the value is read, the keys are marked
             // as existing. For a missing value (ArgumentException) the error handler returns false
             // and leaves the existing-keys flag unchanged. Any other error clears that flag.
-            return Logger.Instance.TryExecute(() =>
+            return Logger.Instance.Try(() =>
             {
                 int value = RegistryUtils.GetValueInt("HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Jalsalio", RegistryValueNameJcmFlags);
                 IsClientManualRunPrevented = (value & 0x1) > 0;

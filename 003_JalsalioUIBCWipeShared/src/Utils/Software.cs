@@ -226,7 +226,7 @@ namespace Jalsalio.UI.BCWipe.Shared.Utils
 
                 // The native call runs through this wrapper with the DLL's file name rather than
                 // being invoked directly.
-                Jalsalio.UI.Windows.Utils.ExecuteDllExportedFunctionContainingCode(DllExports.BCWipe.FileName, execAction);
+                Jalsalio.UI.Windows.Utils.InvokeDllFunction(DllExports.BCWipe.FileName, execAction);
                 // A false result is logged as a warning only; callers get no signal, so the UI
                 // keeps whatever strings it already had.
                 if (!result)

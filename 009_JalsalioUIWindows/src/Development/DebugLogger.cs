@@ -558,12 +558,7 @@ namespace Jalsalio.UI.Windows.Diagnostics
       return null;
     }
 
-    public void Try(Action tryClause, Func<Exception, bool> catchClause, Action finallyClause = null)
-    {
-      Try(tryClause, catchClause, LogLevel.Testing, finallyClause);
-    }
-
-    public void Try(Action tryClause, Func<Exception, bool> catchClause, LogLevel logLevel, Action finallyClause = null)
+    public void Try(Action tryClause, Func<Exception, bool> catchClause, Action finallyClause = null, LogLevel logLevel = LogLevel.Testing)
     {
       CultureInfo currentThreadCultureInfo = Thread.CurrentThread.CurrentUICulture;
       bool doLog = true;
@@ -711,17 +706,17 @@ namespace Jalsalio.UI.Windows.Diagnostics
     /// Catches only TException; any other exception passes on to the caller once finallyClause
     /// has run. A catchClause returning false suppresses logging.
     /// </summary>
-    public void Try<TException>(Action tryClause, Func<TException, bool> catchClause = null, Action finallyClause = null, LogLevel level = LogLevel.Testing)
+    public void Try<TException>(Action tryClause, Func<TException, bool> catchClause = null, Action finallyClause = null, LogLevel logLevel = LogLevel.Testing)
       where TException : Exception
     {
-      Try<TException, TException>(tryClause, catchClause, null, finallyClause, level);
+      Try<TException, TException>(tryClause, catchClause, null, finallyClause, logLevel);
     }
 
     /// <summary>
     /// Catches only TException1 and TException2, each handed to its own catch clause (the first
     /// type that matches wins); any other exception passes on to the caller.
     /// </summary>
-    public void Try<TException1, TException2>(Action tryClause, Func<TException1, bool> catchClause1 = null, Func<TException2, bool> catchClause2 = null, Action finallyClause = null, LogLevel level = LogLevel.Testing)
+    public void Try<TException1, TException2>(Action tryClause, Func<TException1, bool> catchClause1 = null, Func<TException2, bool> catchClause2 = null, Action finallyClause = null, LogLevel logLevel = LogLevel.Testing)
       where TException1 : Exception
       where TException2 : Exception
     {
@@ -735,11 +730,11 @@ namespace Jalsalio.UI.Windows.Diagnostics
       }
       catch (TException1 ex)
       {
-        LogCaught(ex, catchClause1, level);
+        LogCaught(ex, catchClause1, logLevel);
       }
       catch (TException2 ex)
       {
-        LogCaught(ex, catchClause2, level);
+        LogCaught(ex, catchClause2, logLevel);
       }
       finally
       {
@@ -750,8 +745,8 @@ namespace Jalsalio.UI.Windows.Diagnostics
         }
         catch (Exception ex)
         {
-          Log("Exception thrown during the execution of 'finally' clause:", level);
-          Log(ex, false, level);
+          Log("Exception thrown during the execution of 'finally' clause:", logLevel);
+          Log(ex, false, logLevel);
         }
         finally
         {
@@ -760,7 +755,7 @@ namespace Jalsalio.UI.Windows.Diagnostics
       }
     }
 
-    private void LogCaught<TException>(TException ex, Func<TException, bool> catchClause, LogLevel level)
+    private void LogCaught<TException>(TException ex, Func<TException, bool> catchClause, LogLevel logLevel)
       where TException : Exception
     {
       bool doLog = true;
@@ -777,16 +772,16 @@ namespace Jalsalio.UI.Windows.Diagnostics
 
       if (doLog)
       {
-        LogCatch(ex, true, (int)level);
+        LogCatch(ex, true, (int)logLevel);
         if (ex.InnerException != null)
         {
-          Log("Inner exception:", level);
-          Log(ex.InnerException, false, level);
+          Log("Inner exception:", logLevel);
+          Log(ex.InnerException, false, logLevel);
         }
         if (innerEx != null)
         {
-          Log("Exception thrown during the execution of 'catch' clause of the previous exception:", level);
-          Log(innerEx, false, level);
+          Log("Exception thrown during the execution of 'catch' clause of the previous exception:", logLevel);
+          Log(innerEx, false, logLevel);
         }
       }
     }

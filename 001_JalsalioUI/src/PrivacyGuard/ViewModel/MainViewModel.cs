@@ -194,9 +194,9 @@ namespace Jalsalio.UI.PrivacyGuard.ViewModel
                 // Lock order is ModelLock first, then UILock. Other paths that take both locks
                 // should keep this order to avoid deadlock. If either lock is already held, the
                 // apply step is skipped instead of waiting.
-                Multithreading.LockIfUnlocked(PrivacyGuardModel.ModelLock, () =>
+                Multithreading.Lock(PrivacyGuardModel.ModelLock, () =>
                 {
-                    Multithreading.LockIfUnlocked(UILock, () =>
+                    Multithreading.Lock(UILock, () =>
                     {
                         ApplyJalsalioRecommendedFully();
                     }, "UILock");
@@ -215,9 +215,9 @@ namespace Jalsalio.UI.PrivacyGuard.ViewModel
             try
             {
                 // Same ModelLock then UILock order as the recommended-profile command.
-                Multithreading.LockIfUnlocked(PrivacyGuardModel.ModelLock, () =>
+                Multithreading.Lock(PrivacyGuardModel.ModelLock, () =>
                 {
-                    Multithreading.LockIfUnlocked(UILock, () =>
+                    Multithreading.Lock(UILock, () =>
                     {
                         ApplyFullPrivacyFully();
                     }, "UILock");
@@ -292,7 +292,7 @@ namespace Jalsalio.UI.PrivacyGuard.ViewModel
 
         public void UpdateLocalizationEntriesList()
         {
-            Multithreading.LockIfUnlocked(UILock, () =>
+            Multithreading.Lock(UILock, () =>
             {
                 // The English entry is always first and is kept even if the translations directory
                 // cannot be read.
@@ -403,7 +403,7 @@ namespace Jalsalio.UI.PrivacyGuard.ViewModel
             // current user's SID.
             Thread.Sleep(500);
             // The refresh is skipped if ModelLock is already held.
-            Multithreading.LockIfUnlocked(PrivacyGuardModel.ModelLock, () =>
+            Multithreading.Lock(PrivacyGuardModel.ModelLock, () =>
             {
                 Logger.Instance.Try
                 (

@@ -20,7 +20,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		/// <summary>
 		/// Resolves to null when the DataContext is not a SwapFileEncryptionViewModel.
 		/// </summary>
-		public SwapFileEncryptionViewModel ViewModel => Logger.Instance.TryExecute(() => this.DataContext) as SwapFileEncryptionViewModel;
+		public SwapFileEncryptionViewModel ViewModel => Logger.Instance.Try(() => this.DataContext) as SwapFileEncryptionViewModel;
 		private DisplayString DisplayString { get; set; } = SimpleIoc.Default.GetInstance<DisplayString>();
 
 		public ControlSwapFileEncryption()

@@ -25,7 +25,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		private const string LogViewerFileName = "logview.exe";
 
 		public Recent Recent { get; private set; }
-		public TransparentWipingViewModel ViewModel => Logger.Instance.TryExecute(() => this.DataContext) as TransparentWipingViewModel;
+		public TransparentWipingViewModel ViewModel => Logger.Instance.Try(() => this.DataContext) as TransparentWipingViewModel;
 		public MainViewModel MainViewModel => SimpleIoc.Default.GetInstance<MainViewModel>();
 		private DisplayString DisplayString { get; } = SimpleIoc.Default.GetInstance<DisplayString>();
 
@@ -136,7 +136,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 			var logViewerPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), LogViewerFileName);
 			if (File.Exists(logViewerPath))
 			{
-				Logger.Instance.TryExecute(() =>
+				Logger.Instance.Try(() =>
 					Jalsalio.UI.Utils.PathUtils.ExecuteCommandLine(String.Format("\"{0}\" \"{1}\"", logViewerPath, ViewModel.LogFilePath), ""));
 			}
 			else
@@ -146,7 +146,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		}
 		private void ButtonTransparentWipingReadMore_Click(object sender, RoutedEventArgs e)
 		{
-			Logger.Instance.TryExecute(() =>
+			Logger.Instance.Try(() =>
 			{
 				HelpUtils.ShowHtmlHelp(HelpUtils.HelpFile.BCWipe, HelpUtils.HelpTopic.TransparentWiping);
 			},

@@ -1228,7 +1228,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                         {
                             // This runs while ParsePacket already holds ModelLock. The helper is
                             // given that lock and its name.
-                            Multithreading.LockIfUnlocked(ModelLock, () =>
+                            Multithreading.Lock(ModelLock, () =>
                             {
                                 var csre = new CheckSystemRestoreEvent(ev);
                                 if (csre != null && csre.SystemRestoreSetting != null && ComputerState.Volumes != null)

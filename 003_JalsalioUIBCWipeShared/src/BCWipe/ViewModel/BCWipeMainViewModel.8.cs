@@ -123,7 +123,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				Model.AppSettingsSystem = null; // Force refresh
 			}
 			catch (Exception exception) {
-				DebugLogger.Instance.Log(exception, saveEntryToJson: true);
+				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
 						ViewBehavior.ViewMessage));
 			}
@@ -149,7 +149,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				Model.AppSettingsUser = null; // Force refresh
 			}
 			catch (Exception exception) {
-				DebugLogger.Instance.Log(exception, saveEntryToJson: true);
+				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
 						ViewBehavior.ViewMessage));
 			}

@@ -529,7 +529,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                                 BCWipeRegistry.Notifications.Activate(notification.Id, false);
                             }
                         }
-                    }, logLevel: DebugLogger.LogLevel.Notification);
+                    }, level: DebugLogger.LogLevel.Notification);
 
                     // The unread flag is cleared at idle priority on the UI thread even if marking
                     // a notification in the registry failed.

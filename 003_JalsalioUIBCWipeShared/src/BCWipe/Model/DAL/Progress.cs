@@ -65,7 +65,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 				}
 				catch (Exception e)
 				{
-					DebugLogger.Instance.Log(e, showBalloon: false);
+					DebugLogger.Instance.Log(e);
 				}
 
 				return res;
