@@ -1049,8 +1049,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             Event message = new Event();
             message.Id = eventId;
             message.UserId = UserIdentities.GetCurrentUserSID();
-            message.EventName = EventName.DeleteTaskSet;
             message.TaskSetId = taskSetId;
+            message.EventName = EventName.DeleteTaskSet;
             message.MessageType = 0;
 
             SendDalObjectSerialized(message);
@@ -1067,8 +1067,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             Event message = new Event();
             message.Id = eventId;
             message.UserId = UserIdentities.GetCurrentUserSID();
-            message.EventName = EventName.StartTaskSet;
             message.TaskSetId = taskSetId;
+            message.EventName = EventName.StartTaskSet;
             message.MessageType = 0;
 
             SendDalObjectSerialized(message);
@@ -1085,8 +1085,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             Event message = new Event();
             message.Id = eventId;
             message.UserId = UserIdentities.GetCurrentUserSID();
-            message.EventName = EventName.StopTaskSet;
             message.TaskSetId = taskSetId;
+            message.EventName = EventName.StopTaskSet;
             message.MessageType = 0;
 
             SendDalObjectSerialized(message);

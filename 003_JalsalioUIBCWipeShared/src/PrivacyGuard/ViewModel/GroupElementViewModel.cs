@@ -1026,8 +1026,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 
             // The native output is a bare JSON value, so it is wrapped as {"<List entity name>":
             // json} to let PrivacyGuardPacket resolve it to a List object.
-            var obj = new Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.PrivacyGuardPacket(@"{""" + new global::BCWipe.Shared.PrivacyGuard.Model.DAL.List().JsonEntityName + @""":" + json + "}");
-            var list = obj.Object as global::BCWipe.Shared.PrivacyGuard.Model.DAL.List;
+            var obj = new Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.PrivacyGuardPacket(@"{""" + new Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.List().JsonEntityName + @""":" + json + "}");
+            var list = obj.Object as Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.List;
             if (list.Files.Count <= 0)
             {
                 // For ExplorerAutoComplete an empty file list returns null rather than false, so

@@ -147,7 +147,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 				if (InternalTaskSets == null)
 					InternalTaskSets = new List<TaskSet>();
 
-				InternalTaskSets = UpdatedConcat(InternalTaskSets, user.InternalTaskSets, (TaskSet taskSet1, TaskSet taskSet2) => taskSet1.Id == taskSet2.Id);
+				InternalTaskSets = BCWipeFamilyJsonDalObject<TaskSet>.UpdatedConcat(InternalTaskSets, user.InternalTaskSets, (TaskSet taskSet1, TaskSet taskSet2) => taskSet1.Id == taskSet2.Id);
 			}			
 		}
 

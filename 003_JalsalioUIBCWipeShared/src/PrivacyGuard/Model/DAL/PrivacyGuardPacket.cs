@@ -45,7 +45,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
                     obj = token.ToObject<PrivacyState>();
                     break;
                 case "list":
-                    obj = token.ToObject<global::BCWipe.Shared.PrivacyGuard.Model.DAL.List>();
+                    obj = token.ToObject<Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.List>();
                     break;
                 default:
                     throw new NotSupportedException($"Object token \"{tokenName}\" is not supported");

@@ -380,16 +380,14 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
             this.InternalElementEstimatedTimeStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.InternalElementEstimatedTimeStructure);
         }
         /// <summary>
-        /// Order matters here. The EventName setter builds the task set suffix from this object's
-        /// TaskSetId before the assignment on the TaskSetId line, so the embedded id is the
-        /// previous value. Reading anotherObj.EventName may also overwrite anotherObj.TaskSetId
-        /// from its own name string. Nested structures are only updated when they already exist on
-        /// this object, and anotherObj must not be null.
+        /// The event name is copied as its wire text, so a task set suffix keeps the source's id.
+        /// Nested structures are only updated when they already exist on this object, and
+        /// anotherObj must not be null.
         /// </summary>
         public override void UpdateValuePublicPropertiesFrom(Event anotherObj)
         {
             this.Id = anotherObj.Id;
-            this.EventName = anotherObj.EventName;
+            this.JsonEventName = anotherObj.JsonEventName;
             this.TaskSetId = anotherObj.TaskSetId;
             this.UserId = anotherObj.UserId;
             this.MessageType = anotherObj.MessageType;

@@ -45,7 +45,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         /// constructed event.
         /// </summary>
         [Newtonsoft.Json.JsonProperty(PropertyName = "users"), Obsolete("A low level JSON serialization code, should not be called directly")]
-        public System.Collections.Generic.IList<Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.User> InternalUsers { get; set; } = new System.Collections.Generic.List<Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.User>();
+        public System.Collections.Generic.IList<Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.User> InternalUsers { get; set; } = new System.Collections.Generic.List<Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.User>();
 
         #endregion
         #region Computed Properties

@@ -103,7 +103,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications
             
         }
 
-        public NotificationSetting(bool? checkState, double? sizeGb)
+        public NotificationSetting(bool? checkState, double? sizeGb = null)
         {
             CheckState = checkState;
             SizeGB = sizeGb;

@@ -4,7 +4,7 @@ using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 
 using Newtonsoft.Json;
 
-namespace BCWipe.Shared.PrivacyGuard.Model.DAL
+namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
 {
     /// <summary>
     /// Persisted as a JSON entity named "list"; its only serialized field is "files", so Files may
