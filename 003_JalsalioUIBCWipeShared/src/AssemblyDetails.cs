@@ -1,4 +1,3 @@
-using Jalsalio.UI.Utils.App;
 using Jalsalio.UI.Windows;
 
 namespace Jalsalio.UI.BCWipe.Shared

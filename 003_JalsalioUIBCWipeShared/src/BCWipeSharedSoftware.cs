@@ -57,11 +57,11 @@ namespace Jalsalio.UI.BCWipe.Shared
 
         #region Privacy Guard
 
-        public static string ProcessNamePrivacyGuard => "PrivacyGuard";
+        public static string ProcessNamePrivacyGuardGui => "PrivacyGuardGui";
         /// <summary>
         /// Gets the file name of the Privacy Guard executable.
         /// </summary>
-        public static string FileNamePrivacyGuardExe => ProcessNamePrivacyGuard + ".exe";
+        public static string FileNamePrivacyGuardExe => ProcessNamePrivacyGuardGui + ".exe";
 
         /// <summary>
         /// Gets the file name for Privacy Guard property sheet library.
@@ -159,7 +159,7 @@ namespace Jalsalio.UI.BCWipe.Shared
         /// <summary>
         /// Gets a value indicating whether the BCWipe service is installed.
         /// </summary>
-        public static bool IsInstalledBCWipeService
+        public static bool IsInstalledTaskManagerService
         {
             get
             {

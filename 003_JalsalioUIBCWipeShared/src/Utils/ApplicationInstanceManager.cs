@@ -17,7 +17,6 @@ using Jalsalio.UI.Utils.Exceptions;
 using System.Security;
 using Jalsalio.UI.Resources.DllExports;
 using Jalsalio.UI.Resources.Strings.Localization;
-using Jalsalio.UI.Resources.Support;
 using System.Threading;
 using static Jalsalio.UI.BCWipe.Shared.BCWipeSharedSoftware.CommandLine.UtilityApp;
 using static Jalsalio.UI.MVVM.ViewModel.ViewMessage;

@@ -209,7 +209,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             AppSettingsUser.SetParent(null);
         }
 
-        protected override void BuildDalStructure()
+        protected override void InitializeDalStructure()
         {
             BuildComputerStateParentStructure();
             BuildAppSettingsSystemParentStructure();

@@ -5,8 +5,10 @@ using System.Windows;
 using Microsoft.Win32;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Enums;
+using static Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Enums;
+#if !MODEL_LAYER_ONLY
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
+#endif
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Utils.Exceptions;
 using Jalsalio.UI.Windows;
@@ -425,6 +427,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 }
             }
 
+#if !MODEL_LAYER_ONLY
             public static void TriggerOn(NotificationViewModel notificationViewModel,
                 NotificationActionType actionType)
             {
@@ -432,6 +435,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 notificationViewModel.ActionType = actionType;
                 Update(notificationViewModel);
             }
+#endif
 
             public static void TriggerOn(string notificationId, NotificationActionType actionType)
             {
@@ -507,6 +511,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 return true;
             }
 
+#if !MODEL_LAYER_ONLY
             public static void DeactivateRelatedOf(string notificationId)
             {
                 Notification notification = null;
@@ -537,6 +542,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                     DeactivateRelatedOf($"{notification.Id}");
                 }
             }
+#endif
         }
 
         /// <summary>
@@ -700,6 +706,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 });
             }
 
+            public static bool IsValueChangedPrivacyUpdated(RegistryBase.ValuesWatcher.ValueChangeEventArgs e)
+            {
+                return e.FullKeyName.EndsWith(KeyPath, StringComparison.OrdinalIgnoreCase) && e.ValueName == ValueNamePrivacyUpdated;
+            }
+
             public static void ClearPrivacyUpdated()
             {
                 DebugLogger.Instance.Try(() =>
@@ -775,6 +786,19 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                         });
                     DebugLogger.Instance.Log("Service start initiated Registry trigger cleared");
                 });
+            }
+        }
+
+        /// <summary>
+        /// Switches of the machine's installation, read from HKLM; a missing value throws.
+        /// </summary>
+        public class FunctionalityFlags
+        {
+            public const string ValueNameSsdDeepCleanOff = "SsdDeepCleanOff";
+
+            public static bool ReadSsdDeepCleanOff()
+            {
+                return RegistryBase.GetValueDataInt(KeyPathSoftware32BCWipe, ValueNameSsdDeepCleanOff, RegistryHive.LocalMachine) != 0;
             }
         }
 
@@ -901,6 +925,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
             RegistryBase.SetValueDataIntRegistry64(KeyPathPositions, ValueNameWindowMainHeight, height);
         }
         
+#if !MODEL_LAYER_ONLY
         /// <summary>
         /// Each write is attempted even when an earlier one failed, so one bad value does not stop
         /// the rest from being saved. Only the last error is thrown, after every write has been
@@ -1139,5 +1164,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
             
             return wipingOptions;
         }
+#endif
     }
 }

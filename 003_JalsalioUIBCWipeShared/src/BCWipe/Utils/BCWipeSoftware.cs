@@ -1,5 +1,4 @@
 using Jalsalio.UI.BCWipe.Shared.Utils;
-using Jalsalio.UI.MVVM.Helpers;
 using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;

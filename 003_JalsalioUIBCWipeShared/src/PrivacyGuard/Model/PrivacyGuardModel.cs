@@ -51,7 +51,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
             ObjectReceived += Functions.Empty1Arg.Invoke;
             if (initDalStructure)
             {
-                BuildDalStructure();
+                InitializeDalStructure();
             }
             else
             {
@@ -85,12 +85,12 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
         /// All model access guarded by this lock shares DalLock, so callers that lock on DalLock
         /// directly are serialized with it.
         /// </summary>
-        public override void Lock(Action action)
+        public override void Lock(System.Action action)
         {
             Multithreading.Lock(DalLock, action, "Privacy Guard model lock");
         }
 
-        protected override void BuildDalStructure()
+        protected override void InitializeDalStructure()
         {
             ReadConfiguration();
         }
@@ -405,7 +405,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                 try
                 {
                     DebugLogger.Instance.Log("Reading Privacy Guard JSON configuration...");
-                    PrivacyGuard.ExecuteExported((Action)(() =>
+                    PrivacyGuard.ExecuteExported((System.Action)(() =>
                     {
                         getConfigReturnValue = (IntPtr)PrivacyGuard.GetConfig(userSid, ref buf, ref bufSize);
                     }));
@@ -428,7 +428,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                     // point therefore means the native call itself returned, and the error message
                     // changes accordingly.
                     isCallPerformed = true;
-                    PrivacyGuard.ExecuteExported((Action)(() =>
+                    PrivacyGuard.ExecuteExported((System.Action)(() =>
                         PrivacyGuard.ValidateReturnValue((Object)getConfigReturnValue,
                                                          "privacyGuardUtility_getConfig")));
 
@@ -462,7 +462,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                         try
                         {
                             Object resultCodeObj = null;
-                            PrivacyGuard.ExecuteExported((Action)(() =>
+                            PrivacyGuard.ExecuteExported((System.Action)(() =>
                             {
                                 // The buffer was allocated by the native component, so it is
                                 // released through its own FreeBuffer rather than
@@ -569,7 +569,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                 UnauthorizedAccessException uaex = null;
                 // Only UnauthorizedAccessException is captured by the handler. It is logged and
                 // then rethrown to the caller after Try returns.
-                DebugLogger.Instance.Try<UnauthorizedAccessException>((Action)(() =>
+                DebugLogger.Instance.Try<UnauthorizedAccessException>((System.Action)(() =>
                 {
                     WritePrivacyStateJsonFile(FileNameOriginalPrivacyState, privacyState.ToString());
                 }), (ex) =>
@@ -612,7 +612,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                 try
                 {
                     Object getStateResult = null;
-                    PrivacyGuard.ExecuteExported((Action)(() =>
+                    PrivacyGuard.ExecuteExported((System.Action)(() =>
                     {
                         // Same native buffer protocol as ReadConfiguration: validate the return
                         // value, copy out at most bufSize ANSI characters, then free the buffer
@@ -643,7 +643,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                         try
                         {
                             Object resultCodeObj = null;
-                            PrivacyGuard.ExecuteExported((Action)(() =>
+                            PrivacyGuard.ExecuteExported((System.Action)(() =>
                             {
                                 resultCodeObj = (Object)(IntPtr)PrivacyGuard.FreeBuffer(buf);
                             }));
@@ -705,7 +705,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
             {
                 String privacyStateJson = privacyState.ToString();
                 DebugLogger.Instance.Log("PG utility model sent " + privacyStateJson, DebugLogger.LogLevel.EventLogLevelLocalDebug);
-                PrivacyGuard.ExecuteExported((Action)(() =>
+                PrivacyGuard.ExecuteExported((System.Action)(() =>
                 {
                     // The length passed is the character count of the JSON string.
                     PrivacyGuard.ValidateReturnValue(PrivacyGuard.SetState(userSid, privacyStateJson, privacyStateJson.Length), "privacyGuardUtility_setState");
@@ -796,7 +796,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                 DebugLogger.Instance.Try(() =>
                 {
                     String privacyStateJson = elementPrivacyState.ToString();
-                    PrivacyGuard.ExecuteExported((Action)(() =>
+                    PrivacyGuard.ExecuteExported((System.Action)(() =>
                     {
                         PrivacyGuard.ValidateReturnValue(PrivacyGuard.SetState(userSid, privacyStateJson, privacyStateJson.Length), "privacyGuardUtility_setState");
                         retVal = true;

@@ -1,6 +1,5 @@
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.Utils.UtilsFunctions;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
 using Newtonsoft.Json;

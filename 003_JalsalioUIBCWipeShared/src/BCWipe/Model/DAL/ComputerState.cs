@@ -1,10 +1,7 @@
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.Services.Exceptions;
 using Jalsalio.UI.MVVM;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.Utils.UtilsFunctions;
-using Jalsalio.UI.Utils.Windows.Diagnostics;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
 using Newtonsoft.Json;

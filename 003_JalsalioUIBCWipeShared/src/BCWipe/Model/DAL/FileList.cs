@@ -1,5 +1,4 @@
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.Utils.UtilsFunctions;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
 using Newtonsoft.Json;

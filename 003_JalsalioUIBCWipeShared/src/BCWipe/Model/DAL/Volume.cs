@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Jalsalio.UI.MVVM.DAL.Family;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Newtonsoft.Json;

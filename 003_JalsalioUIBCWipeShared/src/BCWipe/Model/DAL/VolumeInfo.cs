@@ -1,5 +1,4 @@
 using System;
-using Jalsalio.UI.MVVM.DAL.Family;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.MVVM.DAL.Family;
 using Newtonsoft.Json;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL

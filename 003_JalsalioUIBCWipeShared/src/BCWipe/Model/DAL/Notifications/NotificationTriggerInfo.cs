@@ -1,5 +1,4 @@
 using System;
-using Jalsalio.UI.MVVM.Model.DAL.Interfaces;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.UserResources.MVVM.Model;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;

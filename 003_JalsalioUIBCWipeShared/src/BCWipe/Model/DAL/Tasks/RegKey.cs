@@ -1,4 +1,3 @@
-using Jalsalio.UI.MVVM.DAL.Family;
 using Newtonsoft.Json;
 using System;
 

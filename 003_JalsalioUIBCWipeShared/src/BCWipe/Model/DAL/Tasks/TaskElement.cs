@@ -3,7 +3,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
   using System.Collections;
   using System.Collections.Generic;
   using System.Linq;
-  using Jalsalio.UI.BCWipe.Shared.BCWipe.Enums;
   using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
   using Jalsalio.UI.MVVM.Model.DAL.Json;
   using Jalsalio.UI.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalsalio.UI.MVVM.Model.DAL.Interfaces;
 using Jalsalio.UI.Utils;
 using Newtonsoft.Json;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
-using Jalsalio.UI.MVVM.Model.DAL.Interfaces;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Jalsalio.UI.Utils;
 using Newtonsoft.Json;
