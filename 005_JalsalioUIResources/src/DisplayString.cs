@@ -1,4 +1,4 @@
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 
 namespace Jalsalio.UI.Resources
@@ -8,7 +8,7 @@ namespace Jalsalio.UI.Resources
 	/// the protected setters let only this class or a subclass swap in translated values, so
 	/// callers read these properties and never set them.
 	/// </summary>
-	public class DisplayString : LocalizableString
+	public class DisplayString : Localization.DisplayString
 	{
 		/// <summary>
 		/// Passes the call to StringUtils.CapitalizeStart. It is protected so a subclass can

@@ -9,6 +9,7 @@ namespace Jalsalio.UI.Utils
         Undefined = 0,
         PrivacyGuard = 2,
         UtilityApp = 3,
-        BCWipeGui = 4
+        BCWipeGui = 4,
+        ConsoleApp = 5
     }
 }

@@ -20,6 +20,7 @@ namespace Jalsalio.UI.Resources.Images {
             using (System.IO.Stream embeddedResourceStream = assembly.GetManifestResourceStream(resourceName)) {
                 if (embeddedResourceStream != null) {
                     retBitmap.BeginInit();
+                    retBitmap.CacheOption = BitmapCacheOption.OnLoad;
 
                     // StreamSource is read during EndInit, so loading must finish before the using
                     // block disposes the stream.

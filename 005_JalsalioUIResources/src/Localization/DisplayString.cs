@@ -1,4 +1,5 @@
 using Jalsalio.UI.Utils;
+using Jalsalio.UI.Resources.Strings.Localization;
 using System;
 
 namespace Jalsalio.UI.Resources.Localization

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Jalsalio.UI.Resources.Strings.Localization;
 
 namespace Jalsalio.UI.Resources.Localization
 {

@@ -95,8 +95,7 @@ namespace Jalsalio.UI.Resources.Strings.Localization {
 
         /// <summary>
         /// Reads key="value" entries after a header line until the next section start or an "End
-        /// of" line; the stream is shared and not rewound, so a second call resumes where the first
-        /// stopped.
+        /// of" line, from the stream's current position; the stream is not rewound here.
         /// </summary>
         private static void ReadSection(LocalizableString localizableString, FileStream readStream, string sectionName, bool isVariableSection = false) {
             string readString = string.Empty;
@@ -242,9 +241,10 @@ namespace Jalsalio.UI.Resources.Strings.Localization {
                         if (!readStream.CanRead)
                             throw new IOException("Opened file " + fileName + " but unable to read from it");
 
-                        // The translator block must come first: the second read continues from
-                        // where this one left the shared stream.
+                        // Each read buffers ahead of the lines it returns, so the stream is rewound
+                        // before the second one.
                         ReadSection(localizableString, readStream, TranslatorInformationBlockStartString, true);
+                        readStream.Seek(0, SeekOrigin.Begin);
                         ReadTypePropertiesValues(localizableString, readStream, fileName);
                     }
                 }
