@@ -107,7 +107,7 @@ namespace Jalsalio.UI.Shared
             var currentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
             try
             {
-                CommonUtils.SetCurrentThreadUICulture(null);
+                Jalsalio.UI.Utils.CommonUtils.SetCurrentThreadUICulture(null);
 
                 // Up to 5 attempts of 1.5 s each, so a service that never answers costs about 7.5
                 // s before the IsConnected check below throws. Only timeouts are retried; any
@@ -133,7 +133,7 @@ namespace Jalsalio.UI.Shared
             }
             finally
             {
-                CommonUtils.SetCurrentThreadUICulture(currentCulture);
+                Jalsalio.UI.Utils.CommonUtils.SetCurrentThreadUICulture(currentCulture);
             }
 
             // Reached both after a successful break and after all retries time out, so this is

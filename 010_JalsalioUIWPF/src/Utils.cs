@@ -10,7 +10,7 @@ namespace Jalsalio.UI.WPF
     {
         public static Point GetAbsoluteMousePosition(Window windowMouseWithin)
         {
-            return windowMouseWithin.PointToScreen(Mouse.GetPosition(windowMouseWithin));
+            return windowMouseWithin.PointToScreen(System.Windows.Input.Mouse.GetPosition(windowMouseWithin));
         }
 
 
@@ -22,11 +22,11 @@ namespace Jalsalio.UI.WPF
             // is always plain Exception.
             Exception wrapperException = new Exception(ex.GetType().Name + ": " + ex.Message + " ->" + Environment.NewLine + ex.StackTrace + Environment.NewLine + $"{ex.InnerException}");
 
-            if (Application.Current != null && Application.Current.Dispatcher != null)
+            if (System.Windows.Application.Current != null && System.Windows.Application.Current.Dispatcher != null)
             {
                 // Invoke blocks until the dispatcher runs the throw, so dispatcher-level handlers
                 // see it.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate { throw wrapperException; });
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate { throw wrapperException; });
             }
             else
             {

@@ -266,9 +266,9 @@ namespace Jalsalio.UI.WPF.Application
 			bool isElevated = false;
 			// A failure of the elevation check leaves isElevated false, so the log line then reads
 			// "not elevated".
-			DllExports.Shell32.ExecuteExported(() =>
+			UI.Windows.DllExports.Shell32.ExecuteExported(() =>
 			{
-				isElevated = DllExports.Shell32.IsUserAnAdmin();
+				isElevated = UI.Windows.DllExports.Shell32.IsUserAnAdmin();
 			});
 			string userSidStr = $"User SID: {UserIdentities.GetCurrentUserSID()} " + $"({(isElevated ? "elevated" : "not elevated")})";
 			string pad = usePadding ? " " : string.Empty;
