@@ -57,7 +57,7 @@ namespace Jalsalio.UI.UserControls
             DataContext = new ItemsInARowViewModel();
 
             //Default Event
-            SelectedItemsInARowChanged = Functions.Empty2Args;
+            SelectedItemsInARowChanged = Functions.Empty2Args.Invoke;
 
             //Load Component
             InitializeComponent();
@@ -185,7 +185,7 @@ namespace Jalsalio.UI.UserControls
         public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(
             nameof(Values),
             typeof(ObservableCollection<int>),
-            typeof(ItemsInARow),
+            typeof(ItemsInARow8),
             new FrameworkPropertyMetadata(null)
         );
 

@@ -15,13 +15,13 @@ namespace Jalsalio.UI.UserControls
     /// Interaction logic for MessageBox.xaml
     /// </summary>
     [Obsolete("Old version, use modern Jalsalio.UI.UserControls.Dialogs.MessageBox")]
-    public partial class MessageBoxLegacy : Window
+    public partial class MessageBox : Window
     {
         /// <summary>
         /// Non-positive showTimeMs means no auto-close timer. With 3000, the window closes about
         /// three seconds after construction, which counts from before ShowDialog is called.
         /// </summary>
-        protected MessageBoxLegacy(bool isCheckBoxVisible = false, string checkBoxText = "",
+        protected MessageBox(bool isCheckBoxVisible = false, string checkBoxText = "",
                 bool? isChecked = null, string techicalText = null, int showTimeMs = -1)
         {
             if (showTimeMs > 0)
@@ -281,7 +281,7 @@ namespace Jalsalio.UI.UserControls
             bool? ret = null;
             // isChecked is not passed here; it is applied inside the dispatcher call instead,
             // after construction.
-            MessageBoxLegacy messageBox = new MessageBoxLegacy(isCheckBoxVisible, checkBoxText, techicalText: technicalText, showTimeMs: showTimeMs)
+            MessageBox messageBox = new MessageBox(isCheckBoxVisible, checkBoxText, techicalText: technicalText, showTimeMs: showTimeMs)
             {
                 Topmost = topmost
             };

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
-using Jalsalio.UI.Utils.DateTimeUtils;
+using static Jalsalio.UI.Utils.DateTimeUtils;
 
 namespace Jalsalio.UI.UserControls
 {
@@ -59,7 +59,7 @@ namespace Jalsalio.UI.UserControls
         public MonthsOfYear()
         {
             //Default Event
-            SelectedMonthsOfYearChanged = Functions.Empty2Args;
+            SelectedMonthsOfYearChanged = Functions.Empty2Args.Invoke;
 
             // Must precede InitializeComponent so bindings in the XAML resolve against this view
             // model.

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using static Jalsalio.UI.UserControls.DateTimeDelegates;
+using Jalsalio.UI.UserControls.DateTimeDelegates;
 using System.Collections.ObjectModel;
 using static Jalsalio.UI.Utils.DateTimeUtils;
 using static Jalsalio.UI.Utils.Functions;
@@ -29,12 +29,8 @@ namespace Jalsalio.UI.UserControls
             }
         }
 
-        /// <summary>
-        /// Registered with owner type MonthsOfYear, not MonthsOfYear8, so the property is keyed on
-        /// that type.
-        /// </summary>
         public static readonly DependencyProperty ValuesProperty =
-            DependencyProperty.Register(nameof(Values), typeof(ObservableCollection<MonthOfYear>), typeof(MonthsOfYear), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register(nameof(Values), typeof(ObservableCollection<MonthOfYear>), typeof(MonthsOfYear8), new FrameworkPropertyMetadata(null));
 
         public ObservableCollection<MonthOfYear> Values
         {

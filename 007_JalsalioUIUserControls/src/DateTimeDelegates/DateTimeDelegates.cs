@@ -93,4 +93,14 @@ namespace Jalsalio.UI.UserControls.DateTimeDelegates
             get; set;
         } = new ObservableCollection<int>();
     }
+
+    public delegate void SelectedDaysOfWeekChangedDelegate(object sender, SelectedDaysOfWeekChangedEventArgs e);
+
+    public delegate void SelectedMonthsOfYearChangedDelegate(object sender, SelectedMonthsOfYearChangedEventArgs e);
+
+    public delegate void SelectedDateChangedDelegate(object sender, SelectedDateChangedEventArgs e);
+
+    public delegate void SelectedTimeChangedDelegate(object sender, SelectedTimeChangedEventArgs e);
+
+    public delegate void SelectedItemsInARowChangedDelegate(object sender, SelectedItemsInARowChangedEventArgs e);
 }

@@ -10,7 +10,6 @@ namespace Jalsalio.UI.UserControls.Dialogs
 
     using Jalsalio.UI.MVVM.View;
     using Jalsalio.UI.MVVM.ViewModel;
-    using Jalsalio.UI.Resources.Misc;
     using Jalsalio.UI.Resources.Strings;
     using Jalsalio.UI.Utils;
     using Jalsalio.UI.Windows.Diagnostics;
@@ -96,6 +95,19 @@ namespace Jalsalio.UI.UserControls.Dialogs
                 default:
                     ImageInfo.Visibility = Visibility.Visible;
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Builds the box from a view message; a close caption given in the actions replaces the
+        /// default one.
+        /// </summary>
+        private MessageBox(ViewMessage viewMessage, DialogActions actions, bool topmost, CheckBoxInfo checkBoxInfo, bool showCopyButton, int showTimeMs)
+            : this(viewMessage.Text, viewMessage.Caption, viewMessage.Kind, topmost, checkBoxInfo, showCopyButton, showTimeMs)
+        {
+            if (actions?.TextClose != null)
+            {
+                TextBlockClose.Text = actions.TextClose;
             }
         }
 

@@ -7,7 +7,6 @@ namespace Jalsalio.UI.UserControls.Dialogs
     using System.Windows.Media;
 
     using Jalsalio.UI.MVVM.View;
-    using Jalsalio.UI.Resources.Misc;
     using Jalsalio.UI.Resources.Strings;
 
     using ViewModel;

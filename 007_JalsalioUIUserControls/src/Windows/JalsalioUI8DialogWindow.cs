@@ -4,7 +4,6 @@ using Jalsalio.UI.WPF;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
 using Jalsalio.UI.Windows.DllExports;
-using Jalsalio.UI.Windows.Styles;
 using MahApps.Metro.Controls;
 using System;
 using System.Windows;
