@@ -26,7 +26,7 @@ namespace Jalsalio.UI.MVVM.ViewModel
         /// A null name reports, per INotifyPropertyChanged convention, that all properties changed.
         /// Nothing happens when there are no subscribers.
         /// </summary>
-        public void RaisePropertyChanged(string propertyName = null)
+        public virtual void RaisePropertyChanged(string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

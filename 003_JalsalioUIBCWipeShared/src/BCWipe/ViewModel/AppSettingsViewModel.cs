@@ -25,7 +25,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
     /// View model behind the settings screen. It is built from stored AppSettings, written back
     /// through the explicit cast to AppSettings, and merged from another instance with UpdateFrom.
     /// </summary>
-    public class AppSettingsViewModel : ViewModelBase, IViewModel
+    public class AppSettingsViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
 
         public const long ViewModelIdAppSettings = -511;

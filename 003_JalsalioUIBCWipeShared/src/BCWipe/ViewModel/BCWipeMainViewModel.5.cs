@@ -17,24 +17,18 @@ using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Utils;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Script;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Dialogs;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.YourPC;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using System.ComponentModel;
 using Jalsalio.UI.Windows.Diagnostics;
 using System.Windows.Input;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Messages;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.BCWipe.Shared.DllExports;
 
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.WipingProfiles;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.FindFiles;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications;

@@ -7,14 +7,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 	using GalaSoft.MvvmLight;
 	using Jalsalio.UI.MVVM.ViewModel;
 	using Jalsalio.UI.Utils;
-	using Jalsalio.UI.Utils.Extensions;
 	using Jalsalio.UI.UserControls;
 	using Jalsalio.UI.Windows.Diagnostics;
-	using Jalsalio.UI.Windows.Settings;
-	using ModelDataHandler = Model.BCWipeMainModel.ModelDataHandler;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
-	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.CFiles;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;

@@ -15,7 +15,7 @@ using Jalsalio.UI.Utils;
 using Jalsalio.UI.Utils.Exceptions;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
-using Jalsalio.UI.Windows.Request;
+using static Jalsalio.UI.Windows.Request;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {

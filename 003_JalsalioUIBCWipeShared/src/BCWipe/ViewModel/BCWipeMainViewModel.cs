@@ -114,6 +114,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             throw new NotSupportedException("Main view model is not intended to be cloneable");
         }
 
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
         public DisplayStringBCWipe8 DisplayString { get; private set; }
 
         public Recent Recent { get; private set; }
@@ -539,7 +544,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             }
         }
 
-        public override void PostIocRegister()
+        public override void PostRegister()
         {
             if (!IsSetupTest)
             {

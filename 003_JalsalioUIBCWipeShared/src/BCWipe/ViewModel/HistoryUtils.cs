@@ -1,7 +1,5 @@
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
-    using Jalsalio.UI.BCWipe.Shared.BCWipe.Enums;
-    using Jalsalio.UI.BCWipe.Shared.BCWipe.GUIControls.ViewModel;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;

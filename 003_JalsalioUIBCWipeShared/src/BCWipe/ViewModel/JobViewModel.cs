@@ -15,7 +15,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 	/// Base view model for a job that reports progress, estimated time and the state of its
 	/// start/stop controls.
 	/// </summary>
-	public abstract class JobViewModel : ViewModelBase
+	public abstract class JobViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase
 	{
         private long _viewModelId;
 		#region Agregated properties

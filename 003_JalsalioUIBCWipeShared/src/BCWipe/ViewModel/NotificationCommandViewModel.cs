@@ -4,7 +4,7 @@ using Jalsalio.UI.MVVM.ViewModel;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
-    public class NotificationCommandViewModel : ViewModelBase, IViewModel
+    public class NotificationCommandViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         public ViewBindables ViewBindables { get; set; }
 
@@ -74,6 +74,32 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             Id = vm.Id ?? Id;
             Type = vm.Type;
             NotificationViewModel = vm.NotificationViewModel;
+        }
+
+        public long ViewModelId
+        {
+            get { throw new NotSupportedException(); }
+            set { throw new NotSupportedException(); }
+        }
+
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject dalObject)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
     }
 }

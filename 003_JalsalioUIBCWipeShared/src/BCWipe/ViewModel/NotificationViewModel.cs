@@ -1,13 +1,8 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Computers;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Settings;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Utils;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Application;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.BCWipeProductPGSSD;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.BCWipeProductPGSSD.Home;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
@@ -27,7 +22,7 @@ using System.Windows;
 using System.Windows.Threading;
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
-    public class NotificationViewModel : ViewModelBase, IViewModel
+    public class NotificationViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         private const string NotificationsRegistryKey = "Software\\Jalsalio\\BCWipe\\NotificationsAndEvents";
         /// <summary>

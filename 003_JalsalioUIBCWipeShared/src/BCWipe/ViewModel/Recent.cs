@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Command;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.Resources;
 using Jalsalio.UI.Utils;

@@ -13,7 +13,7 @@ using System.Linq;
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
 #if JALSALIO
-    public class SsdManagerViewModel : ViewModelBase, IViewModel, ITurnableOn
+    public class SsdManagerViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, ITurnableOn
     {
         public ViewBindables ViewBindables { get; set; }
 
@@ -167,6 +167,26 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             {
                 this.MainViewModel.UpdateViewModelsVolume();
             }
+        }
+
+        public void UpdateFrom(IViewModel viewModel, bool preserveOriginalInfo = false)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
     }
 #endif

@@ -1,3 +1,4 @@
+using System;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.MVVM.ViewModel;
@@ -22,7 +23,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         }
     }
 
-    public class SwapFileEncryptionViewModel : ViewModelBase, IViewModel, ITurnableOn
+    public class SwapFileEncryptionViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, ITurnableOn
     {
         #region private members
         private bool _IsTurnedOn;
@@ -88,6 +89,37 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 new EncryptionAlgorithmEntry("Twofish", this.DisplayString.Twofish),
                 new EncryptionAlgorithmEntry("GOST", this.DisplayString.Gost)
             };
+        }
+
+        public long ViewModelId
+        {
+            get { throw new NotSupportedException(); }
+            set { throw new NotSupportedException(); }
+        }
+
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject dalObject)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void UpdateFrom(IViewModel viewModel, bool preserveOriginalInfo = false)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
     }
 #endif

@@ -2,7 +2,7 @@ using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.View.BCWipe8Window;
+using static Jalsalio.UI.BCWipe.Shared.BCWipe.View.BCWipe8Window;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Search;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;

@@ -11,7 +11,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
     /// <summary>
     /// ViewModel for Transparent wiping settings
     /// </summary>
-    public class TransparentWipingViewModel : ViewModelBase, IViewModel, ITurnableOn
+    public class TransparentWipingViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, ITurnableOn
     {
         /// <summary>
         /// Invariant kept by IsTurnedOn and IsPaused: the state is never paused while turned off.

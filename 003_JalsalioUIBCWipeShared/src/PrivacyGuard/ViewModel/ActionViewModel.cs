@@ -15,7 +15,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// <summary>
     /// View model of the BCWipe privacy guard action.
     /// </summary>
-    public class ActionViewModel : ViewModelBase, IViewModel
+    public class ActionViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Known procedure names compared against action.Function.Name to choose a display name.

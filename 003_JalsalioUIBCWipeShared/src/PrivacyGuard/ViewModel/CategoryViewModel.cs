@@ -13,7 +13,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// <summary>
     /// View model of the BCWipe privacy guard application category.
     /// </summary>
-    public class CategoryViewModel : ViewModelBase, IEquatable<CategoryViewModel>, IViewModel
+    public class CategoryViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IEquatable<CategoryViewModel>, IViewModel
     {
         /// <summary>
         /// Returns a new instance on every access. Its PrivacyStateViewModel is null, so setting

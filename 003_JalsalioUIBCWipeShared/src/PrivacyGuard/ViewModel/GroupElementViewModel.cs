@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Ioc;
 using Action = Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.Action;
 using System.Windows;
 
-using Jalsalio.UI.Utils.DllExporter;
 using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.WPF;
@@ -23,7 +22,6 @@ using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
-using BCWipe.Shared.PrivacyGuard.Model.DAL;
 using System.Security.Policy;
 using System.IO;
 using Jalsalio.UI.BCWipe.Shared.Utils;
@@ -35,7 +33,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// <summary>
     /// Represents Privacy Guard group element view-model
     /// </summary>
-    public class GroupElementViewModel : ViewModelBase, IViewModel, IEquatable<GroupElementViewModel>
+    public class GroupElementViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, IEquatable<GroupElementViewModel>
     {
         // Element IDs
         private const string IdShowActivity = "ShowActivity";

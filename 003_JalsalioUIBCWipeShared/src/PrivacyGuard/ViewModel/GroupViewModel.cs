@@ -9,7 +9,7 @@ using Jalsalio.UI.Utils;
 
 namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 {
-    public class GroupViewModel : ViewModelBase, IEquatable<GroupViewModel>, IViewModel
+    public class GroupViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IEquatable<GroupViewModel>, IViewModel
     {
         public ViewBindables ViewBindables { get; set; }
         public long ViewModelId { get; set; }
@@ -48,6 +48,21 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             {
                 _description = value;
                 RaisePropertyChanged("Description");
+            }
+        }
+
+        private System.Windows.Media.Brush _visualGroupItemBackground;
+
+        /// <summary>
+        /// The background the view paints this group's item with (normal, selected or highlighted).
+        /// </summary>
+        public System.Windows.Media.Brush VisualGroupItemBackground
+        {
+            get => _visualGroupItemBackground;
+            set
+            {
+                _visualGroupItemBackground = value;
+                RaisePropertyChanged("VisualGroupItemBackground");
             }
         }
 

@@ -2,14 +2,12 @@ using GalaSoft.MvvmLight.Messaging;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Settings;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Utils;
-using Jalsalio.UI.BCWipe.Shared.Controls;
 using Jalsalio.UI.BCWipe.Shared.Utils;
 using Jalsalio.UI.MVVM.Model;
+using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Windows;
-using Jalsalio.UI.Windows.MVVM;
 using static Jalsalio.UI.Utils.Functions;
 using System;
 using System.Collections.Generic;
@@ -18,28 +16,17 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Application = System.Windows.Application;
-using Container = Jalsalio.UI.MVVM.Model.Container;
-using Settings = Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.Settings;
-using Jalsalio.UI.MVVM.Model.Post;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model;
-using PrivacyGuardProcessInfo = Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.ProcessInfo;
 using Jalsalio.UI.Utils.Exceptions;
 using System.Windows;
 using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Windows.Diagnostics;
 using System.Security.Principal;
-using Jalsalio.UI.Controls.Tree;
-using Jalsalio.UI.Windows.Security.AccessControl;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL;
-using Jalsalio.UI.MVVM.ViewModel.Post;
 using System.Threading;
-using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Controls;
 using Jalsalio.UI.Utils;
-using Jalsalio.UI.Utils.Registry;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Thirdparty;
 using Microsoft.Toolkit.Uwp.Notifications;
-using Jalsalio.UI.BCWipe.Shared.WinRTExtensions;
 using Newtonsoft.Json;
 
 namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
@@ -123,7 +110,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             }
         }
 
-        public event Action PrivacyStateUpdated = Empty;
+        public event System.Action PrivacyStateUpdated = Empty;
 
         /// <summary>
         /// Initializes constructor. Executes initializing tasks
@@ -193,7 +180,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             return true;
         }
 
-        public override void Lock(Action action)
+        public override void Lock(System.Action action)
         {
             Multithreading.Lock(UILock, action, "Privacy Guard UI lock");
         }

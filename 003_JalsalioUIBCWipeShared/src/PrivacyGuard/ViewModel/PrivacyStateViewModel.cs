@@ -13,7 +13,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// View model for the whole privacy state: a list of categories plus aggregate counts and flags
     /// computed from them.
     /// </summary>
-    public class PrivacyStateViewModel : ViewModelBase, IEquatable<PrivacyStateViewModel>, IViewModel
+    public class PrivacyStateViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IEquatable<PrivacyStateViewModel>, IViewModel
     {
         #region Properties and fields
         CategoryViewModel _selectedCategory;
@@ -181,6 +181,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         }
 
         #region IViewModel members
+        public long ViewModelId { get; set; }
+
         public IList<CategoryViewModel> Categories { get; set; } = new List<CategoryViewModel>();
 
         public PrivacyGuardMainViewModel MainViewModel { get => GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<PrivacyGuardMainViewModel>(); }
@@ -190,6 +192,10 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         public void ProcessDalObject(Jalsalio.UI.MVVM.Model.DAL.DalObject dalObject)
         {
             AppDispatcherThread.Throw(new NotImplementedException());
+        }
+
+        public void ApplyRecentValues()
+        {
         }
 
         /// <summary>
@@ -354,7 +360,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         /// The finally block turns silent mode off even if the action throws, so later property
         /// raises are not muted for good.
         /// </summary>
-        public void ExecuteInRaisePropertiesSilentMode(Action action)
+        public void ExecuteInRaisePropertiesSilentMode(System.Action action)
         {
             RaisePropertiesSilentModeOn = true;
             try

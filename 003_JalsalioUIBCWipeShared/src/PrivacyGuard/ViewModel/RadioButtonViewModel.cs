@@ -11,11 +11,12 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// View model for one radio option of a group element, with readable descriptions built from
     /// its description lines.
     /// </summary>
-    public class RadioButtonViewModel : ViewModelBase, IEquatable<RadioButtonViewModel>,IViewModel
+    public class RadioButtonViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IEquatable<RadioButtonViewModel>,IViewModel
     {
         #region fields and properties
         bool _isChecked;
         public ViewBindables ViewBindables { get; set; }
+        public long ViewModelId { get; set; }
 
         public string Id { get; set; } = String.Empty;
         public string Name { get; set; } = String.Empty;
@@ -166,6 +167,14 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             }
             else
                 throw new TypeInitializationException(typeof(RadioButtonViewModel).FullName, null);
+        }
+
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject dalObject)
+        {
+        }
+
+        public void ApplyRecentValues()
+        {
         }
         #endregion IViewModel members
 

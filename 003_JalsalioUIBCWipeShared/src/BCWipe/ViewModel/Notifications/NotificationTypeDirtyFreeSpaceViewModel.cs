@@ -8,11 +8,8 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
 using Jalsalio.UI.MVVM.Model.DAL;
-using Jalsalio.UI.MVVM.Model.DAL.Notifications.EnumHelpers;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.UserControls.Model.ListEntry;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications

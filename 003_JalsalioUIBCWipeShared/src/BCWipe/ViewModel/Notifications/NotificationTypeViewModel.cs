@@ -1,9 +1,7 @@
 using System;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Main;
 using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.WPF.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 
@@ -13,7 +11,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
     /// Base for every alert type: holds the chosen action and converts to and from the stored
     /// NotificationType.
     /// </summary>
-    public class NotificationTypeViewModel : ViewModelBase, IViewModel
+    public class NotificationTypeViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         public ViewBindables ViewBindables { get; set; }
 

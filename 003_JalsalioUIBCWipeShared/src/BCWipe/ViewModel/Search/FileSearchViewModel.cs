@@ -1,10 +1,6 @@
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Archive;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Archive;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
+using System;
 using Jalsalio.UI.Resources;
 using Jalsalio.UI.Utils;
-using Jalsalio.UI.Utils.Logs;
-using Jalsalio.UI.Utils.PreciseTimer;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
@@ -14,23 +10,10 @@ using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.UserControls.Model.ListEntry;
-using Jalsalio.UI.Utils.MvvmLight;
-using Jalsalio.UI.WPF.WPFHelpers;
-using Jalsalio.UI.MVVM.Model.DAL.Notifications;
-using Jalsalio.UI.Windows.AppSettings;
-using MahApps.Metro.Controls.Dialogs;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls;
-using Jalsalio.UI.MVVM.Model.DAL.Notifications.EnumHelpers;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Preloaded;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.Job;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.About;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Reports.Info;
-using Jalsalio.UI.Windows.TrayNotifier;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings.InfoDialog;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Search
 {
@@ -44,5 +27,26 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Search
         /// The <see cref="ViewBindables" /> ViewModel Property.
         /// </summary>
         public ViewBindables ViewBindables { get; set; }
+
+        // A search carries no job state of its own (see above): the job members are not supported.
+        public override bool IsProgressVisible => throw new NotSupportedException();
+        public override bool IsEditable => throw new NotSupportedException();
+        public override bool IsStartStopEnabled => throw new NotSupportedException();
+        public override bool IsStartable => throw new NotSupportedException();
+        public override bool IsRunning => throw new NotSupportedException();
+        public override bool IsStoppable => throw new NotSupportedException();
+        public override bool IsDeletable => throw new NotSupportedException();
+        public override string StartStopButtonText => throw new NotSupportedException();
+        public override string StartStopButtonTooltip => throw new NotSupportedException();
+        public override string NextExecutionTimeDisplay => throw new NotSupportedException();
+        public override TimeSpan EstimatedTime => throw new NotSupportedException();
+        public override TimeSpan EffectiveEstimatedTime => throw new NotSupportedException();
+        public override bool IsNotEmpty => throw new NotSupportedException();
+        public override bool IsViewable => throw new NotSupportedException();
+        public override void ProcessDalObject(DalObject dalObject) => throw new NotSupportedException();
+        public override void UpdateFrom(IViewModel viewModel, bool preserveCheckedElements = false) => throw new NotSupportedException();
+        public void RaisePropertiesChanged() => throw new NotSupportedException();
+        public IViewModel Clone() => throw new NotSupportedException();
+        public void ApplyRecentValues() => throw new NotSupportedException();
     }
 }

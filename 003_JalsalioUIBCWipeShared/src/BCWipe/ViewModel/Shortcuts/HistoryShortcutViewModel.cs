@@ -10,8 +10,6 @@ using Jalsalio.UI.Utils;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Options;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings.AppSettingsParameters.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
 using Jalsalio.UI.UserControls.ViewModel;

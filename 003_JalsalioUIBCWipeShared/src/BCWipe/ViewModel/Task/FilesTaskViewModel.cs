@@ -18,7 +18,6 @@ using Jalsalio.UI.Windows.Diagnostics;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 
-using IApplicationLib = Jalsalio.UI.Windows.IApplicationLib;
 
 using TaskStatus = Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks.TaskStatus;
 
@@ -33,7 +32,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
     /// View model for the folder-wiping task: holds its entries, turn-on state, status, progress
     /// and time estimates.
     /// </summary>
-    public class FilesTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class FilesTaskViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         public DisplayString DisplayString { get; set; }
 

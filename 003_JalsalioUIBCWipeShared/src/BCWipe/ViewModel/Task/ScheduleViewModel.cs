@@ -8,7 +8,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Ioc;
     using GalaSoft.MvvmLight.Messaging;
-    using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Action;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule;
     using Jalsalio.UI.MVVM.ViewModel;
     using Jalsalio.UI.UserControls.ViewModel.ListEntry;
@@ -16,7 +15,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
     using static Jalsalio.UI.Utils.DateTimeUtils;
     using ScheduleOnce = Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule.ScheduleOnce;
 
-    public partial class ScheduleViewModel : ViewModelBase, IViewModel
+    public partial class ScheduleViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Kinds a schedule can take. OnDemand has no regularity entry, so the display properties
@@ -786,6 +785,26 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             ScheduleViewModel oResult = new ScheduleViewModel((Model.DAL.Schedule.Schedule)this, null, null);
             oResult.ViewModelId = MainViewModel.GetNewViewModelId();
             return oResult;
+        }
+
+        public IViewModel Clone()
+        {
+            return Copy();
+        }
+
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject dalObject)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
 
         #region PSEUDOCONST ENUMBOX

@@ -5,14 +5,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task {
     using System.Linq;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Ioc;
-    using Jalsalio.UI.BCWipe.Model.DAL.Tasks;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
     using Jalsalio.UI.MVVM.Model.DAL;
     using Jalsalio.UI.MVVM.ViewModel;
     using Jalsalio.UI.UserControls.ViewModel;
-    using Jalsalio.UI.Utils.Utils;
 
-    public class TaskSetOptionsViewModel : ViewModelBase, IViewModel {
+    public class TaskSetOptionsViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel {
         #region Private Fields
 
         private WipingSchemeEntry _selectedWipingSchemeEntry;

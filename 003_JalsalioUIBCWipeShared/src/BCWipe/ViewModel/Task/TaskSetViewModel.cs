@@ -1951,5 +1951,20 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 		{
 			base.RaisePropertyChanged(propertyName);
 		}
+
+		public JalsalioUI.MVVM.ViewModel.IViewModel Clone()
+		{
+			return MakeCopy();
+		}
+
+		public void RaisePropertiesChanged()
+		{
+			throw new NotSupportedException();
+		}
+
+		public void ApplyRecentValues()
+		{
+			throw new NotSupportedException();
+		}
 	}
 }
