@@ -161,7 +161,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
             // Any kind not listed maps to Information.
             switch (kind)
             {
-                case ViewMessage.MessageKind.Information:
+                case ViewMessage.MessageKind.Info:
                     {
                         return MessageBoxImage.Information;
                     }

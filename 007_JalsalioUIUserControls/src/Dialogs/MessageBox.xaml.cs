@@ -207,7 +207,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
             {
                 Close();
             }
-            else if (Keyboard.Modifiers == ModifierKeys.Control)
+            else if (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Control)
             {
                 // Modifiers must be exactly Control, so Ctrl+Shift+C does not copy. Both Ctrl+C
                 // and Ctrl+Insert copy the message text.

@@ -102,8 +102,8 @@ namespace Jalsalio.UI.UserControls.Windows
             Window window = (Window)sender;
             Application.Current.Dispatcher.Invoke(() =>
             {
-                WindowSubsystem.DisableMinimization(window);
-                WindowSubsystem.DisableMaximization(window);
+                Jalsalio.UI.WPF.WindowSubsystem.DisableMinimization(window);
+                Jalsalio.UI.WPF.WindowSubsystem.DisableMaximization(window);
             });
         }
 
