@@ -12,18 +12,21 @@ using System.Windows.Threading;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
 using Jalsalio.UI.BCWipe.Shared.Utils;
-using Jalsalio.UI.PrivacyGuard.ViewModel;
+using Jalsalio.UI.MVVM.View;
+using Jalsalio.UI.MVVM.ViewModel;
+using Jalsalio.UI.PrivacyGuardGui.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
 using MahApps.Metro.Controls;
 using Timer = System.Timers.Timer;
+using MessageBox = Jalsalio.UI.UserControls.MessageBox;
 
-namespace Jalsalio.UI.PrivacyGuard.View
+namespace Jalsalio.UI.PrivacyGuardGui.View
 {
     /// <summary>
     ///     Interaction logic for the main windows
     /// </summary>
-    public partial class WindowPrivacyGuard : MetroWindow
+    public partial class WindowPrivacyGuard : MetroWindow, IMainView
     {
         //-----------------------------------------------------
         #region MEMBER VARIABLES
@@ -57,7 +60,7 @@ namespace Jalsalio.UI.PrivacyGuard.View
         /// </summary>
         private bool _isInitInProgress { get; set; } = true;
 
-        public DisplayString DisplayString { get; } = new DisplayString();
+        public DisplayStringPrivacyGuard2 DisplayString { get; } = new DisplayStringPrivacyGuard2();
 
         //-----------------------------------------------------
         #endregion VARIABLES
@@ -101,7 +104,7 @@ namespace Jalsalio.UI.PrivacyGuard.View
         //---------------------------------
         #region PRIVATE
 
-        private bool IsModelLockedInThread => Monitor.IsEntered(ViewModel?.PrivacyGuardModel.ModelLock);
+        private bool IsModelLockedInThread => Monitor.IsEntered(ViewModel?.Model.DalLock);
 
         #endregion PRIVATE
         //---------------------------------
@@ -129,6 +132,9 @@ namespace Jalsalio.UI.PrivacyGuard.View
             // Must run first: the XAML sets DataContext from the Locator, and every ViewModel
             // access below reads it.
             InitializeComponent();
+            // The view model's messages and view changes reach the user through this window.
+            ViewModel.ViewActionNeeded += ViewModel_ViewActionNeeded;
+            ViewModel.ViewChanging += ViewModel_ViewChanging;
             if (ViewModel.PrivacyStateViewModel != null)
             {
                 // Property changes must be raised from the start so the view reflects state
@@ -203,7 +209,7 @@ namespace Jalsalio.UI.PrivacyGuard.View
             {
                 return;
             }
-            if (ViewModel.IsModelLockedInThread || IsModelLockedInThread)
+            if (ViewModel.IsModelDalLocked || IsModelLockedInThread)
             {
                 return;
             }
@@ -444,6 +450,68 @@ namespace Jalsalio.UI.PrivacyGuard.View
         #endregion PUBLIC METHODS
         //----------------------------------------------------
 
+        #region IMainView
+
+        MainViewModelBase IMainView.MainViewModel => DataContext as MainViewModelBase;
+
+        public IMainView MainView => this;
+
+        public ViewVisuals Visuals { get; } = new ViewVisuals();
+
+        IViewModel IView.IViewModel => ViewModel;
+
+        public void ApplyCurrentLocalization()
+        {
+            ViewModel.ApplyCurrentLocalization();
+        }
+
+        /// <summary>
+        /// Shown on the UI thread: the view model raises its messages from worker threads too.
+        /// </summary>
+        public void ShowSimpleMessage(ViewMessage message, DialogActions actions = null)
+        {
+            Dispatcher.Invoke(() => Jalsalio.UI.UserControls.Dialogs.MessageBox.Show(message, actions));
+        }
+
+        public bool? ShowSimpleQuestion(ViewMessage message, DialogActions actions = null)
+        {
+            bool? result = null;
+            Dispatcher.Invoke(() =>
+            {
+                var questionBox = new Jalsalio.UI.UserControls.Dialogs.QuestionBox(message.Text, message.Caption);
+                questionBox.ShowDialog();
+                result = questionBox.ValueBool;
+            });
+            return result;
+        }
+
+        public string ShowSimpleInput(ViewMessage message, DialogActions actions = null, string initialValue = null)
+        {
+            string result = null;
+            Dispatcher.Invoke(() =>
+            {
+                var inputBox = new Jalsalio.UI.UserControls.Dialogs.InputBox(message, actions, initialValue);
+                inputBox.ShowDialog();
+                result = inputBox.ValueString;
+            });
+            return result;
+        }
+
+        public void ViewModel_ViewActionNeeded(ViewActionEventArgs args)
+        {
+            if (args.Message != null)
+            {
+                ShowSimpleMessage(args.Message);
+            }
+            args.Function?.Invoke(args.Argument);
+        }
+
+        public void ViewModel_ViewChanging(ViewChangeEventArgs args)
+        {
+        }
+
+        #endregion
+
         private void Window_KeyDown(object sender, KeyEventArgs e)
         {
             // Only a missing help file is caught and reported; any other exception propagates.
@@ -451,13 +519,13 @@ namespace Jalsalio.UI.PrivacyGuard.View
             {
                 try
                 {
-                    HelpUtils.ShowHtmlHelp(HelpUtils.HelpFile.WipeHelp);
+                    HelpUtils.ShowHtmlHelp(HelpUtils.HelpFile.PrivacyGuard, HelpUtils.HelpTopic.PrivacyGuard);
                 }
                 catch (FileNotFoundException)
                 {
                     MessageBox.Show(DisplayString.ErrorHelpFileNotFound, MessageBoxImage.Error);
                     Logger.Instance.Log(DisplayString.ErrorHelpFileNotFound + ": " +
-                                        HelpUtils.HelpFile.WipeHelp);
+                                        HelpUtils.HelpFile.PrivacyGuard);
                 }
                 return;
             }

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
 
-namespace Jalsalio.UI.PrivacyGuard.View.Controls
+namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
 {
     /// <summary>
     /// Interaction logic for CategoryView.xaml

@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
-using Jalsalio.UI.PrivacyGuard.Utils;
-using Jalsalio.UI.PrivacyGuard.View.Windows;
-using Jalsalio.UI.PrivacyGuard.ViewModel;
+using Jalsalio.UI.PrivacyGuardGui.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
 using MahApps.Metro.Controls;
@@ -14,8 +12,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using MessageBox = Jalsalio.UI.UserControls.MessageBox;
 
-namespace Jalsalio.UI.PrivacyGuard.View.Controls
+namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
 {
     /// <summary>
     /// Interaction logic for ControlElementBoolean.xaml
@@ -31,7 +30,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
         /// Resolved from the MVVM Light container on every access. It supplies the localized Win32
         /// error text below.
         /// </summary>
-        public DisplayString DisplayString => SimpleIoc.Default.GetInstance<DisplayString>();
+        public DisplayStringPrivacyGuard2 DisplayString => SimpleIoc.Default.GetInstance<DisplayStringPrivacyGuard2>();
         /// <summary>
         /// Null when DataContext is not a GroupElementViewModel; the handlers below use it without
         /// a null check.
@@ -82,10 +81,10 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
         {
             var actionViewModel = (sender as Button).DataContext as ActionViewModel;
             
-            // Both wipe types share this path. ProcessData is handled below, and any other type
+            // Both wipe types share this path. Process is handled below, and any other type
             // does nothing.
-            if (actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.CloseProcessesAndWipeData
-                || actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.WipeData)
+            if (actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.Perform
+                || actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.Wipe)
             {
                 try
                 {
@@ -110,7 +109,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
                     var previousCulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
                     try
                     {
-                        GeneralUtils.SetCurrentThreadUICulture(null);
+                        Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
                         //Temporary cursor override for main application window
                         Application.Current.Dispatcher.Invoke(
@@ -178,7 +177,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
                                 Mouse.OverrideCursor = null;
                             }));
 
-                        GeneralUtils.SetCurrentThreadUICulture(previousCulture);
+                        Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(previousCulture);
                     }
 
                     // actionPerformed has three outcomes: false means nothing was found, true
@@ -202,7 +201,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
                             }
                             else
                             {
-                                string bcWipeGuiPath = Jalsalio.UI.PrivacyGuard.Utils.Application.GetFilePathBCWipeGuiExe();
+                                string bcWipeGuiPath = Jalsalio.UI.PrivacyGuardGui.Utils.Application.GetFilePathBCWipeGuiExe();
                                 // A missing executable is only logged, and the user sees no
                                 // message.
                                 if (bcWipeGuiPath == null)
@@ -217,7 +216,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
                                     // The launch runs under the invariant culture, and the
                                     // previous culture is restored in finally.
                                     System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
-                                    Jalsalio.UI.PrivacyGuard.Utils.Application.StartBCWipeGUI(ViewModel.PerformActionGeneratedTaskSetId);                                    
+                                    Jalsalio.UI.PrivacyGuardGui.Utils.Application.StartBCWipeGui(ViewModel.PerformActionGeneratedTaskSetId);                                    
                                 }
                                 catch (FileNotFoundException fEx)
                                 {
@@ -287,7 +286,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
                     MessageBox.Show(ioEx.Message, MessageBoxImage.Exclamation);
                 }             
             }
-            else if (actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.ProcessData)
+            else if (actionViewModel.Type == BCWipe.Shared.PrivacyGuard.Model.DAL.ActionType.Process)
             {
                 ViewModel.ProcessAction();
                 MessageBox.Show("Here goes the process action functionality", MessageBoxImage.Information);

@@ -1,9 +1,8 @@
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
-using Jalsalio.UI.PrivacyGuard.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Jalsalio.UI.PrivacyGuard.View.Controls
+namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
 {
     /// <summary>
     /// Interaction logic for ControlElementView.xaml
