@@ -39,7 +39,8 @@ namespace Jalsalio.UI.PrivacyGuardGui
         public enum StartupBehaviour
         {
             DoNothing,
-            RestoreOriginal
+            RestoreOriginal,
+            ApplyRecommended
         }
 
         public DisplayStringPrivacyGuard2 DisplayString { get; set; } = new DisplayStringPrivacyGuard2();
@@ -381,6 +382,8 @@ namespace Jalsalio.UI.PrivacyGuardGui
 			// Display strings must be registered before the main view model is built, because
 			// InitMainViewModel needs them.
 			locator.AddIocServicesDisplayString();
+			// The view models the main view model asks for while it is built (Recent)
+			locator.AddIocServicesViewModels(null);
 
 			// A view model without a Model cannot restore or show settings, so that case exits the
 			// same way a failed construction does.
@@ -390,7 +393,9 @@ namespace Jalsalio.UI.PrivacyGuardGui
 				return;
 			}
 
-			locator.AddIocServicesViewModels(null);
+			// Registered before either path runs: the element view models built from every state
+			// read (restore path included) ask for it.
+			locator.AddIocServicesMainViewModel(null);
 
 			// We should be given only one instance with a guarantee no other instance is running (the previous one should be closed)
 			// The app has specific intention - read startup arguments
@@ -437,7 +442,6 @@ namespace Jalsalio.UI.PrivacyGuardGui
 				if (System.Windows.Application.Current != null)
 	            {
 	                Jalsalio.UI.WPF.AppDispatcherThread.SetUICulture(null);
-					locator.AddIocServicesMainViewModel(null);
 	   
 					DebugLogger.Instance.Try(() => 
 					{
@@ -461,11 +465,11 @@ namespace Jalsalio.UI.PrivacyGuardGui
 		{
             DebugLogger.Instance.Try(() =>
 			{
-				if (Jalsalio.UI.MVVM.ViewModel.IocProvider.Instance.IsRegistered<Jalsalio.UI.PrivacyGuardGui.ViewModel.MainViewModel>())
+				if (Jalsalio.UI.MVVM.ViewModel.IocProvider.Instance.IsRegistered<PrivacyGuardMainViewModel>())
 				{
 					// The service model is disposed on exit only when the view model was
-					// registered. That happens only on the normal, non-restore startup path.
-					Jalsalio.UI.MVVM.ViewModel.IocProvider.Instance.GetService<Jalsalio.UI.PrivacyGuardGui.ViewModel.MainViewModel>()?.ServiceModel?.Dispose();
+					// registered, which happens once it has been built.
+					Jalsalio.UI.MVVM.ViewModel.IocProvider.Instance.GetService<PrivacyGuardMainViewModel>()?.ServiceModel?.Dispose();
 				}
 			});
 		}

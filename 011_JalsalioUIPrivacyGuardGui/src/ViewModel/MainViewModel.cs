@@ -332,6 +332,10 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
                 Environment.Exit(0);
             }
 
+            // The state read at the first start is kept as the original one, which the Reset
+            // button and the restoreOriginal argument bring back.
+            StoreOriginalPrivacyStateIfNeeded();
+
             // The service connection is set up only for the first running instance and only when
             // the Task Manager service is installed.
             if (instantiateBCWipeFunctionality

@@ -30,7 +30,7 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
 
             public override void AddIocServicesViewModels(object ignored)
             {
-                // ... nothing
+                IocServices.AddPrivacyGuardRecent();
             }
 
             public override void AddIocServicesMainViewModel(object ignored)
