@@ -1,4 +1,4 @@
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using System;
 using System.IO;
@@ -9,7 +9,7 @@ namespace Jalsalio.UI.BCWipeGUI
     /// <summary>
     /// Fixed names, registry paths and folder lookups that are shared across the GUI.
     /// </summary>
-    public class Utils
+    public partial class Utils
     {
         public const string BCWipeUserSoftwareKeyPath = @"HKEY_CURRENT_USER\Software\Jalsalio\BCWipe";
         public const string PositionsKeyPath = @"HKEY_CURRENT_USER\Software\Jalsalio\BCWipe\Positions";
@@ -156,7 +156,7 @@ namespace Jalsalio.UI.BCWipeGUI
                 // layout is used instead.
                 try
                 {
-                    translationFolderRegistryPath = RegistryUtils.GetValueString(@"HKEY_CURRENT_USER\Software\Jalsalio\" + appFolderName, TranslationFolderValueName);
+                    translationFolderRegistryPath = RegistryUtils.GetValueDataString(RegistryUtils.GetRegistryKeyPathInsideHive(@"HKEY_CURRENT_USER\Software\Jalsalio\" + appFolderName), TranslationFolderValueName);
                 }
                 catch { }
 

@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipeGUI.ViewModel.Main;
 
 using Jalsalio.UI.Shared.BCWipe.Model;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;

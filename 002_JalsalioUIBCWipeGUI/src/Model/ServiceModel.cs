@@ -5,7 +5,6 @@ using Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.Resources.Interfaces;
 using Jalsalio.UI.Shared;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;

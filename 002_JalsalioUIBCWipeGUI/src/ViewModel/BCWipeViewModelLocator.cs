@@ -5,11 +5,10 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 
 using CommServiceLocator = CommonServiceLocator.ServiceLocator;
-using Jalsalio.UI.BCWipeGUI.Localization;
 using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Resources;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Windows;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel {

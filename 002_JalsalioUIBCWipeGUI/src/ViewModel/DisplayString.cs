@@ -1,6 +1,6 @@
 using System;
 using Jalsalio.UI.Resources;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.BCWipeGUI.Model;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel

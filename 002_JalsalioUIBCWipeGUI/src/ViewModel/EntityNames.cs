@@ -1,5 +1,5 @@
 using Jalsalio.UI.BCWipeGUI.Model;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel
 {

@@ -21,7 +21,7 @@ using Jalsalio.UI.BCWipeGUI.View;
 using System.Threading;
 using System.Linq;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using System.Timers;

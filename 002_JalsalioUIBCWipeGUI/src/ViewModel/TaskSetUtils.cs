@@ -6,7 +6,7 @@ using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.Model.DAL;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;

@@ -10,7 +10,6 @@ using Jalsalio.UI.BCWipeGUI.Model.DAL;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.Shared.BCWipe.ViewModel;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Threading;
-using Jalsalio.BCWipe;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
@@ -14,11 +13,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalsalio.UI.Shared;
 using Jalsalio.UI.Shared.BCWipe;
-using Jalsalio.UI.Shared.BCWipe.Task;
 using System.Threading;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.Shared.BCWipe.Messaging.MessagingImplementation;
-using Jalsalio.UI.BCWipeGUI.Messaging;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {

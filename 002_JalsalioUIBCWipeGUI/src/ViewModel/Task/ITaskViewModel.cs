@@ -1,8 +1,5 @@
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
-using Jalsalio.UI.BCWipeGUI.Model.DAL.Volume;
-using Jalsalio.UI.BCWipeGUI.Properties;
-using Jalsalio.UI.BCWipeGUI.ViewModel.Library;
-using Jalsalio.UI.BCWipeGUI.ViewModel.WmHelper;
+using static Jalsalio.UI.BCWipeGUI.Model.DAL.Volume;
 using Jalsalio.UI.Resources;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.Utils;

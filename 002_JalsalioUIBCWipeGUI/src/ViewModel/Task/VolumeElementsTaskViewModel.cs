@@ -1,10 +1,5 @@
-using Jalsalio.UI.BCWipeGUI.View.Task;
-using Jalsalio.UI.BCWipeGUI.ViewModel.Main;
 using Jalsalio.UI.BCWipeGUI.Model;
 
-using Jalsalio.UI.Shared.BCWipe.ViewModel.Task;
-using Jalsalio.UI.Shared.BCWipe.ViewModel.Task.Option;
-using Jalsalio.UI.Shared.Helper;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
-using Jalsalio.UI.BCWipeGUI.Model.DAL.WipingScheme;
+using static Jalsalio.UI.BCWipeGUI.Model.DAL.WipingScheme;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;

@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipeGUI.DataAccessLayer;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Interfaces;
 using Newtonsoft.Json;
 using System;

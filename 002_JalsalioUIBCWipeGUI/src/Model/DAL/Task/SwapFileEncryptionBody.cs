@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipeGUI.DataAccessLayer;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipeGUI.DataAccessLayer;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.Utils;

@@ -1,4 +1,3 @@
-using Jalsalio.UI.BCWipeGUI.Model.BCW;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Interfaces;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;

@@ -1,5 +1,4 @@
 using System;
-using Jalsalio.UI.BCWipeGUI.DataAccessLayer;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Newtonsoft.Json;
 
