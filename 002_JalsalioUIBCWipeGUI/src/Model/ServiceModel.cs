@@ -28,7 +28,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
     /// </summary>
     public class ServiceModel: BaseModel
     {
-        public RequestTracker RequestTracker { get; private set; }
+        public Jalsalio.UI.Shared.RequestTracker RequestTracker { get; private set; }
 
         public ComputerState ComputerState { get; private set; }
 
@@ -49,7 +49,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
         private System.Threading.Tasks.Task _parseTask;
 
         private Queue<string> _receivedStrings;
-        private Queue<Request> _requests;
+        private Queue<Jalsalio.UI.Shared.Request> _requests;
 
         private bool _isParseTaskStopRequested;
 
@@ -622,9 +622,14 @@ namespace Jalsalio.UI.BCWipeGUI.Model
 
         #region Initialization
 
-        protected override void InitializeDal()
+        protected override void InitializeDalStructure()
         {
             BuildComputerStateParentStructure();
+        }
+
+        public override void Lock(Action action)
+        {
+            Multithreading.Lock(ModelLock, action, "BCWipe GUI service model lock");
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ using Jalsalio.UI.Utils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel
 {
-    public class AppSettingsViewModel : ViewModelBase, IViewModel
+    public class AppSettingsViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Falls back to a "BCWipe logs" folder under the user's Documents; also used when a copied
@@ -168,12 +168,24 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             }
         }
 
-        public void ProcessObject(Jalsalio.UI.MVVM.Model.DalObject tmjo)
+        public void ProcessDalObject(Jalsalio.UI.MVVM.Model.DAL.DalObject tmjo)
         {
         }
 
         public void RaisePropertiesChanged()
         {
+        }
+
+        public ViewBindables ViewBindables { get; set; }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
     }
 }

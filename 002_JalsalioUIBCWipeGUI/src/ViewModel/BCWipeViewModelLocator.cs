@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 
 using CommServiceLocator = CommonServiceLocator.ServiceLocator;
-using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Resources;
 using Jalsalio.UI.Resources.Strings.Localization;
@@ -23,21 +22,35 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
         {
             if (!GalaSoft.MvvmLight.ViewModelBase.IsInDesignModeStatic)
             {
+                AddIocServicesDisplayString();
+                AddIocServicesMainViewModel(null);
+                AddIocServicesViewModels(null);
+            }
+        }
+
+        public override void AddIocServicesDisplayString()
+        {
                 DisplayString = new DisplayString();
                 // The same instance is registered under both DisplayString types, so either lookup
                 // returns one shared object.
                 SimpleIoc.Default.Register<Resources.DisplayString>(() => { return DisplayString; });
                 SimpleIoc.Default.Register<DisplayString>(() => { return DisplayString; });
+        }
+
+        public override void AddIocServicesMainViewModel(object ignored)
+        {
                 SimpleIoc.Default.Register<EnabilityFlags>();
                 SimpleIoc.Default.Register<Recent>();
                 // Registration does not build the view-models. SimpleIoc creates each one on its
                 // first GetInstance.
                 SimpleIoc.Default.Register<MainViewModel>();
+        }
+
+        public override void AddIocServicesViewModels(object ignored)
+        {
                 SimpleIoc.Default.Register<TransparentWipingViewModel>();
                 SimpleIoc.Default.Register<SwapFileEncryptionViewModel>();
                 SimpleIoc.Default.Register<AppSettingsViewModel>();
-               
-            }
         }
 
         public MainViewModel MainViewModel

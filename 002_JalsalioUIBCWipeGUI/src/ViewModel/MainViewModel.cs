@@ -17,7 +17,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Jalsalio.UI.BCWipeGUI.View;
 using System.Threading;
 using System.Linq;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
@@ -47,7 +46,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
     /// ServiceModel.ModelLock and then UILock, so anything that touches bound collections is sent
     /// to the dispatcher.
     /// </summary>
-    public class MainViewModel : ViewModelBase, IViewModel
+    public class MainViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Display name of the first entry in Localizations. That entry has no file path and stands
@@ -992,7 +991,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             View.MessageBox.Show(DisplayString.ErrorBCWipeServiceCouldNotStart, MessageBoxImage.Hand);
         }
 
-        public void ProcessObject(DalObject tmjo)
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject tmjo)
         {
         }
 
@@ -1373,7 +1372,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                                         MetaElements = elementsTask.Elements
                                                     };
 
-                                                    taskSetVM.ProcessObject(taskState);
+                                                    taskSetVM.ProcessDalObject(taskState);
                                                 }
                                                 isProcessed = true;
                                                 break;
@@ -1395,7 +1394,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                                     MetaElements = filesTask.Elements
                                                 };
 
-                                                filesTaskSetVM.ProcessObject(taskState);
+                                                filesTaskSetVM.ProcessDalObject(taskState);
                                             }
                                             isProcessed = true;
                                             break;
@@ -1457,7 +1456,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
                         foreach (var item in TaskSetViewModels)
                         {
-                            item.ProcessObject(obj);
+                            item.ProcessDalObject(obj);
                         }
                         return;
                     }
@@ -1474,7 +1473,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                             // passed on to the task set.
                             if (taskSetState.Status != TaskSetStatus.Arrived)
                             {
-                                taskSetViewModel.ProcessObject(taskSetState);
+                                taskSetViewModel.ProcessDalObject(taskSetState);
                             }
 
                             // Once a task set is assigned to a known user, it is added to the
@@ -1589,7 +1588,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         TaskSetViewModel taskSetVM = null;
                         if ((taskSetVM = GetTaskSetViewModelById((int)receivedTaskState.TaskSetId)) != null)
                         {
-                            taskSetVM.ProcessObject(receivedTaskState);
+                            taskSetVM.ProcessDalObject(receivedTaskState);
                         }
                         return;
                     }
@@ -1599,7 +1598,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         TaskSetViewModel taskSetVM = null;
                         if ((taskSetVM = GetTaskSetViewModelById((int)progress.TaskSetId)) != null)
                         {
-                            taskSetVM.ProcessObject(progress);
+                            taskSetVM.ProcessDalObject(progress);
                         }
                     }
                 }
@@ -3630,6 +3629,23 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         public EnabilityFlags EnabilityFlags { get; private set; }
 
         public Recent Recent { get; private set; }
+
+        public ViewBindables ViewBindables { get; set; }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
+        }
 
         #endregion INTERFACE_IVIEWMODEL
     }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel
 {
-    public class TransparentWipingViewModel : ViewModelBase, ITurnableOn
+    public class TransparentWipingViewModel : GalaSoft.MvvmLight.ViewModelBase, ITurnableOn
     {
         private bool _isPaused = false;
         private bool _isTurnedOn;

@@ -1,5 +1,4 @@
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
-using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.UserControls.ViewModel;
 using System;

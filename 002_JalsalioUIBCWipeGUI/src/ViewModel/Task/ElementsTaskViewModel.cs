@@ -16,7 +16,7 @@ using Jalsalio.UI.Windows;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
-    public class ElementsTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class ElementsTaskViewModel : GalaSoft.MvvmLight.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         /// <summary>
         /// This marker value means the percent is not set, and it is never stored.

@@ -22,7 +22,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
     /// View model for one files task in a task set: keeps the folder entries, their checked state,
     /// estimated time, progress and status.
     /// </summary>
-    public class FilesTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class FilesTaskViewModel : GalaSoft.MvvmLight.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         public FilesTaskViewModel()
         {

@@ -15,7 +15,7 @@ using Jalsalio.UI.Utils;
 
 #endregion
 
-public partial class ScheduleViewModel : ViewModelBase, IViewModel
+public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
 {
   #region Fields
 
@@ -639,7 +639,7 @@ public partial class ScheduleViewModel : ViewModelBase, IViewModel
     }
   }
 
-  public void ProcessObject(DalObject tmjo)
+  public void ProcessDalObject(MVVM.Model.DAL.DalObject tmjo)
   {
   }
 
@@ -790,6 +790,18 @@ public partial class ScheduleViewModel : ViewModelBase, IViewModel
 
   public void RaisePropertiesChanged()
   {
+  }
+
+  public ViewBindables ViewBindables { get; set; }
+
+  public IViewModel Clone()
+  {
+    return Copy();
+  }
+
+  public void ApplyRecentValues()
+  {
+    throw new NotSupportedException();
   }
 }
 }

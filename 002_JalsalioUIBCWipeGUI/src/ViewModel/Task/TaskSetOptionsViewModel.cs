@@ -627,7 +627,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
             }
         }
 
-        public void ProcessObject(DalObject tmjo)
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject tmjo)
         {
         }
 
@@ -644,6 +644,18 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
         }
 
         public long ViewModelId { get; set; }
+
+        public ViewBindables ViewBindables { get; set; }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
+        }
 
         #endregion
 

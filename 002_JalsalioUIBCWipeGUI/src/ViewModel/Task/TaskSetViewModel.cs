@@ -19,7 +19,7 @@ using System.Windows.Threading;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
-	public class TaskSetViewModel : ViewModelBase, IViewModel
+	public class TaskSetViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
 	{
 		private long _viewModelId;
 
@@ -140,7 +140,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 		/// Metoda, ktera zpracuje prijate objekty pres IPC.
 		/// </summary>
 		/// <param name="dalObject"></param>
-		public void ProcessObject( DalObject dalObject )
+		public void ProcessDalObject( MVVM.Model.DAL.DalObject dalObject )
 		{
 			// Dispatches on the concrete type of the IPC object: set state, single task state,
 			// progress, or wiping scheme change. Other types are ignored.
@@ -1537,6 +1537,23 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				set.AddTask( wipeFreeSpaceTask );
 			}
 			return set;
+		}
+
+		public ViewBindables ViewBindables { get; set; }
+
+		public void RaisePropertiesChanged()
+		{
+			throw new NotSupportedException();
+		}
+
+		public IViewModel Clone()
+		{
+			return Copy();
+		}
+
+		public void ApplyRecentValues()
+		{
+			throw new NotSupportedException();
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using Jalsalio.UI.BCWipeGUI.Model.DAL;
-using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using System;
