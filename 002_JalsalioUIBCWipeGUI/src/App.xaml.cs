@@ -123,7 +123,7 @@ namespace Jalsalio.UI.BCWipeGUI
             View.MessageBox.Show(string.Format("Unhandled exception was thrown:\n\n{0}", e.Exception), MessageBoxImage.Error);
             Logger.Instance.Log("Unhandled exception was thrown. Exception message generated culture may differ from En-Us:");
             Logger.Instance.Log(e.Exception, true);
-            Logger.Instance.TryExecute(() =>
+            Logger.Instance.Try(() =>
             {
                 SimpleIoc.Default.GetInstance<MainViewModel>().TerminateStatusLog();
                 Application.Current.Shutdown();
@@ -156,7 +156,7 @@ namespace Jalsalio.UI.BCWipeGUI
             // Installer probe. It always ends the process, and no window is ever created.
             if (e.Args != null && e.Args.Length != 0 && arguments.Contains(CmdLineArgSetupTest.ToUpper()))
             {
-                Logger.Instance.TryExecute(() =>
+                Logger.Instance.Try(() =>
                 {
                     // The 32-bit registry view is opened explicitly so the lookup is the same from
                     // either bitness.

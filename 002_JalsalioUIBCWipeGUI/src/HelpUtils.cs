@@ -68,7 +68,7 @@ namespace Jalsalio.UI.BCWipeGUI
             string helpFilePath = null;
             // A null result from TryExecute means resolving the path failed and the error box was
             // already shown, so no help is opened.
-            if (Logger.Instance.TryExecute(
+            if (Logger.Instance.Try(
                 () =>
                 {
                     helpFilePath = ResolveHelpFilePath(helpFile);

@@ -156,7 +156,7 @@ namespace Jalsalio.UI.BCWipeGUI
                 // layout is used instead.
                 try
                 {
-                    translationFolderRegistryPath = RegistryUtils.GetValueDataString(RegistryUtils.GetRegistryKeyPathInsideHive(@"HKEY_CURRENT_USER\Software\Jalsalio\" + appFolderName), TranslationFolderValueName);
+                    translationFolderRegistryPath = RegistryUtils.GetValueDataString(@"Software\Jalsalio\" + appFolderName, TranslationFolderValueName);
                 }
                 catch { }
 

@@ -20,6 +20,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
+using Request = Jalsalio.UI.Shared.Request;
+using RequestTracker = Jalsalio.UI.Shared.RequestTracker;
 
 namespace Jalsalio.UI.BCWipeGUI.Model
 {
@@ -28,7 +31,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
     /// </summary>
     public class ServiceModel: BaseModel
     {
-        public Jalsalio.UI.Shared.RequestTracker RequestTracker { get; private set; }
+        public RequestTracker RequestTracker { get; private set; }
 
         public ComputerState ComputerState { get; private set; }
 
@@ -49,7 +52,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
         private System.Threading.Tasks.Task _parseTask;
 
         private Queue<string> _receivedStrings;
-        private Queue<Jalsalio.UI.Shared.Request> _requests;
+        private Queue<Request> _requests;
 
         private bool _isParseTaskStopRequested;
 

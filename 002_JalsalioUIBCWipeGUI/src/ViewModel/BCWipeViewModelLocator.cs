@@ -5,6 +5,7 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 
 using CommServiceLocator = CommonServiceLocator.ServiceLocator;
+using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Resources;
 using Jalsalio.UI.Resources.Strings.Localization;

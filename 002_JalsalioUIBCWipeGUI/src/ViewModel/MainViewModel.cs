@@ -17,6 +17,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Jalsalio.UI.BCWipeGUI.View;
 using System.Threading;
 using System.Linq;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
@@ -36,6 +37,7 @@ using System.Windows.Threading;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel
 {
@@ -468,7 +470,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 // The registry is read with the UI culture reset, so system messages produced by
                 // the call do not depend on the current translation.
                 CommonUtils.SetCurrentThreadUICulture(null);
-                localFilePath = RegistryUtils.GetValueString("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe", "TranslationFolder");
+                localFilePath = RegistryUtils.GetValueDataString("Software\\Jalsalio\\BCWipe", "TranslationFolder");
                 if (string.IsNullOrEmpty(localFilePath))
                 {
                     SelectedLocalization = Localizations.FirstOrDefault(entry => entry.Path == "NO_LOCALIZATION");
@@ -669,7 +671,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
 
-                RegistryUtils.SetValueString("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe", "TranslationFolder", path);
+                RegistryUtils.SetValueDataStringRegistry64("Software\\Jalsalio\\BCWipe", "TranslationFolder", path);
             }
             catch (Exception ex)
             {
@@ -931,7 +933,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 {
                     // The value is read as binary. Any positive integer turns the automatic start
                     // off. An empty value, or a missing one (ArgumentException), leaves it on.
-                    byte[] registryValueSkipServiceStartBytes = RegistryUtils.GetValueBinary("HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Jalsalio\\BCWipe\\Service\\Debug", "SkipServiceStart");
+                    byte[] registryValueSkipServiceStartBytes = RegistryUtils.GetValueDataBinary("SOFTWARE\\WOW6432Node\\Jalsalio\\BCWipe\\Service\\Debug", "SkipServiceStart", Microsoft.Win32.RegistryHive.LocalMachine);
                     if (registryValueSkipServiceStartBytes.Length > 0)
                     {
                         registryValueSkipServiceStart = ByteUtils.ToInt(registryValueSkipServiceStartBytes) > 0;
@@ -2855,7 +2857,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReady));
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReadyAndNotJcmManaged));
 
-            Logger.Instance.TryExecute(
+            Logger.Instance.Try(
                 () => { ServiceModel.SendSaveTransparentWiping(ViewModelId, twTask, options); },
                 null,
                 () => { RaisePropertyChanged(nameof(OperationInProgress)); });
@@ -2952,7 +2954,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             sfeTask.Body.RandomOnStart = SwapFileEncryptionViewModel.RandomOnStart;
             sfeTask.Body.EncryptionAlgorithm = Model.DAL.JsonUtils.GetEncryptionAlgorithmFromJson(SwapFileEncryptionViewModel.EncryptionAlgorithmName);
 
-            Logger.Instance.TryExecute(
+            Logger.Instance.Try(
                 () => { ServiceModel.SendSaveSwapFileEncryption(ViewModelId, sfeTask); },
                 null,
                 () => { RaisePropertyChanged(nameof(OperationInProgress)); });
@@ -3445,9 +3447,9 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             // Bit 0 of JCM_flags blocks manual runs. When the value is read, the keys are marked
             // as existing. For a missing value (ArgumentException) the error handler returns false
             // and leaves the existing-keys flag unchanged. Any other error clears that flag.
-            return Logger.Instance.TryExecute(() =>
+            return Logger.Instance.Try(() =>
             {
-                int value = RegistryUtils.GetValueInt("HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Jalsalio", RegistryValueNameJcmFlags);
+                int value = RegistryUtils.GetValueDataInt("SOFTWARE\\WOW6432Node\\Jalsalio", RegistryValueNameJcmFlags, Microsoft.Win32.RegistryHive.LocalMachine);
                 IsClientManualRunPrevented = (value & 0x1) > 0;
                 RaisePropertyChanged(nameof(IsClientManualRunPrevented));
                 IsJcmRegistryKeysExisting = true;
@@ -3474,7 +3476,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             CommonUtils.SetCurrentThreadUICulture(null);
             try
             {
-                Left = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainLeft);
+                Left = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainLeft);
                 RaisePropertyChanged(nameof(Left));
             }
             catch (ArgumentException ex)
@@ -3484,7 +3486,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Top = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainTop);
+                Top = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainTop);
                 RaisePropertyChanged(nameof(Top));
             }
             catch (ArgumentException ex)
@@ -3494,7 +3496,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Width = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainWidth);
+                Width = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainWidth);
                 RaisePropertyChanged(nameof(Width));
             }
             catch (ArgumentException ex)
@@ -3504,7 +3506,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Height = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainHeight);
+                Height = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainHeight);
                 RaisePropertyChanged(nameof(Height));
             }
             catch (ArgumentException ex)
@@ -3530,8 +3532,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             CommonUtils.SetCurrentThreadUICulture(null);
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainLeft,
                     left);
             }
@@ -3542,8 +3544,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainTop,
                     top);
             }
@@ -3554,8 +3556,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainWidth,
                     width);
             }
@@ -3566,8 +3568,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainHeight,
                     height);
             }

@@ -10,6 +10,7 @@ using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 using DalTask = Jalsalio.UI.BCWipeGUI.Model.DAL.Task.Task;
 

@@ -291,7 +291,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             {
                 // Serialization runs under a reset UI culture so the output does not depend on the
                 // user's locale.
-                Utils.CommonUtils.SetCurrentThreadUICulture(null);
+                UI.Utils.CommonUtils.SetCurrentThreadUICulture(null);
                 return base.ToString();
             }
             catch (Exception exc)
@@ -300,7 +300,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             }
             finally
             {
-                Utils.CommonUtils.SetCurrentThreadUICulture(cultureInfo);
+                UI.Utils.CommonUtils.SetCurrentThreadUICulture(cultureInfo);
             }
             // Reached only when serialization threw and the exception was logged.
             return string.Empty;

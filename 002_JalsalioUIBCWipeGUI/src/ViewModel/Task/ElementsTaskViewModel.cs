@@ -13,6 +13,7 @@ using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {

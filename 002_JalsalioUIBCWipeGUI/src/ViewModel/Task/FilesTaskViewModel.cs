@@ -15,6 +15,7 @@ using Jalsalio.UI.Shared;
 using Jalsalio.UI.Shared.BCWipe;
 using System.Threading;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {

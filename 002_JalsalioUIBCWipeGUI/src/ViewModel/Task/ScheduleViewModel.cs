@@ -414,7 +414,7 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
   {
     if (Parent != null)
     {
-      Parent.NextExecutionTime      = DateTimeUtils.NotValidDateTime;
+      Parent.NextExecutionTime      = DateTimeUtils.DateTimeNotValid;
       Parent.RaisePropertyChanged(()=>Parent.NextExecutionTimeDisplay);
       Parent.NextExecutionTimeFixed = DisplayString.WarningNotEnoughValidDataSupplied;
       Parent.RaisePropertyChanged(()=>Parent.NextExecutionTimeFixed);

@@ -16,6 +16,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
@@ -869,11 +870,11 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 					}
 					// Only the date part is compared with the sentinel values, so any time on that
 					// date matches.
-					if ( NextExecutionTime.Date == DateTimeUtils.NotValidDateTime.Date )
+					if ( NextExecutionTime.Date == DateTimeUtils.DateTimeNotValid.Date )
 					{
 						return DisplayString.WarningNotEnoughValidDataSupplied;
 					}
-					if ( NextExecutionTime.Date == DateTimeUtils.CalculatedDateTime.Date )
+					if ( NextExecutionTime.Date == DateTimeUtils.DateTimeCalculated.Date )
 					{
 						return DisplayString.Calculated;
 					}
