@@ -9,7 +9,7 @@ namespace Jalsalio.UI.BCWipeGUI
     /// <summary>
     /// Fixed names, registry paths and folder lookups that are shared across the GUI.
     /// </summary>
-    public partial class Utils
+    public class Utils
     {
         public const string BCWipeUserSoftwareKeyPath = @"HKEY_CURRENT_USER\Software\Jalsalio\BCWipe";
         public const string PositionsKeyPath = @"HKEY_CURRENT_USER\Software\Jalsalio\BCWipe\Positions";

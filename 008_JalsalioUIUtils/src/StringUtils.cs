@@ -121,7 +121,7 @@ namespace Jalsalio.UI.Utils
 		/// Swaps the short date inside the "g" string for a relative word, which only works where
 		/// "g" contains the "d" text exactly.
 		/// </summary>
-		public static string DateTimeToShortDisplayString(DateTime dateTime, string yestersay, string today, string tomorrow)
+		public static string DateTimeToShortDisplayString(this DateTime dateTime, string yestersay, string today, string tomorrow)
 		{
 			string d = dateTime.ToString(StringUtils.FormattingStrings.DateTimeDateShort);
 			string g = dateTime.ToString(StringUtils.FormattingStrings.DateTimeShort);
@@ -224,7 +224,7 @@ namespace Jalsalio.UI.Utils
 		    return str.Substring(0, Math.Min(charactersCount - 1, str.Length - 1)).Trim() + "…";
 	    }
 
-        public static string GetOrdinal(this int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast)
+        public static string GetOrdinal(this int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast = CommonUtils.EntryValueLast)
         {
 			if (cardinal == cardinalLast)
 				return last;

@@ -6,6 +6,7 @@ using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Jalsalio.UI.Shared;
+using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
 using Newtonsoft.Json;
@@ -436,7 +437,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
         /// </summary>
         public void SendSaveTaskSet(long eventId, TaskSet taskSet)
         {
-            TaskSet[] taskSets = ComputerState.CurrentUser.TaskSetUserHistory;
+            TaskSet taskSets = ComputerState.CurrentUser.TaskSetUserHistory;
 
             User user = new User(ComputerState.CurrentUser.Id);
             user.AddTaskSet(taskSet);

@@ -4,12 +4,10 @@ using System.Reflection;
 using Jalsalio.UI.BCWipe.Shared.Utils;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.Utils;
-using Jalsalio.UI.Resources.Strings.Localization;
+using Jalsalio.UI.Resources.Localization;
 
-namespace Jalsalio.UI.BCWipeGUI
+namespace Jalsalio.UI.BCWipeGUI.Utils
 {
-    public partial class Utils
-    {
     /// <summary>
     /// Static helpers that locate the installed bundle, the translation files and the companion
     /// privacy component.
@@ -17,6 +15,12 @@ namespace Jalsalio.UI.BCWipeGUI
     public class Application
     {
         public static Version ExecutableFileVersion { get { return Assembly.GetExecutingAssembly().GetName().Version; } }
+        public static string ExecutableFileNameOnly { get { return Assembly.GetExecutingAssembly().GetName().Name; } }
+        public enum SoftwareBundle
+        {
+            BCWipe,
+            BestCrypt
+        }
 
         /// <summary>
         /// The bundle is detected again on every access. It counts as BestCrypt only when both its
@@ -98,6 +102,36 @@ namespace Jalsalio.UI.BCWipeGUI
         }
 
         /// <summary>
+        /// Returns an empty string when no translation root exists. Within the language folder it
+        /// prefers "BCWipe.txt" over the generic language file name, and it throws
+        /// FileNotFoundException when neither exists.
+        /// </summary>
+        public static string GetLocalizationFilePath(string localizationDirName)
+        {
+            DirectoryInfo dir = null;
+            try
+            {
+                dir = DirectoryPathAppTranslations;
+            }
+            catch (DirectoryNotFoundException)
+            {
+                return string.Empty;
+            }
+
+            string path = Path.Combine(dir.FullName, localizationDirName, "BCWipe.txt");
+            if (!File.Exists(path))
+            {
+                path = Path.Combine(dir.FullName, localizationDirName, StringLocalizer.FileNameLang);
+                if (!File.Exists(path))
+                {
+                    throw new FileNotFoundException("Localization file " + path + " not found or not accessible");
+                }
+            }
+
+            return path;
+        }
+
+        /// <summary>
         /// Returns null unless the directory and both the executable and the DLL exist, so callers
         /// must check for null.
         /// </summary>
@@ -118,6 +152,5 @@ namespace Jalsalio.UI.BCWipeGUI
                 return null;
             }
         }
-    }
     }
 }

@@ -7,10 +7,8 @@ using Jalsalio.UI.Windows;
 using Microsoft.Win32;
 using File = System.IO.File;
 
-namespace Jalsalio.UI.BCWipeGUI
+namespace Jalsalio.UI.BCWipeGUI.Utils
 {
-    public partial class Utils
-    {
     /// <summary>
     /// Per-user settings kept under the current user's hive in the 64-bit registry view. Window
     /// position lives under Positions, the last-used options and warning flags under Recent, and
@@ -52,21 +50,21 @@ namespace Jalsalio.UI.BCWipeGUI
         /// The translation folder value is read from the BestCrypt key when that bundle is
         /// detected, otherwise from the BCWipe key.
         /// </summary>
-        public static string GetBundleKeyPath(SoftwareBundle bundle)
+        public static string GetBundleKeyPath(Jalsalio.UI.BCWipeGUI.Utils.Application.SoftwareBundle bundle)
         {
-            if (bundle == SoftwareBundle.BestCrypt)
+            if (bundle == Application.SoftwareBundle.BestCrypt)
                 return KeyPathUserSoftwareJalsalioBestCrypt;
 
             return KeyPathUserSoftwareJalsalioBCWipe;
         }
 
-        public static string ReadTranslationDirPath(SoftwareBundle bundle)
+        public static string ReadTranslationDirPath(Application.SoftwareBundle bundle)
         {
             return RegistryUtils.GetValueDataString(GetBundleKeyPath(bundle), ValueNameTranslationFolder, RegistryHive.CurrentUser, RegistryView.Registry64);
 
         }
 
-        public static void WriteTranslationDirPath(SoftwareBundle bundle, string path)
+        public static void WriteTranslationDirPath(Application.SoftwareBundle bundle, string path)
         {
             RegistryUtils.SetValueDataStringRegistry64(GetBundleKeyPath(bundle), ValueNameTranslationFolder, path, RegistryHive.CurrentUser);
         }
@@ -217,6 +215,5 @@ namespace Jalsalio.UI.BCWipeGUI
 
             return wipingOptions;
         }
-    }
     }
 }

@@ -7,6 +7,7 @@ using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View
 {
@@ -64,7 +65,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
 
                 // The log viewer is expected beside the running assembly. Both paths are quoted so
                 // paths with spaces are passed as single arguments.
-                var filePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), Utils.LogViewerFileName);
+                var filePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), BCWipeGUI.Utils.LogViewerFileName);
                 PathUtils.ExecuteCommandLine("\"" + filePath + "\"" + " \"" + ViewModel.OptionsViewModel.LogFilePath + "\"");
             }
             catch (Exception ex)

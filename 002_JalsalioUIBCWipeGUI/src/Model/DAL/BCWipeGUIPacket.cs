@@ -17,7 +17,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
                 "computerState",
                 "user",
                 "volume",
-                "taskset",
+                "taskSet",
                 "task",
                 "element",
                 "subelement",

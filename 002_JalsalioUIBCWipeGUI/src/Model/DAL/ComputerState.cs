@@ -223,7 +223,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             }
             else if (anotherObj.AuxUsers != null)
             {
-                AuxUsers = UpdatedConcat(AuxUsers, anotherObj.AuxUsers, (obj1, obj2) => obj1.Id == obj2.Id);
+                AuxUsers = BCWipeJsonDalObject<User>.UpdatedConcat(AuxUsers, anotherObj.AuxUsers, (obj1, obj2) => obj1.Id == obj2.Id);
             }
         }
 
@@ -278,7 +278,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             }
             else if (anotherObj.AuxVolumes != null)
             {
-                AuxVolumes = UpdatedConcat(AuxVolumes, anotherObj.AuxVolumes, (obj1, obj2) => obj1.Uuid == obj2.Uuid);
+                AuxVolumes = BCWipeJsonDalObject<Volume>.UpdatedConcat(AuxVolumes, anotherObj.AuxVolumes, (obj1, obj2) => obj1.Uuid == obj2.Uuid);
             }
 
         }

@@ -129,7 +129,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
 
                 // UpdatedConcat merges the two task set lists, pairing items by Id, and its result
                 // replaces AuxTaskSets.
-                AuxTaskSets = UpdatedConcat(AuxTaskSets, user.AuxTaskSets, (TaskSet obj1, TaskSet obj2) => obj1.Id == obj2.Id);
+                AuxTaskSets = BCWipeJsonDalObject<TaskSet>.UpdatedConcat(AuxTaskSets, user.AuxTaskSets, (TaskSet obj1, TaskSet obj2) => obj1.Id == obj2.Id);
             }
         }
 

@@ -89,7 +89,7 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
         // date and time.
         if (DateTime.Date == DateTime.Now.Date)
         {
-          return StringUtils.DateTimeToDisplayString(DateTime, DisplayString.Yesterday,
+          return StringUtils.DateTimeToShortDisplayString(DateTime, DisplayString.Yesterday,
                                                      DisplayString.Today, DisplayString.Tomorrow).CapitalizeStart();
         }
         else
@@ -290,7 +290,7 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
     DateTimeUtils.MonthOfYear.May,
     DateTimeUtils.MonthOfYear.June,
     DateTimeUtils.MonthOfYear.July,
-    DateTimeUtils.MonthOfYear.Augst,
+    DateTimeUtils.MonthOfYear.August,
     DateTimeUtils.MonthOfYear.September,
     DateTimeUtils.MonthOfYear.October,
     DateTimeUtils.MonthOfYear.November,

@@ -1258,7 +1258,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				{
 					try
 					{
-						return StringUtils.DateTimeToDisplayString( DateTimeUtils.UnixTimeMsToLocalDateTime( ( Int64 ) ms ), DisplayString.Yesterday, DisplayString.Today, DisplayString.Tomorrow );
+						return StringUtils.DateTimeToShortDisplayString( DateTimeUtils.UnixTimeMsToLocalDateTime( ( Int64 ) ms ), DisplayString.Yesterday, DisplayString.Today, DisplayString.Tomorrow );
 					}
 					catch ( ArgumentException )
 					{

@@ -310,7 +310,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
                         {
                             // Shown relative to now using the given words for yesterday, today and
                             // tomorrow; any failure returns an empty string.
-                            return DateTimeUtils.UnixTimeMsToLocalDateTime((long)unixTime).DateTimeToDisplayString("yesterday", "today", "tomorrow");
+                            return DateTimeUtils.UnixTimeMsToLocalDateTime((long)unixTime).DateTimeToShortDisplayString("yesterday", "today", "tomorrow");
                         }
                         catch (ArgumentException)
                         {
