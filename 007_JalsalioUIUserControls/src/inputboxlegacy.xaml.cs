@@ -13,19 +13,19 @@ namespace Jalsalio.UI.UserControls
     /// Input box 
     /// </summary>
     [Obsolete("Old version, use modern Jalsalio.UI.UserControls.Dialogs.InputBox")]
-    public partial class InputBoxLegacy : Window
+    public partial class InputBox : Window
     {
         /// <summary>
         /// Input box window
         /// </summary>
         /// <param name="question">Question</param>
         /// <param name="defaultAnswer">Initial answer text</param>
-        public InputBoxLegacy(string question, string defaultAnswer = "")
+        public InputBox(string question, string defaultAnswer = "")
         {
             // The container lookup runs before InitializeComponent, so the OK and Cancel bindings
             // on DisplayString resolve against the registered instance; if nothing is registered,
-            // the exception ends the constructor.
-            DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
+            // DisplayStringStatic is used.
+            DisplayString = SimpleIoc.Default.IsRegistered<DisplayString>() ? SimpleIoc.Default.GetInstance<DisplayString>() : DisplayStringStatic;
             ContentRendered += WindowInputBox_ContentRendered;
             Icon = IconStatic;
             InitializeComponent();
@@ -97,6 +97,11 @@ namespace Jalsalio.UI.UserControls
         /// BackgroundBrush
         /// </summary>
         public static Brush BackgroundBrush { get; set; } = null;
+
+        /// <summary>
+        /// DisplayString part that can be set in static way to present
+        /// </summary>
+        public static DisplayString DisplayStringStatic = new DisplayString();
         #endregion
         #region Methods
         /// <summary>

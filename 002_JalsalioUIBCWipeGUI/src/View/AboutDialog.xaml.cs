@@ -76,8 +76,8 @@ namespace Jalsalio.UI.BCWipeGUI.View
             AboutText = DisplayString.NotLocalize_BCWipe + " " + BCWipeDllVersionString + " for Windows" + "\n" +
                 string.Format("{0} v{1}\n", Utils.ExecutableFileNameOnly, Utils.VersionApplication) +
                 DisplayString.NotLocalize_BCWipe + " Task Manager" + " " + TaskManagerServiceVersionString;
-            TextBlockJalsalioHomePage.Text = DisplayString.NotLocalize_JalsalioHomePage;
-            TextBlockSupportEmail.Text = DisplayString.NotLocalize_JalsalioSupportEmail;
+            TextBlockJalsalioHomePage.Text = DisplayString.WebPageJalsalio;
+            TextBlockSupportEmail.Text = DisplayString.EmailJalsalioSupport;
             ((Storyboard)this.Resources["Storyboard"]).Begin();
         }
 
@@ -100,12 +100,12 @@ namespace Jalsalio.UI.BCWipeGUI.View
         /// </summary>
         private void ButtonHomePage_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(DisplayString.NotLocalize_JalsalioHomePage);
+            Process.Start(DisplayString.WebPageJalsalio);
         }
 
         private void ButtonEmail_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(DisplayString.NotLocalize_JalsalioSupportEmail);
+            Process.Start(DisplayString.EmailJalsalioSupport);
         }
 
         /// <summary>

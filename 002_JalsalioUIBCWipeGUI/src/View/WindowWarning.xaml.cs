@@ -62,13 +62,13 @@ namespace Jalsalio.UI.BCWipeGUI.View
         {
             try
             {
-                HelpUtils.ShowHtmlHelp( HelpUtils.HelpFile.BCWIPEHELP_CHM, HelpUtils.HelpTopic.BCWIPEHELP_SWAPFILEENCRYPTION_HTML );
+                HelpUtils.ShowHtmlHelp( HelpUtils.HelpFile.BCWipe, HelpUtils.HelpTopic.SwapFileEncryption );
             }
             catch ( FileNotFoundException )
             {
                 MessageBox.Show( DisplayString.ErrorHelpFileNotFound, System.Windows.MessageBoxImage.Error );
 
-                Logger.Instance.Log( DisplayString.ErrorHelpFileNotFound + ": " + HelpUtils.HelpFile.BCWIPEHELP_CHM );
+                Logger.Instance.Log( DisplayString.ErrorHelpFileNotFound + ": " + HelpUtils.HelpFile.BCWipe );
             }
         }
     }

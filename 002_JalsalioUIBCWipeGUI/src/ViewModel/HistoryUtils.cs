@@ -423,8 +423,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 {
                     // A stat whose display text starts with "0 " or the None string is blanked, so
                     // zero values show empty.
-                    element.Stat1 = element.StringValueStat1.StartsWith("0 ") || element.StringValueStat1.StartsWith(DisplayString.None) ? string.Empty : element.Stat1;
-                    element.Stat2 = element.StringValueStat2.StartsWith("0 ") || element.StringValueStat2.StartsWith(DisplayString.None) ? string.Empty : element.Stat2;
+                    element.Stat1 = element.Stat1Display.StartsWith("0 ") || element.Stat1Display.StartsWith(DisplayString.None) ? string.Empty : element.Stat1;
+                    element.Stat2 = element.Stat2Display.StartsWith("0 ") || element.Stat2Display.StartsWith(DisplayString.None) ? string.Empty : element.Stat2;
                     element.Stat3 = element.StringValueStat3.StartsWith("0 ") || element.StringValueStat3.StartsWith(DisplayString.None) ? string.Empty : element.Stat3;
                 }
 
@@ -472,8 +472,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 }
                 foreach (var element in resultVM.LocalHistoryViewModel.CustomRegKeysTreeViewModel.Elements)
                 {
-                    element.Stat1 = element.StringValueStat1.StartsWith("0 ") || element.StringValueStat1.StartsWith(DisplayString.None) ? string.Empty : element.Stat1;
-                    element.Stat2 = element.StringValueStat2.StartsWith("0 ") || element.StringValueStat2.StartsWith(DisplayString.None) ? string.Empty : element.Stat2;
+                    element.Stat1 = element.Stat1Display.StartsWith("0 ") || element.Stat1Display.StartsWith(DisplayString.None) ? string.Empty : element.Stat1;
+                    element.Stat2 = element.Stat2Display.StartsWith("0 ") || element.Stat2Display.StartsWith(DisplayString.None) ? string.Empty : element.Stat2;
                     element.Stat3 = element.StringValueStat3.StartsWith("0 ") || element.StringValueStat3.StartsWith(DisplayString.None) ? string.Empty : element.Stat3;
                 }
             }
@@ -496,8 +496,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         recordElement.Name = element.Name;
                         // Here only "0 " is blanked, and the source's stats are tested, not the
                         // target's.
-                        recordElement.Stat1 = element.StringValueStat1.StartsWith("0 ") ? string.Empty : element.Stat1;
-                        recordElement.Stat2 = element.StringValueStat2.StartsWith("0 ") ? string.Empty : element.Stat2;
+                        recordElement.Stat1 = element.Stat1Display.StartsWith("0 ") ? string.Empty : element.Stat1;
+                        recordElement.Stat2 = element.Stat2Display.StartsWith("0 ") ? string.Empty : element.Stat2;
                         recordElement.Stat3 = element.StringValueStat3.StartsWith("0 ") ? string.Empty : element.Stat3;
                         recordElement.IsChecked = true;
                         recordElement.Id = element.Id;
@@ -538,8 +538,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                     if (recordElement != null)
                     {
                         recordElement.Name = element.Name;
-                        recordElement.Stat1 = element.StringValueStat1.StartsWith("0 ") ? string.Empty : element.Stat1;
-                        recordElement.Stat2 = element.StringValueStat2.StartsWith("0 ") ? string.Empty : element.Stat2;
+                        recordElement.Stat1 = element.Stat1Display.StartsWith("0 ") ? string.Empty : element.Stat1;
+                        recordElement.Stat2 = element.Stat2Display.StartsWith("0 ") ? string.Empty : element.Stat2;
                         recordElement.Stat3 = element.StringValueStat3.StartsWith("0 ") ? string.Empty : element.Stat3;
                         recordElement.IsChecked = true;
                         recordElement.Id = element.Id;

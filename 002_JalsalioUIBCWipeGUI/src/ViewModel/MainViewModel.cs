@@ -517,13 +517,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 Dictionary dictionary = null;
                 try
                 {
-                    dictionary = StringLocalizer.LoadLocalizationDictionary(localizationFilePath);
+                    dictionary = StringLocalizer.LoadLocalizationFile(localizationFilePath);
 
                     // The order matters. Strings are applied first, and then the translation
                     // properties, including the help file name, are read from the same file. The
                     // selected entry is then matched by its full file path, so it must equal the
                     // path stored in the Localizations entries.
-                    StringLocalizer.ApplyLocalization(DisplayString, dictionary);
+                    StringLocalizer.LocalizeUsingLoadedDictionary(DisplayString, dictionary);
                     RaisePropertyChanged(nameof(DisplayString));
 
                     StringLocalizer.ReadLocalizationProperties(DisplayString, localizationFilePath);
@@ -534,7 +534,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
                     // EntityNames is a separate localizable object. It gets the same dictionary,
                     // and its change is raised under a dotted property name.
-                    StringLocalizer.ApplyLocalization((LocalizableString)(object)DisplayString.EntityNames, dictionary);
+                    StringLocalizer.LocalizeUsingLoadedDictionary((LocalizableString)(object)DisplayString.EntityNames, dictionary);
                     RaisePropertyChanged("DisplayString.EntityNames");
 
                     AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.IsLocalized));
@@ -1491,7 +1491,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.OriginalName));
                                 taskSetViewModel.AssignedDate = taskSetState.EventDate;
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.AssignedDate));
-                                taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsActionPossible));
+                                taskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                 UpdateTaskSetsCollectionView();
                                 SelectedTaskSetViewModel = taskSetViewModel;
                                 RaisePropertyChanged(nameof(SelectedTaskSetViewModel));
@@ -1504,7 +1504,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsUserModified));
                                 taskSetViewModel.OriginalName = taskSetViewModel.Name;
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.OriginalName));
-                                taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsActionPossible));
+                                taskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                 // Setting IsAsap to the value it already has only raises the
                                 // change again for the schedule view.
                                 if (taskSetViewModel.ScheduleViewModel.IsAsap)
@@ -1517,7 +1517,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 {
                                     SelectedTaskSetViewModel.IsUserModified = false;
                                     SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.IsUserModified));
-                                    SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.IsActionPossible));
+                                    SelectedTaskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                     SelectedTaskSetViewModel.OriginalName = taskSetViewModel.Name;
                                     SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.OriginalName));
                                 }
@@ -2109,7 +2109,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName,
                 Utils.CommandLineUtilityFileName);
 
-            if (!UserUtils.StartRunApplicationAsAdministratorAwait(appPath, "Registration"))
+            if (UserUtils.StartRunApplicationAsAdministratorAwait(appPath, "Registration") == false)
             {
                 return;
             }
@@ -2259,7 +2259,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             // The localized home page and store texts are defaults. The licence can override each
             // of them with a non-empty value.
-            LicenseLink = DisplayString.NotLocalize_JalsalioHomePage;
+            LicenseLink = DisplayString.WebPageJalsalio;
             if (!string.IsNullOrEmpty(licenseInfo.Link))
             {
                 LicenseLink = licenseInfo.Link;

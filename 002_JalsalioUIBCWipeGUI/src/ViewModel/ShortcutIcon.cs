@@ -31,7 +31,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         Registry = 21,
         NetworkDrive = 23,
         Brave = 33,
-        Dissenter = 34
+        Dissenter = 34,
+        Hdd = 36
     }
 
     public interface IShortcutViewModel

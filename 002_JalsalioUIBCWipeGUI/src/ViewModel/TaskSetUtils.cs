@@ -433,7 +433,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
 				resultVM.DeleteWithWipingViewModel.TaskId = actualVM.DeleteWithWipingViewModel.TaskId;
 				resultVM.DeleteWithWipingViewModel.IsTurnedOn = actualVM.DeleteWithWipingViewModel.IsTurnedOn;
 				resultVM.DeleteWithWipingViewModel.TaskSetViewModel = resultVM;
-				resultVM.DeleteWithWipingViewModel.RaisePropertyChanged(nameof(FilesTaskViewModel.IsDataVisible));
+				resultVM.DeleteWithWipingViewModel.RaisePropertyChanged("IsDataVisible");
 
 				FilesEntry existingFilesEntry = null;
 				foreach (FilesEntry aFilesEntry in actualVM.DeleteWithWipingViewModel.FilesEntries) {

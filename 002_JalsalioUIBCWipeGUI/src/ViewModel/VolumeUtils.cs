@@ -28,7 +28,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 var viewModel = new VolumeViewModel
                 {
                     Id = volume.Uuid,
-                    Icon = volume.System == true ? Icon.DriveFixed : volume.Type == VolumeType.Fixed ? Icon.DriveFixed : volume.Type == VolumeType.Removable ? Icon.DriveUsb : volume.Type == VolumeType.Remote ? Icon.Share : Icon.Undefined,
+                    Icon = volume.System == true ? Icon.Hdd : volume.Type == VolumeType.Fixed ? Icon.Hdd : volume.Type == VolumeType.Removable ? Icon.USB : volume.Type == VolumeType.Remote ? Icon.NetworkDrive : Icon.Other,
                     Path = volume.MountPoint,
                     Label = volume.Label,
                     IsSystem = volume.System ?? false,

@@ -227,7 +227,7 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
   }
   
   public bool SelectedDayChosen => SelectedDay > 0;
-  public bool IsOnDay => EveryDays > 1;
+  public bool IsOnDay => EveryDays > 0;
 
   public int EveryWeeks { set; get; } = 1;
   public ObservableCollection<DayOfWeek> DaysOfWeek { set; get; } = new ObservableCollection<DayOfWeek>();
@@ -348,6 +348,91 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
     MainViewModel = SimpleIoc.Default.GetInstance<MainViewModel>();
     Parent = parent;
     Initialize();
+  }
+
+  /// <summary>
+  /// Builds the view model from a stored schedule, the reverse of the explicit conversion to
+  /// Schedule: the sub-schedule that is set gives the kind, the selected regularity entry and its
+  /// values. A null schedule keeps the defaults of a new one.
+  /// </summary>
+  public ScheduleViewModel(Schedule schedule, TaskSetViewModel parent) : this(parent)
+  {
+    if (schedule == null)
+    {
+      return;
+    }
+    ScheduleRegularly byEvent = null;
+    RegularityEvent regularityEvent = RegularityEvent.Undefined;
+    if (schedule.ScheduleOnce != null)
+    {
+      Kind              = ScheduleKind.Once;
+      DateTime          = schedule.ScheduleOnce.StartTime;
+      IsAsap            = schedule.ScheduleOnce.Asap;
+      RemoveAfterWiping = schedule.ScheduleOnce.RemoveAfterWiping == true;
+    }
+    else if (schedule.ScheduleDaily != null)
+    {
+      Kind      = ScheduleKind.Daily;
+      DateTime  = schedule.ScheduleDaily.StartTime;
+      EveryDays = schedule.ScheduleDaily.EveryDays;
+    }
+    else if (schedule.ScheduleWeekly != null)
+    {
+      Kind       = ScheduleKind.Weekly;
+      DateTime   = schedule.ScheduleWeekly.StartTime;
+      EveryWeeks = schedule.ScheduleWeekly.EveryWeeks;
+      DaysOfWeek = new ObservableCollection<DayOfWeek>(schedule.ScheduleWeekly.DaysOfWeek);
+    }
+    else if (schedule.ScheduleMonthly != null)
+    {
+      Kind         = ScheduleKind.Monthly;
+      DateTime     = schedule.ScheduleMonthly.StartTime;
+      MonthsOfYear = new ObservableCollection<DateTimeUtils.MonthOfYear>(schedule.ScheduleMonthly.MonthsOfYear);
+      // A stored day above zero is the on-day mode (EveryDays 1), zero the weekday mode (0).
+      EveryDays    = schedule.ScheduleMonthly.EveryDays > 0 ? 1 : 0;
+      SelectedDay  = schedule.ScheduleMonthly.EveryDays;
+      if (!IsOnDay)
+      {
+        DaysOfWeek  = new ObservableCollection<DayOfWeek>(schedule.ScheduleMonthly.DaysOfWeek);
+        ItemsInARow = new ObservableCollection<int>(schedule.ScheduleMonthly.ItemsInARow);
+      }
+    }
+    else if ((byEvent = schedule.ScheduleAtUserLogon) != null)
+    {
+      Kind            = ScheduleKind.AtUserLogon;
+      regularityEvent = RegularityEvent.Logon;
+    }
+    else if ((byEvent = schedule.ScheduleAtStartup) != null)
+    {
+      Kind            = ScheduleKind.AtStartup;
+      regularityEvent = RegularityEvent.Startup;
+    }
+    else if ((byEvent = schedule.ScheduleAtUserLogoffShutdown) != null)
+    {
+      Kind            = ScheduleKind.AtUserLogoffShutdown;
+      regularityEvent = RegularityEvent.LogoffShutdown;
+    }
+
+    if (byEvent != null)
+    {
+      IsAlways     = byEvent.When == Regularity.Always;
+      IsOnceADay   = byEvent.When == Regularity.OnceADay;
+      IsOnceAWeek  = byEvent.When == Regularity.OnceAWeek;
+      IsOnceAMonth = byEvent.When == Regularity.OnceAMonth;
+    }
+
+    RegularityViewType viewType = Kind == ScheduleKind.Daily   ? RegularityViewType.Daily :
+                                  Kind == ScheduleKind.Weekly  ? RegularityViewType.Weekly :
+                                  Kind == ScheduleKind.Monthly ? RegularityViewType.Monthly :
+                                  IsByEvent                    ? RegularityViewType.ByEvent : RegularityViewType.Once;
+    foreach (RegularityListEntry entry in RegularityEntries)
+    {
+      if (entry.ViewType == viewType && (!IsByEvent || Equals(entry.Tag, regularityEvent)))
+      {
+        SelectedRegularityEntry = entry;
+        break;
+      }
+    }
   }
 
   #endregion
@@ -533,7 +618,7 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
           schedule.ScheduleMonthly = new ScheduleMonthly();
           schedule.ScheduleMonthly.StartTime = viewModel.DateTime;
           schedule.ScheduleMonthly.MonthsOfYear = viewModel.MonthsOfYear;
-          // IsOnDay is EveryDays > 1, so the monthly mode is chosen by EveryDays even though the
+          // IsOnDay is EveryDays > 0, so the monthly mode is chosen by EveryDays even though the
           // day itself comes from SelectedDay.
           if (viewModel.IsOnDay)
           {

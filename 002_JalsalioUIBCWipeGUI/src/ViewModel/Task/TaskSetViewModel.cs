@@ -852,11 +852,11 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				try
 				{
 					// A one-time run that has already finished has no next run to show.
-					if ( Status == TaskSetStatus.Finished && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.RunNowOneTime )
+					if ( Status == TaskSetStatus.Finished && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.Once )
 					{
 						return string.Empty;
 					}
-					if ( ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.RunNowOneTime )
+					if ( ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.Once )
 					{
 						return DisplayString.Asap;
 					}

@@ -149,7 +149,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
             {
                 element.InitCheckedItemsView(element.SubElements);
                 element.CheckedItemsView.Refresh();
-                ((ObservableObject)element).RaisePropertyChanged("CheckedItemsView");
+                element.RaisePropertyChanged("CheckedItemsView");
             }
         }
 

@@ -792,7 +792,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Volume
                   volumeViewModel.Type == System.IO.DriveType.Fixed ? VolumeType.Fixed
                 : volumeViewModel.Type == System.IO.DriveType.Removable ? VolumeType.Removable
                 : volumeViewModel.Type == System.IO.DriveType.Network ? VolumeType.Remote
-                : VolumeType.Unknown;
+                : VolumeType.Undefined;
             volume.System = volumeViewModel.IsSystem;
             volume.Ssd = volumeViewModel.IsSsd;
             volume.UsedSpace = ((long)volumeViewModel.UsedSpaceMb) * ByteUtils.BytesInMegabyte;

@@ -8,8 +8,8 @@ using Newtonsoft.Json;
 namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
     /// <summary>
     /// Monthly schedule stored as JSON: a start time, a day interval, which occurrences in the
-    /// month, which weekdays and which months. Unset flags are kept as null, so the typed views
-    /// below cast them to bool and throw if any flag is still null.
+    /// month, which weekdays and which months. Unset flags are kept as null, and the typed list
+    /// views below read a null flag as not set.
     /// </summary>
     public class ScheduleMonthly : BCWipeJsonDalObject<ScheduleMonthly>, IScheduleKind {
 
@@ -156,27 +156,26 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         public IList<DayOfWeek> DaysOfWeek {
             get {
                 IList<DayOfWeek> res = new List<DayOfWeek>();
-                // Throws InvalidOperationException if the flag is null, for example after a setter
-                // below has cleared it.
-                if ((bool)OnSunday) {
+                // A null flag, for example after a setter below has cleared it, reads as not set.
+                if (OnSunday == true) {
                     res.Add(DayOfWeek.Sunday);
                 }
-                if ((bool)OnMonday) {
+                if (OnMonday == true) {
                     res.Add(DayOfWeek.Monday);
                 }
-                if ((bool)OnTuesday) {
+                if (OnTuesday == true) {
                     res.Add(DayOfWeek.Tuesday);
                 }
-                if ((bool)OnWednesday) {
+                if (OnWednesday == true) {
                     res.Add(DayOfWeek.Wednesday);
                 }
-                if ((bool)OnThursday) {
+                if (OnThursday == true) {
                     res.Add(DayOfWeek.Thursday);
                 }
-                if ((bool)OnFriday) {
+                if (OnFriday == true) {
                     res.Add(DayOfWeek.Friday);
                 }
-                if ((bool)OnSaturday) {
+                if (OnSaturday == true) {
                     res.Add(DayOfWeek.Saturday);
                 }
                 return res;
@@ -223,19 +222,19 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         public IList<int> ItemsInARow {
             get {
                 IList<int> res = new List<int>();
-                if ((bool)TheFirst) {
+                if (TheFirst == true) {
                     res.Add(1);
                 }
-                if ((bool)TheSecond) {
+                if (TheSecond == true) {
                     res.Add(2);
                 }
-                if ((bool)TheThird) {
+                if (TheThird == true) {
                     res.Add(3);
                 }
-                if ((bool)TheFourth) {
+                if (TheFourth == true) {
                     res.Add(4);
                 }
-                if ((bool)TheLast) {
+                if (TheLast == true) {
                     res.Add(EntryValueLast);
                 }
                 return res;
@@ -273,40 +272,40 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         public IList<DateTimeUtils.MonthOfYear> MonthsOfYear {
             get {
                 IList<DateTimeUtils.MonthOfYear> res = new List<DateTimeUtils.MonthOfYear>();
-                if ((bool)InJanuary) {
+                if (InJanuary == true) {
                     res.Add(DateTimeUtils.MonthOfYear.January);
                 }
-                if ((bool)InFebruary) {
+                if (InFebruary == true) {
                     res.Add(DateTimeUtils.MonthOfYear.February);
                 }
-                if ((bool)InMarch) {
+                if (InMarch == true) {
                     res.Add(DateTimeUtils.MonthOfYear.March);
                 }
-                if ((bool)InApril) {
+                if (InApril == true) {
                     res.Add(DateTimeUtils.MonthOfYear.April);
                 }
-                if ((bool)InMay) {
+                if (InMay == true) {
                     res.Add(DateTimeUtils.MonthOfYear.May);
                 }
-                if ((bool)InJune) {
+                if (InJune == true) {
                     res.Add(DateTimeUtils.MonthOfYear.June);
                 }
-                if ((bool)InJuly) {
+                if (InJuly == true) {
                     res.Add(DateTimeUtils.MonthOfYear.July);
                 }
-                if ((bool)InAugust) {
+                if (InAugust == true) {
                     res.Add(DateTimeUtils.MonthOfYear.August);
                 }
-                if ((bool)InSeptember) {
+                if (InSeptember == true) {
                     res.Add(DateTimeUtils.MonthOfYear.September);
                 }
-                if ((bool)InOctober) {
+                if (InOctober == true) {
                     res.Add(DateTimeUtils.MonthOfYear.October);
                 }
-                if ((bool)InNovember) {
+                if (InNovember == true) {
                     res.Add(DateTimeUtils.MonthOfYear.November);
                 }
-                if ((bool)InDecember) {
+                if (InDecember == true) {
                     res.Add(DateTimeUtils.MonthOfYear.December);
                 }
                 return res;

@@ -68,38 +68,37 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         }
 
         /// <summary>
-        /// Weekday flags as a list ordered Sunday to Saturday. A null flag makes the getter throw.
+        /// Weekday flags as a list ordered Sunday to Saturday. A null flag reads as not set.
         /// </summary>
         [JsonIgnore]
         public IList<DayOfWeek> DaysOfWeek {
             get {
                 IList<DayOfWeek> res = new List<DayOfWeek>();
-                if ((bool)OnSunday) {
+                if (OnSunday == true) {
                     res.Add(DayOfWeek.Sunday);
                 }
-                if ((bool)OnMonday) {
+                if (OnMonday == true) {
                     res.Add(DayOfWeek.Monday);
                 }
-                if ((bool)OnTuesday) {
+                if (OnTuesday == true) {
                     res.Add(DayOfWeek.Tuesday);
                 }
-                if ((bool)OnWednesday) {
+                if (OnWednesday == true) {
                     res.Add(DayOfWeek.Wednesday);
                 }
-                if ((bool)OnThursday) {
+                if (OnThursday == true) {
                     res.Add(DayOfWeek.Thursday);
                 }
-                if ((bool)OnFriday) {
+                if (OnFriday == true) {
                     res.Add(DayOfWeek.Friday);
                 }
-                if ((bool)OnSaturday) {
+                if (OnSaturday == true) {
                     res.Add(DayOfWeek.Saturday);
                 }
                 return res;
             }
             // Days missing from the list are stored as null rather than false, which keeps them
-            // out of the JSON. After that, the getter and IsOn throw on those days until they are
-            // set again.
+            // out of the JSON. After that, IsOn throws on those days until they are set again.
             set {
                 OnSunday = value.Contains(DayOfWeek.Sunday);
                 OnMonday = value.Contains(DayOfWeek.Monday);
