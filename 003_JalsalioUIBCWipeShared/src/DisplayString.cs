@@ -16,7 +16,7 @@ namespace Jalsalio.UI.BCWipe.Shared
 	/// setters are protected, so outside this class hierarchy the values are changed only through
 	/// that localization path.
 	/// </summary>
-	public class DisplayString : Resources.Strings.DisplayString
+	public class DisplayString : Jalsalio.UI.Resources.Strings.DisplayString
 	{
 		/// <summary>
 		/// Marked non-serializable. The product name is presumably meant to stay the same in every

@@ -2,6 +2,7 @@ using System.IO;
 using Jalsalio.UI.BCWipe.Shared.Utils;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.BCWipe.Shared.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard {
   public class SoftwareUtils {

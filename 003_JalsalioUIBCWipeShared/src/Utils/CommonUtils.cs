@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using Jalsalio.UI.BCWipe.Shared.DllExports;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
 using Newtonsoft.Json;

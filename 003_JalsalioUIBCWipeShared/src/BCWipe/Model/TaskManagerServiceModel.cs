@@ -184,9 +184,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
         {
             _isParsingStopRequested = true;
             if (_parseReceivedStringsTask != null && 
-                (_parseReceivedStringsTask.Status == TaskStatus.RanToCompletion ||
-                _parseReceivedStringsTask.Status == TaskStatus.Faulted ||
-                _parseReceivedStringsTask.Status == TaskStatus.Canceled))
+                (_parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ||
+                _parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.Faulted ||
+                _parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.Canceled))
                 DebugLogger.Instance.Try(() =>
                 {
                     _parseReceivedStringsTask?.Dispose();
@@ -238,9 +238,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 if (disposing)
                 {
                     _isParsingStopRequested = true;
-                    if (_parseReceivedStringsTask.Status == TaskStatus.RanToCompletion ||
-                        _parseReceivedStringsTask.Status == TaskStatus.Faulted ||
-                        _parseReceivedStringsTask.Status == TaskStatus.Canceled)
+                    if (_parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ||
+                        _parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.Faulted ||
+                        _parseReceivedStringsTask.Status == System.Threading.Tasks.TaskStatus.Canceled)
                         DebugLogger.Instance.Try(() =>
                         {
                             _parseReceivedStringsTask.Dispose();

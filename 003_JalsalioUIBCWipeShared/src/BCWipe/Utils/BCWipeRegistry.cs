@@ -839,7 +839,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
             if (!succeeded)
             {
                 // A missing flag is treated as a broken installation, not as flags being off.
-                throw new CorruptInstallationException("Registry JCM flags are absent", ApplicationType.BCWipeUIX64);
+                throw new CorruptInstallationException("Registry JCM flags are absent", ApplicationType.BCWipeGui);
             }
 
             return jcmFlags;

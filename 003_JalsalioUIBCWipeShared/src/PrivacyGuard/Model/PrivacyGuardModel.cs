@@ -228,7 +228,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
         {
             String privacyStateJson = null;
             CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
-            String filePath = Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameOriginalPrivacyState);
+            String filePath = System.IO.Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameOriginalPrivacyState);
 
             FileInfo originalPrivacyStateFileInfo = new FileInfo(filePath);
             // FileInfo.Length is in bytes and throws FileNotFoundException when the file is
@@ -280,7 +280,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                     // An original file that cannot be parsed is deleted.
                     // WriteOriginalPrivacyStateFileIfInexistent writes only when the file is
                     // missing, so this lets a new original be saved later.
-                    FileSystem.DeleteFile(filePath, ref isDeleted);
+                    FileSystem.DeleteFile(filePath, out isDeleted);
                     throw new FileFormatException($"Original privacy state JSON file ('{filePath}') contents cannot be deserialized - supposed to be deleted");
                 }
 
@@ -298,7 +298,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
         public Boolean ApplyStoredRecent()
         {
             String privacyStateJson = null;
-            String filePath = Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameRecentPrivacyState);
+            String filePath = System.IO.Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameRecentPrivacyState);
 
             FileInfo recentPrivacyStateFileInfo = new FileInfo(filePath);
             // A missing recent file is a normal case and returns false. Only an oversized or
@@ -365,7 +365,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
             try
             {
                 Utils.SetCurrentThreadUICulture(null); // Reset culture for localized folder (Program Files)
-                using (StreamReader file = new StreamReader(Path.Combine(DirectoryPathPrivacyGuard, FileNameConfig)))
+                using (StreamReader file = new StreamReader(System.IO.Path.Combine(DirectoryPathPrivacyGuard, FileNameConfig)))
                 {
                     jsonString = file.ReadToEnd();
                 }
@@ -527,7 +527,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
 
         private void WritePrivacyStateJsonFile(String fileName, String privacyStateJson)
         {
-            FileInfo file = new FileInfo(Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, fileName));
+            FileInfo file = new FileInfo(System.IO.Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, fileName));
             // The file is deleted first because File.OpenWrite does not truncate. A shorter JSON
             // written over a longer file would otherwise leave old bytes at the end.
             if (FileSystem.FileExists(file.FullName))
@@ -564,7 +564,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
         {
             // The original file records the state before this tool first changed anything. Once it
             // exists, it is never overwritten here.
-            if (!FileSystem.FileExists(Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameOriginalPrivacyState)))
+            if (!FileSystem.FileExists(System.IO.Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, FileNameOriginalPrivacyState)))
             {
                 UnauthorizedAccessException uaex = null;
                 // Only UnauthorizedAccessException is captured by the handler. It is logged and

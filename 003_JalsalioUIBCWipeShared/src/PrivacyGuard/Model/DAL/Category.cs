@@ -74,7 +74,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
             {
                 // Groups are matched by Id; how matched and new items combine is decided by
                 // UpdatedConcat.
-                Groups = UpdatedConcat(Groups, anotherObj.Groups, (obj1, obj2) => obj1.Id == obj2.Id);
+                Groups = BCWipeFamilyJsonDalObject<Group>.UpdatedConcat(Groups, anotherObj.Groups, (obj1, obj2) => obj1.Id == obj2.Id);
             }
         }
 

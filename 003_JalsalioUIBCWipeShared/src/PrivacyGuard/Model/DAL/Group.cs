@@ -83,7 +83,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
             if (anotherObj.Elements != null)
             {
                 // Elements are matched by their Id during the merge.
-                Elements = UpdatedConcat(Elements, anotherObj.Elements, (obj1, obj2) => obj1.Id == obj2.Id);
+                Elements = BCWipeFamilyJsonDalObject<GroupElement>.UpdatedConcat(Elements, anotherObj.Elements, (obj1, obj2) => obj1.Id == obj2.Id);
             }
 
             // A null incoming Link keeps the current one; a non-null one replaces it with a clone.
@@ -147,7 +147,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
 
                 if (element == null)
                 {
-                    DebugLogger.Instance.Log($"Included group does not contain element with Id = \"{otherElement.Id}\"", (int) DebugOutputLevel.PrivacyGuard);
+                    DebugLogger.Instance.Log($"Included group does not contain element with Id = \"{otherElement.Id}\"", (int) DebugLogger.LogLevel.EventLogLevelLocalDebug);
                     return false;
                 }
 

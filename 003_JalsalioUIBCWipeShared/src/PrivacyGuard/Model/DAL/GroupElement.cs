@@ -227,7 +227,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
             {
                 // Actions are matched by their raw type string, so at most one action per type is
                 // expected.
-                Actions = UpdatedConcat(Actions, anotherObj.Actions, (obj1, obj2) => obj1.JsonType == obj2.JsonType);
+                Actions = BCWipeFamilyJsonDalObject<Action>.UpdatedConcat(Actions, anotherObj.Actions, (obj1, obj2) => obj1.JsonType == obj2.JsonType);
             }
             if (RadioButtons == null)
             {
@@ -235,7 +235,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
             }
             if (anotherObj.RadioButtons != null)
             {
-                RadioButtons = UpdatedConcat(RadioButtons, anotherObj.RadioButtons, (obj1, obj2) => obj1.Id == obj2.Id);
+                RadioButtons = BCWipeFamilyJsonDalObject<RadioButton>.UpdatedConcat(RadioButtons, anotherObj.RadioButtons, (obj1, obj2) => obj1.Id == obj2.Id);
             }
 
             // An existing Recommended is updated in place by its values; a missing one is cloned
@@ -325,7 +325,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
             // ignored.
             if (!State.Equals(other.State) || RadioButton != other.RadioButton)
             {
-                DebugLogger.Instance.Log($"Element state or radio button not equal to compared one. Element id: {Id}", (int) DebugOutputLevel.PrivacyGuard);
+                DebugLogger.Instance.Log($"Element state or radio button not equal to compared one. Element id: {Id}", (int) DebugLogger.LogLevel.EventLogLevelLocalDebug);
                 return false;
             }
             return true;

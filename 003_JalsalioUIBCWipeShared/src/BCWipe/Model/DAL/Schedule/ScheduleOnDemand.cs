@@ -65,14 +65,14 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule {
         public new DateTime StartTime {
             get {
                 return (this.JsonStartTime.HasValue)
-                           ? Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime.Value)
+                           ? Jalsalio.UI.Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime.Value)
                            : DateTime.MinValue;
             }
             set {
                 // Times at or before the Unix epoch are treated as unassigned; for example,
                 // DateTime.MinValue round-trips to the marker instead of a negative timestamp.
-                if(value.ToUniversalTime() > Utils.DateTimeUtils.UnixEpoch) {
-                    this.JsonStartTime = Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
+                if(value.ToUniversalTime() > Jalsalio.UI.Utils.DateTimeUtils.UnixEpoch) {
+                    this.JsonStartTime = Jalsalio.UI.Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
                     return;
                 }
                 this.JsonStartTime = null;

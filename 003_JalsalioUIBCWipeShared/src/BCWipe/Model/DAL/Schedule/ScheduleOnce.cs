@@ -31,12 +31,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule {
             get {
                 // A null timestamp reads as 0, so an unset start time comes back as the Unix epoch
                 // in local time rather than failing.
-                return Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime ?? 0);
+                return Jalsalio.UI.Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime ?? 0);
             }
             set {
                 // The setter always stores a timestamp, so assigning StartTime after Asap has been
                 // set to true brings the start time back.
-                this.JsonStartTime = Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
+                this.JsonStartTime = Jalsalio.UI.Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
             }
         }
 

@@ -46,7 +46,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule {
             get {
                 // This is fixed at the epoch converted to local time, so the result depends on the
                 // machine's time zone.
-                return Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(0);
+                return Jalsalio.UI.Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(0);
             }
             set {
             }

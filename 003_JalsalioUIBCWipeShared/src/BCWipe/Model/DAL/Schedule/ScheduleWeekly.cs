@@ -27,10 +27,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule {
         public new DateTime StartTime {
             get {
                 // A missing timestamp reads as the epoch in local time, as in ScheduleOnce.
-                return Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime ?? 0);
+                return Jalsalio.UI.Utils.DateTimeUtils.UnixTimeMsToLocalDateTime(this.JsonStartTime ?? 0);
             }
             set {
-                this.JsonStartTime = Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
+                this.JsonStartTime = Jalsalio.UI.Utils.DateTimeUtils.LocalDateTimeToUnixTimeMs(value);
             }
         }
 
