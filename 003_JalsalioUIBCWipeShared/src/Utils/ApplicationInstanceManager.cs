@@ -209,7 +209,7 @@ namespace Jalsalio.UI.BCWipe.Shared.Utils
                     DebugLogger.Instance.Log("Starting Privacy Guard", DebugLogger.LogLevel.RELEASE_4_PREVIEW);
                     // The launch runs while holding the FileSystem.LastResult lock, so no other
                     // lock holder can run against it during this ExecuteFile call.
-                    FileSystem.LastResult.Lock(() =>
+                    Multithreading.Lock(FileSystem.LastResult, () =>
                     {
                         // modal is passed through so a launched app that shows a modal GUI is not
                         // waited on.
@@ -391,8 +391,8 @@ namespace Jalsalio.UI.BCWipe.Shared.Utils
             {
                 caption = DisplayString.PrivacyGuard;
             }
-            // Same command format as the error box, only with MessageKind.Information.
-            ExecuteUtilityApp("APP:PRIVACYGUARD " + (topmost ? ArgPrefixMessageTopmost : ArgPrefixMessage) + new ViewMessage(message, MessageKind.Information, caption));
+            // Same command format as the error box, only with MessageKind.Info.
+            ExecuteUtilityApp("APP:PRIVACYGUARD " + (topmost ? ArgPrefixMessageTopmost : ArgPrefixMessage) + new ViewMessage(message, MessageKind.Info, caption));
             Thread.Sleep(50);
         }
 
@@ -445,9 +445,9 @@ namespace Jalsalio.UI.BCWipe.Shared.Utils
             {
                 caption = DisplayString.BCWipe;
             }
-            // Same command format as the BCWipe error box, only with MessageKind.Information and
+            // Same command format as the BCWipe error box, only with MessageKind.Info and
             // without copiable.
-            ExecuteUtilityApp("APP:BCWIPE " + (topmost ? ArgPrefixMessageTopmost : ArgPrefixMessage) + new ViewMessage(message, MessageKind.Information, caption));
+            ExecuteUtilityApp("APP:BCWIPE " + (topmost ? ArgPrefixMessageTopmost : ArgPrefixMessage) + new ViewMessage(message, MessageKind.Info, caption));
             Thread.Sleep(50);
         }
 

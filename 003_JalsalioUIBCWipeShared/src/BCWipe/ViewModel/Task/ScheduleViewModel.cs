@@ -702,34 +702,34 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                         {
                             oResult.ScheduleAtUserLogon = new ScheduleRegularly();
                             // IsAlways takes precedence, then once a day, then once a week.
-                            // Anything else becomes EachMonth, so IsOnceAMonth is never read here.
+                            // Anything else becomes OnceAMonth, so IsOnceAMonth is never read here.
                             oResult.ScheduleAtUserLogon.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogon.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else if (viewModel.SelectedRegularityEntry.Tag != null && (RegularityMoment)viewModel.SelectedRegularityEntry.Tag == RegularityMoment.Startup)
                         {
                             oResult.ScheduleAtStartup = new ScheduleRegularly();
                             oResult.ScheduleAtStartup.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtStartup.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else if (viewModel.SelectedRegularityEntry.Tag != null && (RegularityMoment)viewModel.SelectedRegularityEntry.Tag == RegularityMoment.LogoffShutdown)
                         {
                             oResult.ScheduleAtUserLogoffShutdown = new ScheduleRegularly();
                             oResult.ScheduleAtUserLogoffShutdown.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogoffShutdown.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else
                         {
                             oResult.ScheduleAtUserLogon = new ScheduleRegularly();
                             oResult.ScheduleAtUserLogon.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogon.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         break;
