@@ -65,9 +65,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
                 {
                     case JsonTypeEntireAll:
                         return ComputerStateType.EntireAll;
-                    // This literal differs from JsonTypeEntireCheckedOnly, so a value written by
-                    // the setter reads back as None.
-                    case "entireCheckedOnly":
+                    case JsonTypeEntireCheckedOnly:
                         return ComputerStateType.EntireCheckedOnly;
                     case JsonTypeDifference:
                         return ComputerStateType.Difference;
