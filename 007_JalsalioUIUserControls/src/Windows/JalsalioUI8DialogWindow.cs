@@ -4,7 +4,6 @@ using Jalsalio.UI.WPF;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
 using Jalsalio.UI.Windows.DllExports;
-using Jalsalio.UI.Windows.Styles;
 using MahApps.Metro.Controls;
 using System;
 using System.Windows;
@@ -103,8 +102,8 @@ namespace Jalsalio.UI.UserControls.Windows
             Window window = (Window)sender;
             Application.Current.Dispatcher.Invoke(() =>
             {
-                WindowSubsystem.DisableMinimization(window);
-                WindowSubsystem.DisableMaximization(window);
+                Jalsalio.UI.WPF.WindowSubsystem.DisableMinimization(window);
+                Jalsalio.UI.WPF.WindowSubsystem.DisableMaximization(window);
             });
         }
 
