@@ -53,5 +53,20 @@ namespace Jalsalio.UI.Tests
             Assert.Contains("// Maximum allowed length: 14 characters\n\"Close and save\"=", text);
             Assert.DoesNotContain("\"Success\"=", text);
         }
+
+        [Fact]
+        public void LoadedDictionaryTranslatesThroughTheLanguageLibrary()
+        {
+            var displayString = new Jalsalio.UI.Resources.DisplayString();
+            Dictionary dictionary = StringLocalizer.LoadLocalizationFile(WriteLanguageFile());
+            Assert.Equal("German", dictionary.Name);
+
+            StringLocalizer.LocalizeUsingLoadedDictionary(displayString, dictionary);
+            Assert.Equal("Schliessen", displayString.Close);
+            Assert.Equal("OK", displayString.Ok);
+
+            StringLocalizer.ResetLocalizationDictionary(dictionary);
+            Assert.Throws<System.NotSupportedException>(() => StringLocalizer.TranslateUsingDictionary("Close", dictionary));
+        }
     }
 }
