@@ -53,7 +53,7 @@ namespace Jalsalio.UI.BCWipeGUI
             // A second copy brings the running window to the front and exits.
             if (!_mutex.WaitOne(TimeSpan.Zero))
             {
-                Jalsalio.UI.Windows.Utils.ShowExistingWindow(Process.GetCurrentProcess().ProcessName);
+                Jalsalio.UI.Windows.WindowUtils.ShowProcessMainWindow(Process.GetCurrentProcess().ProcessName);
                 Shutdown();
             }
             _errorsScheduledForActivated = new List<string>();
