@@ -2015,7 +2015,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 try
                 {
                     resultCode = Jalsalio.UI.Windows.Utils.InvokeDllFunction(@"Shared//BCWipe.dll", () =>
-                        BCWipe.GetLicenseInfoJson(tempFilePath),
+                        Shared.DllExports.BCWipe.GetLicenseInfoJson(tempFilePath),
                         DisplayString.ErrorShowingLicenseDialog);
                 }
                 catch (DllNotFoundException ex)
@@ -2135,7 +2135,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                     }
                     try
                     {
-                        BCWipe.GetLicenseInfoJson(rval);
+                        Shared.DllExports.BCWipe.GetLicenseInfoJson(rval);
                     }
                     catch
                     {
