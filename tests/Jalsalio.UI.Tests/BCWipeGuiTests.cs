@@ -1,0 +1,131 @@
+using System;
+using System.Runtime.CompilerServices;
+using GalaSoft.MvvmLight.Ioc;
+using Jalsalio.UI.BCWipeGUI.Model.DAL;
+using Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule;
+using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
+using Jalsalio.UI.BCWipeGUI.ViewModel;
+using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using GuiEvent = Jalsalio.UI.BCWipeGUI.Model.DAL.Event.Event;
+using GuiEventName = Jalsalio.UI.BCWipeGUI.Model.DAL.Event.EventName;
+
+namespace Jalsalio.UI.Tests
+{
+    // The BCWipe GUI's own (older) model and view models (002).
+    public class BCWipeGuiTests
+    {
+        // Type names stand in for the types (theory rows naming the net48 GUI's types are dropped at
+        // discovery here); "event" and "progress" are left out: both read the Windows user SID when built.
+        [Theory]
+        [InlineData("computerState", "ComputerState")]
+        [InlineData("user", "User")]
+        [InlineData("volume", "Volume")]
+        [InlineData("systemEvent", "SystemEvent")]
+        [InlineData("wipingSchemeEvent", "WipingSchemeEvent")]
+        [InlineData("taskStatus", "TaskState")]
+        [InlineData("taskSetStatus", "TaskSetState")]
+        [InlineData("subelement", "TaskSubElement")]
+        [InlineData("task", "Task")]
+        [InlineData("nextExecutionTime", "NextExecutionTime")]
+        [InlineData("appSettingsValues", "AppSettings")]
+        public void PacketParsesEachEntityTheGuiHandles(string entity, string type)
+        {
+            Assert.Equal(type, new BCWipeGUIPacket("{\"assignedDate\":1,\"" + entity + "\":{}}").Object.GetType().Name);
+        }
+
+        [Fact]
+        public void SavedTaskSetIsSentAsSaveTaskComputerStateAndReadBack()
+        {
+            var taskSet = new TaskSet
+            {
+                Id = 42,
+                Schedule = new Schedule { ScheduleWeekly = new ScheduleWeekly { EveryWeeks = 2, DaysOfWeek = new[] { DayOfWeek.Monday, DayOfWeek.Friday } } },
+                Options = new TaskSetOptions { WipeSchemeName = TaskSetOptionsViewModel.WipingSchemeNameDefault, VerifyLastPass = true }
+            };
+            // Wrapped as ServiceModel.SendSaveTaskSet does: a user holding only this set.
+            var user = new User("S-1-5-21-7");
+            user.AddTaskSet(taskSet);
+            var state = new ComputerState { EventId = 7, Type = ComputerStateType.SaveTask };
+            state.AddUser(user);
+            string json = new BCWipeGUIPacket(state).ToString();
+
+            var sent = JObject.Parse(json)["computerState"];
+            Assert.Equal("saveTask", (string)sent["type"]);
+            Assert.Equal(7, (long)sent["eventId"]);
+            Assert.Equal("S-1-5-21-7", (string)sent["users"][0]["userId"]);
+            var sentSet = sent["users"][0]["taskSets"][0];
+            Assert.Equal(42, (long)sentSet["taskSetId"]);
+            Assert.True((bool)sentSet["schedule"]["scheduleWeekly"]["onFriday"]);
+            Assert.Equal(TaskSetOptionsViewModel.WipingSchemeNameDefault, (string)sentSet["options"]["wipeScheme"]);
+
+            var back = ((ComputerState)new BCWipeGUIPacket(json).Object).GetUser("S-1-5-21-7").GetTaskSet(42);
+            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Friday }, back.Schedule.ScheduleWeekly.DaysOfWeek);
+            Assert.Equal(2, back.Schedule.ScheduleWeekly.EveryWeeks);
+            Assert.True(back.Options.VerifyLastPass);
+        }
+
+        [Theory]
+        [InlineData("StartTaskSet", "startTaskSet:42")]
+        [InlineData("StopTaskSet", "stopTaskSet:42")]
+        [InlineData("DeleteTaskSet", "deleteTaskSet:42")]
+        public void TaskSetEventNamesCarryTheIdAndReadBack(string eventName, string json)
+        {
+            var name = Enum.Parse<GuiEventName>(eventName);
+            // Built without its constructor, which reads the Windows user SID. TaskSetId goes before
+            // EventName, the order ServiceModel sets them in.
+            var sent = (GuiEvent)RuntimeHelpers.GetUninitializedObject(typeof(GuiEvent));
+            sent.TaskSetId = 42;
+            sent.EventName = name;
+            Assert.Equal(json, (string)JObject.Parse(new BCWipeGUIPacket(sent).ToString())["event"]["event"]);
+
+            var received = (GuiEvent)RuntimeHelpers.GetUninitializedObject(typeof(GuiEvent));
+            received.JsonEventName = json;
+            Assert.Equal(name, received.EventName);
+            Assert.Equal(42, received.TaskSetId);
+        }
+
+        [Fact]
+        public void DemoLicenceAllowsOnlyTheOnePassWipingSchemes()
+        {
+            Assert.True(JsonConvert.DeserializeObject<LicenseInfo>("{\"expired\":true}").Demo);
+            Assert.False(JsonConvert.DeserializeObject<LicenseInfo>("{\"demo\":false}").Demo);
+            Assert.True(TaskSetOptionsViewModel.IsDemoWipingScheme(TaskSetOptionsViewModel.WipingSchemeNameDefault));
+            Assert.True(TaskSetOptionsViewModel.IsDemoWipingScheme(TaskSetOptionsViewModel.WipingSchemeNameBritishOnePass));
+            Assert.False(TaskSetOptionsViewModel.IsDemoWipingScheme("US DoD 5220.22-M (7 passes)"));
+        }
+
+        [Fact]
+        public void HistoryIconsGoToTheFirstMatchingName()
+        {
+            Assert.Equal(Icon.Temp, HistoryUtils.GetLocalHistoryIcon("Temporary Internet files"));
+            Assert.Equal(Icon.Recycle, HistoryUtils.GetLocalHistoryIcon("Recycle Bin"));
+            Assert.Equal(Icon.Folder, HistoryUtils.GetLocalHistoryIcon(null));
+            Assert.Equal(Icon.IE, HistoryUtils.GetInternetHistoryIcon("Internet Explorer (Edge mode)"));
+            Assert.Equal(Icon.Chrome, HistoryUtils.GetInternetHistoryIcon("Google Chrome"));
+            Assert.Equal(Icon.Internet1, HistoryUtils.GetInternetHistoryIcon("Vivaldi"));
+        }
+
+        [Fact]
+        public void ScheduleViewModelReadsBackWhatItStores()
+        {
+            // The view model looks both up; the main one (pipes, WPF) is not needed on these paths.
+            if (!SimpleIoc.Default.IsRegistered<MainViewModel>())
+            {
+                SimpleIoc.Default.Register(() => new DisplayString());
+                SimpleIoc.Default.Register<MainViewModel>(() => null);
+            }
+            Schedule RoundTrip(Schedule schedule) => (Schedule)new ScheduleViewModel(schedule, null);
+
+            var onDay = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { EveryDays = 15 } }).ScheduleMonthly;
+            Assert.Equal(15, onDay.EveryDays);
+            var weekday = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { DaysOfWeek = new[] { DayOfWeek.Monday }, ItemsInARow = new[] { 1, 100001 } } }).ScheduleMonthly;
+            Assert.Equal(0, weekday.EveryDays);
+            Assert.Equal(new[] { 1, 100001 }, weekday.ItemsInARow);
+            Assert.Equal(Regularity.OnceAWeek, RoundTrip(new Schedule { ScheduleAtStartup = new ScheduleRegularly { When = Regularity.OnceAWeek } }).ScheduleAtStartup.When);
+            Assert.True(RoundTrip(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }).ScheduleOnce.Asap);
+        }
+    }
+}
