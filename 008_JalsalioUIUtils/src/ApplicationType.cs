@@ -10,6 +10,7 @@ namespace Jalsalio.UI.Utils
         PrivacyGuard = 2,
         UtilityApp = 3,
         BCWipeGui = 4,
-        ConsoleApp = 5
+        ConsoleApp = 5,
+        NotificationMode = 6
     }
 }

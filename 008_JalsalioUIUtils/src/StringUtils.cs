@@ -224,7 +224,7 @@ namespace Jalsalio.UI.Utils
 		    return str.Substring(0, Math.Min(charactersCount - 1, str.Length - 1)).Trim() + "…";
 	    }
 
-        public static string GetOrdinal(this int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast)
+        public static string GetOrdinal(this int cardinal, string last, string firstEnding, string secondEnding, string thirdEnding, string commonEnding, int cardinalLast = GeneralUtils.EntryValueLast)
         {
 			if (cardinal == cardinalLast)
 				return last;
@@ -262,7 +262,7 @@ namespace Jalsalio.UI.Utils
 		/// Values above 4 get the "last" word; values of zero or less throw unless they equal
 		/// cardinalLast.
 		/// </summary>
-		public static string GetOrdinalLong(int cardinal, string last, string first, string second, string third, string fourth, int cardinalLast)
+		public static string GetOrdinalLong(int cardinal, string last, string first, string second, string third, string fourth, int cardinalLast = GeneralUtils.EntryValueLast)
 		{
 			if (cardinal == cardinalLast)
 				return last;

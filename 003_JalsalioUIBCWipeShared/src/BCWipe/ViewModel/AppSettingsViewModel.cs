@@ -262,7 +262,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             // shown; it is only logged as a warning.
                             if (!driveSsd.Value)
                             {
-                                DebugLogger.Instance.Log($"SSD Wipe free space notification settings for non-SSD drive {ssdDriveNotificationType.DiskNumber.Value}", LogLevel.Warning);
+                                DebugLogger.Instance.Log($"SSD Wipe free space notification settings for non-SSD drive {ssdDriveNotificationType.DiskNumber.Value}", DebugLogger.LogLevel.Warning);
                             }
                             var nssvm = new NotificationTypeDriveViewModel(ssdDriveNotificationType);
                             NotificationTypeViewModels.SsdDrives.Add(nssvm);
@@ -473,7 +473,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     
                 // Checked drive items whose Id parses as a disk number get an empty notification
                 // entry if none exists yet. Items with a non-numeric Id are ignored.
-                foreach (var ssd in MainViewModel.DriveElementsViewModel.CheckedItemsView)
+                foreach (Jalsalio.UI.UserControls.ViewModel.TreeViewElementViewModel ssd in MainViewModel.DriveElementsViewModel.CheckedItemsView)
                 {
                     int diskNumber = -1;
                     if (int.TryParse(ssd.Id, out diskNumber))

@@ -895,10 +895,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			{
 				var session = Model.ComputerState.LocalUser;
 				// Only the first transparent-wiping task set is used.
-				TaskSet[] tasks = session.GetTaskSets(Task.TaskType.TransparentWiping);
+				TaskSet[] tasks = session.GetTaskSets(BCWipe.Model.DAL.Tasks.Task.TaskType.TransparentWiping);
 				if (tasks != null && tasks.Length > 0)
 				{
-					tasks[0].GetTask(Task.TaskType.TransparentWiping);
+					tasks[0].GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.TransparentWiping);
 					DebugLogger.Instance.Try(() =>
 					{
 						EndServiceModelSession(tasks[0].Id);

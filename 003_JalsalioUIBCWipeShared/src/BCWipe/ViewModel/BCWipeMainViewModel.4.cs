@@ -164,7 +164,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 											SsdManagerViewModel.RaisePropertyChanged(nameof(SsdManagerViewModel.NotificationNextExecutionTime));
 											SsdManagerViewModel.RaisePropertyChanged(nameof(SsdManagerViewModel.NotificationNextExecutionTimeDisplay));
 											this.RaisePropertyChanged(nameof(SsdManagerViewModel));
-											AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationsSsdDrivesScheduleViewModel));
+											AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypeViewModels));
 										}
 										else
 										{
@@ -292,7 +292,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 												// to this main view model.
 												AppSettings temp = Model.AppSettingsUser.Clone();
 												temp.DefaultAppSettingsUser();
-												temp.SetParent();
+												temp.SetParent(null);
 												AppSettingsViewModel = new AppSettingsViewModel(temp);
 												AppSettingsViewModel.MainViewModel = this;
 												RaiseViewMessageNeededWarning(
@@ -321,7 +321,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 												}
 												UpdateViewModelSsdManager();
 											}
-											AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.Notifications));
+											AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypeViewModels));
 											UpdateViewModelsDrive(true);
 										}
 										AppSettingsViewModel.IsReady = true;
@@ -400,7 +400,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 													{
 														foreach (var mountPoint in mountPoints)
 														{
-															Volume volume = Model.ComputerState.Volumes.FirstOrDefault(v => v.MountPoint == mountPoint);
+															BCWipe.Model.DAL.Volume volume = Model.ComputerState.Volumes.FirstOrDefault(v => v.MountPoint == mountPoint);
 															if (volume != null)
 															{
 																if (volume.MetaIsSystemRestoreActive.HasValue)
@@ -680,7 +680,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 										{
 											// This conversion produces the model task set that is
 											// stored in the current user's list.
-											TaskSet dalTaskSet = foundVM;
+											TaskSet dalTaskSet = (TaskSet)foundVM;
 											Model.ComputerState.CurrentUser.AddTaskSet(dalTaskSet);
 											foundVM.IsUserModified = false;
 											foundVM.RaisePropertyChanged(nameof(foundVM.IsUserModified));
@@ -688,7 +688,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 											foundVM.RaisePropertyChanged(nameof(foundVM.OriginalName));
 											foundVM.AssignedDate = tss.EventDate;
 											foundVM.RaisePropertyChanged(nameof(foundVM.AssignedDate));
-											foundVM.RaisePropertyChanged(nameof(foundVM.IsActionPossible));
+											foundVM.RaisePropertyChanged(nameof(foundVM.IsStartStopEnabled));
 											UpdateTaskSetsCollectionView();
 											RaiseIsComputerStateLoadedChanged();
 										}
@@ -701,7 +701,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 										foundVM.RaisePropertyChanged(nameof(foundVM.OriginalName));
 										foundVM.AssignedDate = tss.EventDate;
 										foundVM.RaisePropertyChanged(nameof(foundVM.AssignedDate));
-										foundVM.RaisePropertyChanged(nameof(foundVM.IsActionPossible));
+										foundVM.RaisePropertyChanged(nameof(foundVM.IsStartStopEnabled));
 										// The as-soon-as-possible flag is assigned again so that
 										// its setter and change notification run.
 										if (foundVM.ScheduleViewModel.IsAsap)
@@ -713,7 +713,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 										{
 											SelectedJobViewModel.IsUserModified = false;
 											SelectedJobViewModel.RaisePropertyChanged(nameof(SelectedJobViewModel.IsUserModified));
-											SelectedJobViewModel.RaisePropertyChanged(nameof(SelectedJobViewModel.IsActionPossible));
+											SelectedJobViewModel.RaisePropertyChanged(nameof(SelectedJobViewModel.IsStartStopEnabled));
 											SelectedJobViewModel.OriginalName = foundVM.Name;
 											SelectedJobViewModel.RaisePropertyChanged(nameof(SelectedJobViewModel.OriginalName));
 										}
@@ -734,7 +734,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 										RaisePropertyChanged(nameof(SelectedJobViewModel));
 										RaisePropertyChanged(nameof(SelectedTaskSetViewModel));
 										RemoveJobViewModel(foundVM);
-										RaisePropertyChanged(nameof(TaskSetViewModels));
+										RaisePropertyChanged(nameof(JobViewModels));
 										UpdateTaskSetsCollectionView();
 										// Makes WPF re-query command availability now that the
 										// task set list has changed.

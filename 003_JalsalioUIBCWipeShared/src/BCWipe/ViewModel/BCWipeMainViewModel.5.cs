@@ -146,10 +146,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             {
                                 if (taskSetViewModel.OptionsViewModel != null)
                                 {
-                                    // The options are copied into the existing options object
-                                    // without updating the application exit time, so that value
-                                    // stays as it was.
-                                    taskSetVM.OptionsViewModel.UpdateFrom(taskSetViewModel.OptionsViewModel, updateApplicationExitTime: false);
+                                    // The options are copied into the existing options object.
+                                    taskSetVM.OptionsViewModel.UpdateFrom(taskSetViewModel.OptionsViewModel, false);
                                 }
                             }
                             else
@@ -423,10 +421,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                         (
                             Path.Combine(
                             Directory.GetParent(Assembly.GetEntryAssembly().Location).FullName,
-                            Shared.Utils.BCWipeSharedSoftware.FileNameCommandLineUtilityExe), "Registration", waitForExit: true, runAsAdministrator: true);
+                            Shared.BCWipeSharedSoftware.FileNameCommandLineUtilityExe), "Registration", elevationCheck: true, modal: true);
 
                     // Success needs both a successful launch and an exit code of 0.
-                    registrationResult = res && (FileSystem.LastResult == 0);
+                    registrationResult = res && Equals(FileSystem.LastResult, 0);
                 }, "FileSystem.LastResult");
             }
             catch (InvalidOperationException invOpEx)
@@ -706,9 +704,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             LicenseButtonText = licenseInfo.Button;
             RaisePropertyChanged("LicenseButtonText");
 
-            // Only the Unknown and BestCrypt bundles change LicenseDescription. For any other
+            // Only the BCWipe and BestCrypt bundles change LicenseDescription. For any other
             // bundle it keeps its previous value, but the change is still raised.
-            if (BCWipeSoftware.Bundle == BCWipeSoftware.SoftwareBundle.Unknown)
+            if (BCWipeSoftware.Bundle == BCWipeSoftware.SoftwareBundle.BCWipe)
             {
                 LicenseDescription = licenseInfo.Description;
 

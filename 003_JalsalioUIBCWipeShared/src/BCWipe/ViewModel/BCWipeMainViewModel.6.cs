@@ -140,7 +140,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     // Raise Changed events
                     if (!SsdManagerViewModel.IsBeingEdited)
                     {
-                        lr("DriveElementsViewModel");
+                        RaisePropertyChanged("DriveElementsViewModel");
                     }
                 }));
             }

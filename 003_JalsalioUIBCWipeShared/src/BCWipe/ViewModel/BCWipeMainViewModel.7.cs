@@ -59,7 +59,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 				CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 				try
 				{
-					Utils.SetCurrentThreadUICulture(null);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 					TaskSet taskSet = Model.ComputerState.TaskSetTransparentWiping;
 
@@ -174,7 +174,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 					// completes.
 					if (final)
 						FinalizeUpdateTransparentWiping();
-					Utils.SetCurrentThreadUICulture(systemCulture);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 				}
 			}));
 		}
@@ -394,9 +394,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
 					// These three notifications are always raised so bindings see the view model
 					// being created, replaced or removed.
-					RaisePropertyChanged(() => SwapFileEncryptionViewModel);
-					RaisePropertyChanged(() => IsSwapFileEncryptionEnabled);
-					RaisePropertyChanged(() => IsSwapFileEncryptionAvailable);
+					RaisePropertyChanged(nameof(SwapFileEncryptionViewModel));
+					RaisePropertyChanged(nameof(IsSwapFileEncryptionEnabled));
+					RaisePropertyChanged(nameof(IsSwapFileEncryptionAvailable));
 				}
 			}));			
 		}
@@ -526,7 +526,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 			try
 			{
-				Utils.SetCurrentThreadUICulture(null);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 				// An id of 0 means no id has been assigned yet.
 				if (vm.ViewModelId == 0)
@@ -548,7 +548,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			}
 			finally
 			{
-				Utils.SetCurrentThreadUICulture(systemCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 			}
 
 			// null is returned only when adding failed, and that error is only logged.
@@ -583,7 +583,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 			try
 			{
-				Utils.SetCurrentThreadUICulture(null);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 				UpdateTaskSetViewModelFrom(taskSetViewModel, false);
 
@@ -595,7 +595,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			}
 			finally
 			{
-				Utils.SetCurrentThreadUICulture(systemCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 			}
 
 			return null;
@@ -643,7 +643,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 							CultureInfo systemCulture = Thread.CurrentThread.CurrentUICulture;
 							try
 							{
-								Utils.SetCurrentThreadUICulture(null);
+								Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 								// If creating a view model fails, the error is logged and that
 								// task set is skipped while the others carry on.
@@ -655,7 +655,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 							}
 							finally
 							{
-								Utils.SetCurrentThreadUICulture(systemCulture);
+								Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 							}
 						}
 
@@ -704,7 +704,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 					}
 				}
 
-				RaisePropertyChanged("TaskSetViewModels");
+				RaisePropertyChanged(nameof(JobViewModels));
 				UpdateTaskSetsCollectionView();
 
 				//views rebinding DataContext

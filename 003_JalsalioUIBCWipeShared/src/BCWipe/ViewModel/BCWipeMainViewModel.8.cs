@@ -34,7 +34,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				// succeeds or fails.
 				CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;	// To invoke methods in BCWipe.dll
 				try {
-					Utils.SetCurrentThreadUICulture(null);                          // To change it in BCWipe
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);                          // To change it in BCWipe
 
 					TaskSet savedTaskSet = (TaskSet)taskSetViewModel;
 					// The save is sent under the Model lock. The view models are rebuilt only
@@ -42,7 +42,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					Model.Lock(delegate {
 						Model.SendSaveTaskSet(ViewModelId, savedTaskSet);
 					});
-					UserSettings.TaskSetsDal taskSets = Model.ComputerState.CurrentUser.TaskSets;
+					IEnumerable<TaskSet> taskSets = Model.ComputerState.CurrentUser.TaskSets;
 					UpdateViewModelsTaskSet();
 					// The rebuild replaces the view model objects, so the selection is found again
 					// by Id. It is null if the engine no longer lists the set.
@@ -57,7 +57,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				catch (Exception exception) {
 					DebugLogger.Instance.Log(exception);
 					RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-							ViewBehavior.ViewMessage));
+							ViewBehavior.ShowMessage));
 				}
 				finally {
 					RaisePropertyChanged("OperationInProgress");
@@ -74,7 +74,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;	// To invoke methods in BCWipe.dll
 			try {
 				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);                    // To change it in BCWipe
-				Model.SendEventReservedSpace(ViewModelId, new List<Model.DAL.Volume>() { volumeViewModel });
+				Model.SendEventReservedSpace(ViewModelId, new List<Model.DAL.Volume>() { (Model.DAL.Volume)volumeViewModel });
 				// Short pause after sending the event before the local model entry is changed, so
 				// the read-only copy is updated after the engine has received the request.
 				System.Threading.Thread.Sleep(50);
@@ -83,7 +83,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
@@ -121,7 +121,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception, saveEntryToJson: true);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
@@ -147,11 +147,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception, saveEntryToJson: true);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
-				Utils.SetCurrentThreadUICulture(originalCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 			}
 		}
 
@@ -166,7 +166,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					else {
 						// Example: 512 MB becomes 512 * ByteUtils.BytesInMegabyte bytes. Only the
 						// first volume whose Path matches is updated.
-						volume.ThresholdSize = volumeViewModel.ThresholdSizeMb * ByteUtils.BytesInMegabyte;
+						volume.ThresholdSize = (long)(volumeViewModel.ThresholdSizeMb * ByteUtils.BytesInMegabyte);
 					}
 					return;
 				}
@@ -226,18 +226,18 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 
 			CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 			try {
-				Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 				SelectedJobViewModel.IsUserModified = true;
 				SaveTaskSet(SelectedTaskSetViewModel);
 			}
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
-				Utils.SetCurrentThreadUICulture(originalCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 			}
 		}
 
@@ -269,7 +269,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					}
 					CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 					try {
-						Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+						Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 						foreach (long id in selectedIds) {
 							Model.SendDeleteTaskSet(ViewModelId, id);
 							// Deletes are sent one at a time with a 100 ms pause between them, so
@@ -281,7 +281,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 						DebugLogger.Instance.Log(exception);
 					}
 					finally {
-						Utils.SetCurrentThreadUICulture(originalCulture);
+						Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 						RaisePropertyChanged("OperationInProgress");
 					}
 				}
@@ -328,7 +328,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					if (SelectedJobViewModel is TaskSetViewModel taskSetViewModel) {
 						// Copying is refused while any enabled task wipes physical disk volumes,
 						// and while the set is running or paused.
-						return !taskSetViewModel.Tasks.Any(delegate (ITaskViewModel task) { return task.IsTurnedOn && task.TaskType == Model.DAL.Tasks.Task.TaskType.PhysicalDiskVolumes; }) &&
+						return !taskSetViewModel.Tasks.Any(delegate (ITaskViewModel task) { return task.IsTurnedOn && task.TaskType == BCWipe.Model.DAL.Tasks.Task.TaskType.PhysicalDiskVolumes; }) &&
 								taskSetViewModel.Status != TaskSetStatus.Started && taskSetViewModel.Status != TaskSetStatus.Paused;
 					}
 				}
@@ -399,7 +399,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				}
 				CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 				try {
-					Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 					// A stop is sent only when the current user still owns a task set with this
 					// Id; otherwise nothing is sent.
 					if (Model.ComputerState.CurrentUser.GetTaskSet(SelectedJobViewModel.Id) != null) {
@@ -416,7 +416,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				}
 				finally {
 					RaisePropertyChanged("OperationInProgress");
-					Utils.SetCurrentThreadUICulture(originalCulture);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 				}
 			}
 		}
@@ -557,7 +557,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 						if ((exception.GetType() == typeof(SystemException)) && (exception.InnerException != null) && (exception.InnerException.GetType() == typeof(System.Security.SecurityException))) {
 							// A read denied by security rules is reported in a blocking message
 							// box, because this refresh can run with no view message available.
-							MessageBox.Show(DisplayString.ErrorRegistryFailedRead, DisplayString.BCWipe, MessageBoxButton.OK, MessageBoxImage.Error);
+							System.Windows.MessageBox.Show(DisplayString.ErrorRegistryFailedRead, DisplayString.BCWipe, MessageBoxButton.OK, MessageBoxImage.Error);
 							return false;
 						}
 						return true;

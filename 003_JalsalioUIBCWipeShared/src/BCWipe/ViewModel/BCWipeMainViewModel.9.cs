@@ -406,8 +406,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
             if (notificationViewModel.IsOfTypeBCWipeWiping)
             {
-                if (notificationViewModel.TriggerType == NotificationTriggerType.FreeSpaceSizeChanged ||
-                    notificationViewModel.TriggerType == NotificationTriggerType.SizeExceeds ||
+                if (notificationViewModel.TriggerType == NotificationTriggerType.SizeExceeds ||
                     notificationViewModel.TriggerType == NotificationTriggerType.StopProcessMonitor ||
                     notificationViewModel.TriggerType == NotificationTriggerType.FreeSpaceSizeLessThan ||
                     notificationViewModel.TriggerType == NotificationTriggerType.WipedDataSizeExceeds ||

@@ -362,7 +362,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
             PropertyChanged += MainViewModel_PropertyChanged;
 
-            if (!IsInDesignMode)
+            if (!GalaSoft.MvvmLight.ViewModelBase.IsInDesignModeStatic)
             {
                 // JCM flags are read first because localization and tooltip choices later depend
                 // on IsJcmManaged.

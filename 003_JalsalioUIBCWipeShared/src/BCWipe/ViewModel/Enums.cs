@@ -55,7 +55,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             NetworkDrive = 23,
             Brave = 33,
             Dissenter = 34,
-            Ssd = 35
+            Ssd = 35,
+            Hdd = 36
         }
 
         public enum StartupBehaviour

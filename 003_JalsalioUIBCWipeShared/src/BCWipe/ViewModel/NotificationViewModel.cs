@@ -403,7 +403,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         /// overrides it with the info icon.
         /// </summary>
         public bool IsIconUnProcessed => (State == NotificationState.TriggerOn || State == NotificationState.TaskFinishedCancelled) && !IsCorrupted;
-        public bool IsIconInfo => State == NotificationState.Info || State == NotificationState.TaskStarted || State == NotificationState.Wipe || State == NotificationState.TriggerOff || IsCorrupted;
+        public bool IsIconInfo => State == NotificationState.TaskStarted || State == NotificationState.Wipe || State == NotificationState.TriggerOff || IsCorrupted;
         public bool IsIconProcessed
         {
             get
@@ -598,7 +598,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             // is logged as a warning and its entries are left out, so the result can come back
             // with no shortcuts.
             TaskSet userHistoryTS = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory;
-            Task task = userHistoryTS[Task.TaskType.WipeLocalHistory];
+            BCWipe.Model.DAL.Tasks.Task task = userHistoryTS[BCWipe.Model.DAL.Tasks.Task.TaskType.WipeLocalHistory];
             if (task == null)
             {
                 DebugLogger.Instance.Log("User history task set does not contain wipe local history task", DebugLogger.LogLevel.Warning);
@@ -621,7 +621,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                                 {
                                     Id = element.Id,
                                     Name = element.DisplayName,
-                                    TaskType = Task.TaskType.WipeLocalHistory,
+                                    TaskType = BCWipe.Model.DAL.Tasks.Task.TaskType.WipeLocalHistory,
                                     Icon = HistoryUtils.GetLocalHistoryIcon(element.DisplayName),
                                     ActionsText = displayString.Wipe,
                                     Tag = element.Id
@@ -640,7 +640,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     }
                 }));
             }
-            task = userHistoryTS[Task.TaskType.WipeInternetHistory];
+            task = userHistoryTS[BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory];
             if (task == null)
             {
                 DebugLogger.Instance.Log("User history task set does not contain wipe Internet history task", DebugLogger.LogLevel.Warning);
@@ -670,7 +670,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                                         {
                                             Id = element.Id + "--" + taskSubElement.Id,
                                             Name = element.DisplayName + " - " + taskSubElement.DisplayName,
-                                            TaskType = Task.TaskType.WipeInternetHistory,
+                                            TaskType = BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory,
                                             Icon = HistoryUtils.GetInternetHistoryIcon(element.DisplayName),
                                             ActionsText = displayString.Wipe,
                                             Tag = element.Id
@@ -701,7 +701,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 Icon = Enums.Icon.Other,
                 ActionsText = displayString.Wipe
             };
-            Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[Task.TaskType.WipeInternetHistory];
+            BCWipe.Model.DAL.Tasks.Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory];
             if (task == null)
             {
                 DebugLogger.Instance.Log("User history task set does not contain wipe Internet history task", DebugLogger.LogLevel.Warning);
@@ -719,7 +719,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             {
                                 Id = element.Id,
                                 Name = element.DisplayName,
-                                TaskType = Task.TaskType.WipeInternetHistory,
+                                TaskType = BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory,
                                 Icon = HistoryUtils.GetInternetHistoryIcon(element.DisplayName),
                                 ActionsText = displayString.Wipe,
                                 Tag = element.Id
@@ -747,7 +747,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 Icon = Enums.Icon.Ssd,
                 ActionsText = displayString.Wipe
             };
-            Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[Task.TaskType.WipeFreeSpace];
+            BCWipe.Model.DAL.Tasks.Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace];
             if (task == null)
             {
                 DebugLogger.Instance.Log("User history task set does not contain wipe free space task", DebugLogger.LogLevel.Warning);
@@ -765,7 +765,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             {
                                 Id = element.Id,
                                 Name = element.DisplayName,
-                                TaskType = Task.TaskType.WipeFreeSpace,
+                                TaskType = BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace,
                                 Icon = Enums.Icon.Folder,
                                 ActionsText = displayString.Wipe,
                                 Tag = element.Id
@@ -795,7 +795,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             };
             // The SSD list reads the same free-space task as the free-space list, but keeps only
             // drives that the drive view recognizes as SSD.
-            Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[Task.TaskType.WipeFreeSpace];
+            BCWipe.Model.DAL.Tasks.Task task = MainViewModel.Model.ComputerState.CurrentUser.TaskSetUserHistory[BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace];
             if (task == null)
             {
                 DebugLogger.Instance.Log("User history task set does not contain wipe free space task", DebugLogger.LogLevel.Warning);
@@ -820,7 +820,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                                 {
                                     Id = driveElement.Id,
                                     Name = driveElement.DisplayName,
-                                    TaskType = Task.TaskType.WipeFreeSpace,
+                                    TaskType = BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace,
                                     Icon = Enums.Icon.Ssd,
                                     ActionsText = displayString.Wipe,
                                     Tag = driveElement.Id

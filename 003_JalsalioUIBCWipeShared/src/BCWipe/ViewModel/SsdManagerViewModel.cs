@@ -89,7 +89,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             ssd.IsFlagged = true;
                             // RaisePropertyChanged needed
                             ssd.RaisePropertyChanged(nameof(TreeViewElementViewModel.IsFlagged));
-                            this.MainViewModel.DriveElementsViewModel.RaisePropertyChanged(nameof(BCWipeDriveTreeViewModel.SsdsView));
+                            this.MainViewModel.DriveElementsViewModel.RaisePropertyChanged(nameof(Task.DriveElementsTaskViewModel.SsdsView));
                             count++;
                             break;
                         }
@@ -117,7 +117,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     ssd.RaisePropertyChanged(nameof(TreeViewElementViewModel.IsFlagged));
                 }
 
-                this.MainViewModel.AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypes));
+                this.MainViewModel.AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypeViewModels));
                 this.MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.RaisePropertyChanged("SsdDrives");
             }
         }
@@ -163,7 +163,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 return;
             }
 
-            if (dalObject is Volume)
+            if (dalObject is BCWipe.Model.DAL.Volume)
             {
                 this.MainViewModel.UpdateViewModelsVolume();
             }

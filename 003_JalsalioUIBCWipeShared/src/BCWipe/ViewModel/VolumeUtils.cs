@@ -133,7 +133,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                                 // still listing the volume.
                                 if (vm == null || vm.IsInvalid)
                                 {
-                                    DebugLogger.Instance.Log($"Volume {volumeInfo.MountPoint} on drive {drive.Model} (Disk {drive.DiskNumber}) cannot be found among valid volumes", Trace.EventType.Warning);
+                                    DebugLogger.Instance.Log($"Volume {volumeInfo.MountPoint} on drive {drive.Model} (Disk {drive.DiskNumber}) cannot be found among valid volumes", DebugLogger.LogLevel.Warning);
                                     driveViewModel.IsValid = false;
                                 }
                                 driveViewModel.SubElements.Add(volumeViewModel);

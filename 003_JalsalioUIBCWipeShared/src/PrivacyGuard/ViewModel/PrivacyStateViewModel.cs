@@ -258,7 +258,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 
                 foreach (var category in privacyStateViewModel.Categories)
                 {
-                    if (category == null) DebugLogger.Instance.Log("CategoryViewModel is null", DbgLevel.Warning);
+                    if (category == null) DebugLogger.Instance.Log("CategoryViewModel is null", DebugLogger.LogLevel.Warning);
                     privacyState.Categories.Add((Category)category);
                 }
             }

@@ -135,7 +135,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         public static string GetDisplayNameFromBrowserId(string browserId)
         {
             IList<TaskElement> taskElements = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>().Model.ComputerState.CurrentUser.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
             var element = taskElements
                 ?.FirstOrDefault(element => element.Id == browserId);
             if (element == null)
@@ -153,7 +153,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         public static string GetBrowserIdFromDisplayName(string displayName)
         {
             IList<TaskElement> taskElements = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>().Model.ComputerState.CurrentUser.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
             var element = taskElements
                 ?.FirstOrDefault(element => element.DisplayName == displayName);
             if (element == null)
@@ -180,7 +180,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
                 //Load all browser history elements.
                 var browserElements =
                     MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
                 if (browserElements != null)
                 {
                     foreach (var browserElement in browserElements)

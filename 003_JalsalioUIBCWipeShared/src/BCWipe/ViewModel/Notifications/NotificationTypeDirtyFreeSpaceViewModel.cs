@@ -128,7 +128,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
             {
                 //Load all volume elements.
                 var volumeElements =
-                    MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(Task.TaskType.WipeFreeSpace)?.Elements;
+                    MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace)?.Elements;
                 if (volumeElements != null)
                 {
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
@@ -184,7 +184,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
             this.VolumeEntries.Clear();
 
             var volumeTaskElements =
-                bcwipeMainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(Task.TaskType.WipeFreeSpace)?.Elements;
+                bcwipeMainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace)?.Elements;
             var firstTime = true;
             if (volumeTaskElements != null)
             {

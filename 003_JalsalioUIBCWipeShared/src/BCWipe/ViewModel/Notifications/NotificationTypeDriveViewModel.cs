@@ -83,7 +83,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public static explicit operator NotificationType(NotificationTypeDriveViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeWipedDataViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeWipedDataViewModel)viewModel;
             notificationType.DiskNumber = viewModel.DiskNumber;
             return notificationType;
         }

@@ -35,7 +35,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public static explicit operator NotificationType(NotificationTypeFilesSizeViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeViewModel)viewModel;
             NotificationSetting setting = new NotificationSetting(viewModel.FilesSizeUsed, viewModel.FilesSizeGb);
             notificationType.AddTrigger(NotificationTriggerType.SizeExceeds, setting);
             return notificationType;

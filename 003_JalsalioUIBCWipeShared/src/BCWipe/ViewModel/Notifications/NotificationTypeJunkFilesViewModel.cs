@@ -36,7 +36,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public static explicit operator NotificationType(NotificationTypeJunkFilesViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeFilesSizeViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeFilesSizeViewModel)viewModel;
             NotificationSetting setting = new NotificationSetting(viewModel.FreeSpaceUsed, viewModel.FreeSpaceGb);
             notificationType.AddTrigger(NotificationTriggerType.FreeSpaceSizeLessThan, setting);
             return notificationType;

@@ -48,7 +48,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public NotificationTypeViewModel(NotificationType notificationType)
         {
-            if (notificationType.ActionType != NotificationActionType.None)
+            if (notificationType.ActionType != NotificationActionType.Undefined)
             {
                 ActionSelected = notificationType.ActionType;
             }

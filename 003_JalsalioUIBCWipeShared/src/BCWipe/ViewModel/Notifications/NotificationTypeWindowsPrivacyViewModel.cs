@@ -26,7 +26,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
 
         public static explicit operator NotificationType(NotificationTypeWindowsPrivacyViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeViewModel)viewModel;
             // No size applies to this trigger, so null is stored as its size.
             NotificationSetting setting = new NotificationSetting(viewModel.ChangedUsed, null);
             notificationType.AddTrigger(NotificationTriggerType.StateIsChanged, setting);

@@ -59,7 +59,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public static explicit operator NotificationType(NotificationTypeWipedDataViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeViewModel)viewModel;
             NotificationSetting setting = new NotificationSetting(viewModel.WipedDataUsed, viewModel.WipedDataSizeGb);
             notificationType.AddTrigger(NotificationTriggerType.WipedDataSizeExceeds, setting);
             return notificationType;

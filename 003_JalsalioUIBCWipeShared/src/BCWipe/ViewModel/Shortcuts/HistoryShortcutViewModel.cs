@@ -642,7 +642,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts
                         name, MainViewModel.Model.ComputerState.CurrentUser.Id);
 
                     List<string> driveIds = new List<string> { driveId };
-                    ElementsTaskViewModel physicalDiskViewModel =
+                    TaskSetViewModel physicalDiskViewModel =
                         TaskSetUtils.AddPhysicalDiskTaskViewModel(taskSetViewModel, driveIds, name);
                     // Returns null when the physical disk task cannot be added for this disk.
                     if (physicalDiskViewModel == null)

@@ -442,6 +442,91 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 
             Initialize();
         }
+
+        /// <summary>
+        /// Builds the view model from a stored schedule, the reverse of the explicit conversion to
+        /// Schedule: the sub-schedule that is set gives the kind, the selected regularity entry and
+        /// its values. Without a stored schedule (null) the defaults of a new schedule stay.
+        /// </summary>
+        public ScheduleViewModel(Model.DAL.Schedule.Schedule schedule, TaskSetViewModel parent, BCWipeMainViewModel mainViewModel = null)
+            : this(parent, mainViewModel)
+        {
+            if (schedule == null)
+            {
+                return;
+            }
+            ScheduleRegularly byEvent = null;
+            if (schedule.ScheduleOnce != null)
+            {
+                Kind = ScheduleKind.Once;
+                IsAsap = schedule.ScheduleOnce.Asap;
+                if (!IsAsap)
+                {
+                    DateTime = schedule.ScheduleOnce.StartTime;
+                }
+                RemoveAfterWiping = schedule.ScheduleOnce.RemoveAfterWiping == true;
+            }
+            else if (schedule.ScheduleDaily != null)
+            {
+                Kind = ScheduleKind.Daily;
+                DateTime = schedule.ScheduleDaily.StartTime;
+                EveryDays = schedule.ScheduleDaily.EveryDays;
+            }
+            else if (schedule.ScheduleWeekly != null)
+            {
+                Kind = ScheduleKind.Weekly;
+                DateTime = schedule.ScheduleWeekly.StartTime;
+                EveryWeeks = schedule.ScheduleWeekly.EveryWeeks;
+                DaysOfWeek = new ObservableCollection<System.DayOfWeek>(schedule.ScheduleWeekly.DaysOfWeek);
+            }
+            else if (schedule.ScheduleMonthly != null)
+            {
+                Kind = ScheduleKind.Monthly;
+                DateTime = schedule.ScheduleMonthly.StartTime;
+                MonthsOfYear = new ObservableCollection<MonthOfYear>(schedule.ScheduleMonthly.MonthsOfYear);
+                SelectedDay = schedule.ScheduleMonthly.EveryDays;
+                if (!IsOnDay)
+                {
+                    DaysOfWeek = new ObservableCollection<System.DayOfWeek>(schedule.ScheduleMonthly.DaysOfWeek);
+                    ItemsInARow = new ObservableCollection<int>(schedule.ScheduleMonthly.ItemsInARow);
+                }
+            }
+            else if ((byEvent = schedule.ScheduleAtUserLogon) != null)
+            {
+                Kind = ScheduleKind.AtUserLogon;
+            }
+            else if ((byEvent = schedule.ScheduleAtStartup) != null)
+            {
+                Kind = ScheduleKind.AtStartup;
+            }
+            else if ((byEvent = schedule.ScheduleAtUserLogoffShutdown) != null)
+            {
+                Kind = ScheduleKind.AtUserLogoffShutdown;
+            }
+            else if (schedule.ScheduleOnDemand != null)
+            {
+                Kind = ScheduleKind.OnDemand;
+            }
+
+            if (byEvent != null)
+            {
+                IsAlways = byEvent.When == Regularity.Always;
+                IsOnceADay = byEvent.When == Regularity.OnceADay;
+                IsOnceAWeek = byEvent.When == Regularity.OnceAWeek;
+                IsOnceAMonth = byEvent.When == Regularity.OnceAMonth;
+                RemoveAfterWiping = byEvent.RemoveAfterWiping == true;
+            }
+
+            // OnDemand has no regularity entry, so the selection stays on the first one, Once.
+            RegularityViewType viewType = Kind == ScheduleKind.Daily ? RegularityViewType.Daily :
+                Kind == ScheduleKind.Weekly ? RegularityViewType.Weekly :
+                Kind == ScheduleKind.Monthly ? RegularityViewType.Monthly :
+                IsByEvent ? RegularityViewType.ByEvent : RegularityViewType.Once;
+            RegularityMoment? moment = Kind == ScheduleKind.AtUserLogon ? RegularityMoment.Logon :
+                Kind == ScheduleKind.AtStartup ? RegularityMoment.Startup :
+                Kind == ScheduleKind.AtUserLogoffShutdown ? RegularityMoment.LogoffShutdown : (RegularityMoment?)null;
+            SelectedRegularityEntry = RegularityEntries.First(entry => entry.ViewType == viewType && (moment == null || (RegularityMoment)entry.Tag == moment));
+        }
         #endregion // cTors
 
         /// <summary>
@@ -511,7 +596,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                 // existing one is identified by the parent's Id instead.
                 if (!isTaskSetExisting)
                 {
-                    MainViewModel.Model.SendEventNextExecutionTime(oPar.ViewModelId, (Model.DAL.Schedule.Schedule)this);
+                    MainViewModel.Model.SendEventNextExecutionTime(oPar.ViewModelId, (Model.DAL.Schedule.Schedule)this, null);
                 }
                 else
                 {
@@ -528,11 +613,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
         {
             if (viewModelId != null)
             {
-                MainViewModel.Model.SendEventNextExecutionTime((long)viewModelId, (Model.DAL.Schedule.Schedule)this);
+                MainViewModel.Model.SendEventNextExecutionTime((long)viewModelId, (Model.DAL.Schedule.Schedule)this, null);
             }
             else
             {
-                MainViewModel.Model.SendEventNextExecutionTime(ViewModelId, (Model.DAL.Schedule.Schedule)this);
+                MainViewModel.Model.SendEventNextExecutionTime(ViewModelId, (Model.DAL.Schedule.Schedule)this, null);
             }
         }
 
@@ -562,8 +647,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 
         private void Initialize()
         {
-            MainViewModel = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>();
-
             DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
             RefillLocalizedStringsDataSources();
             // The first entry added by RefillLocalizedStringsDataSources is Once, so a new view
@@ -701,34 +784,34 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                         {
                             oResult.ScheduleAtUserLogon = new ScheduleRegularly();
                             // IsAlways takes precedence, then once a day, then once a week.
-                            // Anything else becomes EachMonth, so IsOnceAMonth is never read here.
+                            // Anything else becomes OnceAMonth, so IsOnceAMonth is never read here.
                             oResult.ScheduleAtUserLogon.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogon.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else if (viewModel.SelectedRegularityEntry.Tag != null && (RegularityMoment)viewModel.SelectedRegularityEntry.Tag == RegularityMoment.Startup)
                         {
                             oResult.ScheduleAtStartup = new ScheduleRegularly();
                             oResult.ScheduleAtStartup.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtStartup.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else if (viewModel.SelectedRegularityEntry.Tag != null && (RegularityMoment)viewModel.SelectedRegularityEntry.Tag == RegularityMoment.LogoffShutdown)
                         {
                             oResult.ScheduleAtUserLogoffShutdown = new ScheduleRegularly();
                             oResult.ScheduleAtUserLogoffShutdown.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogoffShutdown.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         else
                         {
                             oResult.ScheduleAtUserLogon = new ScheduleRegularly();
                             oResult.ScheduleAtUserLogon.When = viewModel.IsAlways ? Regularity.Always :
-                                (viewModel.IsOnceADay ? Regularity.EachDay :
-                                (viewModel.IsOnceAWeek ? Regularity.EachWeek : Regularity.EachMonth));
+                                (viewModel.IsOnceADay ? Regularity.OnceADay :
+                                (viewModel.IsOnceAWeek ? Regularity.OnceAWeek : Regularity.OnceAMonth));
                             oResult.ScheduleAtUserLogon.RemoveAfterWiping = viewModel.RemoveAfterWiping ? (bool?)true : null;
                         }
                         break;

@@ -964,11 +964,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 				try
 				{
 					// Quick executable task sets has no date displayed
-					if (Status == JalsalioBCWipeTasks.TaskSetStatus.Finished && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Now)
+					if (Status == JalsalioBCWipeTasks.TaskSetStatus.Finished && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Once)
 						result = string.Empty;
 					else
 						// Immediately executable task sets only displays 'asap'
-						if (ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Now)
+						if (ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Once)
 						result = DisplayString.Asap;
 					else
 					// Task sets that are by default 'at system/user logon/logoff' have no date displayed when they are created

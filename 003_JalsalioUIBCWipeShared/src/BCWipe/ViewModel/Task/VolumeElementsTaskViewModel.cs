@@ -54,7 +54,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                             // lookup below.
                             if (mainModel.Model.ComputerState.CurrentUser == null)
                             {
-                                DebugLogger.Instance.Log("ERROR: Current user is null", InformationLevel.Error);
+                                DebugLogger.Instance.Log("ERROR: Current user is null", DebugLogger.LogLevel.Error);
                                 System.Windows.MessageBox.Show("Computer state current user is null");
                                 continue;
                             }
@@ -152,7 +152,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             {
                 element.InitCheckedItemsView(element.SubElements);
                 element.CheckedItemsView.Refresh();
-                ((GalaSoft.MvvmLight.ObservableObject)element).RaisePropertyChanged(nameof(element.CheckedItemsView));
+                element.RaisePropertyChanged(nameof(element.CheckedItemsView));
             }
 
         }

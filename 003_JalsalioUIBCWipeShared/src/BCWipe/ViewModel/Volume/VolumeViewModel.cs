@@ -424,8 +424,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
             Icon = (Enums.Icon)(
                             (volume.System != null) && (volume.System.Value) ? Enums.Icon.Hdd :
                     volume.Type == VolumeType.Fixed ? Enums.Icon.Hdd :
-                    volume.Type == VolumeType.Removable ? Enums.Icon.Usb :
-                    volume.Type == VolumeType.Remote ? Enums.Icon.Cloud : Enums.Icon.Gray);
+                    volume.Type == VolumeType.Removable ? Enums.Icon.USB :
+                    volume.Type == VolumeType.Remote ? Enums.Icon.NetworkDrive : Enums.Icon.Other);
             IsSystem = volume.IsSystem;
             IsOnSsd = volume.IsOnSsd;
             // A missing threshold or a stored -1 both mean disabled; any other value is converted
@@ -470,7 +470,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
                     volumeViewModel.Type == DriveType.Fixed ? VolumeType.Fixed :
                     volumeViewModel.Type == DriveType.Removable ? VolumeType.Removable :
                     volumeViewModel.Type == DriveType.Network ? VolumeType.Remote :
-                    VolumeType.Unknown),
+                    VolumeType.Undefined),
                 System = volumeViewModel.IsSystem,
                 Ssd = volumeViewModel.IsOnSsd,
                 UsedSpace = (long) volumeViewModel.UsedSpaceMb * ByteUtils.BytesInMegabyte,

@@ -20,5 +20,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications
         RevertAndNotifyMe,
 
         WipeFreeSpaceAtLogoff,
+
+        HighLightOnly,
     }
 }
