@@ -102,7 +102,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
         /// Builds the box from a view message; a close caption given in the actions replaces the
         /// default one.
         /// </summary>
-        private MessageBox(ViewMessage viewMessage, DialogActions actions, bool topmost, CheckBoxInfo checkBoxInfo, bool showCopyButton, int showTimeMs)
+        public MessageBox(ViewMessage viewMessage, DialogActions actions, bool topmost = false, CheckBoxInfo checkBoxInfo = null, bool showCopyButton = false, int showTimeMs = -1)
             : this(viewMessage.Text, viewMessage.Caption, viewMessage.Kind, topmost, checkBoxInfo, showCopyButton, showTimeMs)
         {
             if (actions?.TextClose != null)

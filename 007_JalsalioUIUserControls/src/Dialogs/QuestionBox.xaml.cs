@@ -97,6 +97,44 @@ namespace Jalsalio.UI.UserControls.Dialogs
         }
 
         /// <summary>
+        /// Builds the box from a view message; the actions give the button captions and hide the
+        /// buttons they do not offer. A null actions keeps the Yes, No and Cancel buttons.
+        /// </summary>
+        public QuestionBox(MVVM.ViewModel.ViewMessage message, DialogActions actions = null, bool topmost = false, CheckBoxInfo checkBoxInfo = null, int showTimeMs = -1)
+            : this(message.Text, message.Caption, topmost, checkBoxInfo, showTimeMs)
+        {
+            if (actions != null)
+            {
+                if (actions.CanConfirm)
+                {
+                    TextBlockConfirm.Text = actions.TextConfirm != null ? actions.TextConfirm : DisplayString.Yes;
+                }
+                else
+                {
+                    ButtonConfirm.Visibility = Visibility.Collapsed;
+                }
+
+                if (actions.CanReject)
+                {
+                    TextBlockReject.Text = actions.TextReject != null ? actions.TextReject : DisplayString.No;
+                }
+                else
+                {
+                    ButtonReject.Visibility = Visibility.Collapsed;
+                }
+
+                if (actions.CanClose)
+                {
+                    TextBlockClose.Text = actions.TextClose != null ? actions.TextClose : DisplayString.Cancel;
+                }
+                else
+                {
+                    ButtonClose.Visibility = Visibility.Collapsed;
+                }
+            }
+        }
+
+        /// <summary>
         /// Handles the Loaded event of the QuestionBox control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>

@@ -929,7 +929,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             var accessDenied = false;
             // When access is denied, the files are marked for deletion at reboot and the method
             // throws. Any other paths that failed are reported using the first one.
-            var ret = FileSystem.DeleteFiles(filePaths, ref accessDenied, true);
+            var ret = FileSystem.DeleteFiles(filePaths, out accessDenied, true);
             if (accessDenied)
             {
                 throw new UnauthorizedAccessException("Unauthorized access while deleting - files are marked for deleting after reboot");
@@ -1110,8 +1110,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                     {
                         try
                         {
-                            folder = Path.GetDirectoryName(file);
-                            filename = Path.GetFileName(file);
+                            folder = System.IO.Path.GetDirectoryName(file);
+                            filename = System.IO.Path.GetFileName(file);
                         }
                         catch (PathTooLongException)
                         {
@@ -1274,7 +1274,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                             // plus seconds and milliseconds, so repeated runs within the same
                             // minute get different names.
                             var fileName = FileSystem.GetWellFormedFileName(_taskSetSentToService.DisplayName + " " + time.ToString("g")) + "-" + time.ToString("ss") + "." + time.ToString("fff");
-                            _taskSetSentToService.Options.LogFilePath = Path.Combine(appSettingsEvent.AppSettingsStructure.LogsLocation, fileName);
+                            _taskSetSentToService.Options.LogFilePath = System.IO.Path.Combine(appSettingsEvent.AppSettingsStructure.LogsLocation, fileName);
 
                             var saved = true;
                             DebugLogger.Instance.Try(() => MainViewModel.ServiceModel.SendSaveTaskSet(-1002, _taskSetSentToService),

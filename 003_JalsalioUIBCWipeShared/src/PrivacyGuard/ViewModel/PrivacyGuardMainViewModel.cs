@@ -192,7 +192,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         public void PrivacyGuardModel_ObjectReceived(BCWipeFamilyJsonDalObject obj)
         {
             // ProcessObject locks the model synchronously internally -> deadlock, so every the non-UI thread calling process object must be new.
-            new Task(
+            new System.Threading.Tasks.Task(
                 () =>
                 {
                     ProcessDalObject(obj);
@@ -323,7 +323,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             try
             {
                 Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
-                string localTranslationsDirectory = BCWipeSoftware.DirectoryPathAppTranslations;
+                DirectoryInfo localTranslationsDirectory = BCWipeSoftware.DirectoryPathAppTranslations;
             }
             catch (DirectoryNotFoundException e)
             {
@@ -501,7 +501,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         {
             get
             {
-                return FileSystem.FileExists(Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, "PrivacyState.recent.json"));
+                return FileSystem.FileExists(System.IO.Path.Combine(BCWipeSharedSoftware.DirectoryInfoJalsalioPrivacyGuard.FullName, "PrivacyState.recent.json"));
             }
         }
 
@@ -538,7 +538,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             {
                 // The view model is converted to model data under the UI lock, so the snapshot is
                 // not taken while the view model is being updated.
-                savedPrivacyState = PrivacyStateViewModel;
+                savedPrivacyState = (PrivacyState)PrivacyStateViewModel;
             });
 
             bool success = Model.SavePrivacyState(savedPrivacyState, UserIdentities.GetCurrentUserSID());
@@ -646,7 +646,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                     TriggerId = NotificationTriggerType.StateIsChanged,
                     State = NotificationState.TriggerOff,
                 };
-                ServiceModel.SendEventSetNotificationTriggerState(-1001, notification);
+                ServiceModel.SendEventSetNotificationTriggerState(-1001, notification, false);
             }
             else
                 DebugLogger.Instance.Log("BCWipe service model is null", DebugLogger.LogLevel.Notice);
@@ -671,7 +671,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                 DebugLogger.Instance.Try(
                     () =>
                     {
-                        savedPrivacyState = PrivacyStateViewModel;
+                        savedPrivacyState = (PrivacyState)PrivacyStateViewModel;
                     },
                     ex =>
                     {
