@@ -6,9 +6,7 @@ using Microsoft.Win32;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel;
 using static Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Enums;
-#if !MODEL_LAYER_ONLY
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
-#endif
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Utils.Exceptions;
 using Jalsalio.UI.Windows;
@@ -427,15 +425,13 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 }
             }
 
-#if !MODEL_LAYER_ONLY
             public static void TriggerOn(NotificationViewModel notificationViewModel,
                 NotificationActionType actionType)
             {
                 notificationViewModel.State = NotificationState.TriggerOn;
                 notificationViewModel.ActionType = actionType;
-                Update(notificationViewModel);
+                Update((Notification)notificationViewModel);
             }
-#endif
 
             public static void TriggerOn(string notificationId, NotificationActionType actionType)
             {
@@ -511,7 +507,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 return true;
             }
 
-#if !MODEL_LAYER_ONLY
             public static void DeactivateRelatedOf(string notificationId)
             {
                 Notification notification = null;
@@ -542,7 +537,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                     DeactivateRelatedOf($"{notification.Id}");
                 }
             }
-#endif
         }
 
         /// <summary>
@@ -925,7 +919,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
             RegistryBase.SetValueDataIntRegistry64(KeyPathPositions, ValueNameWindowMainHeight, height);
         }
         
-#if !MODEL_LAYER_ONLY
         /// <summary>
         /// Each write is attempted even when an earlier one failed, so one bad value does not stop
         /// the rest from being saved. Only the last error is thrown, after every write has been
@@ -1164,6 +1157,5 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
             
             return wipingOptions;
         }
-#endif
     }
 }
