@@ -17,24 +17,18 @@ using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Utils;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Script;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Dialogs;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.YourPC;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using System.ComponentModel;
 using Jalsalio.UI.Windows.Diagnostics;
 using System.Windows.Input;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Messages;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.BCWipe.Shared.DllExports;
 
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.WipingProfiles;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
@@ -152,10 +146,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             {
                                 if (taskSetViewModel.OptionsViewModel != null)
                                 {
-                                    // The options are copied into the existing options object
-                                    // without updating the application exit time, so that value
-                                    // stays as it was.
-                                    taskSetVM.OptionsViewModel.UpdateFrom(taskSetViewModel.OptionsViewModel, updateApplicationExitTime: false);
+                                    // The options are copied into the existing options object.
+                                    taskSetVM.OptionsViewModel.UpdateFrom(taskSetViewModel.OptionsViewModel, false);
                                 }
                             }
                             else
@@ -429,10 +421,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                         (
                             Path.Combine(
                             Directory.GetParent(Assembly.GetEntryAssembly().Location).FullName,
-                            Shared.Utils.BCWipeSharedSoftware.FileNameCommandLineUtilityExe), "Registration", waitForExit: true, runAsAdministrator: true);
+                            Shared.BCWipeSharedSoftware.FileNameCommandLineUtilityExe), "Registration", elevationCheck: true, modal: true);
 
                     // Success needs both a successful launch and an exit code of 0.
-                    registrationResult = res && (FileSystem.LastResult == 0);
+                    registrationResult = res && Equals(FileSystem.LastResult, 0);
                 }, "FileSystem.LastResult");
             }
             catch (InvalidOperationException invOpEx)
@@ -712,9 +704,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             LicenseButtonText = licenseInfo.Button;
             RaisePropertyChanged("LicenseButtonText");
 
-            // Only the Unknown and BestCrypt bundles change LicenseDescription. For any other
+            // Only the BCWipe and BestCrypt bundles change LicenseDescription. For any other
             // bundle it keeps its previous value, but the change is still raised.
-            if (BCWipeSoftware.Bundle == BCWipeSoftware.SoftwareBundle.Unknown)
+            if (BCWipeSoftware.Bundle == BCWipeSoftware.SoftwareBundle.BCWipe)
             {
                 LicenseDescription = licenseInfo.Description;
 

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.FindFiles;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications;
@@ -141,7 +140,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     // Raise Changed events
                     if (!SsdManagerViewModel.IsBeingEdited)
                     {
-                        lr("DriveElementsViewModel");
+                        RaisePropertyChanged("DriveElementsViewModel");
                     }
                 }));
             }

@@ -17,17 +17,12 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Communication;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Properties;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Search;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.Resources.Properties;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
-using Jalsalio.UI.Windows.Native;
-using Jalsalio.UI.Windows.Native.Notification;
 using Newtonsoft.Json;
 using Drive = System.IO.DriveInfo;
 using File = System.IO.File;
@@ -64,7 +59,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 				CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 				try
 				{
-					Utils.SetCurrentThreadUICulture(null);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 					TaskSet taskSet = Model.ComputerState.TaskSetTransparentWiping;
 
@@ -179,7 +174,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 					// completes.
 					if (final)
 						FinalizeUpdateTransparentWiping();
-					Utils.SetCurrentThreadUICulture(systemCulture);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 				}
 			}));
 		}
@@ -399,9 +394,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
 					// These three notifications are always raised so bindings see the view model
 					// being created, replaced or removed.
-					RaisePropertyChanged(() => SwapFileEncryptionViewModel);
-					RaisePropertyChanged(() => IsSwapFileEncryptionEnabled);
-					RaisePropertyChanged(() => IsSwapFileEncryptionAvailable);
+					RaisePropertyChanged(nameof(SwapFileEncryptionViewModel));
+					RaisePropertyChanged(nameof(IsSwapFileEncryptionEnabled));
+					RaisePropertyChanged(nameof(IsSwapFileEncryptionAvailable));
 				}
 			}));			
 		}
@@ -531,7 +526,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 			try
 			{
-				Utils.SetCurrentThreadUICulture(null);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 				// An id of 0 means no id has been assigned yet.
 				if (vm.ViewModelId == 0)
@@ -553,7 +548,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			}
 			finally
 			{
-				Utils.SetCurrentThreadUICulture(systemCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 			}
 
 			// null is returned only when adding failed, and that error is only logged.
@@ -588,7 +583,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
 			try
 			{
-				Utils.SetCurrentThreadUICulture(null);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 				UpdateTaskSetViewModelFrom(taskSetViewModel, false);
 
@@ -600,7 +595,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			}
 			finally
 			{
-				Utils.SetCurrentThreadUICulture(systemCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 			}
 
 			return null;
@@ -648,7 +643,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 							CultureInfo systemCulture = Thread.CurrentThread.CurrentUICulture;
 							try
 							{
-								Utils.SetCurrentThreadUICulture(null);
+								Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
 								// If creating a view model fails, the error is logged and that
 								// task set is skipped while the others carry on.
@@ -660,7 +655,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 							}
 							finally
 							{
-								Utils.SetCurrentThreadUICulture(systemCulture);
+								Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(systemCulture);
 							}
 						}
 
@@ -709,7 +704,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 					}
 				}
 
-				RaisePropertyChanged("TaskSetViewModels");
+				RaisePropertyChanged(nameof(JobViewModels));
 				UpdateTaskSetsCollectionView();
 
 				//views rebinding DataContext

@@ -7,14 +7,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 	using GalaSoft.MvvmLight;
 	using Jalsalio.UI.MVVM.ViewModel;
 	using Jalsalio.UI.Utils;
-	using Jalsalio.UI.Utils.Extensions;
 	using Jalsalio.UI.UserControls;
 	using Jalsalio.UI.Windows.Diagnostics;
-	using Jalsalio.UI.Windows.Settings;
-	using ModelDataHandler = Model.BCWipeMainModel.ModelDataHandler;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
-	using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.CFiles;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 	using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
@@ -38,7 +34,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				// succeeds or fails.
 				CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;	// To invoke methods in BCWipe.dll
 				try {
-					Utils.SetCurrentThreadUICulture(null);                          // To change it in BCWipe
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);                          // To change it in BCWipe
 
 					TaskSet savedTaskSet = (TaskSet)taskSetViewModel;
 					// The save is sent under the Model lock. The view models are rebuilt only
@@ -46,7 +42,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					Model.Lock(delegate {
 						Model.SendSaveTaskSet(ViewModelId, savedTaskSet);
 					});
-					UserSettings.TaskSetsDal taskSets = Model.ComputerState.CurrentUser.TaskSets;
+					IEnumerable<TaskSet> taskSets = Model.ComputerState.CurrentUser.TaskSets;
 					UpdateViewModelsTaskSet();
 					// The rebuild replaces the view model objects, so the selection is found again
 					// by Id. It is null if the engine no longer lists the set.
@@ -61,7 +57,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				catch (Exception exception) {
 					DebugLogger.Instance.Log(exception);
 					RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-							ViewBehavior.ViewMessage));
+							ViewBehavior.ShowMessage));
 				}
 				finally {
 					RaisePropertyChanged("OperationInProgress");
@@ -78,7 +74,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;	// To invoke methods in BCWipe.dll
 			try {
 				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);                    // To change it in BCWipe
-				Model.SendEventReservedSpace(ViewModelId, new List<Model.DAL.Volume>() { volumeViewModel });
+				Model.SendEventReservedSpace(ViewModelId, new List<Model.DAL.Volume>() { (Model.DAL.Volume)volumeViewModel });
 				// Short pause after sending the event before the local model entry is changed, so
 				// the read-only copy is updated after the engine has received the request.
 				System.Threading.Thread.Sleep(50);
@@ -87,7 +83,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
@@ -125,7 +121,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
@@ -151,11 +147,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
-				Utils.SetCurrentThreadUICulture(originalCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 			}
 		}
 
@@ -170,7 +166,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					else {
 						// Example: 512 MB becomes 512 * ByteUtils.BytesInMegabyte bytes. Only the
 						// first volume whose Path matches is updated.
-						volume.ThresholdSize = volumeViewModel.ThresholdSizeMb * ByteUtils.BytesInMegabyte;
+						volume.ThresholdSize = (long)(volumeViewModel.ThresholdSizeMb * ByteUtils.BytesInMegabyte);
 					}
 					return;
 				}
@@ -230,18 +226,18 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 
 			CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 			try {
-				Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 				SelectedJobViewModel.IsUserModified = true;
 				SaveTaskSet(SelectedTaskSetViewModel);
 			}
 			catch (Exception exception) {
 				DebugLogger.Instance.Log(exception);
 				RaiseViewActionNeeded(new ViewActionEventArgs(new ViewMessage(string.Format(DisplayString.ErrorActionCouldNotBeProcessed, DisplayString.Save), ViewMessage.MessageKind.Error),
-						ViewBehavior.ViewMessage));
+						ViewBehavior.ShowMessage));
 			}
 			finally {
 				RaisePropertyChanged("OperationInProgress");
-				Utils.SetCurrentThreadUICulture(originalCulture);
+				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 			}
 		}
 
@@ -273,7 +269,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					}
 					CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 					try {
-						Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+						Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 						foreach (long id in selectedIds) {
 							Model.SendDeleteTaskSet(ViewModelId, id);
 							// Deletes are sent one at a time with a 100 ms pause between them, so
@@ -285,7 +281,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 						DebugLogger.Instance.Log(exception);
 					}
 					finally {
-						Utils.SetCurrentThreadUICulture(originalCulture);
+						Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 						RaisePropertyChanged("OperationInProgress");
 					}
 				}
@@ -332,7 +328,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					if (SelectedJobViewModel is TaskSetViewModel taskSetViewModel) {
 						// Copying is refused while any enabled task wipes physical disk volumes,
 						// and while the set is running or paused.
-						return !taskSetViewModel.Tasks.Any(delegate (ITaskViewModel task) { return task.IsTurnedOn && task.TaskType == Model.DAL.Tasks.Task.TaskType.PhysicalDiskVolumes; }) &&
+						return !taskSetViewModel.Tasks.Any(delegate (ITaskViewModel task) { return task.IsTurnedOn && task.TaskType == BCWipe.Model.DAL.Tasks.Task.TaskType.PhysicalDiskVolumes; }) &&
 								taskSetViewModel.Status != TaskSetStatus.Started && taskSetViewModel.Status != TaskSetStatus.Paused;
 					}
 				}
@@ -403,7 +399,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				}
 				CultureInfo originalCulture = Thread.CurrentThread.CurrentUICulture;  // To invoke methods in BCWipe.dll
 				try {
-					Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);  // To change it in BCWipe
 					// A stop is sent only when the current user still owns a task set with this
 					// Id; otherwise nothing is sent.
 					if (Model.ComputerState.CurrentUser.GetTaskSet(SelectedJobViewModel.Id) != null) {
@@ -420,7 +416,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 				}
 				finally {
 					RaisePropertyChanged("OperationInProgress");
-					Utils.SetCurrentThreadUICulture(originalCulture);
+					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCulture);
 				}
 			}
 		}
@@ -561,7 +557,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 						if ((exception.GetType() == typeof(SystemException)) && (exception.InnerException != null) && (exception.InnerException.GetType() == typeof(System.Security.SecurityException))) {
 							// A read denied by security rules is reported in a blocking message
 							// box, because this refresh can run with no view message available.
-							MessageBox.Show(DisplayString.ErrorRegistryFailedRead, DisplayString.BCWipe, MessageBoxButton.OK, MessageBoxImage.Error);
+							System.Windows.MessageBox.Show(DisplayString.ErrorRegistryFailedRead, DisplayString.BCWipe, MessageBoxButton.OK, MessageBoxImage.Error);
 							return false;
 						}
 						return true;

@@ -15,7 +15,7 @@ using Jalsalio.UI.Utils;
 using Jalsalio.UI.Utils.Exceptions;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Windows.Diagnostics;
-using Jalsalio.UI.Windows.Request;
+using static Jalsalio.UI.Windows.Request;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
@@ -406,8 +406,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
             if (notificationViewModel.IsOfTypeBCWipeWiping)
             {
-                if (notificationViewModel.TriggerType == NotificationTriggerType.FreeSpaceSizeChanged ||
-                    notificationViewModel.TriggerType == NotificationTriggerType.SizeExceeds ||
+                if (notificationViewModel.TriggerType == NotificationTriggerType.SizeExceeds ||
                     notificationViewModel.TriggerType == NotificationTriggerType.StopProcessMonitor ||
                     notificationViewModel.TriggerType == NotificationTriggerType.FreeSpaceSizeLessThan ||
                     notificationViewModel.TriggerType == NotificationTriggerType.WipedDataSizeExceeds ||

@@ -114,6 +114,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             throw new NotSupportedException("Main view model is not intended to be cloneable");
         }
 
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
         public DisplayStringBCWipe8 DisplayString { get; private set; }
 
         public Recent Recent { get; private set; }
@@ -357,7 +362,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
             PropertyChanged += MainViewModel_PropertyChanged;
 
-            if (!IsInDesignMode)
+            if (!GalaSoft.MvvmLight.ViewModelBase.IsInDesignModeStatic)
             {
                 // JCM flags are read first because localization and tooltip choices later depend
                 // on IsJcmManaged.
@@ -539,7 +544,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             }
         }
 
-        public override void PostIocRegister()
+        public override void PostRegister()
         {
             if (!IsSetupTest)
             {

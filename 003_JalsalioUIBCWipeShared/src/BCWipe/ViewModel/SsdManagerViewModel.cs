@@ -13,7 +13,7 @@ using System.Linq;
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 {
 #if JALSALIO
-    public class SsdManagerViewModel : ViewModelBase, IViewModel, ITurnableOn
+    public class SsdManagerViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, ITurnableOn
     {
         public ViewBindables ViewBindables { get; set; }
 
@@ -89,7 +89,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             ssd.IsFlagged = true;
                             // RaisePropertyChanged needed
                             ssd.RaisePropertyChanged(nameof(TreeViewElementViewModel.IsFlagged));
-                            this.MainViewModel.DriveElementsViewModel.RaisePropertyChanged(nameof(BCWipeDriveTreeViewModel.SsdsView));
+                            this.MainViewModel.DriveElementsViewModel.RaisePropertyChanged(nameof(Task.DriveElementsTaskViewModel.SsdsView));
                             count++;
                             break;
                         }
@@ -117,7 +117,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     ssd.RaisePropertyChanged(nameof(TreeViewElementViewModel.IsFlagged));
                 }
 
-                this.MainViewModel.AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypes));
+                this.MainViewModel.AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.NotificationTypeViewModels));
                 this.MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.RaisePropertyChanged("SsdDrives");
             }
         }
@@ -163,10 +163,30 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 return;
             }
 
-            if (dalObject is Volume)
+            if (dalObject is BCWipe.Model.DAL.Volume)
             {
                 this.MainViewModel.UpdateViewModelsVolume();
             }
+        }
+
+        public void UpdateFrom(IViewModel viewModel, bool preserveOriginalInfo = false)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
     }
 #endif

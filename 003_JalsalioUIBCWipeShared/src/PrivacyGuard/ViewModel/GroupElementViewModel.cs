@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Ioc;
 using Action = Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL.Action;
 using System.Windows;
 
-using Jalsalio.UI.Utils.DllExporter;
 using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.WPF;
@@ -23,7 +22,6 @@ using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model;
-using BCWipe.Shared.PrivacyGuard.Model.DAL;
 using System.Security.Policy;
 using System.IO;
 using Jalsalio.UI.BCWipe.Shared.Utils;
@@ -35,7 +33,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
     /// <summary>
     /// Represents Privacy Guard group element view-model
     /// </summary>
-    public class GroupElementViewModel : ViewModelBase, IViewModel, IEquatable<GroupElementViewModel>
+    public class GroupElementViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel, IEquatable<GroupElementViewModel>
     {
         // Element IDs
         private const string IdShowActivity = "ShowActivity";
@@ -931,7 +929,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             var accessDenied = false;
             // When access is denied, the files are marked for deletion at reboot and the method
             // throws. Any other paths that failed are reported using the first one.
-            var ret = FileSystem.DeleteFiles(filePaths, ref accessDenied, true);
+            var ret = FileSystem.DeleteFiles(filePaths, out accessDenied, true);
             if (accessDenied)
             {
                 throw new UnauthorizedAccessException("Unauthorized access while deleting - files are marked for deleting after reboot");
@@ -1112,8 +1110,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                     {
                         try
                         {
-                            folder = Path.GetDirectoryName(file);
-                            filename = Path.GetFileName(file);
+                            folder = System.IO.Path.GetDirectoryName(file);
+                            filename = System.IO.Path.GetFileName(file);
                         }
                         catch (PathTooLongException)
                         {
@@ -1276,7 +1274,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                             // plus seconds and milliseconds, so repeated runs within the same
                             // minute get different names.
                             var fileName = FileSystem.GetWellFormedFileName(_taskSetSentToService.DisplayName + " " + time.ToString("g")) + "-" + time.ToString("ss") + "." + time.ToString("fff");
-                            _taskSetSentToService.Options.LogFilePath = Path.Combine(appSettingsEvent.AppSettingsStructure.LogsLocation, fileName);
+                            _taskSetSentToService.Options.LogFilePath = System.IO.Path.Combine(appSettingsEvent.AppSettingsStructure.LogsLocation, fileName);
 
                             var saved = true;
                             DebugLogger.Instance.Try(() => MainViewModel.ServiceModel.SendSaveTaskSet(-1002, _taskSetSentToService),

@@ -8,16 +8,11 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight;
 
 using GalaSoft.MvvmLight.Ioc;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.About;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
 using Jalsalio.UI.MVVM.Model.DAL;
-using Jalsalio.UI.MVVM.Model.DAL.Notifications.EnumHelpers;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.UserControls.Model.ListEntry;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
-using Message = Jalsalio.UI.Utils.Logs.Message;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
 {
@@ -140,7 +135,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         public static string GetDisplayNameFromBrowserId(string browserId)
         {
             IList<TaskElement> taskElements = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>().Model.ComputerState.CurrentUser.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
             var element = taskElements
                 ?.FirstOrDefault(element => element.Id == browserId);
             if (element == null)
@@ -158,7 +153,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         public static string GetBrowserIdFromDisplayName(string displayName)
         {
             IList<TaskElement> taskElements = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>().Model.ComputerState.CurrentUser.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
             var element = taskElements
                 ?.FirstOrDefault(element => element.DisplayName == displayName);
             if (element == null)
@@ -185,7 +180,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
                 //Load all browser history elements.
                 var browserElements =
                     MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory
-                                                     ?.GetTask(Task.TaskType.WipeInternetHistory)?.Elements;
+                                                     ?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeInternetHistory)?.Elements;
                 if (browserElements != null)
                 {
                     foreach (var browserElement in browserElements)

@@ -8,11 +8,8 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
 using Jalsalio.UI.MVVM.Model.DAL;
-using Jalsalio.UI.MVVM.Model.DAL.Notifications.EnumHelpers;
 using Jalsalio.UI.MVVM.ViewModel;
-using Jalsalio.UI.UserControls.Model.ListEntry;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
@@ -131,7 +128,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
             {
                 //Load all volume elements.
                 var volumeElements =
-                    MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(Task.TaskType.WipeFreeSpace)?.Elements;
+                    MainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace)?.Elements;
                 if (volumeElements != null)
                 {
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
@@ -187,7 +184,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
             this.VolumeEntries.Clear();
 
             var volumeTaskElements =
-                bcwipeMainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(Task.TaskType.WipeFreeSpace)?.Elements;
+                bcwipeMainViewModel.Model.ComputerState?.CurrentUser?.TaskSetUserHistory?.GetTask(BCWipe.Model.DAL.Tasks.Task.TaskType.WipeFreeSpace)?.Elements;
             var firstTime = true;
             if (volumeTaskElements != null)
             {

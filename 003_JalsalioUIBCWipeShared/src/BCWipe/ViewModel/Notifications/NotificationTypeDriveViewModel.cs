@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Volume;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Main;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings;
+using static Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Volume;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
 using Jalsalio.UI.MVVM.Model.DAL;
 using Jalsalio.UI.MVVM.ViewModel;
@@ -85,7 +83,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Notifications
         /// </summary>
         public static explicit operator NotificationType(NotificationTypeDriveViewModel viewModel)
         {
-            NotificationType notificationType = (NotificationTypeWipedDataViewModel)viewModel;
+            NotificationType notificationType = (NotificationType)(NotificationTypeWipedDataViewModel)viewModel;
             notificationType.DiskNumber = viewModel.DiskNumber;
             return notificationType;
         }

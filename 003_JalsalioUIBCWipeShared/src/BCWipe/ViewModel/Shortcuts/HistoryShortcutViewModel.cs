@@ -10,8 +10,6 @@ using Jalsalio.UI.Utils;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Options;
-using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Settings.AppSettingsParameters.Notifications;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume;
 using Jalsalio.UI.UserControls.ViewModel;
@@ -644,7 +642,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts
                         name, MainViewModel.Model.ComputerState.CurrentUser.Id);
 
                     List<string> driveIds = new List<string> { driveId };
-                    ElementsTaskViewModel physicalDiskViewModel =
+                    TaskSetViewModel physicalDiskViewModel =
                         TaskSetUtils.AddPhysicalDiskTaskViewModel(taskSetViewModel, driveIds, name);
                     // Returns null when the physical disk task cannot be added for this disk.
                     if (physicalDiskViewModel == null)

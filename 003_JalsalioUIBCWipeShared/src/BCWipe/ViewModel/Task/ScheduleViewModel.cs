@@ -8,7 +8,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Ioc;
     using GalaSoft.MvvmLight.Messaging;
-    using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Action;
     using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule;
     using Jalsalio.UI.MVVM.ViewModel;
     using Jalsalio.UI.UserControls.ViewModel.ListEntry;
@@ -16,7 +15,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
     using static Jalsalio.UI.Utils.DateTimeUtils;
     using ScheduleOnce = Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule.ScheduleOnce;
 
-    public partial class ScheduleViewModel : ViewModelBase, IViewModel
+    public partial class ScheduleViewModel : Jalsalio.UI.MVVM.ViewModel.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Kinds a schedule can take. OnDemand has no regularity entry, so the display properties
@@ -443,6 +442,91 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 
             Initialize();
         }
+
+        /// <summary>
+        /// Builds the view model from a stored schedule, the reverse of the explicit conversion to
+        /// Schedule: the sub-schedule that is set gives the kind, the selected regularity entry and
+        /// its values. Without a stored schedule (null) the defaults of a new schedule stay.
+        /// </summary>
+        public ScheduleViewModel(Model.DAL.Schedule.Schedule schedule, TaskSetViewModel parent, BCWipeMainViewModel mainViewModel = null)
+            : this(parent, mainViewModel)
+        {
+            if (schedule == null)
+            {
+                return;
+            }
+            ScheduleRegularly byEvent = null;
+            if (schedule.ScheduleOnce != null)
+            {
+                Kind = ScheduleKind.Once;
+                IsAsap = schedule.ScheduleOnce.Asap;
+                if (!IsAsap)
+                {
+                    DateTime = schedule.ScheduleOnce.StartTime;
+                }
+                RemoveAfterWiping = schedule.ScheduleOnce.RemoveAfterWiping == true;
+            }
+            else if (schedule.ScheduleDaily != null)
+            {
+                Kind = ScheduleKind.Daily;
+                DateTime = schedule.ScheduleDaily.StartTime;
+                EveryDays = schedule.ScheduleDaily.EveryDays;
+            }
+            else if (schedule.ScheduleWeekly != null)
+            {
+                Kind = ScheduleKind.Weekly;
+                DateTime = schedule.ScheduleWeekly.StartTime;
+                EveryWeeks = schedule.ScheduleWeekly.EveryWeeks;
+                DaysOfWeek = new ObservableCollection<System.DayOfWeek>(schedule.ScheduleWeekly.DaysOfWeek);
+            }
+            else if (schedule.ScheduleMonthly != null)
+            {
+                Kind = ScheduleKind.Monthly;
+                DateTime = schedule.ScheduleMonthly.StartTime;
+                MonthsOfYear = new ObservableCollection<MonthOfYear>(schedule.ScheduleMonthly.MonthsOfYear);
+                SelectedDay = schedule.ScheduleMonthly.EveryDays;
+                if (!IsOnDay)
+                {
+                    DaysOfWeek = new ObservableCollection<System.DayOfWeek>(schedule.ScheduleMonthly.DaysOfWeek);
+                    ItemsInARow = new ObservableCollection<int>(schedule.ScheduleMonthly.ItemsInARow);
+                }
+            }
+            else if ((byEvent = schedule.ScheduleAtUserLogon) != null)
+            {
+                Kind = ScheduleKind.AtUserLogon;
+            }
+            else if ((byEvent = schedule.ScheduleAtStartup) != null)
+            {
+                Kind = ScheduleKind.AtStartup;
+            }
+            else if ((byEvent = schedule.ScheduleAtUserLogoffShutdown) != null)
+            {
+                Kind = ScheduleKind.AtUserLogoffShutdown;
+            }
+            else if (schedule.ScheduleOnDemand != null)
+            {
+                Kind = ScheduleKind.OnDemand;
+            }
+
+            if (byEvent != null)
+            {
+                IsAlways = byEvent.When == Regularity.Always;
+                IsOnceADay = byEvent.When == Regularity.OnceADay;
+                IsOnceAWeek = byEvent.When == Regularity.OnceAWeek;
+                IsOnceAMonth = byEvent.When == Regularity.OnceAMonth;
+                RemoveAfterWiping = byEvent.RemoveAfterWiping == true;
+            }
+
+            // OnDemand has no regularity entry, so the selection stays on the first one, Once.
+            RegularityViewType viewType = Kind == ScheduleKind.Daily ? RegularityViewType.Daily :
+                Kind == ScheduleKind.Weekly ? RegularityViewType.Weekly :
+                Kind == ScheduleKind.Monthly ? RegularityViewType.Monthly :
+                IsByEvent ? RegularityViewType.ByEvent : RegularityViewType.Once;
+            RegularityMoment? moment = Kind == ScheduleKind.AtUserLogon ? RegularityMoment.Logon :
+                Kind == ScheduleKind.AtStartup ? RegularityMoment.Startup :
+                Kind == ScheduleKind.AtUserLogoffShutdown ? RegularityMoment.LogoffShutdown : (RegularityMoment?)null;
+            SelectedRegularityEntry = RegularityEntries.First(entry => entry.ViewType == viewType && (moment == null || (RegularityMoment)entry.Tag == moment));
+        }
         #endregion // cTors
 
         /// <summary>
@@ -512,7 +596,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                 // existing one is identified by the parent's Id instead.
                 if (!isTaskSetExisting)
                 {
-                    MainViewModel.Model.SendEventNextExecutionTime(oPar.ViewModelId, (Model.DAL.Schedule.Schedule)this);
+                    MainViewModel.Model.SendEventNextExecutionTime(oPar.ViewModelId, (Model.DAL.Schedule.Schedule)this, null);
                 }
                 else
                 {
@@ -529,11 +613,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
         {
             if (viewModelId != null)
             {
-                MainViewModel.Model.SendEventNextExecutionTime((long)viewModelId, (Model.DAL.Schedule.Schedule)this);
+                MainViewModel.Model.SendEventNextExecutionTime((long)viewModelId, (Model.DAL.Schedule.Schedule)this, null);
             }
             else
             {
-                MainViewModel.Model.SendEventNextExecutionTime(ViewModelId, (Model.DAL.Schedule.Schedule)this);
+                MainViewModel.Model.SendEventNextExecutionTime(ViewModelId, (Model.DAL.Schedule.Schedule)this, null);
             }
         }
 
@@ -563,8 +647,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 
         private void Initialize()
         {
-            MainViewModel = SimpleIoc.Default.GetInstance<BCWipeMainViewModel>();
-
             DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
             RefillLocalizedStringsDataSources();
             // The first entry added by RefillLocalizedStringsDataSources is Once, so a new view
@@ -786,6 +868,26 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             ScheduleViewModel oResult = new ScheduleViewModel((Model.DAL.Schedule.Schedule)this, null, null);
             oResult.ViewModelId = MainViewModel.GetNewViewModelId();
             return oResult;
+        }
+
+        public IViewModel Clone()
+        {
+            return Copy();
+        }
+
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject dalObject)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
         }
 
         #region PSEUDOCONST ENUMBOX

@@ -964,11 +964,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 				try
 				{
 					// Quick executable task sets has no date displayed
-					if (Status == JalsalioBCWipeTasks.TaskSetStatus.Finished && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Now)
+					if (Status == JalsalioBCWipeTasks.TaskSetStatus.Finished && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Once)
 						result = string.Empty;
 					else
 						// Immediately executable task sets only displays 'asap'
-						if (ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Now)
+						if (ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ViewModel.Task.ScheduleViewModel.ScheduleKind.Once)
 						result = DisplayString.Asap;
 					else
 					// Task sets that are by default 'at system/user logon/logoff' have no date displayed when they are created
@@ -1950,6 +1950,21 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 		public override void RaisePropertyChanged(string propertyName = null)
 		{
 			base.RaisePropertyChanged(propertyName);
+		}
+
+		public JalsalioUI.MVVM.ViewModel.IViewModel Clone()
+		{
+			return MakeCopy();
+		}
+
+		public void RaisePropertiesChanged()
+		{
+			throw new NotSupportedException();
+		}
+
+		public void ApplyRecentValues()
+		{
+			throw new NotSupportedException();
 		}
 	}
 }

@@ -470,7 +470,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
                     volumeViewModel.Type == DriveType.Fixed ? VolumeType.Fixed :
                     volumeViewModel.Type == DriveType.Removable ? VolumeType.Removable :
                     volumeViewModel.Type == DriveType.Network ? VolumeType.Remote :
-                    VolumeType.Unknown),
+                    VolumeType.Undefined),
                 System = volumeViewModel.IsSystem,
                 Ssd = volumeViewModel.IsOnSsd,
                 UsedSpace = (long) volumeViewModel.UsedSpaceMb * ByteUtils.BytesInMegabyte,
