@@ -301,7 +301,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 {
                     // Clears the displayed next run time so a stale value is not shown while the
                     // schedule is invalid.
-                    ViewModel.NextExecutionTime = DateTimeUtils.NotValidDateTime;
+                    ViewModel.NextExecutionTime = DateTimeUtils.DateTimeNotValid;
                     ViewModel.RaisePropertyChanged("NextExecutionTimeDisplay");
                     TabItemSchedule.IsSelected = true;
                     return false;
