@@ -1,4 +1,4 @@
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using System;
 using System.IO;
@@ -156,7 +156,7 @@ namespace Jalsalio.UI.BCWipeGUI
                 // layout is used instead.
                 try
                 {
-                    translationFolderRegistryPath = RegistryUtils.GetValueString(@"HKEY_CURRENT_USER\Software\Jalsalio\" + appFolderName, TranslationFolderValueName);
+                    translationFolderRegistryPath = RegistryUtils.GetValueDataString(@"Software\Jalsalio\" + appFolderName, TranslationFolderValueName);
                 }
                 catch { }
 

@@ -5,8 +5,8 @@ using Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
-using Jalsalio.UI.Resources.Interfaces;
 using Jalsalio.UI.Shared;
+using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
 using Newtonsoft.Json;
@@ -21,6 +21,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
+using Request = Jalsalio.UI.Shared.Request;
+using RequestTracker = Jalsalio.UI.Shared.RequestTracker;
 
 namespace Jalsalio.UI.BCWipeGUI.Model
 {
@@ -434,7 +437,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
         /// </summary>
         public void SendSaveTaskSet(long eventId, TaskSet taskSet)
         {
-            TaskSet[] taskSets = ComputerState.CurrentUser.TaskSetUserHistory;
+            TaskSet taskSets = ComputerState.CurrentUser.TaskSetUserHistory;
 
             User user = new User(ComputerState.CurrentUser.Id);
             user.AddTaskSet(taskSet);
@@ -623,9 +626,14 @@ namespace Jalsalio.UI.BCWipeGUI.Model
 
         #region Initialization
 
-        protected override void InitializeDal()
+        protected override void InitializeDalStructure()
         {
             BuildComputerStateParentStructure();
+        }
+
+        public override void Lock(Action action)
+        {
+            Multithreading.Lock(ModelLock, action, "BCWipe GUI service model lock");
         }
 
         /// <summary>

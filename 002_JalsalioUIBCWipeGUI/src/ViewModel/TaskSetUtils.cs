@@ -6,10 +6,11 @@ using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.Model.DAL;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 using DalTask = Jalsalio.UI.BCWipeGUI.Model.DAL.Task.Task;
 
@@ -432,7 +433,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
 				resultVM.DeleteWithWipingViewModel.TaskId = actualVM.DeleteWithWipingViewModel.TaskId;
 				resultVM.DeleteWithWipingViewModel.IsTurnedOn = actualVM.DeleteWithWipingViewModel.IsTurnedOn;
 				resultVM.DeleteWithWipingViewModel.TaskSetViewModel = resultVM;
-				resultVM.DeleteWithWipingViewModel.RaisePropertyChanged(nameof(FilesTaskViewModel.IsDataVisible));
+				resultVM.DeleteWithWipingViewModel.RaisePropertyChanged("IsDataVisible");
 
 				FilesEntry existingFilesEntry = null;
 				foreach (FilesEntry aFilesEntry in actualVM.DeleteWithWipingViewModel.FilesEntries) {

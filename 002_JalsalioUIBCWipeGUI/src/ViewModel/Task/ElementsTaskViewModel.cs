@@ -10,14 +10,14 @@ using Jalsalio.UI.BCWipeGUI.Model.DAL;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.Shared.BCWipe.ViewModel;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
-    public class ElementsTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class ElementsTaskViewModel : GalaSoft.MvvmLight.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         /// <summary>
         /// This marker value means the percent is not set, and it is never stored.

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Threading;
-using Jalsalio.BCWipe;
 using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
@@ -14,11 +13,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalsalio.UI.Shared;
 using Jalsalio.UI.Shared.BCWipe;
-using Jalsalio.UI.Shared.BCWipe.Task;
 using System.Threading;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
-using Jalsalio.UI.Shared.BCWipe.Messaging.MessagingImplementation;
-using Jalsalio.UI.BCWipeGUI.Messaging;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
@@ -26,7 +23,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
     /// View model for one files task in a task set: keeps the folder entries, their checked state,
     /// estimated time, progress and status.
     /// </summary>
-    public class FilesTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class FilesTaskViewModel : GalaSoft.MvvmLight.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         public FilesTaskViewModel()
         {

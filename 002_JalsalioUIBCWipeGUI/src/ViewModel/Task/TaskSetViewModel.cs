@@ -16,10 +16,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
-	public class TaskSetViewModel : ViewModelBase, IViewModel
+	public class TaskSetViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
 	{
 		private long _viewModelId;
 
@@ -140,7 +141,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 		/// Metoda, ktera zpracuje prijate objekty pres IPC.
 		/// </summary>
 		/// <param name="dalObject"></param>
-		public void ProcessObject( DalObject dalObject )
+		public void ProcessDalObject( MVVM.Model.DAL.DalObject dalObject )
 		{
 			// Dispatches on the concrete type of the IPC object: set state, single task state,
 			// progress, or wiping scheme change. Other types are ignored.
@@ -851,11 +852,11 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				try
 				{
 					// A one-time run that has already finished has no next run to show.
-					if ( Status == TaskSetStatus.Finished && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.RunNowOneTime )
+					if ( Status == TaskSetStatus.Finished && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.Once )
 					{
 						return string.Empty;
 					}
-					if ( ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.RunNowOneTime )
+					if ( ScheduleViewModel.IsAsap && ScheduleViewModel.Kind == ScheduleViewModel.ScheduleKind.Once )
 					{
 						return DisplayString.Asap;
 					}
@@ -869,11 +870,11 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 					}
 					// Only the date part is compared with the sentinel values, so any time on that
 					// date matches.
-					if ( NextExecutionTime.Date == DateTimeUtils.NotValidDateTime.Date )
+					if ( NextExecutionTime.Date == DateTimeUtils.DateTimeNotValid.Date )
 					{
 						return DisplayString.WarningNotEnoughValidDataSupplied;
 					}
-					if ( NextExecutionTime.Date == DateTimeUtils.CalculatedDateTime.Date )
+					if ( NextExecutionTime.Date == DateTimeUtils.DateTimeCalculated.Date )
 					{
 						return DisplayString.Calculated;
 					}
@@ -1257,7 +1258,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				{
 					try
 					{
-						return StringUtils.DateTimeToDisplayString( DateTimeUtils.UnixTimeMsToLocalDateTime( ( Int64 ) ms ), DisplayString.Yesterday, DisplayString.Today, DisplayString.Tomorrow );
+						return StringUtils.DateTimeToShortDisplayString( DateTimeUtils.UnixTimeMsToLocalDateTime( ( Int64 ) ms ), DisplayString.Yesterday, DisplayString.Today, DisplayString.Tomorrow );
 					}
 					catch ( ArgumentException )
 					{
@@ -1537,6 +1538,23 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				set.AddTask( wipeFreeSpaceTask );
 			}
 			return set;
+		}
+
+		public ViewBindables ViewBindables { get; set; }
+
+		public void RaisePropertiesChanged()
+		{
+			throw new NotSupportedException();
+		}
+
+		public IViewModel Clone()
+		{
+			return Copy();
+		}
+
+		public void ApplyRecentValues()
+		{
+			throw new NotSupportedException();
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using Jalsalio.UI.BCWipeGUI.Model.DAL;
-using Jalsalio.UI.BCWipeGUI.View;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using System;
@@ -793,7 +792,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Volume
                   volumeViewModel.Type == System.IO.DriveType.Fixed ? VolumeType.Fixed
                 : volumeViewModel.Type == System.IO.DriveType.Removable ? VolumeType.Removable
                 : volumeViewModel.Type == System.IO.DriveType.Network ? VolumeType.Remote
-                : VolumeType.Unknown;
+                : VolumeType.Undefined;
             volume.System = volumeViewModel.IsSystem;
             volume.Ssd = volumeViewModel.IsSsd;
             volume.UsedSpace = ((long)volumeViewModel.UsedSpaceMb) * ByteUtils.BytesInMegabyte;
