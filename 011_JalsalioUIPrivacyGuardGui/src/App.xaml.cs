@@ -1,3 +1,4 @@
+using Jalsalio.UI.BCWipe.Shared;
 using Jalsalio.UI.BCWipe.Shared.Utils;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Utils;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
@@ -319,7 +320,7 @@ namespace Jalsalio.UI.PrivacyGuardGui
 				DebugLogger.Instance.Log(ex);
                 if (!silent)
                 {
-                    if (ex is Utils.Exceptions.SoftwareException)
+                    if (ex is Jalsalio.UI.Utils.Exceptions.SoftwareException)
                     {
                         System.Windows.MessageBox.Show(ex.Message, DisplayString.PrivacyGuard, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                     }

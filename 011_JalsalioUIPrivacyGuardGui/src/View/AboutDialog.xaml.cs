@@ -104,13 +104,13 @@ namespace Jalsalio.UI.PrivacyGuardGui.View
     {
       try
       {
-        HelpUtils.ShowHtmlHelp(HelpUtils.HelpFile.BCWipePg, HelpUtils.HelpTopic.BcwPgGeneralSettings);
+        HelpUtils.ShowHtmlHelp(HelpUtils.HelpFile.PrivacyGuard, HelpUtils.HelpTopic.PrivacyGuard);
       }
       catch (System.IO.FileNotFoundException)
       {
         // When the help file is missing, the error is logged and also reported to the user through
         // the main window.
-        DebugLogger.Instance.Log(DisplayString.ErrorHelpFileNotFound + ": " + HelpUtils.HelpFile.BCWipePg, DebugLogger.LogLevel.Error);
+        DebugLogger.Instance.Log(DisplayString.ErrorHelpFileNotFound + ": " + HelpUtils.HelpFile.PrivacyGuard, DebugLogger.LogLevel.Error);
 
         var viewMessage = new ViewMessage();
         viewMessage.Text = DisplayString.ErrorHelpFileNotFound;

@@ -317,7 +317,7 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
                         MessageBox.Show(
                             string.Format(
                                 $"{DisplayString.FileIsMissing}. {string.Format(DisplayString.ReinstallSoftware, DisplayString.PrivacyGuard1)}",
-                                DllExports.PrivacyGuard.FileName), DisplayString.PrivacyGuard, MessageBoxButton.OK,
+                                Jalsalio.UI.BCWipe.Shared.DllExports.PrivacyGuard.FileName), DisplayString.PrivacyGuard, MessageBoxButton.OK,
                             MessageBoxImage.Error);
                     }
                     else
@@ -344,7 +344,7 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
             {
                 try
                 {
-                    ServiceModel = new TaskManagerServiceModel(TaskManagerServiceModel.DataReceiveMechanism.NamedPipe, false, true);
+                    ServiceModel = new TaskManagerServiceModel(TaskManagerServiceModel.DataReceiveMechanism.PrivacyGuard, false, true);
                     ServiceModel.PipeWorkerError += (PipeWorkerErrorEventArgs errorArgs) =>
                     {
                         // Any pipe error is turned into an exception raised from the pipe worker's
