@@ -244,6 +244,12 @@ namespace Jalsalio.UI.PrivacyGuardGui.View
         //---------------------------------
         private void PrivacyStateViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // The categories are a plain list filled in place when the state is read (on a worker
+            // thread), so the list shown is refreshed when the view model says it changed.
+            if (e.PropertyName == nameof(PrivacyStateViewModel.Categories))
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action) (() => ItemsControlCategories.Items.Refresh()));
+            }
         }
         //=========================================
 
