@@ -194,6 +194,10 @@ namespace Jalsalio.UI.BCWipeGUI
                 return;
             }
 
+            // The locator registers the view models with SimpleIoc when it is created, and
+            // resources are created on first use.
+            FindResource("Locator");
+
             // The properties window is shown on its own, and the main window from
             // LocalSettingsReceived is never wired up.
             if (e.Args != null && e.Args.Length != 0 && arguments.Contains(CmdLineArgTwProperties.ToUpper()))

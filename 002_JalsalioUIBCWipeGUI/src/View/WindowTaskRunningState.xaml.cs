@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.BCWipeGUI.ViewModel.Wiping;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
@@ -244,7 +243,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                     case TaskSetStatus.Started:
                         MainViewModel.SelectedTaskSetViewModel = ViewModel;
                         MainViewModel.RaisePropertyChanged("SelectedTaskSetViewModel");
-                        MainViewModel.StopSelectedTaskSet();
+                        MainViewModel.StopSelectedTaskSet(null);
                         break;
                 }
             }

@@ -12,10 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using Jalsalio.UI.BCWipeGUI.Properties;
-using Jalsalio.UI.BCWipeGUI.Utils;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
-using Jalsalio.UI.Resources.Localization;
+using Jalsalio.UI.Resources.Strings.Localization;
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 using Jalsalio.UI.UserControls.Windows;
@@ -42,7 +40,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         public MainViewModel MainViewModel { get; set; }
 
         [SuppressMessage("ReSharper", "UnusedMember.Global")]
-        public string UtilityVersion => Utils.Utils.VersionUtility;
+        public string UtilityVersion => BCWipeGUI.Utils.VersionUtility;
 
         /// <summary>
         /// Both properties read MainViewModel, so they throw if MainViewModel is null; the
@@ -148,7 +146,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
             // The updater is looked up next to the running assembly, not in the working directory.
             // A non-empty returned string is the error message.
             var err = PathUtils.StartProcessAbsolutePath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                Utils.Utils.UpdaterFileName), string.Empty);
+                BCWipeGUI.Utils.UpdaterFileName), string.Empty);
             if (!string.IsNullOrEmpty(err))
             {
                 MessageBox.Show(DisplayString.ErrorOpeningUpdateUtility, MessageBoxImage.Hand, false, secondaryMessage: err);

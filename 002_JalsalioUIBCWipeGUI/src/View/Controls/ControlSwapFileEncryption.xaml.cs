@@ -5,7 +5,6 @@ using System.IO;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.BCWipeGUI.View.Controls.Validations;
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.BCWipeGUI;

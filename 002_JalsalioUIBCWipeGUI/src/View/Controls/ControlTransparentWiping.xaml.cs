@@ -7,7 +7,6 @@ using System.Reflection;
 
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.BCWipeGUI.View.Controls.Validations;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.Windows;
@@ -187,11 +186,11 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 
 		private void ButtonEditWipingScheme_Click(object sender, RoutedEventArgs e)
 		{
-			bool result = (bool)Jalsalio.UI.Windows.Utils.InvokeDllFunction("Shared//BCWipe.dll", () => Jalsalio.UI.Shared.DllExports.BCWipe.EditSchemeT(
+			bool result = Jalsalio.UI.Windows.Utils.InvokeDllFunction("Shared//BCWipe.dll", () => Jalsalio.UI.Shared.DllExports.BCWipe.EditSchemeT(
 											new WindowInteropHelper(Window.GetWindow(this)).Handle,
 											ViewModel.WipingSchemeName,
 											ViewModel.WipingSchemeName.Length),
-										DisplayString.ErrorShowingWipingSchemeEditorDialog);
+										DisplayString.ErrorShowingWipingSchemeEditorDialog) is IntPtr schemeName && schemeName != IntPtr.Zero;
 
 			// Wait until file finish modyfing
 			Thread.Sleep(500);

@@ -1,6 +1,5 @@
 #region Using directives
 
-using Jalsalio.UI.BCWipeGUI.Utils;
 using Jalsalio.UI.BCWipeGUI.View.Controls;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;

@@ -1,6 +1,5 @@
 #region Using directives
 
-using Jalsalio.UI.BCWipeGUI.Utils;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.UserControls.ViewModel;

@@ -12,8 +12,6 @@ using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;
-using Jalsalio.UI.UserControls.Utils;
-using Jalsalio.UI.UserControls.Utils.TreeUtils;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;

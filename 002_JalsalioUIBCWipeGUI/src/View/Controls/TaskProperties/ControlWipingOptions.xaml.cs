@@ -1,7 +1,6 @@
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.UserControls.Interfaces;
 using Jalsalio.UI.Windows;
-using Jalsalio.UI.Windows.Controls;
 using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Jalsalio.UI.UserControls;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Linq;
 using System.Windows;

@@ -14,7 +14,6 @@ using MahApps.Metro.Controls;
 using Microsoft.Win32;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.BCWipeGUI.Properties;
 using System.Windows.Threading;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.MVVM.View;

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.MVVM.View;
-using Jalsalio.UI.MVVM.Validation;
 using Microsoft.Win32;
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.Resources;
@@ -49,7 +48,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             Rebind = ViewModel.ViewRebindingProperty;
         }
 
-        public DisplayString DisplayString { get; set; }
+        public ViewModel.DisplayString DisplayString { get; set; }
 
         /// <summary>
         /// Setting DataContext to null and back makes the registry-key tree rebuild its items.
@@ -94,7 +93,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 
         public LocalHistory()
         {
-            DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
+            DisplayString = SimpleIoc.Default.GetInstance<ViewModel.DisplayString>();
 
             InitializeComponent();
 

@@ -10,6 +10,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
     using GalaSoft.MvvmLight.Ioc;
     using Jalsalio.UI.BCWipeGUI.ViewModel;
     using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
+    using Jalsalio.UI.UserControls.DateTimeDelegates;
     using MessageBox = Jalsalio.UI.UserControls.Dialogs.MessageBox;
 
     /// <summary>
@@ -183,7 +184,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
             }
         }
 
-        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, DateTimePicker.SelectedTimeChangedEventArgs e)
+        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, SelectedTimeChangedEventArgs e)
         {
             TabItem tabItem = this.Parent as TabItem;
             // Changes are ignored when the panel sits in a TabItem that isn't selected. A panel

@@ -10,6 +10,7 @@ using Jalsalio.UI.UserControls;
 using Jalsalio.UI.UserControls.Interfaces;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 using GalaSoft.MvvmLight;
+using Jalsalio.UI.UserControls.DateTimeDelegates;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 {
@@ -319,7 +320,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
             ViewModel.RaisePropertyChanged(() => ViewModel.SelectedDay);
             ViewModel.RaisePropertyChanged(() => ViewModel.SelectedDayChosen);
         }
-        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, DateTimePicker.SelectedTimeChangedEventArgs e)
+        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, SelectedTimeChangedEventArgs e)
         {
             var parent = this.Parent as TabItem;
             // Changes count only when the control is not hosted in a TabItem or its tab is the
@@ -345,7 +346,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
                 }
             }
         }
-        private void DaysOfWeek_SelectedDaysOfWeekChanged(object sender, DaysOfWeek.SelectedDaysOfWeekChangedEventArgs e)
+        private void DaysOfWeek_SelectedDaysOfWeekChanged(object sender, SelectedDaysOfWeekChangedEventArgs e)
         {
             if (!this.IsReadOnly)
             {
@@ -371,7 +372,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
                 }
             }
         }
-        private void ItemsInARow_SelectedItemsInARowChanged(object sender, ItemsInARow.SelectedItemsInARowChangedEventArgs e)
+        private void ItemsInARow_SelectedItemsInARowChanged(object sender, SelectedItemsInARowChangedEventArgs e)
         {
             if (!this.IsReadOnly)
             {
@@ -391,7 +392,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
                 }
             }
         }
-        private void MonthsOfYear_SelectedMonthsOfYearChanged(object sender, MonthsOfYear.SelectedMonthsOfYearChangedEventArgs e)
+        private void MonthsOfYear_SelectedMonthsOfYearChanged(object sender, SelectedMonthsOfYearChangedEventArgs e)
         {
             if (!this.IsReadOnly)
             {

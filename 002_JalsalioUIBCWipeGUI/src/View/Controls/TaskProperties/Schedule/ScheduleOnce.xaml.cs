@@ -8,6 +8,7 @@ using Jalsalio.UI.UserControls.Interfaces;
 using Jalsalio.UI.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
+using Jalsalio.UI.UserControls.DateTimeDelegates;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 {
@@ -139,7 +140,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 
         #region Event handlers
 
-        private void DateTimePickerDefinedDateTime_SelectedDateChanged(object sender, DateTimePicker.SelectedDateChangedEventArgs e)
+        private void DateTimePickerDefinedDateTime_SelectedDateChanged(object sender, SelectedDateChangedEventArgs e)
         {
             // Keeps the stored time of day and replaces only the date, e.g. picking 5 May while
             // 14:30 is stored gives 5 May 14:30.
@@ -153,7 +154,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
             ValidateDateTimePickerAndUpdateNET();
         }
 
-        private void DateTimePickerDefinedDateTime_SelectedTimeChanged(object sender, DateTimePicker.SelectedTimeChangedEventArgs e)
+        private void DateTimePickerDefinedDateTime_SelectedTimeChanged(object sender, SelectedTimeChangedEventArgs e)
         {
             // When the control sits in a tab that is not selected, time changes are ignored; a
             // null result means it is not hosted in a TabItem and the change is processed.

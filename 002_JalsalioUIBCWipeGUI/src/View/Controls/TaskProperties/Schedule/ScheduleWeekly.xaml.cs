@@ -10,6 +10,7 @@ using Jalsalio.UI.UserControls.Interfaces;
 using Jalsalio.UI.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
+using Jalsalio.UI.UserControls.DateTimeDelegates;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 {
@@ -171,7 +172,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
             }
         }
 
-        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, DateTimePicker.SelectedTimeChangedEventArgs e)
+        private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, SelectedTimeChangedEventArgs e)
         {
             var selectedIndex = (Parent as System.Windows.Controls.TabItem)?.IsSelected;
             if (selectedIndex != null && !(bool)selectedIndex)
@@ -202,7 +203,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
             }
         }
 
-        private void DaysOfWeek_SelectedDaysOfWeekChanged(object sender, DaysOfWeek.SelectedDaysOfWeekChangedEventArgs e)
+        private void DaysOfWeek_SelectedDaysOfWeekChanged(object sender, SelectedDaysOfWeekChangedEventArgs e)
         {
             if (IsReadOnly)
             {
