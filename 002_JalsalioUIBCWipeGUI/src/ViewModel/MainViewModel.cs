@@ -37,6 +37,7 @@ using System.Windows.Threading;
 using Jalsalio.UI.UserControls.ViewModel.ListEntry;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel
 {
@@ -47,7 +48,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
     /// ServiceModel.ModelLock and then UILock, so anything that touches bound collections is sent
     /// to the dispatcher.
     /// </summary>
-    public class MainViewModel : ViewModelBase, IViewModel
+    public class MainViewModel : GalaSoft.MvvmLight.ViewModelBase, IViewModel
     {
         /// <summary>
         /// Display name of the first entry in Localizations. That entry has no file path and stands
@@ -469,7 +470,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 // The registry is read with the UI culture reset, so system messages produced by
                 // the call do not depend on the current translation.
                 CommonUtils.SetCurrentThreadUICulture(null);
-                localFilePath = RegistryUtils.GetValueString("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe", "TranslationFolder");
+                localFilePath = RegistryUtils.GetValueDataString("Software\\Jalsalio\\BCWipe", "TranslationFolder");
                 if (string.IsNullOrEmpty(localFilePath))
                 {
                     SelectedLocalization = Localizations.FirstOrDefault(entry => entry.Path == "NO_LOCALIZATION");
@@ -516,13 +517,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 Dictionary dictionary = null;
                 try
                 {
-                    dictionary = StringLocalizer.LoadLocalizationDictionary(localizationFilePath);
+                    dictionary = StringLocalizer.LoadLocalizationFile(localizationFilePath);
 
                     // The order matters. Strings are applied first, and then the translation
                     // properties, including the help file name, are read from the same file. The
                     // selected entry is then matched by its full file path, so it must equal the
                     // path stored in the Localizations entries.
-                    StringLocalizer.ApplyLocalization(DisplayString, dictionary);
+                    StringLocalizer.LocalizeUsingLoadedDictionary(DisplayString, dictionary);
                     RaisePropertyChanged(nameof(DisplayString));
 
                     StringLocalizer.ReadLocalizationProperties(DisplayString, localizationFilePath);
@@ -533,7 +534,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
                     // EntityNames is a separate localizable object. It gets the same dictionary,
                     // and its change is raised under a dotted property name.
-                    StringLocalizer.ApplyLocalization((LocalizableString)(object)DisplayString.EntityNames, dictionary);
+                    StringLocalizer.LocalizeUsingLoadedDictionary((LocalizableString)(object)DisplayString.EntityNames, dictionary);
                     RaisePropertyChanged("DisplayString.EntityNames");
 
                     AppSettingsViewModel.RaisePropertyChanged(nameof(AppSettingsViewModel.IsLocalized));
@@ -670,7 +671,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
 
-                RegistryUtils.SetValueString("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe", "TranslationFolder", path);
+                RegistryUtils.SetValueDataStringRegistry64("Software\\Jalsalio\\BCWipe", "TranslationFolder", path);
             }
             catch (Exception ex)
             {
@@ -932,7 +933,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 {
                     // The value is read as binary. Any positive integer turns the automatic start
                     // off. An empty value, or a missing one (ArgumentException), leaves it on.
-                    byte[] registryValueSkipServiceStartBytes = RegistryUtils.GetValueBinary("HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Jalsalio\\BCWipe\\Service\\Debug", "SkipServiceStart");
+                    byte[] registryValueSkipServiceStartBytes = RegistryUtils.GetValueDataBinary("SOFTWARE\\WOW6432Node\\Jalsalio\\BCWipe\\Service\\Debug", "SkipServiceStart", Microsoft.Win32.RegistryHive.LocalMachine);
                     if (registryValueSkipServiceStartBytes.Length > 0)
                     {
                         registryValueSkipServiceStart = ByteUtils.ToInt(registryValueSkipServiceStartBytes) > 0;
@@ -992,7 +993,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             View.MessageBox.Show(DisplayString.ErrorBCWipeServiceCouldNotStart, MessageBoxImage.Hand);
         }
 
-        public void ProcessObject(DalObject tmjo)
+        public void ProcessDalObject(MVVM.Model.DAL.DalObject tmjo)
         {
         }
 
@@ -1373,7 +1374,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                                         MetaElements = elementsTask.Elements
                                                     };
 
-                                                    taskSetVM.ProcessObject(taskState);
+                                                    taskSetVM.ProcessDalObject(taskState);
                                                 }
                                                 isProcessed = true;
                                                 break;
@@ -1395,7 +1396,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                                     MetaElements = filesTask.Elements
                                                 };
 
-                                                filesTaskSetVM.ProcessObject(taskState);
+                                                filesTaskSetVM.ProcessDalObject(taskState);
                                             }
                                             isProcessed = true;
                                             break;
@@ -1457,7 +1458,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
                         foreach (var item in TaskSetViewModels)
                         {
-                            item.ProcessObject(obj);
+                            item.ProcessDalObject(obj);
                         }
                         return;
                     }
@@ -1474,7 +1475,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                             // passed on to the task set.
                             if (taskSetState.Status != TaskSetStatus.Arrived)
                             {
-                                taskSetViewModel.ProcessObject(taskSetState);
+                                taskSetViewModel.ProcessDalObject(taskSetState);
                             }
 
                             // Once a task set is assigned to a known user, it is added to the
@@ -1490,7 +1491,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.OriginalName));
                                 taskSetViewModel.AssignedDate = taskSetState.EventDate;
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.AssignedDate));
-                                taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsActionPossible));
+                                taskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                 UpdateTaskSetsCollectionView();
                                 SelectedTaskSetViewModel = taskSetViewModel;
                                 RaisePropertyChanged(nameof(SelectedTaskSetViewModel));
@@ -1503,7 +1504,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsUserModified));
                                 taskSetViewModel.OriginalName = taskSetViewModel.Name;
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.OriginalName));
-                                taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsActionPossible));
+                                taskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                 // Setting IsAsap to the value it already has only raises the
                                 // change again for the schedule view.
                                 if (taskSetViewModel.ScheduleViewModel.IsAsap)
@@ -1516,7 +1517,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 {
                                     SelectedTaskSetViewModel.IsUserModified = false;
                                     SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.IsUserModified));
-                                    SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.IsActionPossible));
+                                    SelectedTaskSetViewModel.RaisePropertyChanged("IsActionPossible");
                                     SelectedTaskSetViewModel.OriginalName = taskSetViewModel.Name;
                                     SelectedTaskSetViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.OriginalName));
                                 }
@@ -1589,7 +1590,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         TaskSetViewModel taskSetVM = null;
                         if ((taskSetVM = GetTaskSetViewModelById((int)receivedTaskState.TaskSetId)) != null)
                         {
-                            taskSetVM.ProcessObject(receivedTaskState);
+                            taskSetVM.ProcessDalObject(receivedTaskState);
                         }
                         return;
                     }
@@ -1599,7 +1600,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         TaskSetViewModel taskSetVM = null;
                         if ((taskSetVM = GetTaskSetViewModelById((int)progress.TaskSetId)) != null)
                         {
-                            taskSetVM.ProcessObject(progress);
+                            taskSetVM.ProcessDalObject(progress);
                         }
                     }
                 }
@@ -2014,7 +2015,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 try
                 {
                     resultCode = Jalsalio.UI.Windows.Utils.InvokeDllFunction(@"Shared//BCWipe.dll", () =>
-                        BCWipe.GetLicenseInfoJson(tempFilePath),
+                        Shared.DllExports.BCWipe.GetLicenseInfoJson(tempFilePath),
                         DisplayString.ErrorShowingLicenseDialog);
                 }
                 catch (DllNotFoundException ex)
@@ -2108,7 +2109,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName,
                 Utils.CommandLineUtilityFileName);
 
-            if (!UserUtils.StartRunApplicationAsAdministratorAwait(appPath, "Registration"))
+            if (UserUtils.StartRunApplicationAsAdministratorAwait(appPath, "Registration") == false)
             {
                 return;
             }
@@ -2134,7 +2135,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                     }
                     try
                     {
-                        BCWipe.GetLicenseInfoJson(rval);
+                        Shared.DllExports.BCWipe.GetLicenseInfoJson(rval);
                     }
                     catch
                     {
@@ -2258,7 +2259,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             // The localized home page and store texts are defaults. The licence can override each
             // of them with a non-empty value.
-            LicenseLink = DisplayString.NotLocalize_JalsalioHomePage;
+            LicenseLink = DisplayString.WebPageJalsalio;
             if (!string.IsNullOrEmpty(licenseInfo.Link))
             {
                 LicenseLink = licenseInfo.Link;
@@ -3448,7 +3449,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             // and leaves the existing-keys flag unchanged. Any other error clears that flag.
             return Logger.Instance.Try(() =>
             {
-                int value = RegistryUtils.GetValueInt("HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Jalsalio", RegistryValueNameJcmFlags);
+                int value = RegistryUtils.GetValueDataInt("SOFTWARE\\WOW6432Node\\Jalsalio", RegistryValueNameJcmFlags, Microsoft.Win32.RegistryHive.LocalMachine);
                 IsClientManualRunPrevented = (value & 0x1) > 0;
                 RaisePropertyChanged(nameof(IsClientManualRunPrevented));
                 IsJcmRegistryKeysExisting = true;
@@ -3475,7 +3476,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             CommonUtils.SetCurrentThreadUICulture(null);
             try
             {
-                Left = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainLeft);
+                Left = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainLeft);
                 RaisePropertyChanged(nameof(Left));
             }
             catch (ArgumentException ex)
@@ -3485,7 +3486,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Top = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainTop);
+                Top = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainTop);
                 RaisePropertyChanged(nameof(Top));
             }
             catch (ArgumentException ex)
@@ -3495,7 +3496,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Width = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainWidth);
+                Width = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainWidth);
                 RaisePropertyChanged(nameof(Width));
             }
             catch (ArgumentException ex)
@@ -3505,7 +3506,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                Height = RegistryUtils.GetValueInt("HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainHeight);
+                Height = RegistryUtils.GetValueDataInt("Software\\Jalsalio\\BCWipe\\Positions", RegistryValueNameWindowMainHeight);
                 RaisePropertyChanged(nameof(Height));
             }
             catch (ArgumentException ex)
@@ -3531,8 +3532,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             CommonUtils.SetCurrentThreadUICulture(null);
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainLeft,
                     left);
             }
@@ -3543,8 +3544,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainTop,
                     top);
             }
@@ -3555,8 +3556,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainWidth,
                     width);
             }
@@ -3567,8 +3568,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             try
             {
-                RegistryUtils.SetValueInt(
-                    "HKEY_CURRENT_USER\\Software\\Jalsalio\\BCWipe\\Positions",
+                RegistryUtils.SetValueDataIntRegistry64(
+                    "Software\\Jalsalio\\BCWipe\\Positions",
                     RegistryValueNameWindowMainHeight,
                     height);
             }
@@ -3630,6 +3631,23 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         public EnabilityFlags EnabilityFlags { get; private set; }
 
         public Recent Recent { get; private set; }
+
+        public ViewBindables ViewBindables { get; set; }
+
+        public void RaisePropertiesChanged()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IViewModel Clone()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ApplyRecentValues()
+        {
+            throw new NotSupportedException();
+        }
 
         #endregion INTERFACE_IVIEWMODEL
     }

@@ -13,10 +13,11 @@ using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 {
-    public class ElementsTaskViewModel : ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
+    public class ElementsTaskViewModel : GalaSoft.MvvmLight.ViewModelBase, ITaskViewModel, ITurnableOn, IRebinding
     {
         /// <summary>
         /// This marker value means the percent is not set, and it is never stored.
