@@ -157,11 +157,14 @@ namespace Jalsalio.UI.UserControls
         }
 
         public static readonly DependencyProperty DisplayStringProperty =
-            DependencyProperty.Register(nameof(DisplayString), typeof(DisplayString), typeof(TreeView), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register(nameof(DisplayString), typeof(Resources.Strings.Localization.LocalizableString), typeof(TreeView), new FrameworkPropertyMetadata(null));
 
-        public DisplayString DisplayString
+        /// <summary>
+        /// The caller's string source, of either generation of DisplayString.
+        /// </summary>
+        public Resources.Strings.Localization.LocalizableString DisplayString
         {
-            get { return (DisplayString)GetValue(DisplayStringProperty); }
+            get { return (Resources.Strings.Localization.LocalizableString)GetValue(DisplayStringProperty); }
             set
             {
                 SetValue(DisplayStringProperty, value);

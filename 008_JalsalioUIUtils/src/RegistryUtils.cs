@@ -103,6 +103,31 @@ namespace Jalsalio.UI.Utils
         }
 
         /// <summary>
+        /// Shortens the hive name that begins a full key path to its usual abbreviation, for
+        /// showing the key: "HKEY_CURRENT_USER\Software\Example" gives "HKCU\Software\Example".
+        /// A path that does not begin with a hive name is returned unchanged.
+        /// </summary>
+        /// <param name="registryKeyPathFull">The full path to the registry key, hive first.</param>
+        /// <returns>The path with its hive abbreviated.</returns>
+        public static string ShortenRegistryKeyDisplayName(string registryKeyPathFull)
+        {
+            int firstBackslashPathIndex = registryKeyPathFull.IndexOf('\\');
+            string hiveName = firstBackslashPathIndex != -1 ? registryKeyPathFull.Substring(0, firstBackslashPathIndex) : registryKeyPathFull;
+            string abbreviation;
+            switch (hiveName.ToUpperInvariant())
+            {
+                case "HKEY_CLASSES_ROOT": abbreviation = "HKCR"; break;
+                case HiveNameCurrentUser: abbreviation = "HKCU"; break;
+                case HiveNameLocalMachine: abbreviation = "HKLM"; break;
+                case "HKEY_USERS": abbreviation = "HKU"; break;
+                case "HKEY_CURRENT_CONFIG": abbreviation = "HKCC"; break;
+                default: return registryKeyPathFull;
+            }
+
+            return abbreviation + registryKeyPathFull.Substring(hiveName.Length);
+        }
+
+        /// <summary>
         /// This function retrieves any dword/integer type value from the registry at given location.
         /// </summary>
         /// <param name="keyPath">Full path to the key between the HIVE_NAME\ and \VALUE_NAME parts.</param>

@@ -17,6 +17,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
         string WipingSchemes  { get; }
 
         string Key { get; }
+        string RegistryKeysCapsStart { get; }
 
         string File { get; }
         string Files { get; }

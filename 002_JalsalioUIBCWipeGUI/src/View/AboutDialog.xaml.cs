@@ -35,7 +35,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             {
                 // BCWipe.dll is looked up in a Shared folder next to the parent of the app folder.
                 // BaseDirectory ends with a separator, so GetParent returns the app folder itself.
-                dllVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Directory.GetParent(System.AppDomain.CurrentDomain.BaseDirectory).Parent.FullName, "Shared", Utils.BCWipeDllName));
+                dllVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Directory.GetParent(System.AppDomain.CurrentDomain.BaseDirectory).Parent.FullName, "Shared", BCWipeGUI.Utils.BCWipeDllName));
                 BCWipeDllVersionString = "v" + dllVersion.ProductVersion;
             }
             catch (FileNotFoundException)
@@ -50,7 +50,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             FileVersionInfo serviceVersion = null;
             try
             {
-                serviceVersion = FileVersionInfo.GetVersionInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, Utils.TaskManagerExeName));
+                serviceVersion = FileVersionInfo.GetVersionInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, BCWipeGUI.Utils.TaskManagerExeName));
                 TaskManagerServiceVersionString = "v" + serviceVersion.ProductVersion;
             }
             catch (FileNotFoundException)
@@ -74,7 +74,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             base.OnRender(drawingContext);
 
             AboutText = DisplayString.NotLocalize_BCWipe + " " + BCWipeDllVersionString + " for Windows" + "\n" +
-                string.Format("{0} v{1}\n", Utils.ExecutableFileNameOnly, Utils.VersionApplication) +
+                string.Format("{0} v{1}\n", BCWipeGUI.Utils.ExecutableFileNameOnly, BCWipeGUI.Utils.VersionApplication) +
                 DisplayString.NotLocalize_BCWipe + " Task Manager" + " " + TaskManagerServiceVersionString;
             TextBlockJalsalioHomePage.Text = DisplayString.WebPageJalsalio;
             TextBlockSupportEmail.Text = DisplayString.EmailJalsalioSupport;

@@ -11,6 +11,7 @@ using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View
 {

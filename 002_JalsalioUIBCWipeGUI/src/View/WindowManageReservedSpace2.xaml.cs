@@ -172,7 +172,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 ControlReservedSpace.IsEnabledDerived = true;
 
                 // The size just changed, so the warning flags are re-evaluated.
-                ViewModel.RaisePropertyChanged(nameof(ViewModel.IsThresholdLowerThanMinReservedSpace));
+                ViewModel.RaisePropertyChanged(nameof(ViewModel.IsThresholdLowerThanMinFreeSpace));
                 ViewModel.RaisePropertyChanged(nameof(ViewModel.IsAvailableSpaceTooLow));
                 ViewModel.RaisePropertyChanged(nameof(ViewModel.IsReservedSpaceNotRecommended));
             }

@@ -301,7 +301,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 {
                     // Clears the displayed next run time so a stale value is not shown while the
                     // schedule is invalid.
-                    ViewModel.NextExecutionTime = DateTimeUtils.NotValidDateTime;
+                    ViewModel.NextExecutionTime = DateTimeUtils.DateTimeNotValid;
                     ViewModel.RaisePropertyChanged("NextExecutionTimeDisplay");
                     TabItemSchedule.IsSelected = true;
                     return false;
@@ -568,7 +568,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
 
             // Any answer other than No runs Save; the window closes either way, with DialogResult
             // false when Save fails.
-            if (MessageBox.Show(string.Format(DisplayString.QuestionSaveEntity, DisplayString.EntityNames.TaskSet, taskSetName),
+            if (System.Windows.MessageBox.Show(string.Format(DisplayString.QuestionSaveEntity, DisplayString.EntityNames.TaskSet, taskSetName),
                 DisplayString.NotLocalize_BCWipe, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.No)
             {
                 DialogResult = Save();

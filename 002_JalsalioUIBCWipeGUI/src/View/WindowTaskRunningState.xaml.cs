@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 using Task = System.Threading.Tasks.Task;
 namespace Jalsalio.UI.BCWipeGUI.View
 {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View
 {

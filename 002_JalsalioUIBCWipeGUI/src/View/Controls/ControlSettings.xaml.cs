@@ -145,11 +145,19 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         {
             // The updater is looked up next to the running assembly, not in the working directory.
             // A non-empty returned string is the error message.
-            var err = PathUtils.StartProcessAbsolutePath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                BCWipeGUI.Utils.UpdaterFileName), string.Empty);
+            string err = null;
+            try
+            {
+                PathUtils.StartProcessAbsolutePath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+                    BCWipeGUI.Utils.UpdaterFileName), string.Empty);
+            }
+            catch (Exception ex)
+            {
+                err = ex.Message;
+            }
             if (!string.IsNullOrEmpty(err))
             {
-                MessageBox.Show(DisplayString.ErrorOpeningUpdateUtility, MessageBoxImage.Hand, false, secondaryMessage: err);
+                MessageBox.Show(DisplayString.ErrorOpeningUpdateUtility, MessageBoxImage.Hand, false, technicalText: err);
             }
         }
 
@@ -198,20 +206,20 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                 if (val.Path == "NO_LOCALIZATION")
                 {
                     StringLocalizer.RestoreDefault(DisplayString);
-                    StringLocalizer.RestoreDefault(DisplayString.EntityNames);
+                    StringLocalizer.RestoreDefault((LocalizableString)(object)DisplayString.EntityNames);
                 }
                 else
                 {
-                    localizationDictionary = StringLocalizer.LoadLocalizationDictionary(path);
+                    localizationDictionary = StringLocalizer.LoadLocalizationFile(path);
 
                     // Defaults are restored before each dictionary is applied, so strings missing
                     // from the new language do not keep the previous language's text.
                     StringLocalizer.RestoreDefault(DisplayString);
-                    StringLocalizer.ApplyLocalization(DisplayString, localizationDictionary);
+                    StringLocalizer.LocalizeUsingLoadedDictionary(DisplayString, localizationDictionary);
                     HelpUtils.MainAppHelpFileName = DisplayString.HelpFile;
 
-                    StringLocalizer.RestoreDefault(DisplayString.EntityNames);
-                    StringLocalizer.ApplyLocalization(DisplayString.EntityNames, localizationDictionary);
+                    StringLocalizer.RestoreDefault((LocalizableString)(object)DisplayString.EntityNames);
+                    StringLocalizer.LocalizeUsingLoadedDictionary((LocalizableString)(object)DisplayString.EntityNames, localizationDictionary);
                 }
                 MainViewModel.SelectedLocalization = val;
 
@@ -247,7 +255,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
             }
             catch (MissingMemberException ex)
             {
-                MessageBox.Show("Localization error. The software is not properly installed. Make sure you use the most recent software version provided.", MessageBoxImage.Warning, false, secondaryMessage: ex.Message);
+                MessageBox.Show("Localization error. The software is not properly installed. Make sure you use the most recent software version provided.", MessageBoxImage.Warning, false, technicalText: ex.Message);
                 if (e.RemovedItems.Count > 0)
                 {
                     ComboBoxLocalization.SelectedItem = e.RemovedItems[0];

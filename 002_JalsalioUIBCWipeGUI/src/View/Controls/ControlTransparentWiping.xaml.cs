@@ -16,6 +16,7 @@ using Jalsalio.UI.Shared.DllExports;
 using System.Threading;
 using System.Windows.Input;
 using System.Windows.Interop;
+using CheckBox = System.Windows.Controls.CheckBox;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls
 {

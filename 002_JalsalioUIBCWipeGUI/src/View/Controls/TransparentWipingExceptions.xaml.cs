@@ -28,6 +28,7 @@ using CheckBox = System.Windows.Controls.CheckBox;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using MessageBox = Jalsalio.UI.UserControls.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
+using RelayCommand = GalaSoft.MvvmLight.Command.RelayCommand;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls
 {
@@ -1011,7 +1012,15 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
             // The task manager executable is resolved next to this assembly, not from the working
             // directory. A non-empty returned string means the launch failed, and that string is
             // shown as details.
-            string error = PathUtils.StartProcessAbsolutePath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), Utils.TaskManagerExeName), "TWAutoConfig");
+            string error = null;
+            try
+            {
+                PathUtils.StartProcessAbsolutePath(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), BCWipeGUI.Utils.TaskManagerExeName), "TWAutoConfig");
+            }
+            catch (Exception ex)
+            {
+                error = ex.Message;
+            }
             if (!String.IsNullOrEmpty(error))
             {
                 MessageBox.Show(DisplayString.ErrorStartingAutoConfigure, MessageBoxImage.Error, false, String.Empty, null, error);

@@ -16,6 +16,7 @@ using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;
 using Jalsalio.UI.Utils;
 using System.Linq;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 {

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 #endregion Using directives
 
@@ -314,7 +315,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
       {
         ControlReservedSpace.SetMinimumThresholdSizeMb();
       }
-			VolumeViewModel.RaisePropertyChanged("IsThresholdLowerThanMinReservedSpace");
+			VolumeViewModel.RaisePropertyChanged("IsThresholdLowerThanMinFreeSpace");
 			VolumeViewModel.RaisePropertyChanged("IsAvailableSpaceTooLow");
 			VolumeViewModel.RaisePropertyChanged("IsReservedSpaceNotRecommended");
 		}

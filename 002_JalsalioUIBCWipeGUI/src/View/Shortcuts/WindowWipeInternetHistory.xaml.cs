@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 #endregion Using directives
 

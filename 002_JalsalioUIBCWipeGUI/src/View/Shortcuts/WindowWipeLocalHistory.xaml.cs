@@ -15,6 +15,7 @@ using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 {

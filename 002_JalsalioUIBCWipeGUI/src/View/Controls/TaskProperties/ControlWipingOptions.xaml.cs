@@ -18,6 +18,7 @@ using Jalsalio.UI.Shared.DllExports;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using System.Reflection;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 {
@@ -132,7 +133,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             MainViewModel = SimpleIoc.Default.GetInstance<MainViewModel>();
             DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
             Recent = SimpleIoc.Default.GetInstance<Recent>();
-            LogViewerFileName = Utils.LogViewerFileName;
+            LogViewerFileName = BCWipeGUI.Utils.LogViewerFileName;
 
             InitializeComponent();
 
@@ -226,7 +227,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                 // already cleared, so it does not loop.
                 if (!MainViewModel.IsJcmManaged &&
                       MainViewModel.LicenseIsDemo &&
-                      !TaskSetOptionsViewModel.IsDemoWipingScheme((e.AddedItems[0] as WipingSchemeEntry).Value))
+                      !TaskSetOptionsViewModel.IsDemoWipingScheme((string)(e.AddedItems[0] as WipingSchemeEntry).Value))
                 {
                     (new DemoDialog(DisplayString.ErrorDemoWipingSchemes)).ShowDialog();
 
@@ -382,7 +383,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                     for (int i = value.Length; i <= MAX_SCHEME_LENGTH; i++)
                         value += Environment.NewLine;
 
-                    IntPtr buf = BCWipe.EditSchemeT(new WindowInteropHelper(Window.GetWindow(this)).Handle, value, value.Length);
+                    IntPtr buf = Shared.DllExports.BCWipe.EditSchemeT(new WindowInteropHelper(Window.GetWindow(this)).Handle, value, value.Length);
                     return Marshal.PtrToStringUni(buf);
                 },
                 DisplayString.ErrorShowingWipingSchemeEditorDialog);
@@ -404,7 +405,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
         private void ButtonViewDirtyRecords_Click(object sender, RoutedEventArgs e)
         {
             Jalsalio.UI.Windows.Utils.InvokeDllFunction("Shared//BCWipe.dll",
-                                     () => BCWipe.viweDirtyRecordsDialog(new WindowInteropHelper(Window.GetWindow(this)).Handle, @"C:\", false),
+                                     () => Shared.DllExports.BCWipe.viweDirtyRecordsDialog(new WindowInteropHelper(Window.GetWindow(this)).Handle, @"C:\", false),
                                      DisplayString.ErrorShowingDirtyRecordsDialog);
         }
 
@@ -461,7 +462,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                             // The entries are joined with "\n", and the final separator is trimmed
                             // so the editor gets no empty last line. bufferAddr comes back by ref
                             // and must be passed to FreeBuffer later.
-                            buf = BCWipe.EditSkippedListStr(new WindowInteropHelper(Window.GetWindow(this)).Handle,
+                            buf = Shared.DllExports.BCWipe.EditSkippedListStr(new WindowInteropHelper(Window.GetWindow(this)).Handle,
                                 skippedList.TrimEnd('\n'), ref bufferAddr);
                             return Marshal.PtrToStringUni(buf);
                         },
@@ -484,7 +485,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                         object freeBufferReturnValue = Jalsalio.UI.Windows.Utils.InvokeDllFunction("Shared//BCWipe.dll",
                             () =>
                             {
-                                return BCWipe.FreeBuffer(bufferAddr);
+                                return Shared.DllExports.BCWipe.FreeBuffer(bufferAddr);
                             },
                             DisplayString.ErrorShowingSkippedListEditorDialog);
                         if (freeBufferReturnValue is bool)

@@ -15,6 +15,7 @@ using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.MVVM.View;
 using Jalsalio.UI.UserControls;
 using Jalsalio.UI.Utils;
+using CheckBox = System.Windows.Controls.CheckBox;
 using Microsoft.Win32;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using CheckBox = System.Windows.Controls.CheckBox;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 {

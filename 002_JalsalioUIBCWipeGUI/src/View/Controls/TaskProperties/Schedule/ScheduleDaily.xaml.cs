@@ -11,7 +11,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
     using Jalsalio.UI.BCWipeGUI.ViewModel;
     using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
     using Jalsalio.UI.UserControls.DateTimeDelegates;
-    using MessageBox = Jalsalio.UI.UserControls.Dialogs.MessageBox;
+    using MessageBox = Jalsalio.UI.BCWipeGUI.View.MessageBox;
 
     /// <summary>
     /// Interaction logic for ScheduleDaily.xaml

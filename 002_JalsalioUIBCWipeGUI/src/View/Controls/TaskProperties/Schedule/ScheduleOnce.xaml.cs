@@ -204,7 +204,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
                 {
                     try
                     {
-                        ViewModel.DateTime = DateTimeUtils.NotValidDateTime;
+                        ViewModel.DateTime = DateTimeUtils.DateTimeNotValid;
                         ViewModel.Parent.RaisePropertyChanged(nameof(ViewModel.Parent.NextExecutionTimeDisplay));
                     }
                     finally
