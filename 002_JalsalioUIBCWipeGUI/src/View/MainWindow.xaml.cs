@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Volume;
@@ -15,7 +16,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
     /// <summary>
     /// Interaction logic for MainWindow.xaml: the task-set list with its commands, the volumes and
     /// history shortcuts, the transparent wiping, swap-file encryption and settings flyouts, and
-    /// the licence bar. Its DataContext is the locator's MainViewModel.
+    /// the licence bar. Its DataContext is the locator's MainViewModel, the one SimpleIoc holds.
     /// </summary>
     public partial class MainWindow : MetroWindow
     {
@@ -27,7 +28,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
         {
         }
 
-        private MainViewModel ViewModel => DataContext as MainViewModel;
+        private MainViewModel ViewModel => SimpleIoc.Default.GetInstance<MainViewModel>();
 
         public MainWindow()
         {

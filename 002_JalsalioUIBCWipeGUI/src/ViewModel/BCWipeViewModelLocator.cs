@@ -23,6 +23,9 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
         {
             if (!GalaSoft.MvvmLight.ViewModelBase.IsInDesignModeStatic)
             {
+                // CommonServiceLocator lookups (MainViewModel below, the volume diagram converter)
+                // resolve from SimpleIoc.
+                CommServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
                 AddIocServicesDisplayString();
                 AddIocServicesMainViewModel(null);
                 AddIocServicesViewModels(null);
