@@ -37,6 +37,8 @@ namespace Jalsalio.UI.BCWipeGUI.View
             // DeleteSelectedTaskSets takes the selected task sets wrapped in a RelayCommandParameter.
             MenuItemDeleteTaskSet.CommandParameter = new RelayCommandParameter(ListViewTaskSets.SelectedItems);
 
+            MinWidth = MainViewModel.MinWidthWindowMain;
+            MinHeight = MainViewModel.MinHeightWindowMain;
             ViewModel.RestoreWindowSizeSavedMain();
             Left = ViewModel.Left;
             Top = ViewModel.Top;
