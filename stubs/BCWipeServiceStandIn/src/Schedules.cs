@@ -92,9 +92,17 @@ namespace BCWipeServiceStandIn
             }
         }
 
-        /// <summary>Sets or drops "nextExecutionTime" (unix ms) in the schedule.</summary>
+        /// <summary>
+        /// Sets or drops "nextExecutionTime" (unix ms) in the schedule, and writes the day, month and
+        /// ordinal flags the clients leave out (they send only the chosen ones) as false, since the
+        /// clients' own defaults would read a missing flag as set.
+        /// </summary>
         public static void Stamp(JObject schedule)
         {
+            foreach (JObject kind in new[] { schedule["scheduleWeekly"], schedule["scheduleMonthly"] }.OfType<JObject>())
+                foreach (string flag in Days.Concat(kind.Path.EndsWith("Monthly") ? Months.Concat(Ordinals).Append("theLast") : Enumerable.Empty<string>()))
+                    if (kind[flag] == null || kind[flag].Type == JTokenType.Null)
+                        kind[flag] = false;
             if (NextRun(schedule, DateTime.Now) is DateTime next)
                 schedule["nextExecutionTime"] = ToUnixMs(next);
             else
