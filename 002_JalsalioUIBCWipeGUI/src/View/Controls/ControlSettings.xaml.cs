@@ -144,7 +144,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         private void ButtonOpenUpdateUtility_Click(object sender, RoutedEventArgs e)
         {
             // The updater is looked up next to the running assembly, not in the working directory.
-            // A non-empty returned string is the error message.
+            // A failed start throws; its message is the error shown.
             string err = null;
             try
             {

@@ -1010,7 +1010,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         private void ButtonTwExceptionsAutoConfig_Click(object sender, RoutedEventArgs e)
         {
             // The task manager executable is resolved next to this assembly, not from the working
-            // directory. A non-empty returned string means the launch failed, and that string is
+            // directory. A failed launch throws, and its message is
             // shown as details.
             string error = null;
             try
