@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Task;
 using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
-using Jalsalio.UI.BCWipeGUI.ViewModel.Wiping;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Utils;
 using Jalsalio.UI.Windows;
@@ -13,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 using Task = System.Threading.Tasks.Task;
 namespace Jalsalio.UI.BCWipeGUI.View
 {
@@ -244,7 +244,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                     case TaskSetStatus.Started:
                         MainViewModel.SelectedTaskSetViewModel = ViewModel;
                         MainViewModel.RaisePropertyChanged("SelectedTaskSetViewModel");
-                        MainViewModel.StopSelectedTaskSet();
+                        MainViewModel.StopSelectedTaskSet(null);
                         break;
                 }
             }

@@ -1,6 +1,5 @@
 #region Using directives
 
-using Jalsalio.UI.BCWipeGUI.Utils;
 using Jalsalio.UI.BCWipeGUI.ViewModel.History;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using Jalsalio.UI.UserControls.ViewModel;
@@ -16,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using CommonUtils = Jalsalio.UI.Utils.CommonUtils;
 
 #endregion Using directives
 

@@ -6,7 +6,6 @@ using Jalsalio.UI.UserControls;
 using Jalsalio.UI.UserControls.ViewModel;
 using Jalsalio.UI.Windows;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Linq;
 using System.Windows;
@@ -14,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using CheckBox = System.Windows.Controls.CheckBox;
 
 namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 {
