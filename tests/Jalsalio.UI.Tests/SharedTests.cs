@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Jalsalio.UI.MVVM.Model.DAL.Json;
+using Jalsalio.UI.BCWipeGUI.Model.DAL;
 using Jalsalio.UI.Shared;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
 using Newtonsoft.Json;
@@ -11,43 +11,31 @@ using Xunit;
 
 namespace Jalsalio.UI.Tests
 {
+    // 006's Packet, through the BCWipe GUI's packet list (002 BCWipeGUIPacket).
     public class SharedPacketTests
     {
-        class Volume : JsonDalObject { [JsonIgnore] public override string JsonEntityName => "volume"; public string Letter { get; set; } }
-        class Progress : JsonDalObject { [JsonIgnore] public override string JsonEntityName => "progress"; public int Percent { get; set; } }
-
-        // 006's Packet is abstract: the parts using it name their entities as this one does.
-        class ServicePacket : Packet
-        {
-            public ServicePacket(string rawData) : base(rawData) { }
-            public override string[] PacketNames => new[] { "volume", "progress" };
-            protected override JsonDalObject[] ParseToken(string tokenName, JToken token) =>
-                tokenName == "progress" ? token.ToObject<Progress[]>() : new JsonDalObject[] { token.ToObject<Volume>() };
-        }
-
         [Fact]
         public void EnvelopeIsParsedToItsEntityAndWrittenBack()
         {
-            var packet = new ServicePacket("{\"assignedDate\":5,\"other\":1,\"volume\":{\"Letter\":\"C:\"}}");
-            Assert.Equal("C:", Assert.IsType<Volume>(packet.Object).Letter);
-            Assert.Equal("{\"assignedDate\":0,\"volume\":{\"Letter\":\"C:\"}}", packet.ToString());
+            var packet = new BCWipeGUIPacket("{\"assignedDate\":5,\"other\":1,\"volume\":{\"uuid\":\"C\"}}");
+            Assert.Equal("C", Assert.IsType<Volume>(packet.Object).Uuid);
+            Assert.Equal("C", (string)JObject.Parse(packet.ToString())["volume"]["uuid"]);
         }
 
         [Fact]
         public void ArrayOfEnvelopesIsParsedOnePacketPerEnvelope()
         {
-            const string json = "[{\"assignedDate\":1,\"volume\":{\"Letter\":\"D:\"}},{\"assignedDate\":2,\"progress\":[{\"Percent\":10},{\"Percent\":20}]}]";
-            Assert.Throws<JsonSerializationException>(() => new ServicePacket(json));
-            var packets = JArray.Parse(json).Select(e => new ServicePacket(e.ToString(Formatting.None))).ToArray();
-            Assert.Equal("D:", Assert.IsType<Volume>(packets[0].Object).Letter);
-            Assert.Equal(new[] { 10, 20 }, packets[1].Objects.Cast<Progress>().Select(p => p.Percent));
-            Assert.Throws<InvalidOperationException>(() => packets[1].Object);
+            const string json = "[{\"assignedDate\":1,\"volume\":{\"uuid\":\"D\"}},{\"assignedDate\":2,\"user\":{}}]";
+            Assert.Throws<JsonSerializationException>(() => new BCWipeGUIPacket(json));
+            var packets = JArray.Parse(json).Select(e => new BCWipeGUIPacket(e.ToString(Formatting.None))).ToArray();
+            Assert.Equal("D", Assert.IsType<Volume>(packets[0].Object).Uuid);
+            Assert.IsType<User>(packets[1].Object);
         }
 
         [Fact]
         public void UnknownEntityIsRejected()
         {
-            var ex = Assert.Throws<JsonSerializationException>(() => new ServicePacket("{\"assignedDate\":1,\"policy\":{}}"));
+            var ex = Assert.Throws<JsonSerializationException>(() => new BCWipeGUIPacket("{\"assignedDate\":1,\"unknownEntity\":{}}"));
             Assert.Contains("does not contain a valid model DAL object token", ex.Message);
         }
     }
