@@ -386,6 +386,11 @@ namespace Jalsalio.UI.PrivacyGuardGui
 			// The view models the main view model asks for while it is built (Recent)
 			locator.AddIocServicesViewModels(null);
 
+			// Read before the main view model is built: its constructor reads it to leave the
+			// service connection out of the restore.
+			if (ArgsUpper.Contains(PrivacyGuardSoftware.CommandLine.ArgRestoreOriginal))
+				BehaviourAtStartup = StartupBehaviour.RestoreOriginal;
+
 			// A view model without a Model cannot restore or show settings, so that case exits the
 			// same way a failed construction does.
 			if (!InitMainViewModel(false, true) || this.ViewModel.Model == null)
@@ -400,10 +405,8 @@ namespace Jalsalio.UI.PrivacyGuardGui
 
 			// We should be given only one instance with a guarantee no other instance is running (the previous one should be closed)
 			// The app has specific intention - read startup arguments
-			if (ArgsUpper.Contains(PrivacyGuardSoftware.CommandLine.ArgRestoreOriginal))
+			if (BehaviourAtStartup == StartupBehaviour.RestoreOriginal)
 			{
-				BehaviourAtStartup = StartupBehaviour.RestoreOriginal;
-
 				// The current privacy state is requested before the original settings are applied,
 				// so the restore works against up-to-date data.
 				this.ViewModel.RequestPrivacyState();

@@ -1,8 +1,8 @@
 /* Stand-in for the product's native PrivacyGuard.dll (003 DllExports/PrivacyGuard.cs). It changes
  * no Windows setting: it serves the settings catalogue PrivacyGuardConfig.json shipped beside it,
  * keeps each SID's settings state in PrivacyState.<SID>.json (beside it, or in the folder named by
- * the PRIVACYGUARD_STATE_DIR environment variable), merging what setState sends by ids, and lists
- * the files of an element's "makeFileList" action from the folder its catalogue entry names.
+ * the PRIVACYGUARD_STATE_DIR environment variable), merging the settings setState sends by ids,
+ * and lists the files of an element's "makeFileList" action from the folder its catalogue names.
  * Buffers are ANSI JSON (ASCII here) released with privacyGuardUtility_freeBuffer; every entry
  * point answers a code of PrivacyGuard.ExportedFunctionReturnValue. */
 #include "json.h"
@@ -202,16 +202,18 @@ EXPORT intptr_t privacyGuardUtility_getState(const char *szSid, char **ppBf, int
     return rc;
 }
 
-/* Merges pBf (a whole tree or a one-element tree) into the SID's saved state by ids. */
+/* Merges pBf (a whole tree or a one-element tree) into the SID's saved state by ids: only its
+ * settings (the members getState reports), so names and presets stay the catalogue's. */
 EXPORT intptr_t privacyGuardUtility_setState(const char *szSid, const char *pBf, int bfSize) {
-    JVal *in = NULL, *catalogue = NULL, *state = NULL;
+    JVal *in = NULL, *catalogue = NULL, *state = NULL, *settings = NULL;
     char *path = NULL, *text = NULL;
     if (!szSid || !*szSid || !pBf || bfSize < 0) return InvalidFormat;
     int rc = parse_input(pBf, &in);
     if (rc == Success) rc = load_catalogue(&catalogue);
     if (rc == Success) rc = ids_known(catalogue, in, 0);
+    if (rc == Success) rc = (settings = state_of(in, 0)) ? Success : NoMemory;
     if (rc == Success) rc = load_state(szSid, &state, &path);
-    if (rc == Success) rc = (merge(state, in) && (text = json_write(state))) ? Success : NoMemory;
+    if (rc == Success) rc = (merge(state, settings) && (text = json_write(state))) ? Success : NoMemory;
     if (rc == Success) {
         FILE *f = u8_fopen(path, "wb");
         size_t n = strlen(text);
@@ -222,6 +224,7 @@ EXPORT intptr_t privacyGuardUtility_setState(const char *szSid, const char *pBf,
     free(path);
     free(text);
     json_free(in);
+    json_free(settings);
     json_free(catalogue);
     json_free(state);
     return rc;

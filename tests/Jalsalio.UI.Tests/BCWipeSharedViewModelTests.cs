@@ -64,12 +64,8 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(Regularity.Always, Saved(RegularityViewType.ByEvent, vm => vm.IsAlways = true, RegularityMoment.LogoffShutdown).ScheduleAtUserLogoffShutdown.When);
         }
 
-        [Theory]
-        [InlineData(3, "low")]
-        [InlineData(4, "medium")]
-        [InlineData(8, "medium")]
-        [InlineData(9, "high")]
-        public void PrivacyLevelFollowsTheElementsLeftAsRecommended(int asRecommended, string level)
+        // The element view models ask the container for the main view model.
+        internal static void RegisterPrivacyGuardMainViewModel()
         {
             lock (SimpleIoc.Default)
             {
@@ -83,6 +79,16 @@ namespace Jalsalio.UI.Tests
                     SimpleIoc.Default.Register(() => registered);
                 }
             }
+        }
+
+        [Theory]
+        [InlineData(3, "low")]
+        [InlineData(4, "medium")]
+        [InlineData(8, "medium")]
+        [InlineData(9, "high")]
+        public void PrivacyLevelFollowsTheElementsLeftAsRecommended(int asRecommended, string level)
+        {
+            RegisterPrivacyGuardMainViewModel();
             string elements = string.Join(",", Enumerable.Range(0, 10).Select(i =>
                 "{\"elementId\":\"e" + i + "\",\"state\":\"" + (i < asRecommended ? "on" : "off") + "\",\"recommended\":{\"state\":\"on\"}}"));
             var state = (PrivacyState)new PrivacyGuardPacket(

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model;
 using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL;
+using Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel;
 using Xunit;
 
 namespace Jalsalio.UI.Tests
@@ -84,6 +85,30 @@ namespace Jalsalio.UI.Tests
             Element(unrecommended, "SearchSuggestions").State = true;
             Assert.False(unrecommended.IncludesWithSameValues(model.PrivacyState));
             Assert.True(unrecommended.IncludesWithSameValues(model.PrivacyState, element => element.HasRecommendations));
+        }
+
+        [Fact]
+        public void ASavedStateLeavesTheCatalogueItsRecommendations()
+        {
+            string sid = NewSid();
+            var model = ModelOf(sid);
+            var saved = model.PrivacyState.Clone();
+            // As the view model writes every element back: "off" where the catalogue recommends nothing.
+            Element(saved, "SearchSuggestions").RecommendedState = false;
+            Assert.True(model.SavePrivacyState(saved, sid));
+            Assert.False(Element(ModelOf(sid).PrivacyState, "SearchSuggestions").HasRecommendations);
+        }
+
+        [Fact]
+        public void ARadioChoiceLessPrivateThanTheRecommendedOneIsNotAsRecommended()
+        {
+            BCWipeSharedViewModelTests.RegisterPrivacyGuardMainViewModel();
+            var element = new PrivacyStateViewModel(ModelOf(NewSid()).PrivacyState).Categories
+                .SelectMany(c => c.Groups).SelectMany(g => g.Elements).First(e => e.Id == "DiagnosticData");
+            // On, with the optional data chosen; required is recommended and of full privacy.
+            Assert.False(element.IsAsRecommended || element.IsOfFullPrivacy);
+            element.CheckRadioButton("required");
+            Assert.True(element.IsAsRecommended && element.IsOfFullPrivacy);
         }
     }
 }

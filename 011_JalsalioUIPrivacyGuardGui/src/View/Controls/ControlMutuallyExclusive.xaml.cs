@@ -119,10 +119,12 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
         {
             RadioButtonViewModel radioButtonViewModel = (sender as Button).DataContext as RadioButtonViewModel;
             // Clicking the label text selects its option, and an already checked option is left as
-            // it is.
+            // it is. The view model's IsChecked raises nothing itself: the raise checks the bound
+            // radio button, whose Checked handler saves the choice.
             if (!radioButtonViewModel.IsChecked)
             {
                 radioButtonViewModel.IsChecked = true;
+                radioButtonViewModel.RaisePropertyChanged(nameof(RadioButtonViewModel.IsChecked));
             }
         }
     }
