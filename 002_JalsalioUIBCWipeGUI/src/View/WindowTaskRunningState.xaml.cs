@@ -90,11 +90,12 @@ namespace Jalsalio.UI.BCWipeGUI.View
             }
 
             Loaded += WindowTaskRunningState_Loaded;
-            // Schedule and options are shown read-only. Clicking the schedule opens the edit
+            // Schedule and options are shown read-only. Clicking either opens the edit
             // window instead.
             Schedule.IsReadOnly = true;
             Schedule.MouseLeftButtonClick += Schedule_MouseLeftButtonClick;
             WipingOptions.IsReadOnly = true;
+            WipingOptions.MouseLeftButtonClick += WipingOptions_MouseLeftButtonClick;
         }
 
         void WindowTaskRunningState_Loaded(object sender, RoutedEventArgs e)

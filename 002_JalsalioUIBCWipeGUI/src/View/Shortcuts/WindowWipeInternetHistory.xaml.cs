@@ -48,9 +48,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 			: base(historyViewModel, taskSetViewModel, mainWindow)
     {
       taskSetViewModel.InternetHistoryViewModel.IsTurnedOn = true;
-      // The element for this browser is found by matching its Id to HistoryViewModel.Name, and all
+      // The element for this browser is found by matching its Id to HistoryViewModel.Tag, and all
       // of its items start checked.
-      TaskHistoryElement = taskSetViewModel.InternetHistoryViewModel.RecordsTreeViewModel.Elements.FirstOrDefault((TreeViewElementViewModel element) => { return element.Id == HistoryViewModel.Name; });
+      TaskHistoryElement = taskSetViewModel.InternetHistoryViewModel.RecordsTreeViewModel.Elements.FirstOrDefault((TreeViewElementViewModel element) => { return element.Id == HistoryViewModel.Tag; });
       foreach(TreeViewSubElementViewModel subElementVM in TaskHistoryElement.SubElements)
       {
         subElementVM.IsChecked = true;
