@@ -194,6 +194,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             if (toggle == MenuItemTransparentWiping)
             {
                 TransparentWiping.DataBind();
+                ViewModel.TransparentWipingViewModel.StartEditMode();
             }
         }
 
@@ -202,6 +203,11 @@ namespace Jalsalio.UI.BCWipeGUI.View
         /// </summary>
         private void CloseFlyout(MenuItem toggle)
         {
+            if (toggle == MenuItemTransparentWiping)
+            {
+                ViewModel.TransparentWipingViewModel.EndEditMode();
+            }
+
             if (ViewModel.IsJcmManaged)
             {
                 return;
