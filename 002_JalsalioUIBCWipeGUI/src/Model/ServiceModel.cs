@@ -397,8 +397,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
 
         /// <summary>
         /// Uses the first SwapFileEncryption task set of the local user and sends no options. Here
-        /// the task is not cloned, and the message EventId is the task set id, while the request is
-        /// tracked under eventId.
+        /// the task is not cloned.
         /// </summary>
         public void SendSaveSwapFileEncryption(long eventId, Task task)
         {
@@ -422,7 +421,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
             User user = new User(ComputerState.LocalUser.Id);
             user.AddTaskSet(ts);
             ComputerState cs = new ComputerState();
-            cs.EventId = sampleTaskSet.Id;
+            cs.EventId = eventId;
             cs.Type = ComputerStateType.SaveTask;
             cs.AddUser(user);
 
