@@ -1,7 +1,8 @@
 /* Stand-in for the product's native BCWipe.dll (003 and 006 DllExports/BCWipe.cs). It holds no
- * licence engine and no dialogs: the licence it reports is always an unregistered, expired trial,
- * so the programs' demo rules stay in force and nothing can register it; each dialog entry point
- * answers as a dialog the user closed without changing anything. */
+ * licence engine and no dialogs: the licence it reports is always an unregistered, expired trial
+ * that offers registration, as any trial does, but nothing can register it, so the programs' demo
+ * rules stay in force; each dialog entry point answers as a dialog the user closed without
+ * changing anything. */
 #include "native_util.h"
 #include <stdlib.h>
 #include <string.h>
@@ -12,7 +13,7 @@
 #endif
 
 static const char LicenseInfoJson[] =
-    "{\"enableRegistration\":false,\"daysLeft\":0,\"enterprise\":false,"
+    "{\"enableRegistration\":true,\"daysLeft\":0,\"enterprise\":false,"
     "\"heading\":\"Trial version\","
     "\"description\":\"The trial period has expired. The program runs in demo mode.\","
     "\"link\":\"\",\"linkText\":\"\",\"button\":\"Register\","
