@@ -30,9 +30,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		private DisplayString DisplayString { get; } = SimpleIoc.Default.GetInstance<DisplayString>();
 
 		/// <summary>
-		/// Set only by mouse or Up/Down key input, and cleared by the next selection that adds an
-		/// item. Programmatic selection changes therefore skip the demo check and leave Recent
-		/// untouched.
+		/// Set only by mouse, key or text input on the combo box, and cleared by the next selection
+		/// that adds an item. Programmatic selection changes therefore skip the demo check and leave
+		/// Recent untouched.
 		/// </summary>
 		private bool _isComboUserTriggered = false;
 
@@ -223,11 +223,13 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 				{
 					// Set default wiping scheme for file wiping
 					Recent.WipingSchemeName = ((WipingSchemeEntry)e.AddedItems[0]).DisplayValue;
+					// The scheme binding writes back only here, once the choice has passed the demo check.
+					ComboBoxWipingScheme.GetBindingExpression(System.Windows.Controls.Primitives.Selector.SelectedValueProperty)?.UpdateSource();
 				}
 			}
 		}
 
-		private void ComboBoxWipingScheme_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		private void ComboBoxWipingScheme_PreviewMouseLeftButtonDown(object sender, EventArgs e)
 		{
 			_isComboUserTriggered = true;
 		}

@@ -215,7 +215,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
         private bool _isComboUserTriggered = false;
         private void ComboBoxWipingScheme_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Only selections started by a mouse press or an Up/Down key are handled. The flag is
+            // Only selections started by a mouse press, a key or text input are handled. The flag is
             // cleared straight away, so a later programmatic change, such as DataBind setting
             // SelectedValue, neither checks the license nor updates Recent.
             if (e.AddedItems.Count > 0 && _isComboUserTriggered)
@@ -235,7 +235,11 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                         ComboBoxWipingScheme.SelectedItem = e.RemovedItems[0];
                 }
                 else
+                {
                     Recent.WipingSchemeName = ((WipingSchemeEntry)e.AddedItems[0]).DisplayValue;
+                    // The scheme binding writes back only here, once the choice has passed the demo check.
+                    ComboBoxWipingScheme.GetBindingExpression(System.Windows.Controls.Primitives.Selector.SelectedValueProperty)?.UpdateSource();
+                }
             }
         }
 
