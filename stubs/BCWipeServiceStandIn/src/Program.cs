@@ -349,7 +349,8 @@ namespace BCWipeServiceStandIn
         /// <summary>
         /// A "saveTask" state: each task set is stored (what the body lacks, such as the options of
         /// a swap-file save, is kept), sent back as a difference, then assigned or modified; a
-        /// task set to run once as soon as possible starts.
+        /// task set to run once as soon as possible starts; a transparent-wiping save is followed
+        /// by the scheme list.
         /// </summary>
         void OnSave(string sid, JObject state)
         {
@@ -381,6 +382,9 @@ namespace BCWipeServiceStandIn
                     Broadcast(sid, "taskSetStatus", TaskSetStatus(owner, id, eventId, status, (string)taskSet["lastStatus"]));
                     if ((bool?)taskSet.SelectToken("schedule.scheduleOnce.asap") == true)
                         StartTaskSet(sid, -1, id);
+                    // The GUI holds its transparent-wiping switch until the schemes come again.
+                    if (taskSet["tasks"] is JArray tasks && tasks.Any(t => (string)t["taskType"] == "transparentWipingTask"))
+                        OnWipingSchemes(sid, new JObject { ["eventId"] = eventId });
                 }
             }
             _store.Save();
