@@ -88,6 +88,21 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void LicenceReadAtStartIsAnExpiredDemo()
+        {
+            // As MainViewModel.ApplyCurrentLicense reads it (through DllExport, as
+            // Utils.InvokeDllFunction calls it): the library writes the JSON to a file.
+            string path = System.IO.Path.GetTempFileName();
+            int resultCode = -1;
+            Jalsalio.UI.Windows.DllExports.DllExport.ExecuteExported("BCWipe.dll", () =>
+                resultCode = Jalsalio.UI.Shared.DllExports.BCWipe.GetLicenseInfoJson(path));
+            Assert.Equal(0, resultCode);
+            LicenseInfo licence = JObject.Parse(System.IO.File.ReadAllText(path)).ToObject<LicenseInfo>();
+            Assert.True(licence.Demo);
+            Assert.True(licence.Expired);
+        }
+
+        [Fact]
         public void DemoLicenceAllowsOnlyTheOnePassWipingSchemes()
         {
             Assert.True(JsonConvert.DeserializeObject<LicenseInfo>("{\"expired\":true}").Demo);
