@@ -66,8 +66,8 @@ namespace Jalsalio.UI.BCWipeGUI.View
         }
 
         /// <summary>
-        /// The text is assigned during render because AboutText has no change notification. The
-        /// TextBlock binding may therefore not pick up this value.
+        /// The text is assigned during render; AboutText has no change notification, so it is
+        /// handed to its TextBlock here like the two link texts.
         /// </summary>
         protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
         {
@@ -76,6 +76,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             AboutText = DisplayString.NotLocalize_BCWipe + " " + BCWipeDllVersionString + " for Windows" + "\n" +
                 string.Format("{0} v{1}\n", BCWipeGUI.Utils.ExecutableFileNameOnly, BCWipeGUI.Utils.VersionApplication) +
                 DisplayString.NotLocalize_BCWipe + " Task Manager" + " " + TaskManagerServiceVersionString;
+            TextBlockAbout.Text = AboutText;
             TextBlockJalsalioHomePage.Text = DisplayString.WebPageJalsalio;
             TextBlockSupportEmail.Text = DisplayString.EmailJalsalioSupport;
             ((Storyboard)this.Resources["Storyboard"]).Begin();
