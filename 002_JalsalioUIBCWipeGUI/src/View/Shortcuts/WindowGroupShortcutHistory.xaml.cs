@@ -36,6 +36,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
         {
             taskSetViewModel.LocalHistoryViewModel.IsTurnedOn = true;
 
+            // The group's view model outlives the window: the elements of an earlier opening go.
+            historyViewModel.TaskHistoryElements.Clear();
             foreach (var shortcut in historyViewModel.Shortcuts)
             {
                 var treeViewElement = taskSetViewModel.LocalHistoryViewModel.RecordsTreeViewModel.Elements.FirstOrDefault(element => element.Id == shortcut.Id);
