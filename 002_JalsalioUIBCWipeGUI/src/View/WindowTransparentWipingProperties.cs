@@ -52,6 +52,8 @@ namespace Jalsalio.UI.BCWipeGUI.View
         #region Private Methods
 
         private void Save() {
+            // The exception lists decide the wipe level the save sends.
+            TransparentWiping.DataBindToSource();
             ViewModel.SaveTransparentWiping();
         }
 
