@@ -152,6 +152,16 @@ namespace Jalsalio.UI.UserControls.Dialogs
         }
 
         /// <summary>
+        /// Shows the check box and its text only when the check box information carries a text.
+        /// </summary>
+        protected void ShowCheckBoxInformation(System.Windows.Controls.CheckBox checkBox, System.Windows.Controls.TextBlock textBlock)
+        {
+            checkBox.Visibility = textBlock.Visibility = CheckBoxInformation.IsShown ? Visibility.Visible : Visibility.Collapsed;
+            textBlock.Text = CheckBoxInformation.Text;
+            checkBox.IsChecked = CheckBoxInformation.Value;
+        }
+
+        /// <summary>
         /// Converts messagebox kind to image
         /// </summary>
         /// <param name="kind"></param>

@@ -65,6 +65,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
             // before construction.
             TextBlockConfirm.Text = DisplayString.Ok;
             TextBlockClose.Text = DisplayString.Cancel;
+            ShowCheckBoxInformation(CheckBox, TextBlockCheckBox);
         }
 
 

@@ -75,6 +75,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
             TextBlockCopy.Text = DisplayString.CopyToClipboard;
 
             ButtonCopy.Visibility = showCopyButton ? Visibility.Visible : Visibility.Collapsed;
+            ShowCheckBoxInformation(CheckBox, TextBlockCheckBox);
 
             // The three icons are stacked in the same column, so exactly one is made visible. Any
             // other kind falls back to the info icon, so there is always an icon.

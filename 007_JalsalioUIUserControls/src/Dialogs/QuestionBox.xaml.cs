@@ -90,6 +90,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
             TextBlockConfirm.Text = DisplayString.Yes;
             TextBlockReject.Text = DisplayString.No;
             TextBlockClose.Text = DisplayString.Cancel;
+            ShowCheckBoxInformation(CheckBox, TextBlockCheckBox);
 
             // This runs before the window is shown. The Loaded handler sets focus again once the
             // buttons are laid out.
