@@ -2,16 +2,20 @@
 // runs the wiping task sets of the BCWipe GUI and of Privacy Guard). It listens on the clients'
 // pipe, keeps each user's task sets and settings and answers every request the clients send with
 // the packets they wait for, but it wipes nothing: a run only walks through its statuses and
-// progress. It runs on Windows (the clients' pipes); it builds anywhere.
+// progress (and writes them to the run's log when the task set asks for one). It runs on Windows
+// (the clients' pipes); it builds anywhere.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+
+[assembly: InternalsVisibleTo("Jalsalio.UI.Tests")]
 
 namespace BCWipeServiceStandIn
 {
@@ -114,7 +118,7 @@ namespace BCWipeServiceStandIn
                 Thread.Sleep(100);
         }
 
-        void Handle(string sid, string json)
+        internal void Handle(string sid, string json)
         {
             Log.Write("<- " + sid, json);
             JToken token = JToken.Parse(json);
@@ -430,7 +434,9 @@ namespace BCWipeServiceStandIn
                 taskSet["status"] = "STARTED";
                 List<string> taskTypes = (taskSet["tasks"] as JArray ?? new JArray()).OfType<JObject>()
                     .Where(task => (bool?)task["enabled"] != false).Select(task => (string)task["taskType"]).ToList();
-                new Thread(() => Run(sid, owner, id.Value, taskTypes, stop)) { IsBackground = true }.Start();
+                string logFile = (bool?)taskSet.SelectToken("options.writeLog") == true ? (string)taskSet.SelectToken("options.logFilePath") : null;
+                WriteLog(logFile, $"task set {id} \"{taskSet["displayName"]}\": STARTED (stand-in: nothing is wiped)");
+                new Thread(() => Run(sid, owner, id.Value, taskTypes, stop, logFile)) { IsBackground = true }.Start();
             }
             Broadcast(sid, "taskSetStatus", TaskSetStatus(owner, id.Value, eventId, "STARTED"));
         }
@@ -457,15 +463,19 @@ namespace BCWipeServiceStandIn
         /// <summary>
         /// A run that wipes nothing: each enabled task starts, reports its progress in steps and
         /// finishes; then the task set finishes (or, stopped, ends with the last status "STOPPED").
+        /// Each task's start and finish and the run's end go to the log file, if there is one.
         /// </summary>
-        void Run(string sid, string owner, long id, List<string> taskTypes, ManualResetEvent stop)
+        void Run(string sid, string owner, long id, List<string> taskTypes, ManualResetEvent stop, string logFile)
         {
             const int steps = 4, stepMs = 700;
             int total = Math.Max(1, taskTypes.Count * steps), done = 0;
             foreach (string taskType in taskTypes)
             {
                 lock (_gate)
+                {
                     Broadcast(sid, "taskStatus", TaskStatus(id, taskType, "STARTED"));
+                    WriteLog(logFile, taskType + ": STARTED");
+                }
                 for (int step = 1; step <= steps && !stop.WaitOne(stepMs); step++)
                     lock (_gate)
                     {
@@ -480,11 +490,15 @@ namespace BCWipeServiceStandIn
                 if (stop.WaitOne(0))
                     break;
                 lock (_gate)
+                {
                     Broadcast(sid, "taskStatus", TaskStatus(id, taskType, "FINISHED"));
+                    WriteLog(logFile, taskType + ": FINISHED");
+                }
             }
             lock (_gate)
             {
                 _runs.Remove(owner + "/" + id);
+                WriteLog(logFile, $"task set {id}: " + (stop.WaitOne(0) ? "STOPPED" : "FINISHED"));
                 JObject taskSet = _store.TaskSet(owner, id);
                 if (taskSet == null)
                     return; // deleted while it ran
@@ -498,6 +512,27 @@ namespace BCWipeServiceStandIn
                     Broadcast(sid, "taskSetStatus", TaskSetStatus(owner, id, -1, "DELETED"));
                 }
                 _store.Save();
+            }
+        }
+
+        /// <summary>
+        /// Appends a line to a run's log, the file the task set's options name when they ask for a
+        /// log (<paramref name="logFile"/> null when they do not); the log viewer shows that file.
+        /// </summary>
+        static void WriteLog(string logFile, string line)
+        {
+            if (string.IsNullOrEmpty(logFile))
+                return;
+            try
+            {
+                string folder = Path.GetDirectoryName(logFile);
+                if (!string.IsNullOrEmpty(folder))
+                    Directory.CreateDirectory(folder);
+                File.AppendAllText(logFile, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {line}{Environment.NewLine}");
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
+            {
+                Log.Write("log " + logFile + " not written: " + e.Message);
             }
         }
 
