@@ -10,12 +10,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-
-[assembly: InternalsVisibleTo("Jalsalio.UI.Tests")]
 
 namespace BCWipeServiceStandIn
 {
@@ -118,7 +115,7 @@ namespace BCWipeServiceStandIn
                 Thread.Sleep(100);
         }
 
-        internal void Handle(string sid, string json)
+        void Handle(string sid, string json)
         {
             Log.Write("<- " + sid, json);
             JToken token = JToken.Parse(json);
