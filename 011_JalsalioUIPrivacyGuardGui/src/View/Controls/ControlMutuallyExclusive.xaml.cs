@@ -4,6 +4,7 @@ using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.PrivacyGuardGui.ViewModel;
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -72,7 +73,9 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
                 try
                 {
                     RadioButtonViewModel id = (sender as RadioButton).DataContext as RadioButtonViewModel;
-                    if (id == null)
+                    // Checked is raised too when a rebuilt radio button takes IsChecked from its
+                    // binding: an option that already is the element's only choice saves nothing.
+                    if (id == null || ViewModel.RadioButtons.All(rb => rb.IsChecked == (rb.Id == id.Id)))
                     {
                         return;
                     }
