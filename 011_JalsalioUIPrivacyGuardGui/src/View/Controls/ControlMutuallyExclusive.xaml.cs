@@ -4,7 +4,6 @@ using Jalsalio.UI.MVVM.ViewModel;
 using Jalsalio.UI.PrivacyGuardGui.ViewModel;
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -74,8 +73,10 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
                 {
                     RadioButtonViewModel id = (sender as RadioButton).DataContext as RadioButtonViewModel;
                     // Checked is raised too when a rebuilt radio button takes IsChecked from its
-                    // binding: an option that already is the element's only choice saves nothing.
-                    if (id == null || ViewModel.RadioButtons.All(rb => rb.IsChecked == (rb.Id == id.Id)))
+                    // binding (the binding has already written the view model): only an option
+                    // that is not the stored choice of an element that is on is saved.
+                    var stored = ViewModel.MainViewModel.Model.PrivacyState.GetGroupElement(ViewModel.Group?.Category?.Id, ViewModel.Group?.Id, ViewModel.Id);
+                    if (id == null || stored?.State != true || stored.RadioButton == id.Id)
                     {
                         return;
                     }
