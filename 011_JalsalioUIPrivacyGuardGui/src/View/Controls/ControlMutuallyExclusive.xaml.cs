@@ -72,7 +72,11 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
                 try
                 {
                     RadioButtonViewModel id = (sender as RadioButton).DataContext as RadioButtonViewModel;
-                    if (id == null)
+                    // Checked is raised too when a rebuilt radio button takes IsChecked from its
+                    // binding (the binding has already written the view model): only an option
+                    // that is not the stored choice of an element that is on is saved.
+                    var stored = ViewModel.MainViewModel.Model.PrivacyState.GetGroupElement(ViewModel.Group?.Category?.Id, ViewModel.Group?.Id, ViewModel.Id);
+                    if (id == null || stored?.State != true || stored.RadioButton == id.Id)
                     {
                         return;
                     }
