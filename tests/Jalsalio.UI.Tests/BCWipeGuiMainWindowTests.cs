@@ -18,6 +18,7 @@ namespace Jalsalio.UI.Tests
             // the selection, its status and the flags.
             var main = (MainViewModel)RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel));
             typeof(MainViewModel).GetProperty(nameof(MainViewModel.EnabilityFlags)).SetValue(main, new EnabilityFlags { ViewSelectedTaskSet = true });
+            BCWipeGuiTests.RegisterAsTheLocator();
             var taskSet = new TaskSetViewModel { IsOfCurrentUser = true };
             var status = typeof(TaskSetViewModel).GetField("_status", BindingFlags.NonPublic | BindingFlags.Instance);
             main.SelectedTaskSetViewModel = taskSet;

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight.Ioc;
 using Jalsalio.UI.BCWipeGUI.Model.DAL;
@@ -126,12 +127,7 @@ namespace Jalsalio.UI.Tests
         [Fact]
         public void ScheduleViewModelReadsBackWhatItStores()
         {
-            // The view model looks both up; the main one (pipes, WPF) is not needed on these paths.
-            if (!SimpleIoc.Default.IsRegistered<MainViewModel>())
-            {
-                SimpleIoc.Default.Register(() => new DisplayString());
-                SimpleIoc.Default.Register<MainViewModel>(() => null);
-            }
+            RegisterAsTheLocator();
             Schedule RoundTrip(Schedule schedule) => (Schedule)new ScheduleViewModel(schedule, null);
 
             var onDay = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { EveryDays = 15 } }).ScheduleMonthly;
@@ -141,6 +137,36 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(new[] { 1, 100001 }, weekday.ItemsInARow);
             Assert.Equal(Regularity.OnceAWeek, RoundTrip(new Schedule { ScheduleAtStartup = new ScheduleRegularly { When = Regularity.OnceAWeek } }).ScheduleAtStartup.When);
             Assert.True(RoundTrip(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }).ScheduleOnce.Asap);
+        }
+
+        [Fact]
+        public void TaskSetFromTheServiceIsListedAndASecondRunStartsFromZero()
+        {
+            var displayString = RegisterAsTheLocator();
+            // Built as TaskSetUtils builds it; the rebuild from the model, which goes before the
+            // status, leaves it Started with the first run's 100%.
+            var taskSet = new TaskSetViewModel { Id = 5, ProgressPercent = 100 };
+            typeof(TaskSetViewModel).GetField("_status", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(taskSet, TaskSetStatus.Started);
+            Assert.True(taskSet.IsDisplayed);
+
+            // The Status setter after the reset needs the WPF dispatcher (not here: ProcessDalObject logs that).
+            taskSet.ProcessDalObject(new BCWipeGUIPacket("{\"assignedDate\":1,\"taskSetStatus\":{\"taskSetId\":5,\"status\":\"STARTED\"}}").Object);
+            Assert.Equal(0, taskSet.ProgressPercent);
+            Assert.Equal(displayString.TaskSetRunning + " 0%", taskSet.StatusDisplay);
+        }
+
+        // SimpleIoc as BCWipeViewModelLocator fills it, but for the main view model (pipes, WPF),
+        // which these paths do not use.
+        internal static DisplayString RegisterAsTheLocator()
+        {
+            lock (SimpleIoc.Default)
+                if (!SimpleIoc.Default.IsRegistered<MainViewModel>())
+                {
+                    SimpleIoc.Default.Register(() => new DisplayString());
+                    SimpleIoc.Default.Register<Recent>();
+                    SimpleIoc.Default.Register<MainViewModel>(() => null);
+                }
+            return SimpleIoc.Default.GetInstance<DisplayString>();
         }
     }
 }

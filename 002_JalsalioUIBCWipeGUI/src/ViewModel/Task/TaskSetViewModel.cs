@@ -25,6 +25,14 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 		private long _viewModelId;
 
 		public const Int32 PercentUninitialized = -2;
+
+		public TaskSetViewModel()
+		{
+			DisplayString = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<DisplayString>();
+			Recent = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<Recent>();
+			MainViewModel = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>();
+		}
+
 		public DisplayString DisplayString { get; private set; }
 
 		public Recent Recent { get; private set; }
@@ -70,10 +78,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 						 status == TaskSetStatus.Error ||
 						 status == TaskSetStatus.Details;
 
-				// Resume is treated like Started: a resumed run can finish, stop, pause or fail.
+				// Resume is treated like Started: a resumed run can finish, stop, pause or fail. A
+				// Started state is taken again: MainViewModel rebuilds the set from the model before
+				// it passes the state on, so a new run finds the set Started already.
 				case TaskSetStatus.Started:
 				case TaskSetStatus.Resume:
-					return status == TaskSetStatus.Finished ||
+					return status == TaskSetStatus.Started ||
+						 status == TaskSetStatus.Finished ||
 						 status == TaskSetStatus.Stopped ||
 						 status == TaskSetStatus.Pause ||
 						 status == TaskSetStatus.Error ||
@@ -694,7 +705,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 
 		public bool IsShortcut { get; set; }
 
-		public bool IsDisplayed { get; set; }
+		public bool IsDisplayed { get; set; } = true;
 
 		public bool IsUserModified { get; set; }
 

@@ -155,7 +155,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 
         private void ToggleControlTurnedOn()
         {
-            IsChecked = !IsChecked;
+            IsChecked = ToggleSwitchTurnedOn.IsOn;
         }
 
         private void DeleteSelectedFilesEntry()

@@ -82,9 +82,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
         }
 
         void ToggleControlTurnedOn() {
-            // Flips the view model's flag through IsChecked, which is a no-op while DataContext is
-            // not a VolumeElementsTaskViewModel.
-            IsChecked = !IsChecked;
+            // Sets the view model's flag to the switch's state through IsChecked, which is a no-op
+            // while DataContext is not a VolumeElementsTaskViewModel.
+            IsChecked = ToggleSwitchEnabled.IsOn;
             ActualizeControls();
         }
 

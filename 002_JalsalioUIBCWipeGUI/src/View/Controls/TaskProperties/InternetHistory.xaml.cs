@@ -141,9 +141,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
  
         private void ToggleControlTurnedOn()
         {
-            // Toggling flips the view model state instead of reading the switch, so the switch and
-            // the view model must already agree when this runs.
-            IsChecked = !IsChecked;
+            // The view model takes the switch's state: the switch raises Toggled when code sets it
+            // from the view model too.
+            IsChecked = ToggleSwitchTurnedOn.IsOn;
 
             if (this.ViewModel.IsTurnedOn == false)
             {

@@ -187,9 +187,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
 
         private void ToggleControlTurnedOn()
         {
-            // Toggling goes through IsChecked, so the view model's IsTurnedOn changes and its
-            // change notification is raised.
-            IsChecked = !IsChecked;
+            // The switch's state goes through IsChecked, so the view model's IsTurnedOn changes
+            // and its change notification is raised.
+            IsChecked = ToggleSwitchTurnedOn.IsOn;
 
             // Turning the task off also clears the select-all box. Record selections in the trees
             // are left as they are.
