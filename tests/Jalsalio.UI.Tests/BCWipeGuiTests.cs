@@ -123,15 +123,48 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(Icon.Internet1, HistoryUtils.GetInternetHistoryIcon("Vivaldi"));
         }
 
-        [Fact]
-        public void ScheduleViewModelReadsBackWhatItStores()
+        static void RegisterStrings()
         {
-            // The view model looks both up; the main one (pipes, WPF) is not needed on these paths.
+            // The view models look both up; the main one (pipes, WPF) is not needed on these paths.
             if (!SimpleIoc.Default.IsRegistered<MainViewModel>())
             {
                 SimpleIoc.Default.Register(() => new DisplayString());
                 SimpleIoc.Default.Register<MainViewModel>(() => null);
             }
+        }
+
+        [Fact]
+        public void LogAgeChosenStaysChosenWhenTheSettingsFlyoutOpens()
+        {
+            RegisterStrings();
+            var settings = new AppSettingsViewModel();
+            settings.SelectedLogFilesMaxAge = settings.LogFilesMaxAges[2];
+            // ControlSettings rebuilds the entries each time the flyout is shown; closing it saves.
+            settings.UpdateLogFilesMaxAges();
+            Assert.Same(settings.LogFilesMaxAges[2], settings.SelectedLogFilesMaxAge);
+            Assert.Equal(AppSettings.SystemActionPeriodity.ThreeMonths, ((AppSettings)settings).DeleteLogFilesOlderThan);
+        }
+
+        static string SourceFolder([CallerFilePath] string here = "") => System.IO.Path.GetDirectoryName(here);
+
+        [Fact]
+        public void ServiceStandInGivesTheTransparentWipingExclusionLists()
+        {
+            // The Local user's task sets as the stand-in sends them in a full computer state.
+            var defaults = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(
+                SourceFolder(), "../../stubs/BCWipeServiceStandIn/data/defaults.json")));
+            var state = new JObject { ["type"] = "entireAll", ["users"] = new JArray(new JObject { ["userId"] = "Local", ["taskSets"] = defaults["Local"] }) };
+            var taskSet = ((ComputerState)new BCWipeGUIPacket(new JObject { ["computerState"] = state }.ToString()).Object).TaskSetTransparentWiping;
+            var body = new TransparentWipingTask(taskSet.GetTask(TaskType.TransparentWiping)).Body;
+            Assert.Equal(new[] { "*" }, body.FileListDefault.FilesIncluded);
+            Assert.Contains(@"C:\Windows\SoftwareDistribution", body.FileListSystem.FilesExcluded);
+            Assert.NotEmpty(body.FileListAntivirus.FilesExcluded);
+        }
+
+        [Fact]
+        public void ScheduleViewModelReadsBackWhatItStores()
+        {
+            RegisterStrings();
             Schedule RoundTrip(Schedule schedule) => (Schedule)new ScheduleViewModel(schedule, null);
 
             var onDay = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { EveryDays = 15 } }).ScheduleMonthly;

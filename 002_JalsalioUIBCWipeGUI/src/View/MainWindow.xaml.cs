@@ -233,6 +233,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             ViewModel.TransparentWipingViewModel.IsTurnedOn = ToggleSwitchFlyoutTransparentWiping.IsOn;
             ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsTurnedOn));
             ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsPaused));
+            ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsRestartWarningShown));
         }
 
         private void ToggleSwitchFlyoutSwapFileEncryption_Toggled(object sender, RoutedEventArgs e)

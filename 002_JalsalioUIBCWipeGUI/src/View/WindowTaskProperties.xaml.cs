@@ -80,6 +80,12 @@ namespace Jalsalio.UI.BCWipeGUI.View
 
             InitializeComponent();
 
+            ButtonSave.Content = DisplayString.Save;
+            ButtonClose.Content = DisplayString.Close;
+            TabItemTasks.Header = DisplayString.Actions;
+            TabItemSchedule.Header = DisplayString.Schedule;
+            TabItemWipingOptions.Header = DisplayString.WipingOptions;
+
             // Named child controls exist only after InitializeComponent, so this and the DataBind
             // calls must follow it.
             WipeFreeSpace.IsCreation = isCreation;

@@ -106,6 +106,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(ViewModel.TransparentWipingViewModel.IsTurnedOn));
             // IsPaused is raised as well so anything bound to it re-reads after the on/off change.
             ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(ViewModel.TransparentWipingViewModel.IsPaused));
+            ViewModel.TransparentWipingViewModel.RaisePropertyChanged(nameof(ViewModel.TransparentWipingViewModel.IsRestartWarningShown));
 
             if (ViewModel.TransparentWipingViewModel.IsTurnedOn)
             {

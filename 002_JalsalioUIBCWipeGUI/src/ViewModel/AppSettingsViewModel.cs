@@ -115,18 +115,24 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         }
 
         /// <summary>
-        /// Rebuilds the entries, for example after the display strings change; the selection always
-        /// resets to the first entry, dropping the user's choice.
+        /// Rebuilds the entries, for example after the display strings change. The old selection is
+        /// then matched by Value, not by reference; with no previous selection, the first entry (two
+        /// weeks) is chosen.
         /// </summary>
         public void UpdateLogFilesMaxAges()
         {
+            var selected = SelectedLogFilesMaxAge;
             LogFilesMaxAges.Clear();
             LogFilesMaxAges.Add(new StringIndexedListEntry(1, DisplayString.TwoWeeks));
             LogFilesMaxAges.Add(new StringIndexedListEntry(2, DisplayString.OneMonth));
             LogFilesMaxAges.Add(new StringIndexedListEntry(3, DisplayString.ThreeMonths));
             LogFilesMaxAges.Add(new StringIndexedListEntry(4, DisplayString.SixMonths));
-            SelectedLogFilesMaxAge = LogFilesMaxAges[0];
             RaisePropertyChanged("LogFilesMaxAges");
+            if (selected != null)
+                SelectedLogFilesMaxAge = LogFilesMaxAges.FirstOrDefault(age => (int)age.Value == (int)selected.Value);
+            else
+                SelectedLogFilesMaxAge = LogFilesMaxAges[0];
+            RaisePropertyChanged("SelectedLogFilesMaxAge");
         }
 
         /// <summary>

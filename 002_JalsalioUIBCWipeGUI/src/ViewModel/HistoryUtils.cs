@@ -240,7 +240,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                             Id = element.Id,
                             IsCheckedOnly = true,
                             Name = element.DisplayName,
-                            Stat1 = volumeVM.SizeMb,
+                            Stat1 = volumeVM.DisplaySize,
                             Tag = element.EstimatedTime,
                             Tag2 = driveType,
                             Tree = historyVM.RecordsTreeViewModel,
@@ -251,8 +251,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
                         if (element.SubElements != null && element.SubElements.Count > 0)
                         {
-                            recordElement.Stat2 = volumeVM.FreeSpaceMb;
-                            recordElement.Stat3 = volumeVM.ReservedSpaceMb;
+                            recordElement.Stat2 = volumeVM.DisplayFreeSpace;
+                            recordElement.Stat3 = volumeVM.DisplayReservedSpace;
                             foreach (var subElement in element.SubElements)
                             {
                                 var recordSubElement = new TreeViewSubElementViewModel()

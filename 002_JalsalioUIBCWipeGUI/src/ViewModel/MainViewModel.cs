@@ -2674,6 +2674,10 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                         TransparentWipingViewModel.IsUserModified = false;
                         TransparentWipingViewModel.IsTurnedOn = twTask.Body.Enabled;
                         TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsTurnedOn));
+                        // The original on/off value is kept so the flyout can show a restart
+                        // warning when the user changes it.
+                        TransparentWipingViewModel.IsTurnedOnOriginal = TransparentWipingViewModel.IsTurnedOn;
+                        TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsRestartWarningShown));
                         // Paused is shown only while wiping is on; a paused flag on a disabled
                         // task is ignored.
                         TransparentWipingViewModel.IsPaused = TransparentWipingViewModel.IsTurnedOn && twTask.Body.Paused;
@@ -2721,8 +2725,15 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                                 break;
                         }
 
-                        // The default, antivirus and system lists are appended to their own views
-                        // whatever the level, without being cleared first.
+                        // The common list the flyout saves already holds the level's entries, so
+                        // each entry is kept once.
+                        TransparentWipingViewModel.FileListViewModelCommon.Normalize();
+
+                        // The default, antivirus and system lists are read into new views whatever
+                        // the level, so a later update does not add them twice.
+                        TransparentWipingViewModel.FileListViewModelDefault = new FileListViewModel();
+                        TransparentWipingViewModel.FileListViewModelAntivirus = new FileListViewModel();
+                        TransparentWipingViewModel.FileListViewModelSystem = new FileListViewModel();
                         UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelDefault, twTask.Body.FileListDefault);
                         UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelAntivirus, twTask.Body.FileListAntivirus);
                         UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelSystem, twTask.Body.FileListSystem);

@@ -370,6 +370,11 @@ namespace BCWipeServiceStandIn
                     var taskSet = (JObject)stored?.DeepClone() ?? new JObject();
                     foreach (JProperty property in sent.Properties().Where(p => p.Value.Type != JTokenType.Null))
                         taskSet[property.Name] = property.Value.DeepClone();
+                    // A transparent-wiping save sends only its common list: the service's own lists stay.
+                    const string twBody = "tasks[?(@.taskType == 'transparentWipingTask')].bodyTW";
+                    if (stored?.SelectToken(twBody) is JObject kept && taskSet.SelectToken(twBody) is JObject body)
+                        foreach (JProperty property in kept.Properties().Where(p => body[p.Name] == null))
+                            body[property.Name] = property.Value.DeepClone();
                     string status = stored == null ? "ASSIGNED" : "MODIFIED";
                     taskSet["status"] = status;
                     taskSet["lastStatus"] = LastStatus(status);

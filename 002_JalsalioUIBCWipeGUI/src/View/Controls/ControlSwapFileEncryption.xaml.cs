@@ -25,6 +25,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		public ControlSwapFileEncryption()
 		{
 			InitializeComponent();
+			TextBlockWarningSwapFileEncryption.Text = DisplayString.WarningSwapFileEncryptionRestart;
 		}
 
 		/// <summary>

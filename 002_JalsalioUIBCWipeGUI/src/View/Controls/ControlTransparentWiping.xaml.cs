@@ -45,6 +45,12 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 			// first runs.
 			this.DataContextChanged += TransparentWipingControl_DataContextChanged;
 			TextBlockHint.Text = String.Format(DisplayString.HintTransparentWipingExceptions, Environment.NewLine);
+			TextBlockWarningTransparentWiping.Text = DisplayString.WarningTransparentWipingRestart;
+			CheckBoxPaused.Content = DisplayString.Paused;
+			CheckBoxVerifyLastPass.Content = DisplayString.VerifyTheLastPath;
+			ExpanderExceptions.Header = DisplayString.Exceptions;
+			CheckBoxWriteLog.Content = DisplayString.WriteLog;
+			CheckBoxShowInTray.Content = DisplayString.ShowIconInSystemTray;
 		}
 
 		/// <summary>

@@ -152,19 +152,21 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         public void DataBindToSource()
         {
             // The wipe level is worked out by comparing counts only, not contents. Common equal in
-            // size to System alone gives ExcludeSystem. Common equal in size to System plus
-            // Antivirus gives the combined level. Any other size falls through to UseManual.
-            if (ViewModel.IsListSystemIncluded() && ViewModel.FileListViewModelCommon.Count == ViewModel.FileListViewModelSystem.Count)
+            // size to Default plus System gives ExcludeSystem. Common equal in size to Default,
+            // System and Antivirus together gives the combined level. Any other size falls through
+            // to UseManual.
+            int defaultCount = ViewModel.FileListViewModelDefault.Count;
+            if (ViewModel.IsListSystemIncluded() && ViewModel.FileListViewModelCommon.Count == defaultCount + ViewModel.FileListViewModelSystem.Count)
             {
                 ViewModel.WipeLevel = WipeLevel.ExcludeSystem;
             }
-            else if (ViewModel.IsListAntivirusIncluded() && ViewModel.FileListViewModelCommon.Count == ViewModel.FileListViewModelAntivirus.Count)
+            else if (ViewModel.IsListAntivirusIncluded() && ViewModel.FileListViewModelCommon.Count == defaultCount + ViewModel.FileListViewModelAntivirus.Count)
             {
                 ViewModel.WipeLevel = WipeLevel.ExcludeAntivirus;
             }
             else if (ViewModel.IsListSystemIncluded()
                      && ViewModel.IsListAntivirusIncluded()
-                     && ViewModel.FileListViewModelCommon.Count == ViewModel.FileListViewModelSystem.Count + ViewModel.FileListViewModelAntivirus.Count)
+                     && ViewModel.FileListViewModelCommon.Count == defaultCount + ViewModel.FileListViewModelSystem.Count + ViewModel.FileListViewModelAntivirus.Count)
             {
                 ViewModel.WipeLevel = WipeLevel.ExcludeSystemAndAntivirus;
             }
@@ -207,6 +209,10 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 
             ButtonAdd.IsEnabled = false;
             ButtonRemove.IsEnabled = false;
+            ButtonAdd.Content = DisplayString.AddException;
+            ButtonRemove.Content = DisplayString.RemoveException;
+            CheckBoxExcludeWindowsUpdate.Content = DisplayString.ExcludeWindowsUpdate;
+            CheckBoxExcludeAntivirus.Content = DisplayString.ExcludeAntivirusSoftware;
 
             // The tree layout is fixed by position: root, then File (0) and App (1), each with
             // Include (0) and Exclude (1). The selection queries and accessors below index by

@@ -1,3 +1,5 @@
+using GalaSoft.MvvmLight.Ioc;
+using Jalsalio.UI.BCWipeGUI.ViewModel;
 using Jalsalio.UI.BCWipeGUI.ViewModel.Task;
 using System.Windows;
 using System.Windows.Controls;
@@ -69,6 +71,12 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
         public ScheduleByEvent()
         {
             InitializeComponent();
+
+            var displayString = SimpleIoc.Default.GetInstance<DisplayString>();
+            RadioButtonAlways.Content = displayString.Always;
+            RadioButtonOnceADay.Content = displayString.OnceADay;
+            RadioButtonOnceAWeek.Content = displayString.OnceAWeek;
+            RadioButtonOnceAMonth.Content = displayString.OnceAMonth;
         }
 
         /// <summary>

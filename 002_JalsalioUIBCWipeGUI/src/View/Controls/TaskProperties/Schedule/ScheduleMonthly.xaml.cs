@@ -112,6 +112,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 
             InitializeComponent();
 
+            ButtonOnDay.Content = this.DisplayString.OnDay;
+            ButtonOnDefinedWeekday.Content = this.DisplayString.OnDefinedWeekDay;
+
             // Handlers are attached after InitializeComponent, since the named child controls
             // exist only then.
             DataContextChanged += ScheduleMonthly_DataContextChanged;

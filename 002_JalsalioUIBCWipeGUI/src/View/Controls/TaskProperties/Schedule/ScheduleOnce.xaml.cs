@@ -78,6 +78,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 
             InitializeComponent();
 
+            RadioButtonAsap.Content = DisplayString.Asap;
+            ButtonDefinedTime.Content = DisplayString.AtSetTime;
             DateTimePickerDefinedDateTime.FromNow = true;
             DateTimePickerDefinedDateTime.SelectedDateChanged += DateTimePickerDefinedDateTime_SelectedDateChanged;
             DateTimePickerDefinedDateTime.SelectedTimeChanged += DateTimePickerDefinedDateTime_SelectedTimeChanged;
