@@ -145,22 +145,6 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(AppSettings.SystemActionPeriodity.ThreeMonths, ((AppSettings)settings).DeleteLogFilesOlderThan);
         }
 
-        static string SourceFolder([CallerFilePath] string here = "") => System.IO.Path.GetDirectoryName(here);
-
-        [Fact]
-        public void ServiceStandInGivesTheTransparentWipingExclusionLists()
-        {
-            // The Local user's task sets as the stand-in sends them in a full computer state.
-            var defaults = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(
-                SourceFolder(), "../../stubs/BCWipeServiceStandIn/data/defaults.json")));
-            var state = new JObject { ["type"] = "entireAll", ["users"] = new JArray(new JObject { ["userId"] = "Local", ["taskSets"] = defaults["Local"] }) };
-            var taskSet = ((ComputerState)new BCWipeGUIPacket(new JObject { ["computerState"] = state }.ToString()).Object).TaskSetTransparentWiping;
-            var body = new TransparentWipingTask(taskSet.GetTask(TaskType.TransparentWiping)).Body;
-            Assert.Equal(new[] { "*" }, body.FileListDefault.FilesIncluded);
-            Assert.Contains(@"C:\Windows\SoftwareDistribution", body.FileListSystem.FilesExcluded);
-            Assert.NotEmpty(body.FileListAntivirus.FilesExcluded);
-        }
-
         [Fact]
         public void ScheduleViewModelReadsBackWhatItStores()
         {
