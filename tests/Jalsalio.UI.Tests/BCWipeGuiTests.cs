@@ -125,6 +125,18 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void LogAgeChosenStaysChosenWhenTheSettingsFlyoutOpens()
+        {
+            RegisterAsTheLocator();
+            var settings = new AppSettingsViewModel();
+            settings.SelectedLogFilesMaxAge = settings.LogFilesMaxAges[2];
+            // ControlSettings rebuilds the entries each time the flyout is shown; closing it saves.
+            settings.UpdateLogFilesMaxAges();
+            Assert.Same(settings.LogFilesMaxAges[2], settings.SelectedLogFilesMaxAge);
+            Assert.Equal(AppSettings.SystemActionPeriodity.ThreeMonths, ((AppSettings)settings).DeleteLogFilesOlderThan);
+        }
+
+        [Fact]
         public void ScheduleViewModelReadsBackWhatItStores()
         {
             RegisterAsTheLocator();
