@@ -872,6 +872,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model
                             taskSet.Status = evt.Status;
                             taskSet.LastStatus = evt.LastStatus;
                             taskSet.MetaState = evt.Clone();
+                            // A new run counts from 0, not from the last run's percent.
+                            if (evt.Status == TaskSetStatus.Started)
+                                taskSet.MetaPercent = 0;
                         }
                     }
                     else if (dalObject is Progress)

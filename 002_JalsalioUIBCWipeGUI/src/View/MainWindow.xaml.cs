@@ -104,9 +104,20 @@ namespace Jalsalio.UI.BCWipeGUI.View
 
         private void MenuItemEditTaskSet_Click(object sender, RoutedEventArgs e)
         {
-            if (ViewModel.SelectedTaskSetViewModel != null)
+            var taskSetViewModel = ViewModel.SelectedTaskSetViewModel;
+            if (taskSetViewModel != null)
             {
-                Utils.ShowWindowTaskSetEdit(ViewModel.SelectedTaskSetViewModel, false, false, this);
+                // As in the running-state window, the edit works on a hidden copy with the same Id.
+                // An accepted copy, saved, takes the listed set's place; otherwise the copy is
+                // dropped and the listed set stays as it was.
+                var copy = ViewModel.CreateTaskSetViewModelCopy(taskSetViewModel);
+                var kept = Utils.ShowWindowTaskSetEdit(copy, false, false, this, true) ? copy : taskSetViewModel;
+                var dropped = kept == copy ? taskSetViewModel : copy;
+                ViewModel.TaskSetViewModels.Remove(dropped);
+                ViewModel.ViewModels.Remove(dropped);
+                ViewModel.ViewModels.Remove(dropped.ScheduleViewModel);
+                ViewModel.SelectedTaskSetViewModel = kept;
+                ViewModel.UpdateTaskSetsCollectionView();
             }
         }
 

@@ -303,23 +303,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
 
                 // The edit works on a hidden copy so this set stays unchanged unless the edit is
                 // accepted.
-                var localHistoryViewModel = MainViewModel.CreateCleanTaskSetViewModel();
-                localHistoryViewModel.UpdateFrom(ViewModel, false);
-                localHistoryViewModel.IsDisplayed = false;
-                MainViewModel.UpdateTaskSetsCollectionView();
-
-                // The copy keeps the same Id. Each part's back reference is pointed at the copy so
-                // edits land there, and IsTurnedOn is copied explicitly.
-                localHistoryViewModel.Id = ViewModel.Id;
-                localHistoryViewModel.LocalHistoryViewModel.TaskSetViewModel = localHistoryViewModel;
-                localHistoryViewModel.LocalHistoryViewModel.IsTurnedOn = ViewModel.LocalHistoryViewModel.IsTurnedOn;
-                localHistoryViewModel.InternetHistoryViewModel.TaskSetViewModel = localHistoryViewModel;
-                localHistoryViewModel.InternetHistoryViewModel.IsTurnedOn = ViewModel.InternetHistoryViewModel.IsTurnedOn;
-                localHistoryViewModel.DeleteWithWipingViewModel.TaskSetViewModel = localHistoryViewModel;
-                localHistoryViewModel.DeleteWithWipingViewModel.IsTurnedOn = ViewModel.DeleteWithWipingViewModel.IsTurnedOn;
-                localHistoryViewModel.WipeFreeSpaceViewModel.TaskSetViewModel = localHistoryViewModel;
-                localHistoryViewModel.WipeFreeSpaceViewModel.IsTurnedOn = ViewModel.WipeFreeSpaceViewModel.IsTurnedOn;
-                localHistoryViewModel.OptionsViewModel.TaskSetViewModel = localHistoryViewModel;
+                var localHistoryViewModel = MainViewModel.CreateTaskSetViewModelCopy(ViewModel);
                 var result = Utils.ShowWindowTaskSetEdit(localHistoryViewModel, false, false, Owner, true, Left, Top);
                 ViewModel.IsUserModified = result;
 

@@ -1479,12 +1479,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                             }
 
                             // Once a task set is assigned to a known user, it is added to the
-                            // current user's model. Its edits are marked as saved, its date is
-                            // taken from the event, and it becomes the selected task set.
+                            // current user's model, unless the service's copy is already there.
+                            // Its edits are marked as saved, its date is taken from the event, and
+                            // it becomes the selected task set.
                             if (taskSetState.Status == TaskSetStatus.Assigned && ServiceModel.ComputerState.GetUser(taskSetState.UserId) != null)
                             {
-                                TaskSet taskSet = (TaskSet)taskSetViewModel;
-                                ServiceModel.ComputerState.CurrentUser.AddTaskSet(taskSet);
+                                if (ServiceModel.ComputerState.CurrentUser.GetTaskSet(taskSetState.TaskSetId) == null)
+                                    ServiceModel.ComputerState.CurrentUser.AddTaskSet((TaskSet)taskSetViewModel);
                                 taskSetViewModel.IsUserModified = false;
                                 taskSetViewModel.RaisePropertyChanged(nameof(taskSetViewModel.IsUserModified));
                                 taskSetViewModel.OriginalName = taskSetViewModel.Name;
@@ -3633,6 +3634,31 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 CommonUtils.SetCurrentThreadUICulture(prevCultureInfo);
             }
             return null;
+        }
+
+        /// <summary>
+        /// A hidden copy of the task set for editing it, registered like any other task set. The
+        /// copy keeps the same Id. Each part's back reference is pointed at the copy so edits land
+        /// there, and IsTurnedOn is copied explicitly.
+        /// </summary>
+        public TaskSetViewModel CreateTaskSetViewModelCopy(TaskSetViewModel taskSetViewModel)
+        {
+            var copy = CreateCleanTaskSetViewModel();
+            copy.UpdateFrom(taskSetViewModel, false);
+            copy.IsDisplayed = false;
+            UpdateTaskSetsCollectionView();
+
+            copy.Id = taskSetViewModel.Id;
+            copy.LocalHistoryViewModel.TaskSetViewModel = copy;
+            copy.LocalHistoryViewModel.IsTurnedOn = taskSetViewModel.LocalHistoryViewModel.IsTurnedOn;
+            copy.InternetHistoryViewModel.TaskSetViewModel = copy;
+            copy.InternetHistoryViewModel.IsTurnedOn = taskSetViewModel.InternetHistoryViewModel.IsTurnedOn;
+            copy.DeleteWithWipingViewModel.TaskSetViewModel = copy;
+            copy.DeleteWithWipingViewModel.IsTurnedOn = taskSetViewModel.DeleteWithWipingViewModel.IsTurnedOn;
+            copy.WipeFreeSpaceViewModel.TaskSetViewModel = copy;
+            copy.WipeFreeSpaceViewModel.IsTurnedOn = taskSetViewModel.WipeFreeSpaceViewModel.IsTurnedOn;
+            copy.OptionsViewModel.TaskSetViewModel = copy;
+            return copy;
         }
 
         #region INTERFACE_IVIEWMODEL
