@@ -84,6 +84,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 
             InitializeComponent();
 
+            TextBlockUsed.Text = DisplayString.Used;
+
             IsVisibleChanged += ControlReservedSpace_IsVisibleChanged;
             SizeChanged += ControlReservedSpace_SizeChanged;
         }

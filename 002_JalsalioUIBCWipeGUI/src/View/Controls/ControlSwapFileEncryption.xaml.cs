@@ -26,6 +26,9 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 		{
 			InitializeComponent();
 			TextBlockWarningSwapFileEncryption.Text = DisplayString.WarningSwapFileEncryptionRestart;
+			TextBlockHintSwapFileEncryption.Text = DisplayString.HintSwapFileEncryption;
+			ButtonSwapFileEncryptionReadMore.Content = DisplayString.ReadMore;
+			CheckBoxInitializeSwapByRandom.Content = DisplayString.RandomizeSwap;
 		}
 
 		/// <summary>

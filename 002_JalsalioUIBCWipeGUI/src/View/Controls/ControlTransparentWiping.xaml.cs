@@ -51,6 +51,10 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 			ExpanderExceptions.Header = DisplayString.Exceptions;
 			CheckBoxWriteLog.Content = DisplayString.WriteLog;
 			CheckBoxShowInTray.Content = DisplayString.ShowIconInSystemTray;
+			TextBlockHintTransparentWiping.Text = DisplayString.HintTransparentWiping;
+			ButtonTransparentWipingReadMore.Content = DisplayString.ReadMore;
+			ButtonEditWipingScheme.Content = DisplayString.EditScheme;
+			ButtonViewLog.Content = DisplayString.ViewLog;
 		}
 
 		/// <summary>

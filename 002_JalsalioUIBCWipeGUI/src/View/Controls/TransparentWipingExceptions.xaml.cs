@@ -213,6 +213,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
             ButtonRemove.Content = DisplayString.RemoveException;
             CheckBoxExcludeWindowsUpdate.Content = DisplayString.ExcludeWindowsUpdate;
             CheckBoxExcludeAntivirus.Content = DisplayString.ExcludeAntivirusSoftware;
+            ButtonTwExceptionsAutoConfig.Content = DisplayString.AutoConfigureFromLogFile;
 
             // The tree layout is fixed by position: root, then File (0) and App (1), each with
             // Include (0) and Exclude (1). The selection queries and accessors below index by

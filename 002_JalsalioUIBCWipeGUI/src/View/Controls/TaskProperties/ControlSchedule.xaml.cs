@@ -40,6 +40,11 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             // control is constructed.
             DisplayString = SimpleIoc.Default.GetInstance<DisplayString>();
             this.InitializeComponent();
+            TabItemOnce.Header = DisplayString.Once;
+            TabItemDaily.Header = DisplayString.Daily;
+            TabItemWeekly.Header = DisplayString.Weekly;
+            TabItemMonthly.Header = DisplayString.Monthly;
+            TabItemByEvent.Header = DisplayString.ByEvent;
             // A no-op handler is attached up front, so the Invoke in Schedule_MouseLeftButtonUp
             // always has a delegate to call even when the host subscribes nothing.
             this.MouseLeftButtonClick = (sender, args) => { };
