@@ -110,5 +110,30 @@ namespace Jalsalio.UI.Tests
             element.CheckRadioButton("required");
             Assert.True(element.IsAsRecommended && element.IsOfFullPrivacy);
         }
+
+        // ControlMutuallyExclusive's Checked applies a pick through CheckRadioButton; the window's
+        // "recommended" switch reads the main state's IsAsRecommended.
+        [Fact]
+        public void ARadioPickThatReachesTheRecommendedStateRaisesItOnTheMainState()
+        {
+            BCWipeSharedViewModelTests.RegisterPrivacyGuardMainViewModel();
+            var model = ModelOf(NewSid());
+            model.ApplyJalsalioRecommended();
+            Element(model.PrivacyState, "DiagnosticData").RadioButton = "optional";
+            // As the window (silent mode off) and ProcessDalObject's first load leave it.
+            var main = new PrivacyGuardMainViewModel();
+            main.PrivacyStateViewModel.RaisePropertiesSilentModeOn = false;
+            main.PrivacyStateViewModel.UpdateFrom(new PrivacyStateViewModel(model.PrivacyState));
+            var element = main.PrivacyStateViewModel.Categories
+                .SelectMany(c => c.Groups).SelectMany(g => g.Elements).First(e => e.Id == "DiagnosticData");
+            element.MainViewModel = main;
+            bool raisedOn = false;
+            main.PrivacyStateViewModel.PropertyChanged += (s, e) =>
+                raisedOn |= e.PropertyName == nameof(PrivacyStateViewModel.IsAsRecommended) && main.PrivacyStateViewModel.IsAsRecommended;
+
+            Assert.False(main.PrivacyStateViewModel.IsAsRecommended);
+            element.CheckRadioButton("required");
+            Assert.True(raisedOn);
+        }
     }
 }

@@ -119,7 +119,7 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
 			// 'false' here means that the operation may be interrupted by other started operation
             bool isBlockedExecution = !(((App) System.Windows.Application.Current).BehaviourAtStartup == App.StartupBehaviour.RestoreOriginal);
 			
-            // On failure the commands, the model subscription and the watcher are never created,
+            // On failure the commands, the state subscription and the watcher are never created,
             // so code using them must allow for null.
             if (!InitializeModel(Utils.Application.DirectoryPath, isBlockedExecution))
             {
@@ -133,7 +133,7 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
 				CommandApplyFullPrivacy_Execute,
 				() => PrivacyStateViewModel != null && !this.PrivacyStateViewModel.IsOfFullPrivacy);
 
-			Model.ObjectReceived += MainViewModel_ObjectReceived;
+			PrivacyStateUpdated += () => System.Windows.Application.Current?.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(MainViewModel_PrivacyStateUpdated));
 			
             // The watcher is created only when the trigger value already exists, so a value
             // created later is not watched until the next start.
@@ -240,10 +240,10 @@ namespace Jalsalio.UI.PrivacyGuardGui.ViewModel
         #endregion
 
         /// <summary>
-        /// Each received object may change the privacy state, so the taskbar values and both
-        /// command states are refreshed.
+        /// Each applied privacy state may change the taskbar values and both command states, so
+        /// they are refreshed, on the UI thread, once the state is in the view model.
         /// </summary>
-        private void MainViewModel_ObjectReceived(BCWipeFamilyJsonDalObject obj)
+        private void MainViewModel_PrivacyStateUpdated()
 		{
 		    RaisePropertyChanged(nameof(TaskbarItemProgressState));
 		    RaisePropertyChanged(nameof(TaskbarItemDescription));

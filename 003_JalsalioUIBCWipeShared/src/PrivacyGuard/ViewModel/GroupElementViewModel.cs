@@ -318,6 +318,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             });
 
             RaisePropertyChanged("IsAsRecommendedRadioButton");
+            // The choice changes the group, category and main figures as a state change does.
+            RaiseUpperLevelPropertiesChanged();
         }
 
         /// <summary>

@@ -159,12 +159,26 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
                         MessageBox.Show("Some files to be processed have invalid paths therefore wiping task was not created.", MessageBoxImage.Exclamation);
                         return;
                     }
+                    catch (InvalidOperationException iEx)
+                    {
+                        Jalsalio.UI.Windows.Logger.Instance.Log(iEx, false);
+                        MessageBox.Show("Failed to delete some files due to security or I/O error.", MessageBoxImage.Exclamation);
+                        return;
+                    }
+                    catch (UnauthorizedAccessException unEx)
+                    {
+                        //Some files will be deleted during reboot only
+                        Jalsalio.UI.Windows.Logger.Instance.Log(unEx, false);
+                        MessageBox.Show("Some files will be deleted after reboot only.", MessageBoxImage.Exclamation);
+                        return;
+                    }
                     catch (SystemException sEx)
                     {
                         //Unable to connect to Task Manager
                         Jalsalio.UI.Windows.Logger.Instance.Log(sEx, true);
-                        // This handler must stay after the TimeoutException, NotSupportedException
-                        // and PathTooLongException handlers. All three derive from
+                        // This handler must stay after the TimeoutException, NotSupportedException,
+                        // PathTooLongException, InvalidOperationException and
+                        // UnauthorizedAccessException handlers. All five derive from
                         // SystemException, and C# rejects a derived catch placed after its base.
                         MessageBox.Show("Could not establish BCWipe Task Manager connection. Please reboot your computer.", System.Windows.MessageBoxImage.Error);
                         return;
@@ -182,98 +196,82 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
 
                     // actionPerformed has three outcomes: false means nothing was found, true
                     // means the action ran, and null gives the generic success message.
-                    try
+                    //Application action performed? 
+                    if (actionPerformed != null && !actionPerformed.Value)
                     {
-                        //Application action performed? 
-                        if (actionPerformed != null && !actionPerformed.Value)
+                        //No files detected
+                        MessageBox.Show("No files/folders detected.", MessageBoxImage.Information);
+                        return;                            
+                    }
+                    else if (actionPerformed != null && actionPerformed.Value)
+                    {
+                        // Without the product, only a message is shown. With it, its interface
+                        // opens for the task set just generated.
+                        if (!BCWipe.Shared.PrivacyGuard.SoftwareUtils.IsBCWipeInstalled)
                         {
-                            //No files detected
-                            MessageBox.Show("No files/folders detected.", MessageBoxImage.Information);
-                            return;                            
-                        }
-                        else if (actionPerformed != null && actionPerformed.Value)
-                        {
-                            // Without the product, only a message is shown. With it, its interface
-                            // opens for the task set just generated.
-                            if (!BCWipe.Shared.PrivacyGuard.SoftwareUtils.IsBCWipeInstalled)
-                            {
-                                MessageBox.Show(ViewModel.GetActionSuccessfullyCompletedMessage(), MessageBoxImage.Information);                                
-                            }
-                            else
-                            {
-                                string bcWipeGuiPath = Jalsalio.UI.PrivacyGuardGui.Utils.Application.GetFilePathBCWipeGuiExe();
-                                // A missing executable is only logged, and the user sees no
-                                // message.
-                                if (bcWipeGuiPath == null)
-                                {
-                                    Jalsalio.UI.Windows.Logger.Instance.Log("BCWipeGUI.exe not found");
-                                    return;
-                                }
-                                //Attempt to launch BCWipe GUI
-                                var previousCulture2 = System.Threading.Thread.CurrentThread.CurrentUICulture;
-                                try
-                                {
-                                    // The launch runs under the invariant culture, and the
-                                    // previous culture is restored in finally.
-                                    System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
-                                    Jalsalio.UI.PrivacyGuardGui.Utils.Application.StartBCWipeGui(ViewModel.PerformActionGeneratedTaskSetId);                                    
-                                }
-                                catch (FileNotFoundException fEx)
-                                {
-                                    Jalsalio.UI.Windows.Logger.Instance.Log(fEx, false);
-                                    MessageBox.Show("BCWipeGUI.exe not found", MessageBoxImage.Error);
-                                }
-                                catch (System.Security.SecurityException secEx)
-                                {
-                                    Jalsalio.UI.Windows.Logger.Instance.Log(secEx, false);
-                                    MessageBox.Show(string.Format("File {0} not accessible", bcWipeGuiPath), MessageBoxImage.Error);
-                                }
-                                catch (System.ComponentModel.Win32Exception wEx)
-                                {
-                                    Jalsalio.UI.Windows.Logger.Instance.Log(wEx, false);
-                                    MessageBox.Show(
-                                        string.Format(DisplayString.ErrorWindowsReportedTryingToLaunch,   
-                                            bcWipeGuiPath,                                                
-                                            string.Empty),
-                                        MessageBoxImage.Error);
-                                }
-                                catch (SystemException sysEx)
-                                {
-                                    // FileNotFound, Security and Win32 exceptions all derive from
-                                    // SystemException, so they must stay above this handler. Other
-                                    // system errors are logged without a message.
-                                    Jalsalio.UI.Windows.Logger.Instance.Log(sysEx, true);
-                                }
-                                catch (Exception ex)
-                                {
-                                    Jalsalio.UI.Windows.Logger.Instance.Log(ex, true);
-                                    MessageBox.Show("Error opening BCWipe user interface.", MessageBoxImage.Error);
-                                }
-                                finally
-                                {
-                                    System.Threading.Thread.CurrentThread.CurrentUICulture = previousCulture2;
-                                }
-                                // Returns whether or not the launch succeeded.
-                                return;
-                            }
+                            MessageBox.Show(ViewModel.GetActionSuccessfullyCompletedMessage(), MessageBoxImage.Information);                                
                         }
                         else
                         {
-                            MessageBox.Show("The operation completed successfully.", MessageBoxImage.Information);
+                            string bcWipeGuiPath = Jalsalio.UI.PrivacyGuardGui.Utils.Application.GetFilePathBCWipeGuiExe();
+                            // A missing executable is only logged, and the user sees no
+                            // message.
+                            if (bcWipeGuiPath == null)
+                            {
+                                Jalsalio.UI.Windows.Logger.Instance.Log("BCWipeGUI.exe not found");
+                                return;
+                            }
+                            //Attempt to launch BCWipe GUI
+                            var previousCulture2 = System.Threading.Thread.CurrentThread.CurrentUICulture;
+                            try
+                            {
+                                // The launch runs under the invariant culture, and the
+                                // previous culture is restored in finally.
+                                System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+                                Jalsalio.UI.PrivacyGuardGui.Utils.Application.StartBCWipeGui(ViewModel.PerformActionGeneratedTaskSetId);                                    
+                            }
+                            catch (FileNotFoundException fEx)
+                            {
+                                Jalsalio.UI.Windows.Logger.Instance.Log(fEx, false);
+                                MessageBox.Show("BCWipeGUI.exe not found", MessageBoxImage.Error);
+                            }
+                            catch (System.Security.SecurityException secEx)
+                            {
+                                Jalsalio.UI.Windows.Logger.Instance.Log(secEx, false);
+                                MessageBox.Show(string.Format("File {0} not accessible", bcWipeGuiPath), MessageBoxImage.Error);
+                            }
+                            catch (System.ComponentModel.Win32Exception wEx)
+                            {
+                                Jalsalio.UI.Windows.Logger.Instance.Log(wEx, false);
+                                MessageBox.Show(
+                                    string.Format(DisplayString.ErrorWindowsReportedTryingToLaunch,   
+                                        bcWipeGuiPath,                                                
+                                        string.Empty),
+                                    MessageBoxImage.Error);
+                            }
+                            catch (SystemException sysEx)
+                            {
+                                // FileNotFound, Security and Win32 exceptions all derive from
+                                // SystemException, so they must stay above this handler. Other
+                                // system errors are logged without a message.
+                                Jalsalio.UI.Windows.Logger.Instance.Log(sysEx, true);
+                            }
+                            catch (Exception ex)
+                            {
+                                Jalsalio.UI.Windows.Logger.Instance.Log(ex, true);
+                                MessageBox.Show("Error opening BCWipe user interface.", MessageBoxImage.Error);
+                            }
+                            finally
+                            {
+                                System.Threading.Thread.CurrentThread.CurrentUICulture = previousCulture2;
+                            }
+                            // Returns whether or not the launch succeeded.
+                            return;
                         }
                     }
-                    catch (InvalidOperationException iEx)
+                    else
                     {
-                        // These handlers cover only the result and launch block. Errors from
-                        // PerformAction were already taken by the SystemException handler above.
-                        Jalsalio.UI.Windows.Logger.Instance.Log(iEx, false);
-                        MessageBox.Show("Failed to delete some files due to security or I/O error.", MessageBoxImage.Exclamation);
-                    }
-                    catch (UnauthorizedAccessException unEx)
-                    {
-                        //Some files will be deleted during reboot only
-                        Jalsalio.UI.Windows.Logger.Instance.Log(unEx, false);
-                        MessageBox.Show("Some files will be deleted after reboot only.", MessageBoxImage.Exclamation);
+                        MessageBox.Show("The operation completed successfully.", MessageBoxImage.Information);
                     }
                 }
                 catch (ArgumentException )
