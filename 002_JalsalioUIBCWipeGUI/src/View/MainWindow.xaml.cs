@@ -112,12 +112,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 // dropped and the listed set stays as it was.
                 var copy = ViewModel.CreateTaskSetViewModelCopy(taskSetViewModel);
                 var kept = Utils.ShowWindowTaskSetEdit(copy, false, false, this, true) ? copy : taskSetViewModel;
-                var dropped = kept == copy ? taskSetViewModel : copy;
-                ViewModel.TaskSetViewModels.Remove(dropped);
-                ViewModel.ViewModels.Remove(dropped);
-                ViewModel.ViewModels.Remove(dropped.ScheduleViewModel);
-                ViewModel.SelectedTaskSetViewModel = kept;
-                ViewModel.UpdateTaskSetsCollectionView();
+                ViewModel.KeepTaskSetViewModel(kept, kept == copy ? taskSetViewModel : copy);
             }
         }
 

@@ -329,7 +329,6 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 }
                 else
                 {
-                    localHistoryViewModel.IsDisplayed = true;
                     MainViewModel.RaisePropertyChanged("SelectedTaskSetViewModel");
                     MainViewModel.RaisePropertyChanged("TaskSetViewModels");
                     MainViewModel.UpdateTaskSetsCollectionView();
@@ -350,8 +349,8 @@ namespace Jalsalio.UI.BCWipeGUI.View
                     }
                 }
 
-                // The copy is removed whether the edit was accepted or cancelled.
-                MainViewModel.RemoveTaskSetViewModel(localHistoryViewModel);
+                // The saved copy takes this set's place; on cancel the copy is dropped.
+                MainViewModel.KeepTaskSetViewModel(result ? localHistoryViewModel : ViewModel, result ? ViewModel : localHistoryViewModel);
                 ViewModel.RaisePropertyChanged("IsUserModified");
                 Close();
             }

@@ -3649,6 +3649,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             UpdateTaskSetsCollectionView();
 
             copy.Id = taskSetViewModel.Id;
+            copy.AssignedDate = taskSetViewModel.AssignedDate;
             copy.LocalHistoryViewModel.TaskSetViewModel = copy;
             copy.LocalHistoryViewModel.IsTurnedOn = taskSetViewModel.LocalHistoryViewModel.IsTurnedOn;
             copy.InternetHistoryViewModel.TaskSetViewModel = copy;
@@ -3659,6 +3660,21 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             copy.WipeFreeSpaceViewModel.IsTurnedOn = taskSetViewModel.WipeFreeSpaceViewModel.IsTurnedOn;
             copy.OptionsViewModel.TaskSetViewModel = copy;
             return copy;
+        }
+
+        /// <summary>
+        /// Ends an edit of a hidden copy: the kept one (the saved copy, or the listed set when the
+        /// edit is not accepted) stays listed and selected, the dropped one is taken out of
+        /// TaskSetViewModels and ViewModels by reference, with its schedule view model.
+        /// RemoveTaskSetViewModel would match the listed set by Id instead.
+        /// </summary>
+        public void KeepTaskSetViewModel(TaskSetViewModel kept, TaskSetViewModel dropped)
+        {
+            TaskSetViewModels.Remove(dropped);
+            ViewModels.Remove(dropped);
+            ViewModels.Remove((IViewModel)dropped.ScheduleViewModel);
+            SelectedTaskSetViewModel = kept;
+            UpdateTaskSetsCollectionView();
         }
 
         #region INTERFACE_IVIEWMODEL
