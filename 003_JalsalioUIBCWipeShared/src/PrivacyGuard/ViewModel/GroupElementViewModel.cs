@@ -1226,6 +1226,15 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                 {
                     throw;
                 }
+                // A failed deletion (TryDeleteFiles) keeps its own cause.
+                catch (InvalidOperationException)
+                {
+                    throw;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    throw;
+                }
                 // Pipe connection failed
                 catch (SystemException e)
                 {
