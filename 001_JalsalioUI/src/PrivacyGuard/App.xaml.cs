@@ -231,6 +231,7 @@ namespace Jalsalio.UI.PrivacyGuard
                 {
                     Shutdown();
                     System.Threading.Thread.Sleep(1000);
+                    return;
                 }
                 else if (args.Contains(CmdLineRestoreOriginal.ToUpper()))
                 {
