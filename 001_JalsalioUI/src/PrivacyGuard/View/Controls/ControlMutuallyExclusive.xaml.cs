@@ -25,6 +25,14 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
         public ControlMutuallyExclusive()
         {
             InitializeComponent();
+            DataContextChanged += (s, e) =>
+            {
+                var oldViewModel = e.OldValue as GroupElementViewModel;
+                if (oldViewModel != null)
+                {
+                    oldViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                }
+            };
         }
 
         protected override void OnRender(DrawingContext drawingContext)
@@ -35,6 +43,7 @@ namespace Jalsalio.UI.PrivacyGuard.View.Controls
             if (ViewModel != null)
             {
                 ItemsControlRadioButtons.IsEnabled = ViewModel.State;                
+                ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
                 ViewModel.PropertyChanged += ViewModel_PropertyChanged;
             }
         }
