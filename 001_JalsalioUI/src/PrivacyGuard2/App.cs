@@ -337,18 +337,22 @@ namespace Jalsalio.UI.PrivacyGuard2
             catch (ArgumentException e1)
             {
                 DebugLogger.Instance.Log(e1, false);
-                // If the view model cannot be resolved, startup returns without creating a window
-                // and the process keeps running.
+                // If the view model cannot be resolved, startup exits without creating a window.
+                ExitApp();
                 return;
             }
             catch (TargetInvocationException e1)
             {
                 DebugLogger.Instance.Log(e1);
+                ExitApp();
                 return;
             }
 
             if (ViewModel == null)
+            {
+                ExitApp();
                 return;
+            }
 
             //this command line argument is limited to usage only durin installation/upgrade/uninstall of this product
             //(e.g. 2.4.5.33 to 2.4.5.34 or 2.4.5.34 to 2.5.0.0)
