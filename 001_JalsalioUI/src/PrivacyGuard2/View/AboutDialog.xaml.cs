@@ -33,6 +33,15 @@ namespace Jalsalio.UI.PrivacyGuard2.View
         public DisplayStringPrivacyGuard2 DisplayString { get; } = new DisplayStringPrivacyGuard2();
         public string AboutText { get; set; } = string.Empty;
 
+        private bool _keyDownSeen;
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (!e.IsRepeat)
+                _keyDownSeen = true;
+        }
+
         public AboutDialog()
         {
             // Replaces the instance created by the property initializer with the shared one from
@@ -89,7 +98,7 @@ namespace Jalsalio.UI.PrivacyGuard2.View
         {
             // Return and Escape also close the dialog through the key-up handler, not only through
             // the default button.
-            if (e.Key == Key.Return || e.Key == Key.Space || e.Key == Key.Escape)
+            if (_keyDownSeen && (e.Key == Key.Return || e.Key == Key.Space || e.Key == Key.Escape))
                 Close();
         }
 
