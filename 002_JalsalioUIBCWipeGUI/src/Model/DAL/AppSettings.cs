@@ -222,6 +222,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             JsonWipeFreeSpaceEvery = anotherObj.JsonWipeFreeSpaceEvery;
             WipeInternetHistoryIfSizeExceed = anotherObj.WipeInternetHistoryIfSizeExceed;
             WipeLocalHistoryIfSizeExceed = anotherObj.WipeLocalHistoryIfSizeExceed;
+            WriteLogFilesByDefault = anotherObj.WriteLogFilesByDefault;
         }
 
         public override void UpdateMetaPublicPropertiesFrom(AppSettings anotherObj)
