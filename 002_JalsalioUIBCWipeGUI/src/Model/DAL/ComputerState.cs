@@ -69,7 +69,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
                 {
                     case JsonTypeEntireAll:
                         return ComputerStateType.EntireAll;
-                    case "entireCheckedOnly":
+                    case JsonTypeEntireCheckedOnly:
                         return ComputerStateType.EntireCheckedOnly;
                     case JsonTypeDifference:
                         return ComputerStateType.Difference;
