@@ -209,9 +209,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Event
                         JsonEventName = JsonNameElementEstimatedTime;
                         break;
                     default:
-                        // Undefined or unknown values clear the name to null, which the getter
-                        // cannot split, so reading EventName afterwards throws.
-                        JsonEventName = null;
+                        // Undefined or unknown values reset the name to empty, which the getter
+                        // maps to Undefined.
+                        JsonEventName = string.Empty;
                         break;
                 }
             }
