@@ -277,11 +277,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         {
             if (AuxFilesIncluded == null)
             {
-                AuxFilesIncluded.Add("*");
+                AddFilesIncluded("*");
             }
-            if (AuxFilesExcluded == null)
+            if (AuxAppsIncluded == null)
             {
-                AuxAppsIncluded.Add("*");
+                AddAppsIncluded("*");
             }
 
             // The current culture is saved so it can be restored in the finally block whatever
