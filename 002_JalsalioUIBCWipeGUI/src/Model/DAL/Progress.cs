@@ -82,7 +82,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         public override void UpdateReferencePublicPropertiesFrom(Progress anotherObj)
         {
             // The tasks are deep-copied so they are not shared with the source; the remaining time
-            // is not copied by either update method.
+            // is copied by the value update method.
             this.Tasks.Clear();
             foreach (Task.Task elem in anotherObj.Tasks)
             {
@@ -98,6 +98,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             this.SessionId = anotherObj.SessionId;
             this.TaskSetId = anotherObj.TaskSetId;
             this.UserId = anotherObj.UserId;
+            this.JsonTimeLeft = anotherObj.JsonTimeLeft;
         }
 
         public override void UpdateMetaPublicPropertiesFrom(Progress anotherObj)
