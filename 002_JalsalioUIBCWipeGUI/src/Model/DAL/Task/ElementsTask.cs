@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
 {
@@ -23,11 +24,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         #region Interfaces implementation
 
         /// <summary>
-        /// The double cast through object reinterprets the element collection as a collection of
-        /// the shared base type, with no copy made.
+        /// A copy of the element collection typed as the shared base type; a null Elements
+        /// collection yields null.
         /// </summary>
         [JsonIgnore]
-        public ICollection<Shared.BCWipe.Model.DAL.BCWipeJsonDalObject> Collection => (ICollection<Shared.BCWipe.Model.DAL.BCWipeJsonDalObject>)(object)Elements;
+        public ICollection<Shared.BCWipe.Model.DAL.BCWipeJsonDalObject> Collection => Elements?.Cast<Shared.BCWipe.Model.DAL.BCWipeJsonDalObject>().ToList();
 
         #endregion
 
