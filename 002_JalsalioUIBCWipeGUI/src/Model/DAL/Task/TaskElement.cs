@@ -459,9 +459,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
             else
             {
                 if (subElement.Files != null)
-                    tse.Files = tse.Files.Concat(subElement.Files).ToList();
+                    tse.Files = (tse.Files ?? new List<Files>()).Concat(subElement.Files).ToList();
                 if (subElement.RegKeys != null)
-                    tse.RegKeys = tse.RegKeys.Concat(subElement.RegKeys).ToList();
+                    tse.RegKeys = (tse.RegKeys ?? new List<RegKey>()).Concat(subElement.RegKeys).ToList();
             }
         }
 
