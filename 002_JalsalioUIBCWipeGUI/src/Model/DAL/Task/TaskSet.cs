@@ -5,6 +5,7 @@ using Jalsalio.UI.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
 {
@@ -146,7 +147,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         [JsonIgnore]
         public TaskSetState MetaState { get; set; }
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)Tasks;
+        public ICollection<BCWipeJsonDalObject> Collection => Tasks?.Cast<BCWipeJsonDalObject>().ToList();
 
         [JsonIgnore]
         private TaskSetOptions _options;
