@@ -333,7 +333,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
                 if (string.IsNullOrEmpty(LastStatus))
                     return null;
                 var splittedStatus = LastStatus.Split(' ');
-                if ((splittedStatus != null) && (splittedStatus.Length >= 2))
+                if ((splittedStatus != null) && (splittedStatus.Length >= 2) && (splittedStatus[splittedStatus.Length - 1].Length >= 2))
                 {
                     ulong unixTime = 0;
                     // The FormatException, OverflowException and ArgumentNullException should never occur in this statement.  
@@ -359,11 +359,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
                 if (string.IsNullOrEmpty(LastStatus))
                     return string.Empty;
                 var splittedStatus = LastStatus.Split(' ');
-                if ((splittedStatus == null) || (splittedStatus.Length == 0))
+                if ((splittedStatus == null) || (splittedStatus.Length < 2))
                     return GetTaskSetJsonStatus(Status);
 
-                // Without TaskSet's bounds check, a LastStatus with no space gives a length of -1
-                // and Substring throws ArgumentOutOfRangeException.
+                // A LastStatus with no space returns the status string above instead of reaching
+                // Substring.
                 return LastStatus.Substring(0, LastStatus.Length - splittedStatus[splittedStatus.Length - 1].Length - 1);
             }
         }
