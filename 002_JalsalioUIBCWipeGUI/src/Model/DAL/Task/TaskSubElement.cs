@@ -2,6 +2,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Newtonsoft.Json;
 
     using Jalsalio.UI.BCWipeGUI.Model.DAL.Interfaces;
@@ -104,10 +105,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         {
             get
             {
-                // The double cast through object compiles, but it succeeds at run time only if the
-                // list object also implements ICollection of BCWipeJsonDalObject; a null Files
+                // A copy of the Files list typed as the base class is returned; a null Files
                 // list yields null.
-                return (ICollection<BCWipeJsonDalObject>)(object)this.Files;
+                return this.Files?.Cast<BCWipeJsonDalObject>().ToList();
             }
         }
 
@@ -271,6 +271,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
             if (e.Known != null)
             {
                 this.Known = e.Known;
+            }
+
+            if (e.JsonStatus != null)
+            {
+                this.JsonStatus = e.JsonStatus;
             }
         }
 
