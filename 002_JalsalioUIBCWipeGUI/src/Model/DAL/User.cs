@@ -354,6 +354,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
                 {
 
                     //Get Item with DisplayName "USER_HISTORY_TASK"
+                    if (TaskSets == null) return null;
                     foreach (TaskSet item in TaskSets)
                     {
                         // Matching is case-insensitive through ToUpper, so "user_history_task"
@@ -386,11 +387,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
 
         /// <summary>
         /// The new Id is one above the current maximum and never below 1. For example, Ids {3, 7}
-        /// give 8, and Ids {0} or {-2} give 1. Max throws on an empty non-null list.
+        /// give 8, and Ids {0} or {-2} give 1. An empty list also gives 1.
         /// </summary>
         public long GetNewTaskSetId()
         {
-            if (AuxTaskSets == null) return 1;
+            if (AuxTaskSets == null || AuxTaskSets.Count == 0) return 1;
             long max = AuxTaskSets.Max(taskSet => taskSet.Id);
             if (max <= 0) return 1;
             else return max + 1;
@@ -402,6 +403,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         /// </summary>
         public bool AreAllTaskSetsEditable()
         {
+            if (TaskSets == null) return true;
             foreach (TaskSet item in TaskSets)
             {
                 if (item.Status != TaskSetStatus.Assigned
@@ -430,7 +432,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             return null;
         }
 
-        public void ClearWipingSchemes() => AuxWipingSchemes.Clear();
+        public void ClearWipingSchemes() => AuxWipingSchemes?.Clear();
 
         /// <summary>
         /// Sets the new wiping scheme by name. Receives the WipingScheme object and uses it.
