@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Jalsalio.UI.BCWipeGUI.Model.DAL.Interfaces;
 using Jalsalio.UI.MVVM.Model;
 using Jalsalio.UI.Shared.BCWipe.Model.DAL;
@@ -120,11 +121,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         }
 
         /// <summary>
-        /// This cast succeeds only if the backing list also implements
-        /// ICollection&lt;BCWipeJsonDalObject&gt;.
+        /// Returns a copy of the users as base objects; changes to the copy do not reach
+        /// the backing list, so use Add to add users.
         /// </summary>
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)Users;
+        public ICollection<BCWipeJsonDalObject> Collection => Users?.Cast<BCWipeJsonDalObject>().ToList();
 
         [JsonIgnore]
         public override string JsonEntityName => "wipingSchemeEvent";
