@@ -41,6 +41,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                 // update slider with latest property data
                 SliderFreeSpace.Value = (double)GetValue(ThresholdPercentProperty);
                 ActualizeSliderRelatedProperties(SliderFreeSpace.Value);
+                _thresholdPercent = SliderFreeSpace.Value;
                 return _thresholdPercent;
             }
             // Order matters: the slider clamps the value to its 0..100 range first, and that
@@ -159,7 +160,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
         private void SliderFreeSpace_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Arrow keys are allowed, but they snap to the maximum when space is too low, or to
-            // the minimum when the value is at or below it. Handling the event stops the slider's
+            // the minimum when the value is below it (or at it, for Left). Handling the event stops the slider's
             // own step in those cases.
             if (e.Key == System.Windows.Input.Key.Left || e.Key == System.Windows.Input.Key.Right)
             {
@@ -168,7 +169,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                     SetMaximumThresholdSizeMb();
                     e.Handled = true;
                 }
-                else if (SliderFreeSpace.Value <= ViewModel.MinFreeSpaceFromAvailablePercent)
+                else if (SliderFreeSpace.Value < ViewModel.MinFreeSpaceFromAvailablePercent
+                    || (e.Key == System.Windows.Input.Key.Left && SliderFreeSpace.Value <= ViewModel.MinFreeSpaceFromAvailablePercent))
                 {
                     SetMinimumThresholdSizeMb();
                     e.Handled = true;
