@@ -188,25 +188,25 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             {
                 case UserControls.ViewModel.ListEntry.RegularityViewType.Once:
                     {
-                        if (!ScheduleOnce.Validate(false)) return false;
+                        if (!ScheduleOnce.Validate(silent)) return false;
                         break;
                     }
 
                 case UserControls.ViewModel.ListEntry.RegularityViewType.Daily:
                     {
-                        if (!ScheduleDaily.Validate(false)) return false;
+                        if (!ScheduleDaily.Validate(silent)) return false;
                         break;
                     }
 
                 case UserControls.ViewModel.ListEntry.RegularityViewType.Weekly:
                     {
-                        if (!ScheduleWeekly.Validate(false)) return false;
+                        if (!ScheduleWeekly.Validate(silent)) return false;
                         break;
                     }
 
                 case UserControls.ViewModel.ListEntry.RegularityViewType.Monthly:
                     {
-                        if (!ScheduleMonthly.Validate(false)) return false;
+                        if (!ScheduleMonthly.Validate(silent)) return false;
                         break;
                     }
 
