@@ -300,7 +300,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             }
 
             // The culture saved here is restored in finally, even if starting the viewer throws.
-            var currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var currentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
             try
             {
                 // Set current culture in orded to execute command in correct culture. Reset current culture to default with null parameter.
