@@ -271,7 +271,14 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                             MessageBoxImage.Warning);
                         return;
                     }
-                    // GetParent returns null for a root such as "C:\\", which is not caught above.
+                    // GetParent returns null for a root such as "C:\\"; the user is warned and
+                    // nothing is added.
+                    if (containingFolder == null)
+                    {
+                        MessageBox.Show(string.Format(DisplayString.WarningInvalidDwwFolder, window.Folder, string.Empty),
+                            MessageBoxImage.Warning);
+                        return;
+                    }
                     newEntry = new FilesEntry(containingFolder.FullName) {IsChecked = true};
                     newEntry.Folder = containingFolder.FullName;
                     newEntry.Includes.Add(Path.GetFileName(window.Folder));
