@@ -133,11 +133,11 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 
             // FromNow is set again here after DataBind, whether or not DataBind ran.
             DateTimePickerDefinedTime.FromNow = true;
-            if (this.ViewModel.IsOnDay)
+            if (this.ViewModel != null && this.ViewModel.IsOnDay)
             {
                 this.ActualizeNextExecutionTimeTextOnDay();
             }
-            else
+            else if (this.ViewModel != null)
             {
                 this.ActualizeNextExecutionTimeTextOnWeekDay();
             }
