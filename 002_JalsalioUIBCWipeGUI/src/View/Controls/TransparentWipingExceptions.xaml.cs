@@ -68,12 +68,12 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                 return;
 
             // The four leaf lists are rebuilt from the view model on every bind. Any tree item not
-            // backed by the view model lists, including a title changed by EditSelectedTreeItem,
-            // is lost here.
+            // backed by the view model lists is lost here.
             _treeViewItemFileFilterInclude.Items.Clear();
             _treeViewItemFileFilterExclude.Items.Clear();
             _treeViewItemAppFilterInclude.Items.Clear();
             _treeViewItemAppFilterExclude.Items.Clear();
+            _neccessaryExcludeFileItems.Clear();
 
             if (ViewModel.FileListViewModelCommon.FilesIncluded != null && ViewModel.FileListViewModelCommon.FilesIncluded.Count > 0)
             {
@@ -96,10 +96,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                     // it is held back too.
                     if (path.Contains(NecessaryExcludeFolderNamePart1) || path.Contains(NecessaryExcludeFolderNamePart2))
                     {
-                        // This list is never cleared here, so each DataBind call appends the same
-                        // paths again. The checkbox handlers call DataBind(false) on every toggle,
-                        // so duplicates build up until the manual branch of DataBindToSource
-                        // clears the list.
+                        // This list is cleared at the start of each DataBind call, so the
+                        // held-back paths are collected once per bind.
                         _neccessaryExcludeFileItems.Add(item);
                         continue;
                     }
@@ -177,7 +175,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
                 foreach (var item in _neccessaryExcludeFileItems)
                 {
                     // Move all neccessary items back to excludes
-                    ViewModel.FileListViewModelCommon.FilesExcluded.Add(item.Title);
+                    if (!ViewModel.FileListViewModelCommon.FilesExcluded.Contains(item.Title))
+                        ViewModel.FileListViewModelCommon.FilesExcluded.Add(item.Title);
                 }
                 // Clear the list of neccessary items
                 _neccessaryExcludeFileItems.Clear();
@@ -642,8 +641,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 
         private void EditSelectedTreeItem()
         {
-            // The new title is written only to the tree item. The view model list still holds the
-            // old string, so a later Remove by Title will not find the renamed entry.
+            // The new title is written to the tree item and to the matching view model list.
             ExceptionsTreeViewItem selectedItem = (ExceptionsTreeViewItem) TreeViewExceptions.SelectedItem;
             InputBox inputBox = new InputBox(((EntityNames) DisplayString.EntityNames).Pattern.CapitalizeStart() + ":", "")
             {
@@ -654,7 +652,28 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
 
             if (result == true)
             {
+                string oldTitle = selectedItem.Title;
                 selectedItem.Title = inputBox.Answer;
+                if (_treeViewItemFileFilterInclude.Items.Contains(selectedItem))
+                {
+                    ViewModel.FileListViewModelCommon.FilesIncluded.Remove(oldTitle);
+                    ViewModel.FileListViewModelCommon.FilesIncluded.Add(inputBox.Answer);
+                }
+                else if (_treeViewItemFileFilterExclude.Items.Contains(selectedItem))
+                {
+                    ViewModel.FileListViewModelCommon.FilesExcluded.Remove(oldTitle);
+                    ViewModel.FileListViewModelCommon.FilesExcluded.Add(inputBox.Answer);
+                }
+                else if (_treeViewItemAppFilterInclude.Items.Contains(selectedItem))
+                {
+                    ViewModel.FileListViewModelCommon.AppsIncluded.Remove(oldTitle);
+                    ViewModel.FileListViewModelCommon.AppsIncluded.Add(inputBox.Answer);
+                }
+                else if (_treeViewItemAppFilterExclude.Items.Contains(selectedItem))
+                {
+                    ViewModel.FileListViewModelCommon.AppsExcluded.Remove(oldTitle);
+                    ViewModel.FileListViewModelCommon.AppsExcluded.Add(inputBox.Answer);
+                }
                 TreeViewExceptions.Items.Refresh();
                 StartEditing();
             }
