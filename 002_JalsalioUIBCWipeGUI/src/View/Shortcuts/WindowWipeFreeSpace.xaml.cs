@@ -63,6 +63,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 			TaskVolumeElement = viewModel.WipeFreeSpaceViewModel.RecordsTreeViewModel.Elements.FirstOrDefault((TreeViewElementViewModel element) => { return element.Id == VolumeViewModel.Path; });
       if(TaskVolumeElement == null)
       {
+        InitializeComponent();
         return;
       }
       TaskVolumeElement.IsChecked = true;
