@@ -91,7 +91,6 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
         if(elementVM != null)
         {
           elementVM.IsCheckedOnly = true;
-        }
         foreach(TreeViewSubElementViewModel subElement in elementVM.SubElements)
         {
           // Items are matched by Id when both sides have one, otherwise by Name, so items without
@@ -103,6 +102,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
           {
             subElement.IsChecked = newSelectedSubElement.IsChecked;
           }
+        }
         }
       }
       return taskSetViewModel;
@@ -170,7 +170,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
       newTaskSetViewModel.ScheduleViewModel.RemoveAfterWiping = true;
       // The culture is restored in finally, and update failures are logged so the save below still
       // runs.
-      CultureInfo currentCulure = Thread.CurrentThread.CurrentCulture;
+      CultureInfo currentCulure = Thread.CurrentThread.CurrentUICulture;
       try
       {
         CommonUtils.SetCurrentThreadUICulture(null);
@@ -226,7 +226,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 
     private void MenuItemViewSubElement_Click(object sender, RoutedEventArgs e)
     {
-      CultureInfo currentCulure = Thread.CurrentThread.CurrentCulture;
+      CultureInfo currentCulure = Thread.CurrentThread.CurrentUICulture;
       try
       {
         CommonUtils.SetCurrentThreadUICulture(null);
