@@ -93,7 +93,6 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
                 if ((element != null))
                 {
                     element.IsCheckedOnly = true;
-                }
 
                 foreach (TreeViewSubElementViewModel subElement in element.SubElements)
                 {
@@ -106,6 +105,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
                     {
                         subElement.IsChecked = subElement1.IsChecked;
                     }
+                }
                 }
             }
 
@@ -262,7 +262,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 
         private void MenuItemViewSubElement_Click(object sender, RoutedEventArgs e)
         {
-            CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo currentCulture = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
