@@ -53,7 +53,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
         {
             // The slider is bound two-way to ThresholdPercent, so setting its Value also runs the
             // setter and re-applies the cap at AvailableSpacePercent.
-            SliderReservedSpace.Value = ViewModel.ThresholdPercent + 0.5;
+            SliderReservedSpace.Value = ViewModel.ThresholdPercent;
             ActualizeSliderRelatedProperties(ViewModel.ThresholdPercent);
         }
 
