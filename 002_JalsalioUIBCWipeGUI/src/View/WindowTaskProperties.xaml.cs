@@ -250,7 +250,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 }
             }
 
-            if (ViewModel.LocalHistoryViewModel != null || ViewModel.LocalHistoryViewModel.IsTurnedOn)
+            if (ViewModel.LocalHistoryViewModel != null && ViewModel.LocalHistoryViewModel.IsTurnedOn)
             {
                 // A failing section selects its tab and scrolls to where it sits: history sections
                 // at the top, delete and free space at the bottom, matching the XAML order.
@@ -262,7 +262,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 }
             }
 
-            if (ViewModel.InternetHistoryViewModel != null || ViewModel.InternetHistoryViewModel.IsTurnedOn)
+            if (ViewModel.InternetHistoryViewModel != null && ViewModel.InternetHistoryViewModel.IsTurnedOn)
             {
                 if (!InternetHistory.Validate(false))
                 {
@@ -272,7 +272,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 }
             }
 
-            if (ViewModel.DeleteWithWipingViewModel != null || ViewModel.DeleteWithWipingViewModel.IsTurnedOn)
+            if (ViewModel.DeleteWithWipingViewModel != null && ViewModel.DeleteWithWipingViewModel.IsTurnedOn)
             {
                 if (!DeleteWithWiping.Validate(false))
                 {
@@ -282,7 +282,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 }
             }
 
-            if (ViewModel.WipeFreeSpaceViewModel != null || ViewModel.WipeFreeSpaceViewModel.IsTurnedOn)
+            if (ViewModel.WipeFreeSpaceViewModel != null && ViewModel.WipeFreeSpaceViewModel.IsTurnedOn)
             {
                 if (!WipeFreeSpace.Validate(false))
                 {
@@ -387,7 +387,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
             // rename it.
             if (string.IsNullOrEmpty(TextBoxTaskName.Text))
             {
-                ViewModel.Name = CreateName();
+                TextBoxTaskName.Text = ViewModel.Name = CreateName();
                 ViewModel.RaisePropertyChanged("Name");
             }
 
