@@ -162,10 +162,10 @@ namespace Jalsalio.UI.BCWipeGUI.View
                 RebindDataContexts();
                 ButtonClose.Focus();
 
-                new Task(() =>
+                Dispatcher.BeginInvoke(new Action(() =>
                     {
                         Schedule.Refresh();
-                    }).Wait(500);
+                    }));
 
                 _isDataInitialized = true;
             }
