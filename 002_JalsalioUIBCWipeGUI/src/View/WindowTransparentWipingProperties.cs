@@ -22,7 +22,7 @@ namespace Jalsalio.UI.BCWipeGUI.View
         {
             get
             {
-                var cultureInfo = Thread.CurrentThread.CurrentCulture;
+                var cultureInfo = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture();
