@@ -375,8 +375,10 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         public static void AddTaskSetHistoryTasksViewModels(TaskSetViewModel resultVM, TaskSetViewModel actualVM)
         {
             // Off by default; stays off if the matching view model in actualVM is null.
-            resultVM.InternetHistoryViewModel.IsTurnedOn = false;
-            resultVM.LocalHistoryViewModel.IsTurnedOn = false;
+            if (resultVM.InternetHistoryViewModel != null)
+                resultVM.InternetHistoryViewModel.IsTurnedOn = false;
+            if (resultVM.LocalHistoryViewModel != null)
+                resultVM.LocalHistoryViewModel.IsTurnedOn = false;
             
             TreeViewElementViewModel recordElement = null;
             TreeViewSubElementViewModel recordSubElement = null;
