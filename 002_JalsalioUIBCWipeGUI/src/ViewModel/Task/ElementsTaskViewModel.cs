@@ -462,10 +462,11 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
                         tasks.Add(new Model.DAL.Task.ElementsTask { Type = ts.TaskType, Elements = ts.MetaElements });
                         TreeViewElementViewModel taskElement = GetTreeViewElementById(tasks);
                         Model.DAL.Task.ElementsTask elementsTask = new Model.DAL.Task.ElementsTask(tasks[0]);
-                        if (elementsTask.Elements[0].SubElements != null && elementsTask.Elements[0].SubElements.Count > 0)
+                        if (taskElement != null && elementsTask.Elements[0].SubElements != null && elementsTask.Elements[0].SubElements.Count > 0)
                         {
                             TreeViewSubElementViewModel taskSubElement = GetTreeViewSubElementById(elementsTask.Elements, taskElement);
-                            SetAllPreviousSubElementsComplete(taskElement, taskSubElement);
+                            if (taskSubElement != null)
+                                SetAllPreviousSubElementsComplete(taskElement, taskSubElement);
                             if (elementsTask.Elements[0].SubElements[0].Status == TaskStatus.Finished)
                             {
                                 if (taskSubElement != null)
@@ -824,7 +825,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
                         {
                             TreeViewSubElementViewModel ise = el.SubElements.FirstOrDefault<TreeViewSubElementViewModel>(
                                 sel => sel.Id == sourceSubElement.Id);
-                            if (ise != null)
+                            if (ise != null && sourceSubElement.IsChecked)
                             {
                                 ise.IsChecked = true;
                             }
