@@ -122,9 +122,9 @@ public partial class ScheduleViewModel : GalaSoft.MvvmLight.ViewModelBase, IView
   public bool IsNotRegularlyAndNotOnce => !IsByEvent && Kind != ScheduleKind.Once;
   /// <summary>
   /// Only a one-time schedule that is not ASAP can end up in the past by its time; other kinds are
-  /// never in the past. Here IsAsap is not checked.
+  /// never in the past.
   /// </summary>
-  public bool IsInPast => (Kind == ScheduleKind.Once && DateTime < DateTime.Now);
+  public bool IsInPast => (Kind == ScheduleKind.Once && !IsAsap && DateTime < DateTime.Now);
   /// <summary>
   /// A one-time schedule counts as assigned if it is ASAP or still in the future; every other kind
   /// always does.
