@@ -473,6 +473,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
         public TaskSetOptionsViewModel(TaskSetViewModel taskSetViewModel)
         {
             Initialize();
+            TaskSetViewModel = taskSetViewModel;
         }
 
         /// <summary>
