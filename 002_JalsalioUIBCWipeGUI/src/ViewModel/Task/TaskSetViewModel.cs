@@ -111,11 +111,12 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 						 status == TaskSetStatus.Error ||
 						 status == TaskSetStatus.Details;
 
-				// A paused set can only resume, be deleted or fail; it cannot finish or stop
-				// without resuming first.
+				// A paused set can only resume (stored as Started), be deleted or fail; it cannot
+				// finish or stop without resuming first.
 				case TaskSetStatus.Pause:
 					return status == TaskSetStatus.Deleted ||
 						 status == TaskSetStatus.Resume ||
+						 status == TaskSetStatus.Started ||
 						 status == TaskSetStatus.Error ||
 						 status == TaskSetStatus.Details;
 
