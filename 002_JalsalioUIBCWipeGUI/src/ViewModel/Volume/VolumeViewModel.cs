@@ -31,13 +31,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Volume
             {
                 if (!string.IsNullOrEmpty(Label))
                 {
-                    // Drops the last character of Path, expected to be a trailing backslash, and
-                    // appends the label in parentheses. An empty Path makes Substring throw here.
-                    return Path.Substring(0, Path.Length - 1) + " (" + Label + ")";
+                    // Uses MountPoint, which drops a trailing backslash and falls back to a
+                    // localized word when Path is null or empty, and appends the label in parentheses.
+                    return MountPoint + " (" + Label + ")";
                 }
                 else
                 {
-                    return Path.Substring(0, Path.Length - 1);
+                    return MountPoint;
                 }
             }
             set
