@@ -114,7 +114,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 
         private string GetVolumeLetter()
         {
-            if (!VolumeIndex.HasValue || VolumeIndex < 0x00 && VolumeIndex > VolumeIndexMax)
+            if (!VolumeIndex.HasValue || VolumeIndex < 0x00 || VolumeIndex > VolumeIndexMax)
                 throw new InvalidOperationException("Volume index is invalid");
 
             // The index is added to 'a': index 2 gives 'c', returned as "C".
@@ -162,12 +162,15 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
         {
             // The index wins over the mount point; when the incoming object has neither, the
             // current target is kept.
+            IsActive = anotherObj.IsActive;
             if (anotherObj.InternalVolumeIndex != null)
             {
+                InternalVolumeMountPoint = null;
                 InternalVolumeIndex = anotherObj.InternalVolumeIndex;
             }
             else if (anotherObj.InternalVolumeMountPoint != null)
             {
+                InternalVolumeIndex = null;
                 InternalVolumeMountPoint = anotherObj.InternalVolumeMountPoint;
             }
         }
