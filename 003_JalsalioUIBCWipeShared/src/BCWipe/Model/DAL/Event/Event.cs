@@ -61,7 +61,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
 				// An empty or null-free string with no colon yields one part and is matched
 				// against the single-word names below; a second colon is ignored, since only parts
 				// 0 and 1 are read.
-				string[] nameParts = JsonEventName.Split(':');
+				string[] nameParts = (JsonEventName ?? String.Empty).Split(':');
 				if (nameParts.Length >= 2)
 				{
 					switch (nameParts[0])
@@ -141,22 +141,30 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
 							}
 
                         // Reading the kind has a side effect: it overwrites TaskSetId with the
-                        // number after the colon. Int64.Parse throws on a non-numeric suffix such
-                        // as "deleteTaskSet:x" instead of returning Undefined.
+                        // number after the colon. A non-numeric or empty suffix such as
+                        // "deleteTaskSet:x" reads as Undefined.
                         case JsonNameDeleteTaskSet:
-							TaskSetId = Int64.Parse(nameParts[1]);
+							if (!Int64.TryParse(nameParts[1], out long deleteId))
+								return EventName.Undefined;
+							TaskSetId = deleteId;
 							return EventName.DeleteTaskSet;
 
 						case JsonNameStartTaskSet:
-							TaskSetId = Int64.Parse(nameParts[1]);
+							if (!Int64.TryParse(nameParts[1], out long startId))
+								return EventName.Undefined;
+							TaskSetId = startId;
 							return EventName.StartTaskSet;
 
 						case JsonNameStopTaskSet:
-							TaskSetId = Int64.Parse(nameParts[1]);
+							if (!Int64.TryParse(nameParts[1], out long stopId))
+								return EventName.Undefined;
+							TaskSetId = stopId;
 							return EventName.StopTaskSet;
 
 						case JsonNamePauseTaskSet:
-							TaskSetId = Int64.Parse(nameParts[1]);
+							if (!Int64.TryParse(nameParts[1], out long pauseId))
+								return EventName.Undefined;
+							TaskSetId = pauseId;
 							return EventName.PauseTaskSet;
 
 						default:
@@ -462,9 +470,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
 		public override void UpdateValuePublicPropertiesFrom(Event anotherObj)
 		{
 			Id = anotherObj.Id;
-			// Copies the kind through the parsing getter and setter, which for task set kinds also
-			// rewrites TaskSetId before the explicit copy on the next line.
-			EventName = anotherObj.EventName;
+			// Copies the kind through the parsing getter and setter; the source kind is read first,
+			// since for task set kinds it rewrites the source TaskSetId, which is then copied so
+			// the setter embeds the source id.
+			EventName eventName = anotherObj.EventName;
+			TaskSetId = anotherObj.TaskSetId;
+			EventName = eventName;
 			TaskSetId = anotherObj.TaskSetId;
 			UserId = anotherObj.UserId;
 			MessageType = anotherObj.MessageType;
@@ -472,7 +483,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
 			AuxNextExecutionTimeStructure?.UpdateValuePublicPropertiesFrom(anotherObj.AuxNextExecutionTimeStructure);
 			AuxReservedSpaceStructure?.UpdateValuePublicPropertiesFrom(anotherObj.AuxReservedSpaceStructure);
 			AuxAppSettingsStructure?.UpdateValuePublicPropertiesFrom(anotherObj.AuxAppSettingsStructure);
-			// JsonState is not copied, unlike the other notification fields.
+			// JsonState is copied along with the other notification fields.
+			JsonState = anotherObj.JsonState;
 			AuxTaskId = anotherObj.AuxTaskId;
 			JsonNotificationId = anotherObj.JsonNotificationId;
 			JsonTriggerId = anotherObj.JsonTriggerId;
