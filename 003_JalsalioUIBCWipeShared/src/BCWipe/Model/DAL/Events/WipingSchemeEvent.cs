@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
 {
@@ -104,10 +105,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         public System.Collections.Generic.IEnumerable<User> Users { get => InternalUsers; }
 
         /// <summary>
-        /// Exposes the user list through ICollectionContaining under the base DAL type.
+        /// Exposes a copy of the user list through ICollectionContaining under the base DAL type.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
-        public System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject> Collection { get => (System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject>)Users; }
+        public System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject> Collection { get => Users?.Cast<BCWipeFamilyJsonDalObject>().ToList(); }
 
         [Newtonsoft.Json.JsonIgnore]
         public override string JsonEntityName { get => "wipingSchemeEvent"; }
