@@ -50,7 +50,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 			get => _taskId;
 			set
 			{
-				Schedule = null;
+				if (value.HasValue)
+					Schedule = null;
 				_taskId = value;
 			}
 		}
@@ -89,6 +90,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 		public override void UpdateReferencePublicPropertiesFrom(NextExecutionTime anotherObj)
 		{
 			Schedule = anotherObj.Schedule?.Clone();
+			_taskId = anotherObj.TaskId;
 			SetParent(Parent);
 		}
 
