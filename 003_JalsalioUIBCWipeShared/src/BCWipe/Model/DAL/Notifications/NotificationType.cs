@@ -321,17 +321,19 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications
 		public override void SetParent(JsonDalObject obj)
 		{
 			// The base parent is set first, then every child setting is pointed at this object.
-			// Both dictionaries must be non-null here, or the loop throws NullReferenceException.
+			// A dictionary that is null has no children and is skipped.
 			base.SetParent(obj);
-			foreach (NotificationSetting triggerSetting in InternalTriggers.Values)
-			{
-				triggerSetting.SetParent(this);
-			}
+			if (InternalTriggers != null)
+				foreach (NotificationSetting triggerSetting in InternalTriggers.Values)
+				{
+					triggerSetting.SetParent(this);
+				}
 
-			foreach (NotificationSetting browserSetting in InternalApplications.Values)
-			{
-				browserSetting.SetParent(this);
-			}
+			if (InternalApplications != null)
+				foreach (NotificationSetting browserSetting in InternalApplications.Values)
+				{
+					browserSetting.SetParent(this);
+				}
 		}
 		#endregion
 
