@@ -117,9 +117,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Notifications
                 else if (anotherObj.VolumesOnSsd == null
                     || anotherObj.VolumesOnSsd.Count <= 0)
                 {
-                    // When the incoming list is null or empty, it is passed as the first argument,
-                    // which may be null.
-                    VolumesOnSsd = BCWipeFamilyJsonDalObject<NotificationType>.UpdatedConcat(anotherObj.VolumesOnSsd, new List<NotificationType>(), IsTheSame);
+                    // When the incoming list is null or empty, the local list is merged with an
+                    // empty list in its place.
+                    VolumesOnSsd = BCWipeFamilyJsonDalObject<NotificationType>.UpdatedConcat(VolumesOnSsd, new List<NotificationType>(), IsTheSame);
                 }
                 else
                 {
