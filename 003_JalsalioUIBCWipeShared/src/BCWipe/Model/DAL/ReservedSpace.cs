@@ -54,10 +54,13 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 		{
 			base.SetParent(obj);
 
-			// Throws if Volumes is null, e.g. before any list has been assigned or deserialized.
-			foreach (Volume volume in Volumes)
+			// Volumes is null before any list has been assigned or deserialized.
+			if (Volumes != null)
 			{
-				volume.SetParent(this);
+				foreach (Volume volume in Volumes)
+				{
+					volume.SetParent(this);
+				}
 			}
 		}
 	}
