@@ -106,10 +106,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
             get
             {
                 // Error status always counts. A Details status counts only when the message
-                // contains "ERROR" or "INVALID" in any letter case. A null Message throws here.
+                // contains "ERROR" or "INVALID" in any letter case. A null Message counts as empty.
                 return Status == SystemEventStatus.Error ||
                     (Status == SystemEventStatus.Details && 
-                        (Message.ToUpper().Contains(JsonStatusError) || Message.ToUpper().Contains("INVALID")));
+                        ((Message ?? string.Empty).ToUpper().Contains(JsonStatusError) || (Message ?? string.Empty).ToUpper().Contains("INVALID")));
             }
         }
 
@@ -121,9 +121,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
         {
             get
             {
-                // A null Message throws here as well; the default is an empty string, but a
+                // A null Message counts as empty here as well; the default is an empty string, but a
                 // deserialized null overrides it.
-                return Message.ToUpper().Contains("WINDOWS USER PROFILE");
+                return (Message ?? string.Empty).ToUpper().Contains("WINDOWS USER PROFILE");
             }
         }
 
