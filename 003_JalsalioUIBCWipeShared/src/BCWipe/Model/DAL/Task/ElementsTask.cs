@@ -4,6 +4,7 @@ using Jalsalio.UI.MVVM.Extensions;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using System.Collections.ObjectModel;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
@@ -18,7 +19,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
         public ObservableCollection<TaskElement> Elements { get => AuxElements; set => AuxElements = value; }
 
         [JsonIgnore]
-        public new System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject> Collection => (System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject>)(object)Elements;
+        public new System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject> Collection => Elements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         public override void SetParent(BCWipeFamilyJsonDalObject obj)
         {
@@ -104,6 +105,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
         public TaskElement GetElement(string id)
         {
             // Linear search by exact, case-sensitive Id; returns null when no element matches.
+            if (AuxElements == null)
+                return null;
             foreach (TaskElement element in AuxElements)
             {
                 if (element.Id == id)
