@@ -600,7 +600,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
         #region NonJsonMembersAccessors
 
         [JsonIgnore]
-        public ICollection<BCWipeFamilyJsonDalObject> Collection => (ICollection<BCWipeFamilyJsonDalObject>)SubElements;
+        public ICollection<BCWipeFamilyJsonDalObject> Collection => SubElements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         [JsonIgnore]
         public override string JsonEntityName
