@@ -2,6 +2,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
 {
     using System.Diagnostics.CodeAnalysis;
     using System.Collections.Generic;
+    using System.Linq;
     using Interfaces;
     using Utils;
     using MVVM.Model.DAL.Json;
@@ -93,9 +94,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
         {
             get
             {
-                // A direct cast rather than a copy; it yields null when Files is null and throws
-                // if the list type does not implement ICollection<BCWipeFamilyJsonDalObject>.
-                return (ICollection<BCWipeFamilyJsonDalObject>)Files;
+                // A copy of Files rather than a view; it yields null when Files is null.
+                return Files?.Cast<BCWipeFamilyJsonDalObject>().ToList();
             }
         }
 
@@ -200,6 +200,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
             if (e.JsonChecked != null) { JsonChecked = e.JsonChecked; }
             if (e.Percent != null) { Percent = e.Percent; }
             if (e.Known != null) { Known = e.Known; }
+            if (e.JsonStatus != null) { JsonStatus = e.JsonStatus; }
         }
 
         /// <summary>
