@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
@@ -23,7 +24,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
 
         [JsonIgnore]
         public ICollection<BCWipeFamilyJsonDalObject> Collection =>
-            (ICollection<BCWipeFamilyJsonDalObject>) Elements;
+            Elements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         /// <summary>
         /// Sets a reference to a parent.
