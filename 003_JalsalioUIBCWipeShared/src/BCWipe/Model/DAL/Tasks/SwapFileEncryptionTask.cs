@@ -41,6 +41,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         /// </summary>
         public override void UpdateReferencePublicPropertiesFrom(Tasks.Task task)
         {
+            if (task?.InternalSfeBody == null)
+                return;
+            if (InternalSfeBody == null)
+                InternalSfeBody = new SwapFileEncryptionBody();
             InternalSfeBody.UpdateValuePublicPropertiesFrom(task.InternalSfeBody);
             InternalSfeBody.UpdateReferencePublicPropertiesFrom(task.InternalSfeBody);
         }
