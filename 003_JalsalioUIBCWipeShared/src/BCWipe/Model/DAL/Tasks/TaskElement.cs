@@ -164,6 +164,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
       if (e.Known.HasValue) {
         Known = e.Known;
       }
+
+      if (e.JsonStatus != null) {
+        JsonStatus = e.JsonStatus;
+      }
     }
 
     /// <summary>
@@ -337,8 +341,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
     }
 
     /// <summary>
-    /// Removes later duplicates by name. Pairs with i == j are also recorded, so the index list
-    /// holds every position, some more than once.
+    /// Removes later duplicates by name. Only pairs with j greater than i are recorded, so the
+    /// index list holds the positions of later duplicates, some more than once.
     /// </summary>
     public void DistinctRegKeys() {
       if (RegKeys != null) {
@@ -351,7 +355,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
         var indexes = new List<int>();
 
         for (int i = 0; i < RegKeys.Count; i++) {
-          for (int j = 0; j < RegKeys.Count; j++) {
+          for (int j = i + 1; j < RegKeys.Count; j++) {
             if (RegKeys[i].Name == RegKeys[j].Name) {
               indexes.Add(Math.Max(i, j));
             }
@@ -395,12 +399,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
       }
       else {
         if (subElement.Files != null) {
-          // Concat throws when the local Files or RegKeys list is null.
-          localTaskSubElement.Files = localTaskSubElement.Files.Concat(subElement.Files).ToList();
+          // A null local Files or RegKeys list is treated as empty.
+          localTaskSubElement.Files = (localTaskSubElement.Files ?? new List<Files>()).Concat(subElement.Files).ToList();
         }
         
         if (subElement.RegKeys != null) {
-          localTaskSubElement.RegKeys = localTaskSubElement.RegKeys.Concat(subElement.RegKeys).ToList();
+          localTaskSubElement.RegKeys = (localTaskSubElement.RegKeys ?? new List<RegKey>()).Concat(subElement.RegKeys).ToList();
         }
       }
     }
@@ -503,6 +507,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks {
     public TaskSubElement this[string id] => GetSubElement(id);
 
     [JsonIgnore]
-    public ICollection<BCWipeFamilyJsonDalObject> Collection => (ICollection<BCWipeFamilyJsonDalObject>) SubElements;
+    public ICollection<BCWipeFamilyJsonDalObject> Collection => SubElements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
   }
 }
