@@ -296,9 +296,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         #region Non Public, non-DAL objects
 
         [JsonIgnore]
-        public ICollection<BCWipeFamilyJsonDalObject> Collection => (ICollection<BCWipeFamilyJsonDalObject>)Tasks;
+        public ICollection<BCWipeFamilyJsonDalObject> Collection => Tasks?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
-        ICollection<BCWipeFamilyJsonDalObject> ICollectionContaining.Collection => (ICollection<BCWipeFamilyJsonDalObject>)Tasks;
+        ICollection<BCWipeFamilyJsonDalObject> ICollectionContaining.Collection => Tasks?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         /// <summary>
         /// True when DisplayName equals USER_HISTORY_TASK ignoring case. A null name is never user
