@@ -245,6 +245,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                     return JsonStatusAssigned;
                 case TaskSetStatus.Modified:
                     return JsonStatusModified;
+                case TaskSetStatus.Deleted:
+                    return JsonStatusDeleted;
                 case TaskSetStatus.Error:
                     return JsonStatusError;
                 case TaskSetStatus.Started:
@@ -355,7 +357,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                     return string.Empty;
 
                 string[] s = LastStatus.Split(' ');
-                if (s == null || s.Length == 0)
+                if (s == null || s.Length < 2)
                 {
                     return TaskSetState.GetTaskSetJsonStatus(this.Status);
                 }
