@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 using Jalsalio.UI.MVVM.Model.DAL.Json;
 using Jalsalio.UI.Utils;
@@ -90,15 +91,15 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         }
 
         /// <summary>
-        /// Casts the Files list itself; the cast only succeeds if the list object also implements
-        /// ICollection of the base type.
+        /// Returns a snapshot of the Files list typed as the base type; null when there are no
+        /// Files.
         /// </summary>
         [JsonIgnore]
         public System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject> Collection
         {
             get
             {
-                return (System.Collections.Generic.ICollection<BCWipeFamilyJsonDalObject>)(Files);
+                return Files?.Cast<BCWipeFamilyJsonDalObject>().ToList();
             }
         }
 
