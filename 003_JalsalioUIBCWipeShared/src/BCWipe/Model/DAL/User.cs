@@ -369,10 +369,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 					{
 						return null;
 					}
-					return computerState.CurrentUser.TaskSetUserHistory.Clone();
+					return computerState.CurrentUser.TaskSetUserHistory?.Clone();
 				}
 
-				return TaskSets.FirstOrDefault(taskSet => taskSet.IsUserHistory);
+				return TaskSets?.FirstOrDefault(taskSet => taskSet.IsUserHistory);
 			}
 		}
 
