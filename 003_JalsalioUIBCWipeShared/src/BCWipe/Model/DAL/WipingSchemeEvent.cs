@@ -5,6 +5,7 @@ using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 {
@@ -97,7 +98,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
         public IEnumerable<User> Users { get { return AuxUsers; } }
 
         [JsonIgnore]
-        public ICollection<BCWipeFamilyJsonDalObject> Collection { get { return (ICollection<BCWipeFamilyJsonDalObject>)Users; } }
+        public ICollection<BCWipeFamilyJsonDalObject> Collection { get { return Users?.Cast<BCWipeFamilyJsonDalObject>().ToList(); } }
 
         [JsonIgnore]
         public override string JsonEntityName { get { return "wipingSchemeEvent"; } }
