@@ -696,7 +696,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             localUser.AddTaskSet(newTaskSet);
 
             ComputerState computerState = new ComputerState();
-            computerState.EventId = taskSet.Id;
+            computerState.EventId = eventId;
             computerState.Type = ComputerStateType.SaveTask;
             computerState.AddUser(localUser);
 
@@ -1414,8 +1414,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 {
                 }
 
-                // The parse thread enters _receivedStringsLock here on every pass and does not
-                // exit it itself. The only Monitor.Exit is in PipeWorker_PipeDataReceived, and it
+                // The parse thread enters _receivedStringsLock here on every pass and exits it
+                // itself only before leaving the loop on a serialization error. Otherwise the only
+                // Monitor.Exit is in PipeWorker_PipeDataReceived, and it
                 // runs only when the thread raising that event holds the lock.
                 bool isLockTaken = false;
                 try
@@ -1515,6 +1516,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                         }
                         // Break ends the parse loop and its task. The next PipeDataReceived sees
                         // the completed task and starts a new one.
+                        while (Monitor.IsEntered(_receivedStringsLock))
+                        {
+                            Monitor.Exit(_receivedStringsLock);
+                        }
                         break;
                     }
 
