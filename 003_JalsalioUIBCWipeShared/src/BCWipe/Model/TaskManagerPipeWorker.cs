@@ -220,13 +220,13 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
 
         private void EmulatePipeSecurityAccessEveryone(PipeSecurity pipeSecurity)
         {
-            //tray to give rights to NETWORK SERVICE
+            //deny access to network logons
             try
             {
 
                 PipeAccessRule networkRule = new PipeAccessRule(@"NT AUTHORITY\NETWORK", //IdentityReference id,
                     PipeAccessRights.FullControl, //PipeAccessRights rights,
-                    AccessControlType.Allow //AccessControlType type
+                    AccessControlType.Deny //AccessControlType type
                 );
                 pipeSecurity.AddAccessRule(networkRule);
             }
@@ -495,6 +495,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     catch (ObjectDisposedException e)
                     {
                         break;
+                    }
+                    catch (Exception e)
+                    {
+                        DebugLogger.Instance.Log(e);
                     }
                     finally
                     {
