@@ -294,6 +294,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             // message. A new task is started here so data arriving later is still parsed.
             if (_parseReceivedStringsTask.IsCompleted || _parseReceivedStringsTask.IsFaulted)
             {
+                _isParsingStopRequested = false;
                 _parseReceivedStringsTask = new System.Threading.Tasks.Task(ParseReceivedStrings);
                 _parseReceivedStringsTask.Start();
             }
@@ -450,6 +451,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 finally
                 {
                     Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(originalCultureInfo);
+                    if (isReceivedStringsQueueLocked)
+                        System.Threading.Monitor.Exit(_receivedStringsQueueLock);
                 }
 
                 // The count is read outside the queue lock. Only this thread dequeues, so the
@@ -1339,7 +1342,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             user.AddTaskSet(taskSetWithTask);
 
             ComputerState dalObject = new ComputerState();
-            dalObject.EventId = taskSet.Id;
+            dalObject.EventId = eventId;
             dalObject.Type = ComputerStateType.SaveTask;
             dalObject.AddUser(user);
 
