@@ -258,10 +258,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 {
                     notifications.Sort(delegate (Notification n1, Notification n2)
                     {
-                        // The comparer never returns 0, so two records with equal dates each
-                        // compare as coming first; the result is newest first, and records with
-                        // the same date keep no fixed order.
-                        return (n2.Date <= n1.Date) ? -1 : 1;
+                        // Records with equal dates compare as 0; the result is newest first, and
+                        // records with the same date keep no fixed order.
+                        return (n2.Date < n1.Date) ? -1 : (n1.Date < n2.Date) ? 1 : 0;
                     });
                     return notifications;
                 }
