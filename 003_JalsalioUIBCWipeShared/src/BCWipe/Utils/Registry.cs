@@ -205,10 +205,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                 {
                     notifications.Sort((n1, n2) => 
                     {
-                        // The comparer never returns 0, so equal dates keep no stable order and
-                        // the result is newest first; for two records with the same Date, each
-                        // compare call says the first argument sorts before the second.
-                        return n2.Date <= n1.Date ? -1 : 1;
+                        // The result is newest first; records with the same Date compare as equal
+                        // and keep no guaranteed relative order.
+                        return n2.Date < n1.Date ? -1 : (n1.Date < n2.Date ? 1 : 0);
                     });
 
                     return notifications;
