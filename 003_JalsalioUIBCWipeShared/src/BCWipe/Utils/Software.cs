@@ -227,7 +227,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
                             settingsTxt = r.ReadToEnd();
                         }
                     }
-                    catch (IOException e)
+                    catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                     {
                         DebugLogger.Instance.Log(e);
                         // An unreadable settings file leaves the string unlocalized; the finally
