@@ -850,7 +850,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 		/// </summary>
 		public void RequestAppSettingsUser()
 		{
-			if (TransparentWipingViewModel != null)
+			if (AppSettingsViewModel != null)
 			{
 				AppSettingsViewModel.IsReady = false;
 				AppSettingsViewModel?.RaisePropertyChanged("IsReady");
