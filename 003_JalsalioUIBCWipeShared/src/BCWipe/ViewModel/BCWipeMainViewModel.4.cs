@@ -121,12 +121,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 								{
 									SearchRegistryHistoryEvent eventTyped = new SearchRegistryHistoryEvent(ev);
 									// Keys are added only when a job is selected and its local
-									// history view exists. The busy flag below is cleared in every
-									// case, so the busy indicator stops even if no keys were
-									// added.
+									// history view exists. The busy flag below is cleared whenever
+									// that view exists, so the busy indicator stops even if no keys
+									// were added.
 									if (SelectedJobViewModel != null)
 									{
-										if (SelectedTaskSetViewModel.LocalHistoryViewModel != null)
+										if (SelectedTaskSetViewModel?.LocalHistoryViewModel != null)
 										{
 											foreach (TaskSubElement taskRegistryKey in eventTyped.SearchRegistryHistory.SubElements)
 											{
@@ -135,9 +135,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 											SelectedTaskSetViewModel.LocalHistoryViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.LocalHistoryViewModel.ViewRebindingProperty));
 										}
 									}
-									SelectedTaskSetViewModel.LocalHistoryViewModel.IsBusy1 = false;
-									SelectedTaskSetViewModel.LocalHistoryViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.LocalHistoryViewModel.IsBusy1));
-									SelectedTaskSetViewModel.LocalHistoryViewModel.RaiseViewsRebindDataContexts();
+									if (SelectedTaskSetViewModel?.LocalHistoryViewModel != null)
+									{
+										SelectedTaskSetViewModel.LocalHistoryViewModel.IsBusy1 = false;
+										SelectedTaskSetViewModel.LocalHistoryViewModel.RaisePropertyChanged(nameof(SelectedTaskSetViewModel.LocalHistoryViewModel.IsBusy1));
+										SelectedTaskSetViewModel.LocalHistoryViewModel.RaiseViewsRebindDataContexts();
+									}
 								}
 								else if (ev.EventName == EventName.NextExecutionTime)
 								{
