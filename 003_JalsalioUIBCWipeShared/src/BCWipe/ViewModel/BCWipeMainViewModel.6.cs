@@ -450,8 +450,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     {
                         if (i <= previousJobViewModelsWipingSchemeNames.Count - 1)
                         {
-                            taskSetVM.OptionsViewModel?.SelectWipingSchemeEntry(previousJobViewModelsWipingSchemeNames[i++]);
+                            taskSetVM.OptionsViewModel?.SelectWipingSchemeEntry(previousJobViewModelsWipingSchemeNames[i]);
                             taskSetVM.OptionsViewModel?.RaisePropertyChanged("SelectedWipingSchemeName");
+                            i++;
                         }
                     }
                 }
