@@ -153,8 +153,20 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 									UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelCommon, transparentWipingTask.Body.FileListCommon);
 									break;
 							}
-							// The default, antivirus and system lists are not cleared here, so
-							// each call adds their entries again.
+							// The default, antivirus and system lists are cleared before refilling,
+							// so each call replaces their entries.
+							TransparentWipingViewModel.FileListViewModelDefault.FilesIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelDefault.FilesExcluded.Clear();
+							TransparentWipingViewModel.FileListViewModelDefault.AppsIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelDefault.AppsExcluded.Clear();
+							TransparentWipingViewModel.FileListViewModelAntivirus.FilesIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelAntivirus.FilesExcluded.Clear();
+							TransparentWipingViewModel.FileListViewModelAntivirus.AppsIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelAntivirus.AppsExcluded.Clear();
+							TransparentWipingViewModel.FileListViewModelSystem.FilesIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelSystem.FilesExcluded.Clear();
+							TransparentWipingViewModel.FileListViewModelSystem.AppsIncluded.Clear();
+							TransparentWipingViewModel.FileListViewModelSystem.AppsExcluded.Clear();
 							UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelDefault, transparentWipingTask.Body.FileListDefault);
 							UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelAntivirus, transparentWipingTask.Body.FileListAntivirus);
 							UpdateViewModelFileList(TransparentWipingViewModel.FileListViewModelSystem, transparentWipingTask.Body.FileListSystem);
