@@ -400,11 +400,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         public static void AddTaskSetHistoryTasksViewModels(TaskSetViewModel resultVM, TaskSetViewModel actualVM)
         {
             //Выставляем статус всем историям в ДЕЙСТВУЮЩИЙ ШАБЛОН в false
-            resultVM.InternetHistoryViewModel.IsTurnedOn = false;
+            if (resultVM.InternetHistoryViewModel != null)
+                resultVM.InternetHistoryViewModel.IsTurnedOn = false;
             // Both history sections are switched off before the null checks, so a section the
-            // saved set lacks stays off. This line throws if resultVM has no local history view
-            // model.
-            resultVM.LocalHistoryViewModel.IsTurnedOn = false;
+            // saved set lacks stays off. A section that resultVM lacks is skipped here.
+            if (resultVM.LocalHistoryViewModel != null)
+                resultVM.LocalHistoryViewModel.IsTurnedOn = false;
             TreeViewElementViewModel resultElement = null;
             TreeViewSubElementViewModel resultSubElement = null;
 
