@@ -962,15 +962,15 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             return DisplayString.WarningTaskFinishedTriggerOnBrowserHistoryClosed;
                         break;
                     case (NotificationTypeId.DirtyFreeSpace):
-                        CheckedListEntry entry = MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.DirtyFreeSpace.VolumeEntries.FirstOrDefault(e => ((string)e.Value).StartsWith(ElementId.Substring(0, 2)));
+                        CheckedListEntry entry = MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.DirtyFreeSpace.VolumeEntries.FirstOrDefault(e => ((string)e.Value).StartsWith(ElementId.Length > 2 ? ElementId.Substring(0, 2) : ElementId));
                         // If the matched volume entry has no statistic, the raw format string is
                         // returned without being formatted.
-                        if (entry.Stat == null)
+                        if (entry?.Stat == null)
                             return DisplayString.WarningTaskFinishedTriggerOnDirtyFreeSpace;
                         return string.Format(DisplayString.WarningTaskFinishedTriggerOnDirtyFreeSpace, entry.Stat);
                     case (NotificationTypeId.VolumesOnSsd):
                         if (TriggerType == NotificationTriggerType.SizeExceeds)
-                            return string.Format(DisplayString.WarningTaskFinishedTriggerOnSSDSize, MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.SsdDrives.FirstOrDefault(drive => $"{drive.DiskNumber}" == ElementId).WipedDataSizeGb);
+                            return string.Format(DisplayString.WarningTaskFinishedTriggerOnSSDSize, MainViewModel.AppSettingsViewModel.NotificationTypeViewModels.SsdDrives.FirstOrDefault(drive => $"{drive.DiskNumber}" == ElementId)?.WipedDataSizeGb);
                         break;
                 }
                 return string.Empty;
