@@ -596,6 +596,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts
                         }
                     }
 
+                    if (volumeViewModel == null)
+                    {
+                        DebugLogger.Instance.Log("Cannot find volume for free space element Id = \"" + elementId + "\"");
+                        return null;
+                    }
+
                     model.RefreshVisibleView();
                     taskSetViewModel = TaskSetUtils.CreateHistoryShortcutTaskSetViewModel(
                         model, model.Name, MainViewModel.Model.ComputerState.CurrentUser.Id);
@@ -672,7 +678,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts
                     taskSetViewModel.OptionsViewModel.WriteLog =
                         MainViewModel.AppSettingsViewModel.WriteLogFilesByDefault;
                     taskSetViewModel.OptionsViewModel.LogFilePath = Path.Combine(Path.GetDirectoryName(
-                        taskSetViewModel.OptionsViewModel.LogFilePath), taskSetViewModel.Name + ".log");
+                        taskSetViewModel.OptionsViewModel.LogFilePath),
+                        string.Concat(taskSetViewModel.Name.Split(Path.GetInvalidFileNameChars())) + ".log");
                 }
                 else
                 {
