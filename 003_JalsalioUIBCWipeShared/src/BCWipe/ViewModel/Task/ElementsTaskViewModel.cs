@@ -116,9 +116,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 									string subElementName = subElement.Name.Trim();
 									if (!string.IsNullOrEmpty(subElementName))
 									{
-										// Only the first two characters are tested, so a
-										// one-character leaf name would read past its end.
-										if (char.IsLetter(subElementName[0]) && subElementName[1] == ':')
+										// Only the first two characters are tested, and only
+										// when the leaf name has at least two.
+										if (subElementName.Length > 1 && char.IsLetter(subElementName[0]) && subElementName[1] == ':')
 										{
 											// everything comes from Drive
 											drivesAffected.Add(subElement.Name.Substring(0, 2).ToUpper());
@@ -137,7 +137,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 										string trimmedDetail = detail.Trim();
 										if (!string.IsNullOrEmpty(trimmedDetail))
 										{
-											if (char.IsLetter(trimmedDetail[0]) && trimmedDetail[1] == ':')
+											if (trimmedDetail.Length > 1 && char.IsLetter(trimmedDetail[0]) && trimmedDetail[1] == ':')
 											{
 												// The drive is cut from the untrimmed detail, so
 												// leading spaces would give a wrong two-character
@@ -988,7 +988,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 						foreach (TreeViewSubElementViewModel sourceSubElement in sourceElement.SubElements)
 						{
 							TreeViewSubElementViewModel subElement = element.SubElements.FirstOrDefault(sel => sel.Id == sourceSubElement.Id);
-							if (subElement != null)
+							if (subElement != null && sourceSubElement.IsChecked)
 							{
 								subElement.IsChecked = true;
 							}
