@@ -317,7 +317,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             {
                 // The culture is switched while progress is processed and always restored in
                 // finally; any exception is logged and the update dropped.
-                CultureInfo oldCi = Thread.CurrentThread.CurrentCulture;
+                CultureInfo oldCi = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     Windows.Utils.SetCurrentThreadUICulture(null);
@@ -455,7 +455,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
         /// </summary>
         public void RequestElementsEstimatedTime(IList<FilesEntry> filesEntries)
         {
-            CultureInfo oldCi = Thread.CurrentThread.CurrentCulture;
+            CultureInfo oldCi = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 Windows.Utils.SetCurrentThreadUICulture(null);
