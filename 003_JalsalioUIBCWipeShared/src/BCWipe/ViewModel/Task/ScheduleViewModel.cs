@@ -672,11 +672,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             RegularityEntries.Add(new RegularityListEntry(DisplayString.AtStartup, RegularityViewType.ByEvent, RegularityMoment.Startup));
             RegularityEntries.Add(new RegularityListEntry(DisplayString.AtUserLogoffShutdown, RegularityViewType.ByEvent, RegularityMoment.LogoffShutdown));
             // Keeps the previous choice across a language refill by matching on ViewType. All
-            // three event entries share ViewType.ByEvent, so a previously selected event entry
-            // maps to the first one, the logon entry.
+            // three event entries share ViewType.ByEvent, so they are also matched on their Tag.
             RegularityListEntry oPar = RegularityEntries.FirstOrDefault(delegate (RegularityListEntry entry)
             {
-                return SelectedRegularityEntry != null && entry.ViewType == SelectedRegularityEntry.ViewType;
+                return SelectedRegularityEntry != null && entry.ViewType == SelectedRegularityEntry.ViewType && object.Equals(entry.Tag, SelectedRegularityEntry.Tag);
             });
             // Falls back to the first entry, Once, when nothing was selected or no entry matches.
             SelectedRegularityEntry = oPar != null ? oPar : RegularityEntries[0];
