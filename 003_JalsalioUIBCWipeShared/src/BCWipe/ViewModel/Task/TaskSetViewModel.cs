@@ -1252,7 +1252,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			// Builds the copy from this set's saved form, owned by the current user, with a fresh
 			// ViewModelId so it does not collide with the source.
 			var copy = TaskSetUtils.CreateTaskSetViewModel((JalsalioBCWipeTasks.TaskSet)this, MainViewModel.Model.ComputerState.CurrentUser.Id);
-			copy.Status = JalsalioBCWipeTasks.TaskSetStatus.NoStatus;
+			copy.SetNoStatus();
 			copy.ViewModelId = MainViewModel.GetNewViewModelId();
 
 			// Every file entry is checked and all free-space elements are initialized in the copy.
