@@ -26,14 +26,16 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
         public override void UpdateFrom(ElementsTaskViewModel viewModel, bool preserveCheckedElements = false)
         {
             // Check states are captured before base.UpdateFrom replaces them, so they can be
-            // restored by position afterwards.
+            // restored by element id afterwards.
             System.Collections.Generic.IList<bool> checkSelection = new System.Collections.Generic.List<bool>();
+            System.Collections.Generic.IList<object> checkIds = new System.Collections.Generic.List<object>();
             foreach (TreeViewElementViewModel element in this.Elements)
             {
                 checkSelection.Add((element).IsCheckedOnly);
+                checkIds.Add(element.Id);
             }
             // Passes false so the base does not restore checks itself; restoring happens below by
-            // index.
+            // element id.
             base.UpdateFrom(viewModel, false);
             //Localizing subElements
             foreach (TreeViewElementViewModel element in this.RecordsTreeViewModel.Elements)
@@ -76,12 +78,15 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
             }
             if (preserveCheckedElements)
             {
-                // Restoring by index assumes the element count and order are the same as before
-                // base.UpdateFrom; more elements than saved states would index past the list.
+                // Restoring by element id; elements without a saved state keep their current state.
                 int i = 0;
                 foreach (TreeViewElementViewModel element in this.Elements)
                 {
-                    (element).IsCheckedOnly = checkSelection[i++];
+                    i = checkIds.IndexOf(element.Id);
+                    if (i >= 0)
+                    {
+                        (element).IsCheckedOnly = checkSelection[i];
+                    }
                 }
             }
 
@@ -141,7 +146,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
         public override void InitCheckedItemsViewSource(System.Collections.Generic.IEnumerable<TreeViewElementViewModel> source, bool ignored = false)
         {
             // Live filtering keeps the checked-items view current as IsCheckedOnly changes.
-            this.CheckedItemsViewSource = new CollectionViewSource() { Source = source, IsLiveFilteringRequested = true };
+            this.CheckedItemsViewSource = new CollectionViewSource() { Source = source, IsLiveFilteringRequested = true, LiveFilteringProperties = { nameof(TreeViewElementViewModel.IsChecked), nameof(TreeViewElementViewModel.IsCheckedOnly) } };
             this.CheckedItemsViewSource.Filter += (src, args) =>
             {
                 // The cast assumes every item in the source is a TreeViewElementViewModel; any
