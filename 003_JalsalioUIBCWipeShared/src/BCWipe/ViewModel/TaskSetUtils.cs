@@ -142,7 +142,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                 {
                     // Fallback when the user has no history template: the saved task set is read
                     // directly, and a missing schedule means the task runs as soon as possible.
-                    resultTaskSetVM = CreateActualTaskSetViewModel(taskSet.Id, null, true, userId);
+                    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                new Action(
+                delegate(){ resultTaskSetVM = CreateActualTaskSetViewModel(taskSet.Id, null, true, userId); }));
                     resultTaskSetVM.OptionsViewModel = taskSet.Options != null ?
                         new TaskSetOptionsViewModel(taskSet.Options, resultTaskSetVM) : new TaskSetOptionsViewModel(resultTaskSetVM);
                     resultTaskSetVM.ScheduleViewModel = new ScheduleViewModel(taskSet.Schedule, resultTaskSetVM, null);
@@ -726,6 +728,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         public static TaskSetViewModel CreateShortcutEmptyTaskSetViewModel(string name, string userId, TaskManagerServiceModel serviceModel = null)
         {
             TaskSetViewModel tsViewModel = CreateTaskSetViewModel(userId);
+            if (tsViewModel == null)
+            {
+                return null;
+            }
             tsViewModel.Name = name;
             tsViewModel.OriginalName = DisplayString.TaskBeingAdded;
             tsViewModel.IsDisplayed = true;
@@ -819,6 +825,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         public static TaskSetViewModel CreateHistoryShortcutTaskSetViewModel(HistoryShortcutViewModel historyShortcutViewModel, string name, string userId, TaskManagerServiceModel serviceModel = null)
         {
             TaskSetViewModel tsViewModel = CreateShortcutEmptyTaskSetViewModel(name, userId, serviceModel);
+            if (tsViewModel == null)
+            {
+                return null;
+            }
 
             // Free-space elements are cleared first so only those picked in the shortcut end up
             // checked.
