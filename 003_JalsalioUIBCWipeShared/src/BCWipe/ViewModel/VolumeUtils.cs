@@ -173,7 +173,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     var volumeLabel = string.Empty;
                     // Drops the parenthesised part and keeps the text before and after it as the
                     // label; the character just before "(" is also cut.
-                    volumeLabel = modelVolumeName.Substring(0, modelVolumeName.IndexOf('(') - 1) + " " + modelVolumeName.Substring(modelVolumeName.IndexOf(')') + 1).Trim();
+                    volumeLabel = modelVolumeName.Substring(0, System.Math.Max(0, modelVolumeName.IndexOf('(') - 1)) + " " + modelVolumeName.Substring(modelVolumeName.IndexOf(')') + 1).Trim();
                     // Removes one trailing space, left behind when nothing follows ")".
                     if (volumeLabel.Last() == ' ')
                     {
