@@ -129,7 +129,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                             {
                                 currentElement.State = currentElement.Recommended.State;
                             }
-                            else if (currentElement.FullPrivacy.State != null)
+                            else if (currentElement.FullPrivacy?.State != null)
                             {
                                 currentElement.State = currentElement.FullPrivacy.State;
                             }
