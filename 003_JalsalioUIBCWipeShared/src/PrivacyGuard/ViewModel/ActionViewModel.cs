@@ -213,8 +213,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
         }
 
         /// <summary>
-        /// Always creates a Function, even when ProcedureName is empty. An action built without a
-        /// Function therefore comes back with one.
+        /// Creates a Function only when ProcedureName is set. An action built without a
+        /// Function therefore comes back without one.
         /// </summary>
         public static explicit operator Action(ActionViewModel actionViewModel)
         {
@@ -223,7 +223,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             action.Comment = new List<string>();
             foreach (string comment in actionViewModel.Comments)
                 action.Comment.Add(comment);
-            action.Function = new Function() { Name = actionViewModel.ProcedureName };
+            if (!string.IsNullOrEmpty(actionViewModel.ProcedureName))
+                action.Function = new Function() { Name = actionViewModel.ProcedureName };
             action.ButtonName = actionViewModel.ButtonName;
             return action;
         }
