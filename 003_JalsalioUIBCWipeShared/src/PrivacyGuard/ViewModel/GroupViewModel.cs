@@ -289,8 +289,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                 }
 
                 // Example: lines "A" and "B" build "A\nB\n"; the trailing newline is cut to give
-                // "A\nB". An empty list leaves Description null, so this line would then throw.
-                if (Description.Length > 0)
+                // "A\nB". An empty list leaves Description null, and it is then left as is.
+                if (!string.IsNullOrEmpty(Description))
                 {
                     Description = Description.Substring(0, Description.Length - 1);  // remove last "\n"
                 }
