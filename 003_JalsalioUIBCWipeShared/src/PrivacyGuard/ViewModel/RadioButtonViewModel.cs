@@ -180,11 +180,11 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 
         #region IEquatable
         /// <summary>
-        /// Compares only the check state, so options with different Ids can be equal.
+        /// Compares the option Ids, so options with different Ids are never equal.
         /// </summary>
         public bool Equals(RadioButtonViewModel other)
         {
-            return IsChecked == other.IsChecked;
+            return other != null && Id == other.Id;
         }
         #endregion IEquatable
     }
