@@ -323,10 +323,9 @@ namespace Jalsalio.UI.BCWipe.Shared.Utils
 
                 if (!silent && !string.IsNullOrEmpty(errorMessage))
                 {
-                    // This shows the error by launching the utility app again through
-                    // ExecuteUtilityApp, so a failing utility app can end up calling itself again
-                    // from inside this Invoke.
-                    ShowMessageBoxBCWipeError(errorMessage);
+                    // Shown in-process rather than through the utility app, because the
+                    // utility app is exactly what failed to launch here.
+                    MessageBox.Show(new ViewMessage(errorMessage, MessageKind.Error, DisplayString.BCWipe));
                 }
                 return false;
             }));
