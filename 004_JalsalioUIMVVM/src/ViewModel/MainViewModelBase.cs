@@ -53,6 +53,7 @@ namespace Jalsalio.UI.MVVM.ViewModel
         public MainViewModelBase()
         {
             ViewActionNeeded += delegate { };
+            ViewChanging += delegate { };
         }
 
         #endregion Public Constructors
@@ -79,8 +80,8 @@ namespace Jalsalio.UI.MVVM.ViewModel
         }
 
         /// <summary>
-        /// ViewChanging gets no empty handler in the constructor, so this throws
-        /// NullReferenceException when no view has subscribed.
+        /// ViewChanging gets an empty handler in the constructor, so this is safe
+        /// when no view has subscribed.
         /// </summary>
         public void RaiseViewChanging(ViewChangeEventArgs args)
         {
