@@ -167,8 +167,8 @@ namespace Jalsalio.UI.Shared
              */
 
             var pipeSecurity = new PipeSecurity();
-            // for all Windows users
-            pipeSecurity.SetAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
+            // for the current user
+            pipeSecurity.SetAccessRule(new PipeAccessRule(new SecurityIdentifier(UserUtils.GetCurrentUserSID()),
                  PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
                  PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions,
                  System.Security.AccessControl.AccessControlType.Allow));
@@ -235,6 +235,10 @@ namespace Jalsalio.UI.Shared
                         {
                             ReadMessage();
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Instance.Log(ex.ToString());
                     }
                     finally
                     {
@@ -331,7 +335,7 @@ namespace Jalsalio.UI.Shared
                 _readPipe.Read(msgSizeBytes, 0, 4);
 
                 bytesCountToRead = ByteUtils.ToInt(msgSizeBytes);
-                readBytesCount += 4;
+                readBytesCount = 4;
 
                 // A zero length ends the read without raising any event.
                 if (bytesCountToRead == 0)
@@ -362,13 +366,13 @@ namespace Jalsalio.UI.Shared
                         return;
                     }
 
-                    // The buffer is sized to the full frame length, not the remaining bytes, so it
-                    // is larger than the body. Bytes after the last '}' or ']' are cut off, which
-                    // drops the zero padding the oversized buffer leaves behind.
-                    str = new byte[bytesCountToRead];
-                    readBytesCount += _readPipe.Read(str, 0, str.Length);
+                    // The buffer is sized to the bytes remaining in the frame, so the read stops at
+                    // the frame's end. Bytes after the last '}' or ']' are cut off.
+                    str = new byte[bytesCountToRead - readBytesCount];
+                    int chunkCount = _readPipe.Read(str, 0, str.Length);
+                    readBytesCount += chunkCount;
 
-                    string tmpStr = _encoding.GetString(str);
+                    string tmpStr = _encoding.GetString(str, 0, chunkCount);
                     int indexOfLastClosingBrace = Math.Max(tmpStr.LastIndexOf("}"), tmpStr.LastIndexOf("]"));
                     tmpStr = tmpStr.Substring(0, indexOfLastClosingBrace + 1);
                     _stringRead += tmpStr;
