@@ -99,9 +99,10 @@ namespace Jalsalio.UI.Shared
 
                             try
                             {
-                                // Also drops the next queued entry, which is assumed to be a
-                                // repeat of the failed request; the catch covers an empty queue.
-                                _requests.Dequeue(); // Skip repeat action
+                                // Also drops the next queued entry when it is a repeat of the
+                                // failed request (same id); other requests are kept.
+                                if (_requests.Count > 0 && _requests.Peek()?.Id == currentRequest.Id)
+                                    _requests.Dequeue(); // Skip repeat action
                             }
                             catch { }
 
