@@ -13,11 +13,18 @@ namespace Jalsalio.UI.UserControls
     public partial class BusiableButton : Button
     {
         /// <summary>
-        /// No change callback is registered, so the busy look is applied only through the IsBusy
-        /// property, not through bindings that write the dependency property directly.
+        /// A change callback applies the busy look, so it follows both the IsBusy property and
+        /// bindings that write the dependency property directly.
         /// </summary>
         public static readonly DependencyProperty IsBusyProperty =
-        DependencyProperty.Register("IsBusy", typeof(Boolean), typeof(BusiableButton), new FrameworkPropertyMetadata(false));
+        DependencyProperty.Register("IsBusy", typeof(Boolean), typeof(BusiableButton), new FrameworkPropertyMetadata(false, OnIsBusyChanged));
+
+        private int busyGeneration;
+
+        private static void OnIsBusyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((BusiableButton)d).SetBusy((bool)e.NewValue);
+        }
 
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
             "Text",
@@ -29,15 +36,11 @@ namespace Jalsalio.UI.UserControls
             get
             {
                 var value = (bool)GetValue(IsBusyProperty);
-                // Reading the property reapplies the busy state, so a read while busy restarts the
-                // animation and starts another thirty-second timer.
-                SetBusy(value);
                 return value;
             }
             set
             {
-                // Applies the busy look before storing the value.
-                SetBusy(value);
+                // The change callback applies the busy look when the value is stored.
                 SetValue(IsBusyProperty, value);
             }
         }
@@ -68,6 +71,7 @@ namespace Jalsalio.UI.UserControls
                 IsEnabled = false;
                 ((System.Windows.Media.Animation.Storyboard)this.Resources["Storyboard"]).Begin();
                 ImageBusy.Visibility = Visibility.Visible;
+                int generation = ++busyGeneration;
                 
                 // The wait runs on a pool thread so the UI is not blocked; the reset itself is
                 // marshalled back to the dispatcher because controls can only be touched there.
@@ -80,7 +84,7 @@ namespace Jalsalio.UI.UserControls
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(
                     () =>
                     {
-                        if (IsEnabled == false)
+                        if (generation == busyGeneration && IsEnabled == false)
                         {
                             SetBusy(false);
                         }
