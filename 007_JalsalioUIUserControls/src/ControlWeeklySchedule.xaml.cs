@@ -15,13 +15,36 @@ namespace Jalsalio.UI.UserControls
         public ControlWeeklyScheduleViewModel ViewModel { get; private set; }
 
         /// <summary>
-        /// Registered without a change callback. Values set through bindings or SetValue do not
-        /// pass through the CLR setter, so the view model flags only follow them when the getter
-        /// runs.
+        /// Values set through bindings or SetValue do not pass through the CLR setter, so the
+        /// change callback keeps the view model flags in step with them.
         /// </summary>
         public static readonly DependencyProperty DaysOfWeekProperty =
             DependencyProperty.Register("DaysOfWeek", typeof(ObservableCollection<DayOfWeek>), typeof(ControlWeeklySchedule),
-            new FrameworkPropertyMetadata(default(ObservableCollection<DayOfWeek>)));
+            new FrameworkPropertyMetadata(default(ObservableCollection<DayOfWeek>), OnDaysOfWeekChanged));
+
+        private static void OnDaysOfWeekChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ControlWeeklySchedule control = (ControlWeeklySchedule)d;
+            ObservableCollection<DayOfWeek> value = e.NewValue as ObservableCollection<DayOfWeek>;
+            if (value == null)
+                return;
+
+            control.ViewModel.OnSunday = value.Contains(DayOfWeek.Sunday);
+            control.ViewModel.OnMonday = value.Contains(DayOfWeek.Monday);
+            control.ViewModel.OnTuesday = value.Contains(DayOfWeek.Tuesday);
+            control.ViewModel.OnWednesday = value.Contains(DayOfWeek.Wednesday);
+            control.ViewModel.OnThursday = value.Contains(DayOfWeek.Thursday);
+            control.ViewModel.OnFriday = value.Contains(DayOfWeek.Friday);
+            control.ViewModel.OnSaturday = value.Contains(DayOfWeek.Saturday);
+
+            control.ViewModel.RaisePropertyChanged("OnSunday");
+            control.ViewModel.RaisePropertyChanged("OnMonday");
+            control.ViewModel.RaisePropertyChanged("OnTuesday");
+            control.ViewModel.RaisePropertyChanged("OnWednesday");
+            control.ViewModel.RaisePropertyChanged("OnThursday");
+            control.ViewModel.RaisePropertyChanged("OnFriday");
+            control.ViewModel.RaisePropertyChanged("OnSaturday");
+        }
 
         public ObservableCollection<DayOfWeek> DaysOfWeek
         {
