@@ -34,6 +34,11 @@ namespace Jalsalio.UI.UserControls.Converters
             // GetDefaultView returns the view shared by every binding to the same list. The filter
             // and sort set here apply to all of them.
             var collectionView = CollectionViewSource.GetDefaultView(unfilteredItems);
+            if (collectionView == null)
+            {
+                return null;
+            }
+
             collectionView.Filter = filter;
             // The items must expose a property named SortProperty for this sort to work.
             collectionView.SortDescriptions.Add(new SortDescription("SortProperty", ListSortDirection.Ascending));
