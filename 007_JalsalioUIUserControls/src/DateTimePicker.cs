@@ -20,7 +20,20 @@ namespace Jalsalio.UI.UserControls
         #region Dependency Properties
         public static readonly DependencyProperty DateTimeProperty =
             DependencyProperty.Register("DateTime", typeof(DateTime?), typeof(DateTimePicker),
-            new FrameworkPropertyMetadata());
+            new FrameworkPropertyMetadata(OnDateTimeChanged));
+
+        private static void OnDateTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (DateTimePicker)d;
+            var value = (DateTime?)e.NewValue;
+            if (picker.ViewModel.DateTime != value)
+            {
+                picker.ViewModel.DateTime = value;
+                var vm = picker.DataContext;
+                picker.DataContext = null;
+                picker.DataContext = vm;
+            }
+        }
 
         public static readonly DependencyProperty IsTimeProperty =
                     DependencyProperty.Register("IsTime", typeof(bool), typeof(DateTimePicker),
