@@ -44,7 +44,7 @@ namespace Jalsalio.UI.UserControls
             {
                 SetValue(ValuesProperty, value);
                 ViewModel.Values = value;
-                UpdateButtons(Values.ToArray());
+                UpdateButtons(Values?.ToArray() ?? new DayOfWeek[0]);
             }
         }
 
@@ -108,7 +108,15 @@ namespace Jalsalio.UI.UserControls
         }
 
         public static readonly DependencyProperty ValuesProperty =
-            DependencyProperty.Register("Values", typeof(ObservableCollection<DayOfWeek>), typeof(DaysOfWeek), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register("Values", typeof(ObservableCollection<DayOfWeek>), typeof(DaysOfWeek), new FrameworkPropertyMetadata(null, OnValuesChanged));
+
+        private static void OnValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DaysOfWeek)d;
+            var values = (ObservableCollection<DayOfWeek>)e.NewValue;
+            control.ViewModel.Values = values;
+            control.UpdateButtons(values?.ToArray() ?? new DayOfWeek[0]);
+        }
 
         /// <summary>
         /// DataContext must exist before InitializeComponent so bindings and later ViewModel
