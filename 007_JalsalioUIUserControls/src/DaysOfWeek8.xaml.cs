@@ -23,7 +23,18 @@ namespace Jalsalio.UI.UserControls
         public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register("Values",
             typeof(ObservableCollection<DayOfWeek>),
             typeof(DaysOfWeek8),
-            new FrameworkPropertyMetadata());
+            new FrameworkPropertyMetadata(OnValuesChanged));
+
+        private static void OnValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            DaysOfWeek8 control = (DaysOfWeek8)d;
+            ObservableCollection<DayOfWeek> values = e.NewValue as ObservableCollection<DayOfWeek>;
+            if (values == null || control.ViewModel == null)
+                return;
+
+            control.ViewModel.Values = values;
+            control.UpdateButtons(values.ToArray());
+        }
         #endregion
 
         #region Locals
