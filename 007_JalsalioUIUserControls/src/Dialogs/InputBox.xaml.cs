@@ -78,7 +78,7 @@ namespace Jalsalio.UI.UserControls.Dialogs
         /// <param name="topmost"></param>
         /// <param name="checkBoxProperties"></param>
         /// <param name="showTimeMs"></param>
-        public InputBox(ViewMessage message, DialogActions actions = null, string value = null, bool topmost = false, CheckBoxInfo checkBoxProperties = null, int showTimeMs = ShowTimeInfinite) : this(message.Text, message.Caption, value, message.Topmost.HasValue && message.Topmost.Value, checkBoxProperties, showTimeMs)
+        public InputBox(ViewMessage message, DialogActions actions = null, string value = null, bool topmost = false, CheckBoxInfo checkBoxProperties = null, int showTimeMs = ShowTimeInfinite) : this(message.Text, message.Caption, value, message.Topmost.HasValue ? message.Topmost.Value : topmost, checkBoxProperties, showTimeMs)
         {
             // A null actions keeps both buttons with the default Ok and Cancel texts.
             if (actions != null)
