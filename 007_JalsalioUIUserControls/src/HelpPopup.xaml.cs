@@ -63,9 +63,6 @@ namespace Jalsalio.UI.UserControls
         {
             // Each click toggles the popup, so a second click closes it.
             PopupHelpText.IsOpen = !PopupHelpText.IsOpen;
-
-            // Captures the mouse for the whole control while the popup state changes.
-            Mouse.Capture(this, CaptureMode.Element);
         }
 
         public delegate void LostFocusEventHandler(object sender, RoutedEventArgs e);
