@@ -69,6 +69,7 @@ namespace Jalsalio.UI.UserControls
         private void Resize(Size newSize)
         {
             InvalidateProperty(ItemsSourceProperty);
+            _ = ItemsSource;
 
             ItemsControlRects.UpdateLayout();
 
