@@ -71,6 +71,7 @@ namespace Jalsalio.UI.UserControls
             {
                 TextBlockCheckBox.Text = checkBoxText;
                 CheckBox.IsChecked = isChecked;
+                CheckBoxResult = isChecked;
             }
             SetBackground(BackgroundBrush);
             // The No button is collapsed unless isYesNo, yet a defaultAnswer of false still
