@@ -21,6 +21,7 @@ namespace Jalsalio.UI.UserControls.ViewModel
 			set
 			{
 				_theFirst = value;
+				this.RaisePropertyChanged(nameof(AfterFirst));
 			}
 		}
 		public bool TheSecond
@@ -31,6 +32,7 @@ namespace Jalsalio.UI.UserControls.ViewModel
 				_theSecond = value;
 				// Each setter refreshes the After flag of every earlier item, since a later choice
 				// changes them.
+				this.RaisePropertyChanged(nameof(AfterSecond));
 				this.RaisePropertyChanged(nameof(AfterFirst));
 			}
 		}
@@ -40,6 +42,7 @@ namespace Jalsalio.UI.UserControls.ViewModel
 			set
 			{
 				_theThird = value;
+				this.RaisePropertyChanged(nameof(AfterThird));
 				this.RaisePropertyChanged(nameof(AfterSecond));
 				this.RaisePropertyChanged(nameof(AfterFirst));
 			}
@@ -50,6 +53,7 @@ namespace Jalsalio.UI.UserControls.ViewModel
 			set
 			{
 				_theFourth = value;
+				this.RaisePropertyChanged(nameof(AfterFourth));
 				this.RaisePropertyChanged(nameof(AfterThird));
 				this.RaisePropertyChanged(nameof(AfterSecond));
 				this.RaisePropertyChanged(nameof(AfterFirst));
