@@ -203,9 +203,9 @@ namespace Jalsalio.UI.UserControls.ViewModel
                 }
             }
 
-            // This reads through the getter, so copying an unchecked source yields TimeSpan.Zero,
-            // not its stored estimate.
-            EstimatedTime = subElement.EstimatedTime;
+            // This reads the stored field, so copying an unchecked source keeps its stored
+            // estimate rather than TimeSpan.Zero.
+            EstimatedTime = subElement._EstimatedTime;
             Id = subElement.Id;
             // Element is not copied and is still null here, so this set touches no parent.
             IsChecked = subElement.IsChecked;
