@@ -31,8 +31,8 @@ namespace Jalsalio.UI.UserControls.Windows
 		private CornerRadius WindowCornerRadiusNormalLower { get => new CornerRadius(0, 0, 8, 8); }
 		private CornerRadius WindowCornerRadiusMaximized { get => new CornerRadius(0); }
 		public DisplayString WindowDisplayString { get; set; }
-		private double _unmaximizedLeft = -1;
-		private double _unmaximizedTop = -1;
+		private double _unmaximizedLeft = double.NaN;
+		private double _unmaximizedTop = double.NaN;
 		private double _unmaximizedWidth = -1;
 		private double _unmaximizedHeight = -1;
 		/// <summary>
@@ -378,8 +378,10 @@ namespace Jalsalio.UI.UserControls.Windows
 			{
 				// DragMove returns only after the button is released. A nominally maximized window
 				// then keeps its new position but takes the rounded corners and saved size.
+				double leftBeforeDrag = Left;
+				double topBeforeDrag = Top;
 				DragMove();
-				if (NominalWindowState == WindowState.Maximized)
+				if (NominalWindowState == WindowState.Maximized && (Left != leftBeforeDrag || Top != topBeforeDrag))
 				{
 					BorderWindow.CornerRadius = WindowCornerRadiusNormal;
 					BorderWindowTitleBar.CornerRadius = WindowCornerRadiusNormalUpper;
@@ -389,7 +391,14 @@ namespace Jalsalio.UI.UserControls.Windows
 				}
 				if (e.ClickCount >= 2)
 				{
-					SystemCommands.MaximizeWindowCommand.Execute(null, null);
+					if (NominalWindowState == WindowState.Maximized)
+					{
+						SystemCommands.RestoreWindowCommand.Execute(null, null);
+					}
+					else
+					{
+						SystemCommands.MaximizeWindowCommand.Execute(null, null);
+					}
 				}
 			}
 			else if (e.ChangedButton == MouseButton.Right)
@@ -441,10 +450,10 @@ namespace Jalsalio.UI.UserControls.Windows
 
 		private void SetWindowRectMaximizedCurrentScreen()
 		{
-			// The screen comes from the main window's top-left point. A 1920×1040 working area at
+			// The screen is the one containing this window. A 1920×1040 working area at
 			// 0,0 gives Left -9, Top -10 and 1938×1059, overhanging by 9 at left, right and bottom
 			// and 10 at top.
-			var screenContainingWindow = wf.Screen.FromPoint(new System.Drawing.Point((int)Application.Current.MainWindow.Left, (int)Application.Current.MainWindow.Top));
+			var screenContainingWindow = wf.Screen.FromHandle(new WindowInteropHelper(this).Handle);
 			Left = screenContainingWindow.WorkingArea.Left - 9;
 			Top = screenContainingWindow.WorkingArea.Top - 10;
 			Width = screenContainingWindow.WorkingArea.Width + 18;
@@ -461,10 +470,10 @@ namespace Jalsalio.UI.UserControls.Windows
 
 		protected void RestoreUnmaximizedDimensions()
 		{
-			// -1 marks values never saved, but any negative position becomes 0; a size that is not
-			// positive keeps the current size.
-			Left = _unmaximizedLeft >= 0 ? _unmaximizedLeft : 0; // we want to restore window at starting screen coordinates
-			Top = _unmaximizedTop >= 0 ? _unmaximizedTop : 0;
+			// NaN marks a position never saved, which becomes 0, and -1 a size never saved; a size
+			// that is not positive keeps the current size.
+			Left = !double.IsNaN(_unmaximizedLeft) ? _unmaximizedLeft : 0; // we want to restore window at starting screen coordinates
+			Top = !double.IsNaN(_unmaximizedTop) ? _unmaximizedTop : 0;
 			if (_unmaximizedWidth > 0)
 			{
 				Width = _unmaximizedWidth;
