@@ -21,6 +21,7 @@ namespace Jalsalio.UI.Utils
 					bitmapImage.BeginInit();
 					// Rewinds so decoding starts at the first byte of the image.
 					fileStream.Seek(0, SeekOrigin.Begin);
+					bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
 					bitmapImage.StreamSource = fileStream;
 					bitmapImage.EndInit();
 				}
