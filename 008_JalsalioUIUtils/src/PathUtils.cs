@@ -270,6 +270,7 @@ namespace Jalsalio.UI.Utils
                 process.Start();
                 // Blocks the calling thread with no timeout; on the UI thread the window stops
                 // responding until the child exits.
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
             }
             catch (Exception caught)
@@ -339,15 +340,15 @@ namespace Jalsalio.UI.Utils
                 // Modal takes precedence, so elevationCheck is ignored when modal is true.
                 if (modal)
                 {
-                    ExecuteCommandLineModal(absolutePath, arguments);
+                    ExecuteCommandLineModal("\"" + absolutePath + "\"", arguments);
                 }
                 else if (elevationCheck)
                 {
-                    ExecuteCommandLineWithElevationCheck(absolutePath, arguments);
+                    ExecuteCommandLineWithElevationCheck("\"" + absolutePath + "\"", arguments);
                 }
                 else
                 {
-                    ExecuteCommandLine(absolutePath, arguments);
+                    ExecuteCommandLine("\"" + absolutePath + "\"", arguments);
                 }
             }
             catch (Win32Exception fikaa)
