@@ -236,10 +236,9 @@ namespace Jalsalio.UI.Utils
 
             try
             {
-                // Creates the key if it is missing. Registry.SetValue infers the value kind from
-                // the boxed type, so passing a long here writes a QWORD, not a DWORD, and the view
-                // follows the process bitness rather than a chosen view.
-                Registry.SetValue(hiveName + "\\" + keyPath, name, value);
+                // Creates the key if it is missing. The value kind is given explicitly so that a
+                // DWORD is written, and the view follows the process bitness rather than a chosen view.
+                Registry.SetValue(hiveName + "\\" + keyPath, name, value, RegistryValueKind.DWord);
             }
             catch (System.UnauthorizedAccessException uaexc)
             {
