@@ -112,9 +112,9 @@ namespace Jalsalio.UI.Utils
         {
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = true;
-            // The working directory is set to this assembly's file path, not its folder. The
+            // The working directory is set to this assembly's folder. The
             // executable name is resolved by the shell, not against this directory.
-            startInfo.WorkingDirectory = Assembly.GetExecutingAssembly().Location;
+            startInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             startInfo.FileName = exeFileName;
             startInfo.Arguments = arguments;
             startInfo.Verb = "runas";
@@ -171,9 +171,9 @@ namespace Jalsalio.UI.Utils
         {
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = true;
-            // The same working-directory value as in the non-throwing variant: a file path, not a
+            // The same working-directory value as in the non-throwing variant: the assembly's
             // folder.
-            startInfo.WorkingDirectory = Assembly.GetExecutingAssembly().Location;
+            startInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             startInfo.FileName = exeFileName;
             startInfo.Arguments = arguments;
             startInfo.Verb = "runas";
@@ -299,9 +299,9 @@ namespace Jalsalio.UI.Utils
                         // an inherited deny rule can be overridden by an explicit allow rule.
                         if (currentRule.AccessControlType.Equals(AccessControlType.Deny))
                         {
-                            // A rule counts only if it covers every bit of the requested right, so
-                            // a partial deny does not block a combined request.
-                            if ((currentRule.FileSystemRights & right) == right)
+                            // A deny rule counts if it covers any bit of the requested right, so
+                            // a partial deny blocks a combined request.
+                            if ((currentRule.FileSystemRights & right) != 0)
                             {
                                 if (currentRule.IsInherited)
                                 {
