@@ -322,9 +322,24 @@ namespace Jalsalio.UI.Windows
         {
             Process process = new Process();
             process.StartInfo = CreateCommandLineProcessStartInfo(commandLine, arguments);
-            // It returns without waiting and does not dispose the Process; the output is
-            // redirected and never read.
-            return process.Start();
+            // It returns without waiting; the redirected output is drained and the Process is
+            // disposed once it exits.
+            bool started = process.Start();
+            if (started)
+            {
+                process.BeginOutputReadLine();
+                process.Exited += (sender, e) =>
+                {
+                    process.WaitForExit();
+                    process.Dispose();
+                };
+                process.EnableRaisingEvents = true;
+            }
+            else
+            {
+                process.Dispose();
+            }
+            return started;
         }
 
         /// <summary>
@@ -558,17 +573,23 @@ namespace Jalsalio.UI.Windows
                 }
                 catch (UnauthorizedAccessException UAExc)
                 {
-                    // Access denied is not listed as failed; the path is queued for deletion at
-                    // reboot, so the caller only sees markedForReboot set.
+                    // On access denied the path is queued for deletion at reboot, so the caller
+                    // sees markedForReboot set; it is listed as failed only if queueing fails.
                     DebugLogger.Instance.Log(UAExc, false, 30);
+                    bool queued = false;
                     //We attempt it using the kernel; if so a file cannot be deleted instantly but is deleted at reboot
                     Kernel32.ExecuteExported(() =>
                     {
-                        // The MoveFileEx result is not checked, so markedForReboot is true even
-                        // when the queueing failed.
-                        Kernel32.MoveFileEx(fileName, null, Kernel32.MoveFileFlags.DelayUntilReboot);
+                        queued = Kernel32.MoveFileEx(fileName, null, Kernel32.MoveFileFlags.DelayUntilReboot);
                     });
-                    markedForReboot = true;
+                    if (queued)
+                    {
+                        markedForReboot = true;
+                    }
+                    else
+                    {
+                        failed.Add(fileName);
+                    }
                 }
                 catch (Exception exc)
                 {
