@@ -335,9 +335,10 @@ namespace Jalsalio.UI.Windows
         {
             DebugLogger.Instance.Log($"Trying to remove Toast notification '{tag}' in '{group}' group of '{appUserModelId}' application user model ID", 30);
             int attempts = 0;
+            bool repeat = true;
             // Up to two attempts. A non-ArgumentNullException leaves repeat true without a wait,
             // so the second attempt runs straight away.
-            for (bool repeat = true; repeat && attempts < 2; attempts++)
+            for (; repeat && attempts < 2; attempts++)
             {
                 DebugLogger.Instance.Try(() =>
                 {
@@ -354,13 +355,13 @@ namespace Jalsalio.UI.Windows
                     return true;
                 });
             }
-            if(attempts >= 2)
+            if(repeat)
             {
                 DebugLogger.Instance.Log($"Failed to remove Toast notification {tag} in {group} group of {appUserModelId} application id", 30);
             }
-            // When the first attempt succeeds, attempts is still raised to 1 by the loop
-            // increment, so success means a value below 2.
-            return attempts < 2;
+            // The loop increment raises attempts even on success, so success is taken from
+            // repeat having been cleared.
+            return !repeat;
         }
     }
 }
