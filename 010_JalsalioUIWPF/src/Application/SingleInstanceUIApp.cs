@@ -94,8 +94,7 @@ namespace Jalsalio.UI.WPF.Application
 								catch (Exception ex)
 								{
 									// Failures in the caller's callback are only written to the
-									// console. Execution then continues into main even though
-									// another instance is running.
+									// console. Main is not run, since another instance is running.
 									Console.Write(ex);
 								}
 							}
@@ -107,6 +106,7 @@ namespace Jalsalio.UI.WPF.Application
 								Environment.Exit(0);
 								Thread.Sleep(500);
 							}
+							return;
 						}
 					}
 					catch (AbandonedMutexException)
