@@ -357,6 +357,10 @@ namespace Jalsalio.UI.PrivacyGuardGui
 		}
 		public void Application_Startup(object sender, System.Windows.StartupEventArgs e)
 		{
+			// -shutdown is already exiting (UIApp): nothing is built or shown.
+			if (ArgsUpper.Contains(CmdLineArgShutdown))
+				return;
+
             Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
 
             Jalsalio.UI.Windows.DllExports.Shell32.ExecuteExported(() =>
