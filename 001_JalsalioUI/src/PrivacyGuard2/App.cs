@@ -325,6 +325,10 @@ namespace Jalsalio.UI.PrivacyGuard2
 
         public void Application_Startup(object sender, StartupEventArgs e)
         {
+            // -shutdown is already exiting (UIApp): nothing is built or shown.
+            if (ArgsUpper.Contains(CmdLineArgShutdown))
+                return;
+
             Shell32.ExecuteExported(()=> { 
                 // Sets an explicit AppUserModelID so the taskbar groups windows under that id.
                 Shell32.SetCurrentProcessExplicitAppUserModelID("Jalsalio.UI.PrivacyGuard");
