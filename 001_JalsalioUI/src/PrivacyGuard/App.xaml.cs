@@ -239,13 +239,14 @@ namespace Jalsalio.UI.PrivacyGuard
                 }
             }
 
-            // If the container throws ArgumentException, startup ends without a main window.
+            // If the container throws ArgumentException, the app shuts down without a main window.
             try
             {
                 _viewModel = SimpleIoc.Default.GetInstance<MainViewModel>();
             }
             catch (ArgumentException)
             {
+                Shutdown();
                 return;
             }
 
