@@ -26,6 +26,13 @@ namespace Jalsalio.UI.PrivacyGuardGui.View.Controls
         public ControlMutuallyExclusive()
         {
             InitializeComponent();
+            DataContextChanged += (s, e) =>
+            {
+                if (e.OldValue is GroupElementViewModel oldViewModel)
+                {
+                    oldViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                }
+            };
         }
 
 
