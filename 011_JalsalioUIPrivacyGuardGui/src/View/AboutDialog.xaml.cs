@@ -35,6 +35,15 @@ namespace Jalsalio.UI.PrivacyGuardGui.View
     public DisplayStringPrivacyGuard2 DisplayString { get; } = new DisplayStringPrivacyGuard2();
     public string AboutText { get; set; } = string.Empty;
 
+    private bool _keyDownSeen;
+
+    protected override void OnPreviewKeyDown(KeyEventArgs e)
+    {
+      base.OnPreviewKeyDown(e);
+      if (!e.IsRepeat)
+        _keyDownSeen = true;
+    }
+
     public AboutDialog()
     {
       // This replaces the instance made by the property initializer, so every string read after
@@ -92,9 +101,9 @@ namespace Jalsalio.UI.PrivacyGuardGui.View
 
     private void Window_KeyUp(object sender, KeyEventArgs e)
     {
-      // Return, Space and Escape all close the dialog. This is handled on KeyUp so the key press
-      // that opened the dialog does not close it.
-      if (e.Key == Key.Return || e.Key == Key.Space || e.Key == Key.Escape)
+      // Return, Space and Escape all close the dialog, once their key went down in the dialog:
+      // the key-up of the press that opened it does not close it.
+      if (_keyDownSeen && (e.Key == Key.Return || e.Key == Key.Space || e.Key == Key.Escape))
       {
         Close();
       }
