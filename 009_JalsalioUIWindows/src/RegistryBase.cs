@@ -154,9 +154,9 @@ namespace Jalsalio.UI.Windows
             }
             try
             {
-                // Registry.SetValue creates the key if it is missing. A long is stored as
-                // REG_QWORD, not REG_DWORD, so GetValueDataInt cannot read it back.
-                Registry.SetValue(hiveName + @"\" + keyPath, name, value);
+                // Registry.SetValue creates the key if it is missing. The kind is given so that
+                // a REG_DWORD is stored, which GetValueDataInt reads back.
+                Registry.SetValue(hiveName + @"\" + keyPath, name, value, RegistryValueKind.DWord);
             }
             catch (UnauthorizedAccessException uax)
             {
