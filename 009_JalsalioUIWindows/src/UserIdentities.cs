@@ -45,8 +45,9 @@ namespace Jalsalio.UI.Windows
             }
 
             /// <summary>
-            /// An approximation of Windows access checking. A rule matches only if it covers every
-            /// bit in the requested right. Matching is by the user's SID or a group membership.
+            /// An approximation of Windows access checking. An allow rule matches only if it covers
+            /// every bit in the requested right, a deny rule if it covers any of them. Matching is
+            /// by the user's SID or a group membership.
             /// Precedence: an explicit deny, then an explicit allow, then an inherited allow with
             /// no inherited deny. Rules that grant only part of the right are ignored, so split
             /// grants read as no access.
@@ -69,7 +70,7 @@ namespace Jalsalio.UI.Windows
                         if (currentRule.AccessControlType.Equals(AccessControlType.Deny))
                         {
 
-                            if ((currentRule.FileSystemRights & right) == right)
+                            if ((currentRule.FileSystemRights & right) != 0)
                             {
                                 if (currentRule.IsInherited)
                                 {
