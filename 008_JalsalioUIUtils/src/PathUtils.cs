@@ -246,11 +246,18 @@ namespace Jalsalio.UI.Utils
         /// <param name="arguments">Arguments to command line. Optional.</param>
         public static void ExecuteCommandLine(string commandLine, string arguments = "")
         {
-            // Fire and forget: neither the exit code nor the redirected output is observed, and
-            // the Process object is never disposed.
+            // Fire and forget: the exit code is not observed; the redirected output is drained and
+            // the Process object is disposed once it exits.
             ProcessStartInfo processStartInfo = CreateProcessStartInfo(commandLine, arguments);
             Process process = new Process() { StartInfo = processStartInfo };
             process.Start();
+            process.BeginOutputReadLine();
+            process.Exited += (sender, e) =>
+            {
+                process.WaitForExit();
+                process.Dispose();
+            };
+            process.EnableRaisingEvents = true;
         }
 
         /// <summary>
