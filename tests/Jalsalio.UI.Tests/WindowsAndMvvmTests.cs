@@ -83,5 +83,22 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(ViewMessage.MessageKind.Warning, message.Kind);
             Assert.Equal(ViewMessage.MessageKind.Info, ViewMessage.FromString("{\"kind\":100}").Kind);
         }
+
+        private class MainViewModelWithoutView : MainViewModelBase
+        {
+            protected override ModelBase BaseModel { get; set; }
+            public override void Lock(Action action) => action();
+        }
+
+        [Fact]
+        public void ViewChangingIsRaisedWhileNoViewHasSubscribed()
+        {
+            var viewModel = new MainViewModelWithoutView();
+            viewModel.RaiseViewChanging(new ViewChangeEventArgs("page"));
+            object received = null;
+            viewModel.ViewChanging += e => received = e.Param;
+            viewModel.RaiseViewChanging(new ViewChangeEventArgs("page"));
+            Assert.Equal("page", received);
+        }
     }
 }
