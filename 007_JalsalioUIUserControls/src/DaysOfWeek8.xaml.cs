@@ -70,10 +70,10 @@ namespace Jalsalio.UI.UserControls
             }
             set
             {
-                // A null value is stored, but the view model access and ToArray below then throw.
+                // A null value is stored and leaves every button unchecked.
                 SetValue(ValuesProperty, value);
                 ViewModel.Values = value;
-                UpdateButtons(Values.ToArray());
+                UpdateButtons(Values?.ToArray() ?? new DayOfWeek[0]);
             }
         }
         #endregion
