@@ -143,7 +143,20 @@ namespace Jalsalio.UI.UserControls
         }
 
         public static readonly DependencyProperty DateTimeProperty =
-            DependencyProperty.Register("DateTime", typeof(DateTime?), typeof(DateTimePicker8), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register("DateTime", typeof(DateTime?), typeof(DateTimePicker8), new FrameworkPropertyMetadata(OnDateTimeChanged));
+
+        private static void OnDateTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (DateTimePicker8)d;
+            var value = (DateTime?)e.NewValue;
+            if (picker.ViewModel.DateTime != value)
+            {
+                picker.ViewModel.DateTime = value;
+                var o = picker.DataContext;
+                picker.DataContext = null;
+                picker.DataContext = o;
+            }
+        }
 
         public static readonly DependencyProperty IsTimeProperty =
             DependencyProperty.Register("IsTime", typeof(bool), typeof(DateTimePicker8), new FrameworkPropertyMetadata(null));
