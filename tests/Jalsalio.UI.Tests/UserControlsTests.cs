@@ -32,6 +32,18 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void ChoosingAnOccurrenceAnnouncesItsOwnSeparator()
+        {
+            var vm = new ControlInARowScheduleViewModel { TheLast = true };
+            var raised = new List<string>();
+            vm.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            vm.TheSecond = true;
+
+            Assert.Equal(new[] { "AfterSecond", "AfterFirst" }, raised);
+        }
+
+        [Fact]
         public void DateTimePickerSelectionAndTheStoredTimeRoundTrip()
         {
             var vm = new DateTimePickerViewModel();
