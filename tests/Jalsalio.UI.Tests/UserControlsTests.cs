@@ -44,6 +44,16 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void ACopiedSubElementKeepsItsEstimateForWhenItIsChecked()
+        {
+            var copy = new TreeViewSubElementViewModel(new TreeViewSubElementViewModel { EstimatedTime = TimeSpan.FromMinutes(5) });
+
+            copy.IsChecked = true;
+
+            Assert.Equal(TimeSpan.FromMinutes(5), copy.EstimatedTime);
+        }
+
+        [Fact]
         public void DateTimePickerSelectionAndTheStoredTimeRoundTrip()
         {
             var vm = new DateTimePickerViewModel();
