@@ -59,11 +59,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         {
             get
             {
-                int iD = JsonEventName.IndexOf(':');
-                // JsonEventName must not be null here, because Split would throw on it. Split
+                int iD = (JsonEventName ?? string.Empty).IndexOf(':');
+                // A null JsonEventName reads as an empty one, so it is not passed to Split. Split
                 // always returns at least one item, so an empty name gives [""] and falls through
                 // to Undefined. For example, "startTaskSet:42" gives ["startTaskSet", "42"].
-                string[] tuple = JsonEventName.Split(':');
+                string[] tuple = (JsonEventName ?? string.Empty).Split(':');
                 if (tuple.Length > 0) // 1st item is for the name
                 {
                     switch (tuple[0])
@@ -398,6 +398,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
             this.InternalAppSettingsStructure?.UpdateValuePublicPropertiesFrom(anotherObj.InternalAppSettingsStructure);
             this.InternalElementEstimatedTimeStructure?.UpdateValuePublicPropertiesFrom(anotherObj.InternalElementEstimatedTimeStructure);
             this.InternalTaskId = anotherObj.InternalTaskId;
+            this.JsonState = anotherObj.JsonState;
             this.JsonNotificationId = anotherObj.JsonNotificationId;
             this.JsonTriggerId = anotherObj.JsonTriggerId;
             this.JsonElementId = anotherObj.JsonElementId;
@@ -550,7 +551,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         public SetNotificationTriggerStateEvent(Event e) : base()
         {
             // No override exists in this class, so the base copy keeps e's event name instead of
-            // forcing SetNotificationTriggerState. JsonState is not among the copied fields.
+            // forcing SetNotificationTriggerState.
             this.UpdateValuePublicPropertiesFrom(e);
 
             this.SetParent(e.Parent);
