@@ -122,7 +122,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         {
             get => Status == SystemEventStatus.Error ||
                    (Status == SystemEventStatus.Details &&
-                    (Message.ToUpper().Contains(JsonStatusError) || Message.ToUpper().Contains("INVALID")));
+                    ((Message ?? string.Empty).ToUpper().Contains(JsonStatusError) || (Message ?? string.Empty).ToUpper().Contains("INVALID")));
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events
         [JsonIgnore]
         public bool IsTaskManagerNotReady
         {
-            get => Message.ToUpper().Contains("WINDOWS USER PROFILE");
+            get => (Message ?? string.Empty).ToUpper().Contains("WINDOWS USER PROFILE");
         }
 
         #endregion
