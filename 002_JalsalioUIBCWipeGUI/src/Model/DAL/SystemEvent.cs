@@ -86,8 +86,8 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
                 return (
                     (this.Status == SystemEventStatus.Error) ||
                     (this.Status == SystemEventStatus.Details &&
-                      ((this.Message.ToUpper().Contains(SystemEvent.JsonStatusError)) ||
-                       (this.Message.ToUpper().Contains("INVALID")))
+                      (((this.Message ?? string.Empty).ToUpper().Contains(SystemEvent.JsonStatusError)) ||
+                       ((this.Message ?? string.Empty).ToUpper().Contains("INVALID")))
                     )
                 );
             }
