@@ -108,7 +108,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
 
         public TaskElement GetElement(string id)
         {
-            // Throws when the element list is null; returns null when no Id matches.
+            // Returns null when the element list is null or no Id matches.
+            if (InternalElements == null)
+                return null;
             foreach (var element in InternalElements)
             {
                 if (element.Id == id)
