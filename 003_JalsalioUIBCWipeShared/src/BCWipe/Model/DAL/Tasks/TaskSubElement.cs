@@ -216,6 +216,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                 Percent = e.Percent;
             if (e.Known != null)
                 Known = e.Known;
+            if (e.JsonStatus != null)
+                JsonStatus = e.JsonStatus;
         }
         /// <summary>
         /// Replaces children with clones of the source's children; the existing lists are cleared
