@@ -687,6 +687,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
             {
                 Known = e.Known;
             }
+
+            if (e.JsonStatus != null)
+            {
+                JsonStatus = e.JsonStatus;
+            }
         }
 
         /// <summary>
@@ -985,12 +990,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
             {
                 if (subElement.Files != null)
                 {
-                    existing.Files = existing.Files.Concat(subElement.Files).ToList();
+                    existing.Files = (existing.Files ?? new List<Files>()).Concat(subElement.Files).ToList();
                 }
 
                 if (subElement.RegKeys != null)
                 {
-                    existing.RegKeys = existing.RegKeys.Concat(subElement.RegKeys).ToList();
+                    existing.RegKeys = (existing.RegKeys ?? new List<RegKey>()).Concat(subElement.RegKeys).ToList();
                 }
             }
         }
