@@ -52,10 +52,13 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         {
             base.SetParent(obj);
 
-            // Throws when Volumes is null, which happens when the JSON has no "volumes" field.
-            foreach (Volume elem in this.Volumes)
+            // Volumes is null when the JSON has no "volumes" field.
+            if (this.Volumes != null)
             {
-                elem.SetParent(this);
+                foreach (Volume elem in this.Volumes)
+                {
+                    elem.SetParent(this);
+                }
             }
         }
     }
