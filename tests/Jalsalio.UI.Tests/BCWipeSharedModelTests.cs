@@ -63,6 +63,18 @@ namespace Jalsalio.UI.Tests
             Assert.Equal("C", taskSets[3].DisplayName);
         }
 
+        // As the registry history search merges found keys into the fixed element: a later key
+        // with a name already present is dropped, the first of each name stays.
+        [Fact]
+        public void DistinctRegKeysKeepsTheFirstKeyOfEachName()
+        {
+            var element = new TaskElement();
+            foreach (var name in new[] { "A", "B", "A" })
+                element.AddRegKey(new Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks.RegKey { Name = name });
+            element.DistinctRegKeys();
+            Assert.Equal(new[] { "A", "B" }, element.RegKeys.Select(k => k.Name));
+        }
+
         private static void Receive(TaskManagerServiceModel model, string data)
         {
             var argsType = typeof(TaskManagerServiceModel).Assembly.GetType(typeof(TaskManagerServiceModel).Namespace + ".PipeDataReceivedEventArgs");
