@@ -75,6 +75,16 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(new[] { "A", "B" }, element.RegKeys.Select(k => k.Name));
         }
 
+        // A task that arrives without an elements list, as the registry history search reads it.
+        [Fact]
+        public void ElementsTaskWithoutElementsAddsTheFirstElement()
+        {
+            var task = new ElementsTask(new Task { Type = Task.TaskType.WipeLocalHistory });
+            Assert.Null(task.GetElement("additionalRegistryKeys"));
+            task.AddElement(new TaskElement { Id = "additionalRegistryKeys" });
+            Assert.NotNull(task.GetElement("additionalRegistryKeys"));
+        }
+
         private static void Receive(TaskManagerServiceModel model, string data)
         {
             var argsType = typeof(TaskManagerServiceModel).Assembly.GetType(typeof(TaskManagerServiceModel).Namespace + ".PipeDataReceivedEventArgs");
