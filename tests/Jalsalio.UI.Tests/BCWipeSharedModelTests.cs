@@ -131,6 +131,15 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void NextExecutionTimeKeepsItsScheduleThroughJson()
+        {
+            var start = new DateTime(2030, 5, 6, 7, 8, 0);
+            var read = JsonConvert.DeserializeObject<NextExecutionTime>(JsonConvert.SerializeObject(
+                new NextExecutionTime { Schedule = new Schedule { ScheduleOnce = new ScheduleOnce { StartTime = start } } }));
+            Assert.Equal(start, ((ScheduleOnce)read.Schedule.GetScheduleKind()).StartTime);
+        }
+
+        [Fact]
         public void PrivacyStateMergesIntoConfigurationByIdsKeepingValuesTheStateLeavesOut()
         {
             PrivacyState Parse(string elements) => (PrivacyState)new PrivacyGuardPacket(
