@@ -291,10 +291,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Event
         public override void UpdateValuePublicPropertiesFrom(Event anotherObj)
         {
             this.Id = anotherObj.Id;
-            // Copies the name through the derived property, which re-parses anotherObj's name and
-            // also sets TaskSetId from it before TaskSetId is copied explicitly.
-            this.EventName = anotherObj.EventName;
+            // Reads the name through the derived property, which re-parses anotherObj's name and
+            // also sets its TaskSetId; TaskSetId is copied before the name so the name embeds it.
+            var eventName = anotherObj.EventName;
             this.TaskSetId = anotherObj.TaskSetId;
+            this.EventName = eventName;
             this.UserId = anotherObj.UserId;
             this.MessageType = anotherObj.MessageType;
             
