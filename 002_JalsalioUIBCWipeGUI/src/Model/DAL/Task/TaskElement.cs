@@ -212,6 +212,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
             {
                 Known = e.Known;
             }
+            if (e.JsonStatus != null)
+            {
+                JsonStatus = e.JsonStatus;
+            }
         }
 
         /// <summary>
