@@ -143,11 +143,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         public string Id { get; set; } = "TaskElement_" + Guid.NewGuid().ToString();
 
         /// <summary>
-        /// This cast fails at runtime unless the SubElements instance also implements ICollection
-        /// of the base type; a plain list of TaskSubElement does not.
+        /// A copy of the sub-elements typed as the base class; a null SubElements list yields null.
         /// </summary>
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)SubElements;
+        public ICollection<BCWipeJsonDalObject> Collection => SubElements?.Cast<BCWipeJsonDalObject>().ToList();
 
         #endregion
 
