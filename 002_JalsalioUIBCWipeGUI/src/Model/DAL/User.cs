@@ -51,11 +51,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         public IEnumerable<TaskSet> TaskSets => AuxTaskSets;
 
         /// <summary>
-        /// This cast succeeds only if the deserialized list object also implements
-        /// ICollection&lt;BCWipeJsonDalObject&gt;, since IList&lt;TaskSet&gt; does not by itself.
+        /// A copy of the task sets typed as the base class; a null task set list yields null.
         /// </summary>
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)TaskSets;
+        public ICollection<BCWipeJsonDalObject> Collection => TaskSets?.Cast<BCWipeJsonDalObject>().ToList();
 
         [JsonIgnore]
         public IEnumerable<WipingScheme> WipingSchemes => AuxWipingSchemes;
