@@ -358,7 +358,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
                 if (string.IsNullOrEmpty(LastStatus))
                     return null;
                 var splittedStatus = LastStatus.Split(' ');
-                if ((splittedStatus != null) && (splittedStatus.Length >= 2))
+                if ((splittedStatus != null) && (splittedStatus.Length >= 2) && (splittedStatus[splittedStatus.Length - 1].Length >= 2))
                 {
                     ulong unixTime = 0;
                     // The FormatException, OverflowException and ArgumentNullException should never occur in this statement.
