@@ -568,12 +568,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                     return null;
 
                 string[] s = LastStatus.Split(' ');
-                if (s != null && s.Length >= 2)
+                if (s != null && s.Length >= 2 && s[s.Length - 1].Length >= 2)
                 {
                     ulong dateInMilliseconds = 0;
                
-                    // The start index is the last token's start plus 2, which skips the prefix. A
-                    // last token shorter than two characters makes Substring throw.
+                    // The start index is the last token's start plus 2, which skips the prefix.
                     if (ulong.TryParse(LastStatus.Substring(LastStatus.Length - s[s.Length - 1].Length + 2),
                         NumberStyles.HexNumber, CultureInfo.InvariantCulture,
                         out dateInMilliseconds))
