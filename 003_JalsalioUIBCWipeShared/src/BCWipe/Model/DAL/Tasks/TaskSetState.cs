@@ -325,12 +325,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                     return null;
 
                 string[] s = LastStatus.Split(' ');
-                if (s != null && s.Length >= 2)
+                if (s != null && s.Length >= 2 && s[s.Length - 1].Length >= 2)
                 {
                     ulong dateInMilliseconds = 0;
 
-                    // Skips two characters of the last token, so that token must be at least two
-                    // characters long for Substring to succeed.
+                    // Skips two characters of the last token.
                     if (ulong.TryParse(LastStatus.Substring(LastStatus.Length - s[s.Length - 1].Length + 2),
                         NumberStyles.HexNumber, CultureInfo.InvariantCulture,
                         out dateInMilliseconds))
