@@ -90,9 +90,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 			}
 		}
 
-		/// <summary>
-		/// JsonTimeLeft is not copied, so time left keeps its previous value.
-		/// </summary>
 		public override void UpdateValuePublicPropertiesFrom(Progress anotherObj)
 		{
 			EventId 	= anotherObj.EventId;
@@ -101,6 +98,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 			SessionId	= anotherObj.SessionId;
 			TaskSetId	= anotherObj.TaskSetId;
 			UserId		= anotherObj.UserId;
+			JsonTimeLeft	= anotherObj.JsonTimeLeft;
 		}
 
 		public override void UpdateMetaPublicPropertiesFrom(Progress anotherObj)
