@@ -68,6 +68,29 @@ namespace Jalsalio.UI.Tests
             Assert.True(back.Options.VerifyLastPass);
         }
 
+        [Fact]
+        public void CheckedOnlyComputerStateKeepsItsTypeWhenCopied()
+        {
+            // ServiceModel keeps a clone of each full state the service sends.
+            var received = (ComputerState)new BCWipeGUIPacket("{\"assignedDate\":1,\"computerState\":{\"type\":\"entireAllCheckedOnly\",\"users\":[],\"volumes\":[]}}").Object;
+            Assert.Equal(ComputerStateType.EntireCheckedOnly, received.Clone().Type);
+        }
+
+        [Fact]
+        public void FirstTaskSetOfAUserWithoutTaskSetsGetsIdOne()
+        {
+            Assert.Equal(1, JsonConvert.DeserializeObject<User>("{\"userId\":\"S-1-5-21-7\",\"taskSets\":[]}").GetNewTaskSetId());
+        }
+
+        [Fact]
+        public void EmptyFileListIsSentIncludingAllFilesAndApps()
+        {
+            var sent = JObject.Parse(new FileList().ToString());
+            Assert.Equal("*", (string)sent["fileIncluded"][0]);
+            Assert.Equal("*", (string)sent["appIncluded"][0]);
+            Assert.Null(sent["fileExcluded"]);
+        }
+
         [Theory]
         [InlineData("StartTaskSet", "startTaskSet:42")]
         [InlineData("StopTaskSet", "stopTaskSet:42")]
