@@ -183,7 +183,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
       newTaskSetViewModel.ScheduleViewModel.RemoveAfterWiping = true;
       // The culture is read before the switch and restored in finally. A failed update is logged
       // and not rethrown, so the reserved space is still saved.
-      CultureInfo currentCulure = Thread.CurrentThread.CurrentCulture;
+      CultureInfo currentCulure = Thread.CurrentThread.CurrentUICulture;
       try
       {
         CommonUtils.SetCurrentThreadUICulture(null);
