@@ -177,7 +177,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
 
             // The captured culture is handed back in finally, whether or not the list update
             // throws.
-            CultureInfo oldInvariantCulture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo oldInvariantCulture = Thread.CurrentThread.CurrentUICulture;
 
             try
             {
@@ -252,7 +252,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Shortcuts
         /// </summary>
         private void MenuItemViewSubElement_Click(object sender, RoutedEventArgs e)
         {
-            CultureInfo oldInvariantCulture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo oldInvariantCulture = Thread.CurrentThread.CurrentUICulture;
 
             try
             {
