@@ -36,8 +36,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
 
         public bool IsChecked { get; set; }
         /// <summary>
-        /// Drops the last character of Path, normally the trailing backslash, so "C:\" shows as
-        /// "C:". An empty Path makes Substring throw.
+        /// Shows MountPoint, so "C:\" shows as "C:" and an empty Path as the generic volume text.
         /// </summary>
         public string Name
         {
@@ -45,10 +44,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
             {
                 if (!string.IsNullOrEmpty(Label))
                 {
-                    return Path.Substring(0, Path.Length - 1) + " (" + Label + ")";
+                    return MountPoint + " (" + Label + ")";
                 }
 
-                return Path.Substring(0, Path.Length - 1);
+                return MountPoint;
             }
             set => throw new InvalidOperationException("Property is not settable");
         }
@@ -63,8 +62,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Volume
         /// </summary>
         public string ContractedNameAndDisplaySize =>
             (string.IsNullOrEmpty(Label)
-                ? Path.Substring(0, Path.Length - 1)
-                : Path.Substring(0, Path.Length - 1) + " (" +
+                ? MountPoint
+                : MountPoint + " (" +
                   StringUtils.ContractTo(ContractedLength - 16, Label) + ")") + " – " + DisplaySize;
 
         public string Id { get; set; } = string.Empty;
