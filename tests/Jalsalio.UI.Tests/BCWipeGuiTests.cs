@@ -175,6 +175,16 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void StoredAsapScheduleShowsAsAsap()
+        {
+            var displayString = RegisterAsTheLocator();
+            // Storing ASAP clears the start time, which then reads back as the Unix epoch.
+            var schedule = new ScheduleViewModel(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }, null);
+            Assert.False(schedule.IsInPast);
+            Assert.Equal(displayString.Asap, schedule.DetailsDisplay);
+        }
+
+        [Fact]
         public void TaskSetFromTheServiceIsListedAndASecondRunStartsFromZero()
         {
             var displayString = RegisterAsTheLocator();
