@@ -945,8 +945,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model
                 bool lockTaken = false;
                 try
                 {
-                    // After this call the parse thread keeps _receivedStringsLock; nothing in this
-                    // method releases it. PipeDataReceived releases it only when the thread
+                    // After this call the parse thread keeps _receivedStringsLock; this method
+                    // releases it only before leaving the loop on a deserialization failure.
+                    // PipeDataReceived releases it only when the thread
                     // raising that event is the one holding it, because Monitor.IsEntered checks
                     // ownership by the calling thread.
                     Monitor.Enter(_receivedStringsLock, ref lockTaken);
@@ -1045,6 +1046,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model
                         }
                         // break leaves the loop and ends the parse task. PipeDataReceived starts a
                         // new one when the next string arrives.
+                        while (Monitor.IsEntered(_receivedStringsLock))
+                        {
+                            Monitor.Exit(_receivedStringsLock);
+                        }
                         break;
                     }
 
