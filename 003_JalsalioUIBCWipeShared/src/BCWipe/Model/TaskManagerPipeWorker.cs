@@ -133,7 +133,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 byte[] numOfBytes = new byte[4];
                 _readPipe.Read(numOfBytes, 0, 4);
                 packetLength = ByteUtils.ToInt(numOfBytes);
-                totalRead += 4;
+                totalRead = 4;
 
                 if (packetLength == 0)
                 {
@@ -158,10 +158,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                         return;
                     }
 
-                    buf = new byte[packetLength];
-                    totalRead += _readPipe.Read(buf, 0, buf.Length);
+                    buf = new byte[packetLength - totalRead];
+                    var readCount = _readPipe.Read(buf, 0, buf.Length);
+                    totalRead += readCount;
 
-                    var bufS = _encoding.GetString(buf);
+                    var bufS = _encoding.GetString(buf, 0, readCount);
                     var endStr = Math.Max(bufS.LastIndexOf("}"), bufS.LastIndexOf("]"));
 
                     //trim treating the end
