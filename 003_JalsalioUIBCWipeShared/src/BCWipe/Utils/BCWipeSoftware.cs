@@ -187,12 +187,13 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Utils
 					bool exceptionThrown = false;
 					// A read failure only sets the flag, so a missing or locked settings file
 					// leaves the default language.
-					DebugLogger.Instance.Try<IOException>(() => {
+					DebugLogger.Instance.Try<IOException, UnauthorizedAccessException>(() => {
 						using (StreamReader reader = new StreamReader(Path.Combine(dirPath, FileNameJcmClientSettings)))
 						{
 							fileContent = reader.ReadToEnd();
 						}
-					}, (Func<IOException, bool>)((ioex) => { exceptionThrown = true; return true; }));
+					}, (Func<IOException, bool>)((ioex) => { exceptionThrown = true; return true; }),
+						(uaex) => { exceptionThrown = true; return true; });
 					if (!exceptionThrown)
 					{
 						bool sectionClientFound = false;
