@@ -75,5 +75,19 @@ namespace Jalsalio.UI.Tests
             Assert.Same(request, await fatal.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.Null(tracker.CurrentRequest);
         }
+
+        [Fact]
+        public async Task RequestDroppedAfterItsTimeoutsLeavesTheNextRequestQueued()
+        {
+            var tracker = new RequestTracker(new Queue<Request>());
+            var fatal = new TaskCompletionSource<Request>();
+            tracker.FatalTimeoutElapsed += e => fatal.TrySetResult(e.Request);
+            var request = new Request("1", "save") { WarnedTimes = 2, LastCheckDateTime = DateTime.Now.AddSeconds(-16) };
+            tracker.Add(request);
+            tracker.Add(new Request("2", "delete"));
+
+            Assert.Same(request, await fatal.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.Equal("2", tracker.CurrentRequest.Id);
+        }
     }
 }
