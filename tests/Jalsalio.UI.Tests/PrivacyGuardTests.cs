@@ -48,6 +48,19 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void RecommendedPresetSkipsAnElementWhoseRecommendationHasNoStateAndNoFullPrivacy()
+        {
+            var model = new PrivacyGuardModel("", true, false);
+            model.PrivacyState.UpdateReferencePublicPropertiesFrom((PrivacyState)new PrivacyGuardPacket(
+                "{\"privacyState\":{\"categories\":[{\"categoryId\":\"c\",\"groups\":[{\"groupId\":\"g\",\"elements\":[" +
+                "{\"elementId\":\"RadioOnly\",\"state\":\"on\",\"recommended\":{\"radioButton\":\"required\"}}," +
+                "{\"elementId\":\"ShowActivity\",\"state\":\"on\",\"recommendedState\":\"off\"}]}]}]}}").Object);
+            model.ApplyJalsalioRecommended();
+            Assert.True(Element(model.PrivacyState, "RadioOnly").State);
+            Assert.False(Element(model.PrivacyState, "ShowActivity").State);
+        }
+
+        [Fact]
         public void OneElementIsSavedAloneAndReadBackBesideTheOthers()
         {
             string sid = NewSid();
