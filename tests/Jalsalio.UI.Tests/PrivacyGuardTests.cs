@@ -124,6 +124,18 @@ namespace Jalsalio.UI.Tests
             Assert.True(element.IsAsRecommended && element.IsOfFullPrivacy);
         }
 
+        [Fact]
+        public void ElementsWithTheSameStateButOtherRadioChoicesDiffer()
+        {
+            BCWipeSharedViewModelTests.RegisterPrivacyGuardMainViewModel();
+            var required = ModelOf(NewSid()).PrivacyState;
+            Element(required, "DiagnosticData").RadioButton = "required";
+            GroupElementViewModel Of(PrivacyState state) => new PrivacyStateViewModel(state).Categories
+                .SelectMany(c => c.Groups).SelectMany(g => g.Elements).First(e => e.Id == "DiagnosticData");
+            // Both on; the optional data is chosen in one, only the required data in the other.
+            Assert.False(Of(ModelOf(NewSid()).PrivacyState).Equals(Of(required)));
+        }
+
         // ControlMutuallyExclusive's Checked applies a pick through CheckRadioButton; the window's
         // "recommended" switch reads the main state's IsAsRecommended.
         [Fact]
