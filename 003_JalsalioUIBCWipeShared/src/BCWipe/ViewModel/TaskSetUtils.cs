@@ -811,7 +811,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             {
                 // With a remembered log folder the log file is named after the task set, for
                 // example "Weekly.log" for a set named "Weekly".
-                taskSetViewModel.OptionsViewModel.LogFilePath = System.IO.Path.Combine(recent.TaskSetLogDirectoryPath, taskSetViewModel.Name + ".log");
+                taskSetViewModel.OptionsViewModel.LogFilePath = System.IO.Path.Combine(recent.TaskSetLogDirectoryPath, string.Concat(taskSetViewModel.Name.Split(System.IO.Path.GetInvalidFileNameChars())) + ".log");
             }
             else
             {
