@@ -524,7 +524,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task {
                     name = TaskSetViewModel.Name;
                 }
 
-                name += ".log";
+                name = string.Concat(name.Split(Path.GetInvalidFileNameChars())) + ".log";
 
                 if (string.IsNullOrEmpty(MainViewModel.AppSettingsViewModel.LogsLocation)) {
                     LogFilePath = Path.Combine(AppSettingsViewModel.DefaultUserLogPath, name);
