@@ -646,6 +646,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Shortcuts
 
                     taskSetViewModel = TaskSetUtils.CreateShortcutEmptyTaskSetViewModel(
                         name, MainViewModel.Model.ComputerState.CurrentUser.Id);
+                    if (taskSetViewModel == null)
+                    {
+                        return null;
+                    }
 
                     List<string> driveIds = new List<string> { driveId };
                     TaskSetViewModel physicalDiskViewModel =
