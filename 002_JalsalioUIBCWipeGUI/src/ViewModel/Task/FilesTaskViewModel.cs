@@ -258,7 +258,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
             {
                 // The culture is switched for the loop and put back in finally, even when an
                 // exception is logged.
-                System.Globalization.CultureInfo ci = Thread.CurrentThread.CurrentCulture;
+                System.Globalization.CultureInfo ci = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture(null);
@@ -388,7 +388,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
         /// </summary>
         public void RequestElementsEstimatedTime(IList<FilesEntry> filesEntries)
         {
-            CultureInfo ci = Thread.CurrentThread.CurrentCulture;
+            CultureInfo ci = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
