@@ -1102,9 +1102,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 			// The clone comes from a round trip through TaskSet, so it only carries what that
 			// conversion writes.
 			var clone = TaskSetUtils.CreateTaskSetViewModel( ( TaskSet ) this, MainViewModel.ServiceModel.ComputerState.CurrentUser.Id );
-			// Status is assigned NoStatus, which the setter ignores; the clone keeps the status
-			// set during creation.
-			clone.Status = TaskSetStatus.NoStatus;
+			clone.SetNoStatus();
 			clone.ViewModelId = MainViewModel.GetNewViewModelId();
 			clone.DeleteWithWipingViewModel.Initialize();
 			clone.WipeFreeSpaceViewModel.Initialize();
