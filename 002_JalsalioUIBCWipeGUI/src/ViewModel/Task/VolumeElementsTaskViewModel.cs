@@ -47,29 +47,32 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
         /// <param name="preserveCheckedElements">If true the checkbox states are preserved</param>
         public override void UpdateFrom(ElementsTaskViewModel viewModel, bool preserveCheckedElements = false)
         {
-            // Tick states are captured by position before the base update, since base.UpdateFrom
-            // is called without preserving them.
+            // Tick states are captured with their element ids before the base update, since
+            // base.UpdateFrom is called without preserving them.
             IList<bool> toBePreserved = new List<bool>();
+            IList<string> preservedIds = new List<string>();
             foreach(TreeViewElementViewModel elem in this.Elements)
             {
                 toBePreserved.Add(elem.IsCheckedOnly);
+                preservedIds.Add(elem.Id);
             }
 
-            // Passing false here leaves restoring to this override, which works by index rather
-            // than by element identity.
+            // Passing false here leaves restoring to this override, which works by element id.
             base.UpdateFrom(viewModel, false);
 
             if (preserveCheckedElements)
             {
-                // The restore pairs the i-th saved state with the i-th element after the update,
-                // so it assumes the list kept the same count and order. If the update added
-                // elements, toBePreserved[i++] runs past the saved list and throws.
-                int i = 0;
+                // Each saved state goes back to the element with the same id; elements without a
+                // saved state keep their current state.
                 foreach (TreeViewElementViewModel elem in this.Elements)
                 {
+                    int i = preservedIds.IndexOf(elem.Id);
                     // IsCheckedOnly is set instead of IsChecked, so only the volume's own box is
                     // restored.
-                    elem.IsCheckedOnly = toBePreserved[i++];
+                    if (i >= 0)
+                    {
+                        elem.IsCheckedOnly = toBePreserved[i];
+                    }
                 }
             }
             // A view is built only when none exists or it has no source. An existing filtered view
