@@ -64,6 +64,22 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(Regularity.Always, Saved(RegularityViewType.ByEvent, vm => vm.IsAlways = true, RegularityMoment.LogoffShutdown).ScheduleAtUserLogoffShutdown.When);
         }
 
+        // A language change refills the regularity list (RefillLocalizedStringsDataSources) and
+        // selects the entry matching the one chosen before.
+        [Fact]
+        public void LanguageRefillKeepsTheChosenEventOfTheSchedule()
+        {
+            var viewModel = (ScheduleViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ScheduleViewModel));
+            typeof(ScheduleViewModel).GetProperty(nameof(ScheduleViewModel.DisplayString)).SetValue(viewModel, new Jalsalio.UI.BCWipe.Shared.DisplayString());
+            viewModel.RegularityEntries = new ObservableCollection<RegularityListEntry>();
+            viewModel.Days = new ObservableCollection<StringIndexedListEntry>();
+            viewModel.SelectedRegularityEntry = new RegularityListEntry(null, RegularityViewType.ByEvent, RegularityMoment.Startup);
+
+            viewModel.RefillLocalizedStringsDataSources();
+
+            Assert.Equal(RegularityMoment.Startup, viewModel.SelectedRegularityEntry.Tag);
+        }
+
         // The element view models ask the container for the main view model.
         internal static void RegisterPrivacyGuardMainViewModel()
         {
