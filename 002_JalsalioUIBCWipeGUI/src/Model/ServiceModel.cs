@@ -73,7 +73,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model
 
             // The thread culture is saved so it can be put back in finally after the pipe worker
             // is created under a neutral culture, whether creation succeeds or throws.
-            var prevCulture = Thread.CurrentThread.CurrentCulture;
+            var prevCulture = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);

@@ -808,7 +808,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReady));
             TransparentWipingViewModel.RaisePropertyChanged(nameof(TransparentWipingViewModel.IsReadyAndNotJcmManaged));
 
-            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
@@ -833,7 +833,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
         /// </summary>
         public void RequestAppSettings()
         {
-            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
@@ -868,7 +868,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                     TaskSet taskSet = taskSets[0];
                     taskSet.GetTask(TaskType.TransparentWiping);
 
-                    CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                    CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                     try
                     {
                         CommonUtils.SetCurrentThreadUICulture(null);
@@ -889,7 +889,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             }
             else
             {
-                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture(null);
@@ -2641,7 +2641,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
 
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
-                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture(null);
@@ -3048,7 +3048,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 }
             }
 
-            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);
@@ -3184,7 +3184,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 EnabilityFlags.SelectTaskSet = false;
                 EnabilityFlags.ViewSelectedTaskSet = false;
 
-                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture(null);
@@ -3304,7 +3304,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 EnabilityFlags.SelectTaskSet = false;
                 EnabilityFlags.ViewSelectedTaskSet = false;
 
-                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture(null);
@@ -3354,7 +3354,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
             {
                 if (!string.IsNullOrEmpty(SelectedTaskSetViewModel.OptionsViewModel.LogFilePath))
                 {
-                    CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+                    CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
                     try
                     {
                         CommonUtils.SetCurrentThreadUICulture(null);
@@ -3617,7 +3617,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 taskSetViewModel.OptionsViewModel = new TaskSetOptionsViewModel((TaskSetOptions)Recent.TaskSetOptionsViewModel, taskSetViewModel);
             }
 
-            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo prevCultureInfo = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 CommonUtils.SetCurrentThreadUICulture(null);

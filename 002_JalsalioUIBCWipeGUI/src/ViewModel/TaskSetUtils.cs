@@ -42,7 +42,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
 		public static TaskSetViewModel CreateTaskSetViewModel(TaskSet taskSet, string userId = null) {
 			// The culture is saved first so that the finally block can restore it whatever happens
 			// below.
-			var currentCulture = Thread.CurrentThread.CurrentCulture;
+			var currentCulture = Thread.CurrentThread.CurrentUICulture;
 			try {
 				// Date and status strings further down are formatted while this culture is in
 				// force.

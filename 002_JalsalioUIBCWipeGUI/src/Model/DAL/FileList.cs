@@ -286,7 +286,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
 
             // The current culture is saved so it can be restored in the finally block whatever
             // happens during serialization.
-            var cultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var cultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
             try
             {
                 // Serialization runs under a reset UI culture so the output does not depend on the

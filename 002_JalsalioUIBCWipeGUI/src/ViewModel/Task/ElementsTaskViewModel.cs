@@ -498,7 +498,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
             {
                 // The thread culture is restored in finally, so the culture switch below does not
                 // reach the caller even when an exception is logged.
-                var currentCulture = Thread.CurrentThread.CurrentCulture;
+                var currentCulture = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture();
@@ -566,7 +566,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
         {
             if (TaskSetViewModel != null)
             {
-                var currentCulture = Thread.CurrentThread.CurrentCulture;
+                var currentCulture = Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     CommonUtils.SetCurrentThreadUICulture();

@@ -251,9 +251,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				var taskState = dalObject as TaskState;
 				if ( taskState != null )
 				{
-					// CurrentCulture is captured here but the UI culture is what gets changed; the
-					// finally block restores the UI culture from this value.
-					var culture = Thread.CurrentThread.CurrentCulture;
+					// The UI culture is captured here; the finally block restores it from this value.
+					var culture = Thread.CurrentThread.CurrentUICulture;
 					try
 					{
 						CommonUtils.SetCurrentThreadUICulture();
@@ -286,7 +285,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 					var prog = dalObject as Progress;
 					if ( prog != null )
 					{
-						CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
+						CultureInfo cultureInfo = Thread.CurrentThread.CurrentUICulture;
 						// Progress is only applied while the set is executing; reports arriving
 						// for queued or finished sets are ignored.
 						if ( this.Status == TaskSetStatus.Started || this.Status == TaskSetStatus.Pause || this.Status == TaskSetStatus.Resume )

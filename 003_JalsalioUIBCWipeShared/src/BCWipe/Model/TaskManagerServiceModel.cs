@@ -430,7 +430,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 bool isReceivedStringsQueueLocked = false;
                 // The culture is switched only around the monitor entry and restored in finally.
                 // The parsing further down runs under the thread's original culture.
-                var originalCultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
+                var originalCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
                 try
                 {
                     // 4070 - in this case we shall use invariant culture because we want to have the same behavior 

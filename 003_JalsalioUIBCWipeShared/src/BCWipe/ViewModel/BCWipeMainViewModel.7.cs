@@ -56,7 +56,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 				// The thread culture is captured before being reset and restored in finally, so an
 				// exception while reading the task never leaves the UI thread with the changed
 				// culture.
-				CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
+				CultureInfo systemCulture = Thread.CurrentThread.CurrentUICulture;
 				try
 				{
 					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
@@ -535,7 +535,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			vm.OriginalName = DisplayString.SearchBeingAdded;
 			vm.IsDisplayed = true;
 
-			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
+			CultureInfo systemCulture = Thread.CurrentThread.CurrentUICulture;
 			try
 			{
 				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
@@ -592,7 +592,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 			}
 
 
-			CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
+			CultureInfo systemCulture = Thread.CurrentThread.CurrentUICulture;
 			try
 			{
 				Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);

@@ -40,7 +40,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
         public static TaskSetViewModel CreateTaskSetViewModel(TaskSet taskSet, string userId = null)
         {
-            var currentSysCulture = Thread.CurrentThread.CurrentCulture;
+            var currentSysCulture = Thread.CurrentThread.CurrentUICulture;
 
             try
             {

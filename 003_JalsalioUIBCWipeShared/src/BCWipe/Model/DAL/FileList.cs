@@ -252,7 +252,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 
             // The culture is switched only for serialization and restored in finally, even when it
             // throws.
-            CultureInfo previousUI = Thread.CurrentThread.CurrentCulture;
+            CultureInfo previousUI = Thread.CurrentThread.CurrentUICulture;
             try
             {
                 Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);

@@ -667,7 +667,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			else if (tmjo is Model.DAL.Progress progress)
 			{
 				// to get native number formatting on Windows with decimal point
-				CultureInfo savedCulture = Thread.CurrentThread.CurrentCulture;
+				CultureInfo savedCulture = Thread.CurrentThread.CurrentUICulture;
 				try
 				{
 					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);
@@ -720,7 +720,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			if (TaskSetViewModel != null)
 			{
 				// to get native number formatting on Windows with decimal point
-				CultureInfo savedCulture = Thread.CurrentThread.CurrentCulture;
+				CultureInfo savedCulture = Thread.CurrentThread.CurrentUICulture;
 				try
 				{
 					Jalsalio.UI.Windows.Utils.SetCurrentThreadUICulture(null);

@@ -267,7 +267,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			else if (dalObject is JalsalioBCWipeTasks.TaskState)
 			{
 				// Save current culture and restore it afterwards
-				var currentCulture = Thread.CurrentThread.CurrentCulture;
+				var currentCulture = Thread.CurrentThread.CurrentUICulture;
 				try
 				{
 					JalsalioUI.Windows.Utils.SetCurrentThreadUICulture();
@@ -303,7 +303,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			}
 			else if (dalObject is JalsalioBCWipeDal.Progress)
 			{
-				var culture = Thread.CurrentThread.CurrentCulture;
+				var culture = Thread.CurrentThread.CurrentUICulture;
 				// Progress is handled only while the set is Started, Paused or Resumed. Reports
 				// arriving in any other status are dropped.
 				if (Status == JalsalioBCWipeTasks.TaskSetStatus.Started
