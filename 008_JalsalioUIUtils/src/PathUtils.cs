@@ -246,11 +246,18 @@ namespace Jalsalio.UI.Utils
         /// <param name="arguments">Arguments to command line. Optional.</param>
         public static void ExecuteCommandLine(string commandLine, string arguments = "")
         {
-            // Fire and forget: neither the exit code nor the redirected output is observed, and
-            // the Process object is never disposed.
+            // Fire and forget: the exit code is not observed; the redirected output is drained and
+            // the Process object is disposed once it exits.
             ProcessStartInfo processStartInfo = CreateProcessStartInfo(commandLine, arguments);
             Process process = new Process() { StartInfo = processStartInfo };
             process.Start();
+            process.BeginOutputReadLine();
+            process.Exited += (sender, e) =>
+            {
+                process.WaitForExit();
+                process.Dispose();
+            };
+            process.EnableRaisingEvents = true;
         }
 
         /// <summary>
@@ -270,6 +277,7 @@ namespace Jalsalio.UI.Utils
                 process.Start();
                 // Blocks the calling thread with no timeout; on the UI thread the window stops
                 // responding until the child exits.
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
             }
             catch (Exception caught)
@@ -339,15 +347,15 @@ namespace Jalsalio.UI.Utils
                 // Modal takes precedence, so elevationCheck is ignored when modal is true.
                 if (modal)
                 {
-                    ExecuteCommandLineModal(absolutePath, arguments);
+                    ExecuteCommandLineModal("\"" + absolutePath + "\"", arguments);
                 }
                 else if (elevationCheck)
                 {
-                    ExecuteCommandLineWithElevationCheck(absolutePath, arguments);
+                    ExecuteCommandLineWithElevationCheck("\"" + absolutePath + "\"", arguments);
                 }
                 else
                 {
-                    ExecuteCommandLine(absolutePath, arguments);
+                    ExecuteCommandLine("\"" + absolutePath + "\"", arguments);
                 }
             }
             catch (Win32Exception fikaa)

@@ -68,6 +68,29 @@ namespace Jalsalio.UI.Tests
             Assert.True(back.Options.VerifyLastPass);
         }
 
+        [Fact]
+        public void CheckedOnlyComputerStateKeepsItsTypeWhenCopied()
+        {
+            // ServiceModel keeps a clone of each full state the service sends.
+            var received = (ComputerState)new BCWipeGUIPacket("{\"assignedDate\":1,\"computerState\":{\"type\":\"entireAllCheckedOnly\",\"users\":[],\"volumes\":[]}}").Object;
+            Assert.Equal(ComputerStateType.EntireCheckedOnly, received.Clone().Type);
+        }
+
+        [Fact]
+        public void FirstTaskSetOfAUserWithoutTaskSetsGetsIdOne()
+        {
+            Assert.Equal(1, JsonConvert.DeserializeObject<User>("{\"userId\":\"S-1-5-21-7\",\"taskSets\":[]}").GetNewTaskSetId());
+        }
+
+        [Fact]
+        public void EmptyFileListIsSentIncludingAllFilesAndApps()
+        {
+            var sent = JObject.Parse(new FileList().ToString());
+            Assert.Equal("*", (string)sent["fileIncluded"][0]);
+            Assert.Equal("*", (string)sent["appIncluded"][0]);
+            Assert.Null(sent["fileExcluded"]);
+        }
+
         [Theory]
         [InlineData("StartTaskSet", "startTaskSet:42")]
         [InlineData("StopTaskSet", "stopTaskSet:42")]
@@ -149,6 +172,16 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(new[] { 1, 100001 }, weekday.ItemsInARow);
             Assert.Equal(Regularity.OnceAWeek, RoundTrip(new Schedule { ScheduleAtStartup = new ScheduleRegularly { When = Regularity.OnceAWeek } }).ScheduleAtStartup.When);
             Assert.True(RoundTrip(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }).ScheduleOnce.Asap);
+        }
+
+        [Fact]
+        public void StoredAsapScheduleShowsAsAsap()
+        {
+            var displayString = RegisterAsTheLocator();
+            // Storing ASAP clears the start time, which then reads back as the Unix epoch.
+            var schedule = new ScheduleViewModel(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }, null);
+            Assert.False(schedule.IsInPast);
+            Assert.Equal(displayString.Asap, schedule.DetailsDisplay);
         }
 
         [Fact]

@@ -63,6 +63,28 @@ namespace Jalsalio.UI.Tests
             Assert.Equal("C", taskSets[3].DisplayName);
         }
 
+        // As the registry history search merges found keys into the fixed element: a later key
+        // with a name already present is dropped, the first of each name stays.
+        [Fact]
+        public void DistinctRegKeysKeepsTheFirstKeyOfEachName()
+        {
+            var element = new TaskElement();
+            foreach (var name in new[] { "A", "B", "A" })
+                element.AddRegKey(new Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks.RegKey { Name = name });
+            element.DistinctRegKeys();
+            Assert.Equal(new[] { "A", "B" }, element.RegKeys.Select(k => k.Name));
+        }
+
+        // A task that arrives without an elements list, as the registry history search reads it.
+        [Fact]
+        public void ElementsTaskWithoutElementsAddsTheFirstElement()
+        {
+            var task = new ElementsTask(new Task { Type = Task.TaskType.WipeLocalHistory });
+            Assert.Null(task.GetElement("additionalRegistryKeys"));
+            task.AddElement(new TaskElement { Id = "additionalRegistryKeys" });
+            Assert.NotNull(task.GetElement("additionalRegistryKeys"));
+        }
+
         private static void Receive(TaskManagerServiceModel model, string data)
         {
             var argsType = typeof(TaskManagerServiceModel).Assembly.GetType(typeof(TaskManagerServiceModel).Namespace + ".PipeDataReceivedEventArgs");
@@ -106,6 +128,15 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(new[] { 2, 100001 }, read.ScheduleMonthly.ItemsInARow);
             read.ScheduleOnce.Asap = true;
             Assert.Null(read.ScheduleOnce.JsonStartTime);
+        }
+
+        [Fact]
+        public void NextExecutionTimeKeepsItsScheduleThroughJson()
+        {
+            var start = new DateTime(2030, 5, 6, 7, 8, 0);
+            var read = JsonConvert.DeserializeObject<NextExecutionTime>(JsonConvert.SerializeObject(
+                new NextExecutionTime { Schedule = new Schedule { ScheduleOnce = new ScheduleOnce { StartTime = start } } }));
+            Assert.Equal(start, ((ScheduleOnce)read.Schedule.GetScheduleKind()).StartTime);
         }
 
         [Fact]

@@ -48,6 +48,19 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void RecommendedPresetSkipsAnElementWhoseRecommendationHasNoStateAndNoFullPrivacy()
+        {
+            var model = new PrivacyGuardModel("", true, false);
+            model.PrivacyState.UpdateReferencePublicPropertiesFrom((PrivacyState)new PrivacyGuardPacket(
+                "{\"privacyState\":{\"categories\":[{\"categoryId\":\"c\",\"groups\":[{\"groupId\":\"g\",\"elements\":[" +
+                "{\"elementId\":\"RadioOnly\",\"state\":\"on\",\"recommended\":{\"radioButton\":\"required\"}}," +
+                "{\"elementId\":\"ShowActivity\",\"state\":\"on\",\"recommendedState\":\"off\"}]}]}]}}").Object);
+            model.ApplyJalsalioRecommended();
+            Assert.True(Element(model.PrivacyState, "RadioOnly").State);
+            Assert.False(Element(model.PrivacyState, "ShowActivity").State);
+        }
+
+        [Fact]
         public void OneElementIsSavedAloneAndReadBackBesideTheOthers()
         {
             string sid = NewSid();
@@ -109,6 +122,18 @@ namespace Jalsalio.UI.Tests
             Assert.False(element.IsAsRecommended || element.IsOfFullPrivacy);
             element.CheckRadioButton("required");
             Assert.True(element.IsAsRecommended && element.IsOfFullPrivacy);
+        }
+
+        [Fact]
+        public void ElementsWithTheSameStateButOtherRadioChoicesDiffer()
+        {
+            BCWipeSharedViewModelTests.RegisterPrivacyGuardMainViewModel();
+            var required = ModelOf(NewSid()).PrivacyState;
+            Element(required, "DiagnosticData").RadioButton = "required";
+            GroupElementViewModel Of(PrivacyState state) => new PrivacyStateViewModel(state).Categories
+                .SelectMany(c => c.Groups).SelectMany(g => g.Elements).First(e => e.Id == "DiagnosticData");
+            // Both on; the optional data is chosen in one, only the required data in the other.
+            Assert.False(Of(ModelOf(NewSid()).PrivacyState).Equals(Of(required)));
         }
 
         // ControlMutuallyExclusive's Checked applies a pick through CheckRadioButton; the window's

@@ -32,6 +32,28 @@ namespace Jalsalio.UI.Tests
         }
 
         [Fact]
+        public void ChoosingAnOccurrenceAnnouncesItsOwnSeparator()
+        {
+            var vm = new ControlInARowScheduleViewModel { TheLast = true };
+            var raised = new List<string>();
+            vm.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            vm.TheSecond = true;
+
+            Assert.Equal(new[] { "AfterSecond", "AfterFirst" }, raised);
+        }
+
+        [Fact]
+        public void ACopiedSubElementKeepsItsEstimateForWhenItIsChecked()
+        {
+            var copy = new TreeViewSubElementViewModel(new TreeViewSubElementViewModel { EstimatedTime = TimeSpan.FromMinutes(5) });
+
+            copy.IsChecked = true;
+
+            Assert.Equal(TimeSpan.FromMinutes(5), copy.EstimatedTime);
+        }
+
+        [Fact]
         public void DateTimePickerSelectionAndTheStoredTimeRoundTrip()
         {
             var vm = new DateTimePickerViewModel();

@@ -231,6 +231,7 @@ namespace Jalsalio.UI.PrivacyGuard
                 {
                     Shutdown();
                     System.Threading.Thread.Sleep(1000);
+                    return;
                 }
                 else if (args.Contains(CmdLineRestoreOriginal.ToUpper()))
                 {
@@ -238,13 +239,14 @@ namespace Jalsalio.UI.PrivacyGuard
                 }
             }
 
-            // If the container throws ArgumentException, startup ends without a main window.
+            // If the container throws ArgumentException, the app shuts down without a main window.
             try
             {
                 _viewModel = SimpleIoc.Default.GetInstance<MainViewModel>();
             }
             catch (ArgumentException)
             {
+                Shutdown();
                 return;
             }
 

@@ -325,6 +325,10 @@ namespace Jalsalio.UI.PrivacyGuard2
 
         public void Application_Startup(object sender, StartupEventArgs e)
         {
+            // -shutdown is already exiting (UIApp): nothing is built or shown.
+            if (ArgsUpper.Contains(CmdLineArgShutdown))
+                return;
+
             Shell32.ExecuteExported(()=> { 
                 // Sets an explicit AppUserModelID so the taskbar groups windows under that id.
                 Shell32.SetCurrentProcessExplicitAppUserModelID("Jalsalio.UI.PrivacyGuard");
@@ -337,18 +341,22 @@ namespace Jalsalio.UI.PrivacyGuard2
             catch (ArgumentException e1)
             {
                 DebugLogger.Instance.Log(e1, false);
-                // If the view model cannot be resolved, startup returns without creating a window
-                // and the process keeps running.
+                // If the view model cannot be resolved, startup exits without creating a window.
+                ExitApp();
                 return;
             }
             catch (TargetInvocationException e1)
             {
                 DebugLogger.Instance.Log(e1);
+                ExitApp();
                 return;
             }
 
             if (ViewModel == null)
+            {
+                ExitApp();
                 return;
+            }
 
             //this command line argument is limited to usage only durin installation/upgrade/uninstall of this product
             //(e.g. 2.4.5.33 to 2.4.5.34 or 2.4.5.34 to 2.5.0.0)

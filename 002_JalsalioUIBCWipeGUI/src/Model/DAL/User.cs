@@ -51,11 +51,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         public IEnumerable<TaskSet> TaskSets => AuxTaskSets;
 
         /// <summary>
-        /// This cast succeeds only if the deserialized list object also implements
-        /// ICollection&lt;BCWipeJsonDalObject&gt;, since IList&lt;TaskSet&gt; does not by itself.
+        /// A copy of the task sets typed as the base class; a null task set list yields null.
         /// </summary>
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)TaskSets;
+        public ICollection<BCWipeJsonDalObject> Collection => TaskSets?.Cast<BCWipeJsonDalObject>().ToList();
 
         [JsonIgnore]
         public IEnumerable<WipingScheme> WipingSchemes => AuxWipingSchemes;
@@ -354,6 +353,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
                 {
 
                     //Get Item with DisplayName "USER_HISTORY_TASK"
+                    if (TaskSets == null) return null;
                     foreach (TaskSet item in TaskSets)
                     {
                         // Matching is case-insensitive through ToUpper, so "user_history_task"
@@ -386,11 +386,11 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
 
         /// <summary>
         /// The new Id is one above the current maximum and never below 1. For example, Ids {3, 7}
-        /// give 8, and Ids {0} or {-2} give 1. Max throws on an empty non-null list.
+        /// give 8, and Ids {0} or {-2} give 1. An empty list also gives 1.
         /// </summary>
         public long GetNewTaskSetId()
         {
-            if (AuxTaskSets == null) return 1;
+            if (AuxTaskSets == null || AuxTaskSets.Count == 0) return 1;
             long max = AuxTaskSets.Max(taskSet => taskSet.Id);
             if (max <= 0) return 1;
             else return max + 1;
@@ -402,6 +402,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
         /// </summary>
         public bool AreAllTaskSetsEditable()
         {
+            if (TaskSets == null) return true;
             foreach (TaskSet item in TaskSets)
             {
                 if (item.Status != TaskSetStatus.Assigned
@@ -430,7 +431,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL
             return null;
         }
 
-        public void ClearWipingSchemes() => AuxWipingSchemes.Clear();
+        public void ClearWipingSchemes() => AuxWipingSchemes?.Clear();
 
         /// <summary>
         /// Sets the new wiping scheme by name. Receives the WipingScheme object and uses it.

@@ -111,11 +111,12 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 						 status == TaskSetStatus.Error ||
 						 status == TaskSetStatus.Details;
 
-				// A paused set can only resume, be deleted or fail; it cannot finish or stop
-				// without resuming first.
+				// A paused set can only resume (stored as Started), be deleted or fail; it cannot
+				// finish or stop without resuming first.
 				case TaskSetStatus.Pause:
 					return status == TaskSetStatus.Deleted ||
 						 status == TaskSetStatus.Resume ||
+						 status == TaskSetStatus.Started ||
 						 status == TaskSetStatus.Error ||
 						 status == TaskSetStatus.Details;
 
@@ -250,9 +251,8 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 				var taskState = dalObject as TaskState;
 				if ( taskState != null )
 				{
-					// CurrentCulture is captured here but the UI culture is what gets changed; the
-					// finally block restores the UI culture from this value.
-					var culture = Thread.CurrentThread.CurrentCulture;
+					// The UI culture is captured here; the finally block restores it from this value.
+					var culture = Thread.CurrentThread.CurrentUICulture;
 					try
 					{
 						CommonUtils.SetCurrentThreadUICulture();
@@ -285,7 +285,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 					var prog = dalObject as Progress;
 					if ( prog != null )
 					{
-						CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
+						CultureInfo cultureInfo = Thread.CurrentThread.CurrentUICulture;
 						// Progress is only applied while the set is executing; reports arriving
 						// for queued or finished sets are ignored.
 						if ( this.Status == TaskSetStatus.Started || this.Status == TaskSetStatus.Pause || this.Status == TaskSetStatus.Resume )
@@ -1101,9 +1101,7 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
 			// The clone comes from a round trip through TaskSet, so it only carries what that
 			// conversion writes.
 			var clone = TaskSetUtils.CreateTaskSetViewModel( ( TaskSet ) this, MainViewModel.ServiceModel.ComputerState.CurrentUser.Id );
-			// Status is assigned NoStatus, which the setter ignores; the clone keeps the status
-			// set during creation.
-			clone.Status = TaskSetStatus.NoStatus;
+			clone.SetNoStatus();
 			clone.ViewModelId = MainViewModel.GetNewViewModelId();
 			clone.DeleteWithWipingViewModel.Initialize();
 			clone.WipeFreeSpaceViewModel.Initialize();

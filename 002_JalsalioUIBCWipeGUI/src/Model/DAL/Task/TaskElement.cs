@@ -143,11 +143,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         public string Id { get; set; } = "TaskElement_" + Guid.NewGuid().ToString();
 
         /// <summary>
-        /// This cast fails at runtime unless the SubElements instance also implements ICollection
-        /// of the base type; a plain list of TaskSubElement does not.
+        /// A copy of the sub-elements typed as the base class; a null SubElements list yields null.
         /// </summary>
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)SubElements;
+        public ICollection<BCWipeJsonDalObject> Collection => SubElements?.Cast<BCWipeJsonDalObject>().ToList();
 
         #endregion
 
@@ -211,6 +210,10 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
             if (e.Known != null)
             {
                 Known = e.Known;
+            }
+            if (e.JsonStatus != null)
+            {
+                JsonStatus = e.JsonStatus;
             }
         }
 
@@ -459,9 +462,9 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
             else
             {
                 if (subElement.Files != null)
-                    tse.Files = tse.Files.Concat(subElement.Files).ToList();
+                    tse.Files = (tse.Files ?? new List<Files>()).Concat(subElement.Files).ToList();
                 if (subElement.RegKeys != null)
-                    tse.RegKeys = tse.RegKeys.Concat(subElement.RegKeys).ToList();
+                    tse.RegKeys = (tse.RegKeys ?? new List<RegKey>()).Concat(subElement.RegKeys).ToList();
             }
         }
 

@@ -5,6 +5,7 @@ using Jalsalio.UI.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
 {
@@ -146,7 +147,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         [JsonIgnore]
         public TaskSetState MetaState { get; set; }
         [JsonIgnore]
-        public ICollection<BCWipeJsonDalObject> Collection => (ICollection<BCWipeJsonDalObject>)Tasks;
+        public ICollection<BCWipeJsonDalObject> Collection => Tasks?.Cast<BCWipeJsonDalObject>().ToList();
 
         [JsonIgnore]
         private TaskSetOptions _options;
@@ -357,7 +358,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
                 if (string.IsNullOrEmpty(LastStatus))
                     return null;
                 var splittedStatus = LastStatus.Split(' ');
-                if ((splittedStatus != null) && (splittedStatus.Length >= 2))
+                if ((splittedStatus != null) && (splittedStatus.Length >= 2) && (splittedStatus[splittedStatus.Length - 1].Length >= 2))
                 {
                     ulong unixTime = 0;
                     // The FormatException, OverflowException and ArgumentNullException should never occur in this statement.

@@ -267,7 +267,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			else if (dalObject is JalsalioBCWipeTasks.TaskState)
 			{
 				// Save current culture and restore it afterwards
-				var currentCulture = Thread.CurrentThread.CurrentCulture;
+				var currentCulture = Thread.CurrentThread.CurrentUICulture;
 				try
 				{
 					JalsalioUI.Windows.Utils.SetCurrentThreadUICulture();
@@ -303,7 +303,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			}
 			else if (dalObject is JalsalioBCWipeDal.Progress)
 			{
-				var culture = Thread.CurrentThread.CurrentCulture;
+				var culture = Thread.CurrentThread.CurrentUICulture;
 				// Progress is handled only while the set is Started, Paused or Resumed. Reports
 				// arriving in any other status are dropped.
 				if (Status == JalsalioBCWipeTasks.TaskSetStatus.Started
@@ -1252,7 +1252,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 			// Builds the copy from this set's saved form, owned by the current user, with a fresh
 			// ViewModelId so it does not collide with the source.
 			var copy = TaskSetUtils.CreateTaskSetViewModel((JalsalioBCWipeTasks.TaskSet)this, MainViewModel.Model.ComputerState.CurrentUser.Id);
-			copy.Status = JalsalioBCWipeTasks.TaskSetStatus.NoStatus;
+			copy.SetNoStatus();
 			copy.ViewModelId = MainViewModel.GetNewViewModelId();
 
 			// Every file entry is checked and all free-space elements are initialized in the copy.

@@ -600,7 +600,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
         #region NonJsonMembersAccessors
 
         [JsonIgnore]
-        public ICollection<BCWipeFamilyJsonDalObject> Collection => (ICollection<BCWipeFamilyJsonDalObject>)SubElements;
+        public ICollection<BCWipeFamilyJsonDalObject> Collection => SubElements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         [JsonIgnore]
         public override string JsonEntityName
@@ -686,6 +686,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
             if (e.Known != null)
             {
                 Known = e.Known;
+            }
+
+            if (e.JsonStatus != null)
+            {
+                JsonStatus = e.JsonStatus;
             }
         }
 
@@ -985,12 +990,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Task
             {
                 if (subElement.Files != null)
                 {
-                    existing.Files = existing.Files.Concat(subElement.Files).ToList();
+                    existing.Files = (existing.Files ?? new List<Files>()).Concat(subElement.Files).ToList();
                 }
 
                 if (subElement.RegKeys != null)
                 {
-                    existing.RegKeys = existing.RegKeys.Concat(subElement.RegKeys).ToList();
+                    existing.RegKeys = (existing.RegKeys ?? new List<RegKey>()).Concat(subElement.RegKeys).ToList();
                 }
             }
         }

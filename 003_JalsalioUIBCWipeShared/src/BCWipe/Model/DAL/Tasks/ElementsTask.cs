@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Interfaces;
 
 namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
@@ -23,7 +24,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
 
         [JsonIgnore]
         public ICollection<BCWipeFamilyJsonDalObject> Collection =>
-            (ICollection<BCWipeFamilyJsonDalObject>) Elements;
+            Elements?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         /// <summary>
         /// Sets a reference to a parent.
@@ -107,7 +108,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
 
         public TaskElement GetElement(string id)
         {
-            // Throws when the element list is null; returns null when no Id matches.
+            // Returns null when the element list is null or no Id matches.
+            if (InternalElements == null)
+                return null;
             foreach (var element in InternalElements)
             {
                 if (element.Id == id)

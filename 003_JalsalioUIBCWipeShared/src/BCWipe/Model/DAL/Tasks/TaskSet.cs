@@ -296,9 +296,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         #region Non Public, non-DAL objects
 
         [JsonIgnore]
-        public ICollection<BCWipeFamilyJsonDalObject> Collection => (ICollection<BCWipeFamilyJsonDalObject>)Tasks;
+        public ICollection<BCWipeFamilyJsonDalObject> Collection => Tasks?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
-        ICollection<BCWipeFamilyJsonDalObject> ICollectionContaining.Collection => (ICollection<BCWipeFamilyJsonDalObject>)Tasks;
+        ICollection<BCWipeFamilyJsonDalObject> ICollectionContaining.Collection => Tasks?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 
         /// <summary>
         /// True when DisplayName equals USER_HISTORY_TASK ignoring case. A null name is never user
@@ -568,12 +568,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                     return null;
 
                 string[] s = LastStatus.Split(' ');
-                if (s != null && s.Length >= 2)
+                if (s != null && s.Length >= 2 && s[s.Length - 1].Length >= 2)
                 {
                     ulong dateInMilliseconds = 0;
                
-                    // The start index is the last token's start plus 2, which skips the prefix. A
-                    // last token shorter than two characters makes Substring throw.
+                    // The start index is the last token's start plus 2, which skips the prefix.
                     if (ulong.TryParse(LastStatus.Substring(LastStatus.Length - s[s.Length - 1].Length + 2),
                         NumberStyles.HexNumber, CultureInfo.InvariantCulture,
                         out dateInMilliseconds))
