@@ -160,13 +160,13 @@ namespace Jalsalio.UI.BCWipeGUI
                 {
                     // The 32-bit registry view is opened explicitly so the lookup is the same from
                     // either bitness.
-                    using (Microsoft.Win32.RegistryKey regHifi = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                    using (Microsoft.Win32.RegistryKey localMachine32 = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
                     {
-                        using (Microsoft.Win32.RegistryKey products = regHifi.OpenSubKey(RegistryKeyDotnetVersionInstalled))
+                        using (Microsoft.Win32.RegistryKey ndpKey = localMachine32.OpenSubKey(RegistryKeyDotnetVersionInstalled))
                         {
-                            if (products != null)
+                            if (ndpKey != null)
                             {
-                                object o = products.GetValue("Release");
+                                object o = ndpKey.GetValue("Release");
                                 if (o != null)
                                 {
                                     switch (o)

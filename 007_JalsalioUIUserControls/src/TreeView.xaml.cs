@@ -305,8 +305,8 @@ namespace Jalsalio.UI.UserControls
 
         private void ButtonDetails_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var mainSetCircuitElementViewModel = (sender as Button).DataContext as string;
-            TryOpenPathInExplorer(mainSetCircuitElementViewModel);
+            var path = (sender as Button).DataContext as string;
+            TryOpenPathInExplorer(path);
         }
 
         private void ButtonCheckBoxText_MouseDoubleClick(object sender, MouseButtonEventArgs e)

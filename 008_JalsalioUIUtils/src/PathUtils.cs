@@ -358,11 +358,11 @@ namespace Jalsalio.UI.Utils
                     ExecuteCommandLine("\"" + absolutePath + "\"", arguments);
                 }
             }
-            catch (Win32Exception fikaa)
+            catch (Win32Exception ex)
             {
                 // Only the message text of the original error is kept; its native error code and
                 // stack are not carried into the new exception.
-                throw new Win32Exception(String.Format("Windows reported an error trying to launch \"{0}\" {1}", absolutePath, arguments) + ": " + fikaa.Message);
+                throw new Win32Exception(String.Format("Windows reported an error trying to launch \"{0}\" {1}", absolutePath, arguments) + ": " + ex.Message);
             }
             finally
             {

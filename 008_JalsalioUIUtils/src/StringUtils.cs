@@ -121,26 +121,26 @@ namespace Jalsalio.UI.Utils
 		/// Swaps the short date inside the "g" string for a relative word, which only works where
 		/// "g" contains the "d" text exactly.
 		/// </summary>
-		public static string DateTimeToShortDisplayString(this DateTime dateTime, string yestersay, string today, string tomorrow)
+		public static string DateTimeToShortDisplayString(this DateTime dateTime, string yesterday, string today, string tomorrow)
 		{
 			string d = dateTime.ToString(StringUtils.FormattingStrings.DateTimeDateShort);
 			string g = dateTime.ToString(StringUtils.FormattingStrings.DateTimeShort);
 			if (dateTime.Date == DateTime.Now.Date)
 				g = g.Replace(d, today);
 			else if ((DateTime.Now.Date - dateTime.Date).TotalDays == 1)
-				g = g.Replace(d, yestersay);
+				g = g.Replace(d, yesterday);
             else if ((dateTime.Date - DateTime.Now.Date).TotalDays == 1)
 				g = g.Replace(d, tomorrow);
 			return g;
 		}
 
-		public static string DateTimeStringToDisplayString(DateTime dateTime, string yestersay, string today, string tomorrow, string representation)
+		public static string DateTimeStringToDisplayString(DateTime dateTime, string yesterday, string today, string tomorrow, string representation)
 		{
 			string d = dateTime.ToString(StringUtils.FormattingStrings.DateTimeDateShort);
 			if (dateTime.Date == DateTime.Now.Date)
 				representation = representation.Replace(d, today);
 			else if ((DateTime.Now.Date - dateTime.Date).Days == 1)
-				representation = representation.Replace(d, yestersay);
+				representation = representation.Replace(d, yesterday);
 			else if ((dateTime.Date - DateTime.Now.Date).Days == 1)
 				representation = representation.Replace(d, tomorrow);
 			return representation;

@@ -1624,13 +1624,13 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => TaskSetViewModels.Remove(viewModel)));
             }
 
-            var vewModelCommon = ViewModels.FirstOrDefault(vm => vm.ViewModelId == taskSetViewModel.ViewModelId);
-            if (vewModelCommon != null)
+            var commonViewModel = ViewModels.FirstOrDefault(vm => vm.ViewModelId == taskSetViewModel.ViewModelId);
+            if (commonViewModel != null)
             {
-                ViewModels.Remove(vewModelCommon);
+                ViewModels.Remove(commonViewModel);
 
                 // Check if taskview contains a scheduleview
-                TaskSetViewModel taskSetModel = vewModelCommon as TaskSetViewModel;
+                TaskSetViewModel taskSetModel = commonViewModel as TaskSetViewModel;
                 if (taskSetModel != null && taskSetModel.ScheduleViewModel != null)
                 {
                     ViewModels.Remove((IViewModel)taskSetModel.ScheduleViewModel);

@@ -327,24 +327,24 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel {
 			filesTVM.TaskSetViewModel = taskSetViewModel;
 			if (elemsT.Elements != null && elemsT.Elements.Count > 0) {
 				foreach (TaskElement taskE in elemsT.Elements) {
-					FilesEntry femy = new FilesEntry(taskE.DisplayName) {
+					FilesEntry filesEntry = new FilesEntry(taskE.DisplayName) {
 						Id = taskE.Id,
 						IsChecked = taskE.Checked
 					};
 					if (taskE.Files != null && taskE.Files.Count > 0) {
-						femy.Folder = taskE.Files[0].Folder;
+						filesEntry.Folder = taskE.Files[0].Folder;
 						if (taskE.Files[0].Includes != null) {
 							foreach (string includeFile in taskE.Files[0].Includes) {
-								femy.Includes.Add(includeFile);
+								filesEntry.Includes.Add(includeFile);
 							}
 						}
 						if (taskE.Files[0].Excludes != null) {
 							foreach (string excludeFile in taskE.Files[0].Excludes) {
-								femy.Excludes.Add(excludeFile);
+								filesEntry.Excludes.Add(excludeFile);
 							}
 						}
 					}
-					filesTVM.AddFileEntry(femy);
+					filesTVM.AddFileEntry(filesEntry);
 				}
 			}
 			return filesTVM;

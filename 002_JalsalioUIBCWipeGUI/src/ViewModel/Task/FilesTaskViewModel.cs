@@ -367,9 +367,9 @@ namespace Jalsalio.UI.BCWipeGUI.ViewModel.Task
             {
                 // Entries are matched by ToString, which holds folder, includes and excludes;
                 // changing any pattern makes it a new entry.
-                FilesEntry oewEntry = FilesEntries.FirstOrDefault(oew => oew.ToString() == entry.ToString() /* this compares folder, includes and excludes */);
-                if (oewEntry != null)
-                    entry.IsChecked = oewEntry.IsChecked;
+                FilesEntry existingEntry = FilesEntries.FirstOrDefault(existing => existing.ToString() == entry.ToString() /* this compares folder, includes and excludes */);
+                if (existingEntry != null)
+                    entry.IsChecked = existingEntry.IsChecked;
                 else // newly added
                 {
                     // A new entry starts checked. A matched entry only copies the checked state;

@@ -753,7 +753,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 return;
             }
             // make packet object to serialize to JSON format (left curve brace) and send it on appropriate server
-            var beguipacket = new BCWipeGUIPacket(
+            var guiPacket = new BCWipeGUIPacket(
                 new AppSettingsEvent()
                 {
                     EventName = EventName.AppSettingsSave,
@@ -763,7 +763,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     AppSettingsStructure = appSettings
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             Request.Information info = new Request.Information()
             {
@@ -822,7 +822,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             // The schedule is cloned before sending, so the caller's copy stays separate from the
             // packet.
             Schedule newSchedule = schedule.Clone();
-            BCWipeGUIPacket beguipacket = new BCWipeGUIPacket(
+            BCWipeGUIPacket guiPacket = new BCWipeGUIPacket(
                 new NextExecutionTimeEvent()
                 {
                     EventName = EventName.NextExecutionTime,
@@ -835,7 +835,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     }
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             Request.Information info = new Request.Information()
             {
@@ -865,7 +865,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 newVolumes.Add(volume.Clone());
             }
 
-            BCWipeGUIPacket beguipacket = new BCWipeGUIPacket(
+            BCWipeGUIPacket guiPacket = new BCWipeGUIPacket(
                 new ReservedSpaceEvent()
                 {
                     EventName = EventName.ReservedSpace,
@@ -878,7 +878,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     }
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             Request.Information info = new Request.Information()
             {
@@ -900,7 +900,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             {
                 return;
             }
-            BCWipeGUIPacket beguipacket = new BCWipeGUIPacket(
+            BCWipeGUIPacket guiPacket = new BCWipeGUIPacket(
                 new AppSettingsEvent()
                 {
                     EventName = EventName.AppSettingsGet,
@@ -909,7 +909,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     MessageType = 0
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             Request.Information info = new Request.Information()
             {
@@ -932,7 +932,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             {
                 return;
             }
-            BCWipeGUIPacket beguipacket = new BCWipeGUIPacket(
+            BCWipeGUIPacket guiPacket = new BCWipeGUIPacket(
                 new CheckSystemRestoreEvent()
                 {
                     EventName = EventName.CheckSystemRestore,
@@ -942,7 +942,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     SystemRestoreSetting = systemRestoreSetting,
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             // This request is tracked as a ComputerState entity, so its timeout raises the default
             // computer state packet.
@@ -974,7 +974,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                 newElements.Add(element.Clone());
             }
 
-            BCWipeGUIPacket beguipacket = new BCWipeGUIPacket(
+            BCWipeGUIPacket guiPacket = new BCWipeGUIPacket(
                 new ElementEstimatedTimeEvent()
                 {
                     Id = eventId,
@@ -986,7 +986,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                     }
                 });
 
-            _pipeWorker.WriteMessage(beguipacket.ToString());
+            _pipeWorker.WriteMessage(guiPacket.ToString());
 
             Request.Information info = new Request.Information()
             {

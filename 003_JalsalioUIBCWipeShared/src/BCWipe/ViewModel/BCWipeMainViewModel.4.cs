@@ -784,12 +784,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 								}
 							}
 							break;
-						case TaskState tase:
+						case TaskState taskState:
 							{
 								TaskSetViewModel foundVM = null;
-								if ((foundVM = GetTaskSetViewModelById((int)tase.TaskSetId)) != null)
+								if ((foundVM = GetTaskSetViewModelById((int)taskState.TaskSetId)) != null)
 								{
-									foundVM.ProcessDalObject(tase);
+									foundVM.ProcessDalObject(taskState);
 								}
 								RaisePropertyChanged(nameof(TaskbarItemProgressState));
 							}

@@ -670,8 +670,8 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 
                 if (element.FullPrivacy != null)
                 {
-                    var fpcbMV = RadioButtons.FirstOrDefault(rb => rb.Id == FullPrivacyRadioButtonId);
-                    FullPrivacyRadioButtonName = fpcbMV?.Name ?? string.Empty;
+                    var fullPrivacyRadioButton = RadioButtons.FirstOrDefault(rb => rb.Id == FullPrivacyRadioButtonId);
+                    FullPrivacyRadioButtonName = fullPrivacyRadioButton?.Name ?? string.Empty;
                 }
                 else if (element.FullPrivacyState != null)
                 {
@@ -751,10 +751,10 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                 element.FullPrivacy.RadioButton = elementViewModel.FullPrivacyRadioButtonId;
             }
 
-            var rradioButton = elementViewModel.CheckedRadioButton;
-            if (rradioButton != null)
+            var checkedRadioButton = elementViewModel.CheckedRadioButton;
+            if (checkedRadioButton != null)
             {
-                element.RadioButton = rradioButton.Id;
+                element.RadioButton = checkedRadioButton.Id;
             }
 
             element.FullPrivacyState = elementViewModel.FullPrivacyState;

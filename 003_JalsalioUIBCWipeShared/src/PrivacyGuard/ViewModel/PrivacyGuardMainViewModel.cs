@@ -563,11 +563,11 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             // that have recommendations must match.
             if (checkRecommendedOnly)
                 constraint = element => element.HasRecommendations;
-            PrivacyState applayedPrivacyState = Model.PrivacyState;
+            PrivacyState appliedPrivacyState = Model.PrivacyState;
             // The check compares the saved snapshot against whatever Model.PrivacyState holds
             // after the request. A mismatch throws, and neither the recent file nor the triggers
             // are updated.
-            if (savedPrivacyState.IncludesWithSameValues(applayedPrivacyState, constraint) == false)
+            if (savedPrivacyState.IncludesWithSameValues(appliedPrivacyState, constraint) == false)
             {
                 DebugLogger.Instance.Log("Saved privacy state does not include recommended loaded after saving with the same values", DebugLogger.LogLevel.Notice);
                 throw new InvalidOperationException("Failed saving privacy state");

@@ -422,9 +422,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         public override TaskSet Clone()
         {
             // Id is assigned on the copy explicitly, so the clone keeps this set's Id.
-            var mys = base.Clone();
-            mys.Id = this.Id;
-            return mys;
+            var clone = base.Clone();
+            clone.Id = this.Id;
+            return clone;
         }
 
         /// <summary>
