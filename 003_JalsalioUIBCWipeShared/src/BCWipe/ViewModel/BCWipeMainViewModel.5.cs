@@ -129,7 +129,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                         }
 
                         //
-                        // [BCWIPE-4034] Task overview and Dashboard is misleading about time
+                        // Task overview and Dashboard is misleading about time
                         //
                         // Cannot be empty, if internally set...
                         if (taskSetVM.StatusDisplay.Trim() == string.Empty)
@@ -196,13 +196,10 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                     else
                     {
                         //
-                        // [BCWIPE-7845] Only insert special profiles when command line utility inserts it...
+                        // Only insert special profiles when command line utility inserts it...
                         //
                         if (!taskSetViewModel.IsSpecial)
                         {
-                            //
-                            // [BCWIPE-2037]
-                            //
                             if (taskSetViewModel.ViewModelId == 0)
                             {
                                 // A ViewModelId of 0 means no ID has been assigned yet. A fresh ID
@@ -214,9 +211,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
                             // JobViewModels, so it is findable by ID once it is listed.
                             ViewModels.Add(taskSetViewModel);
 
-                            //
-                            // [BCWIPE-2037]
-                            //
                             if (taskSetViewModel.ScheduleViewModel.ViewModelId == 0)
                             {
                                 taskSetViewModel.ScheduleViewModel.ViewModelId = GetNewViewModelId();
@@ -650,12 +644,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         }
 
         /// <summary>
-        /// Client Activation Status, BCWIPE-7032.
+        /// Client Activation Status.
         /// </summary>
         public string LicenseActivationStatusInternal { get; set; }
 
         /// <summary>
-        /// Client Activation Status, getter, BCWIPE-7032.
+        /// Client Activation Status, getter.
         /// </summary>
         public string LicenseActivationStatus
         {
@@ -672,7 +666,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         }
 
         /// <summary>
-        /// Client Activation Status defined, BCWIPE-7032.
+        /// Client Activation Status defined.
         /// </summary>
         public bool LicenseIsActivationStatusDefined
         {
@@ -683,7 +677,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         }
 
         /// <summary>
-        /// Client Activation Status in Error state (Can't connect to server). BCWIPE-7032.
+        /// Client Activation Status in Error state (Can't connect to server).
         /// </summary>
         public bool LicenseIsActivationStatusError
         {
@@ -777,7 +771,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             RaisePropertyChanged("LicenseLinkText");
 
             //
-            // ID for Client Activation Status, BCWIPE-7032
+            // ID for Client Activation Status
             //
             LicenseActivationStatusInternal = licenseInfo.ActivationStatus;
             // Both properties are computed from LicenseActivationStatusInternal, so each one is
@@ -982,7 +976,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             RaisePropertyChanged("VolumeViewModels");
 
             //
-            // BTCB-1882: Not shown until rescan from menu.
+            // Not shown until rescan from menu.
             //
             System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() =>
             {
@@ -1024,9 +1018,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
             {
                 AppSettingsViewModel.UpdateLogFilesMaxAges();
 
-                //
-                // [BCWIPE-7106]
-                //
                 InitializeLicenseDisplay();
 
                 //
@@ -1036,8 +1027,6 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
                 StartApplyCurrentLicense();
 
-                //
-                // [BCWIPE-7108]
                 // --------------------------------------------------------
                 // Fetch single strings from Global.xml for LicenseHeading
                 // Fetch single strings from Global.xml for LicenseDescription

@@ -65,7 +65,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Task
         #endregion
 
         #region Interfaces Implementation
-        #region IBCWipeSjonDALObject
+        #region IBCWipeJSONDALObject
 
 
         [JsonIgnore]

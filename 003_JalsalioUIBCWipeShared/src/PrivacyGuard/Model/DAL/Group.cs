@@ -155,13 +155,12 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
                 // mismatch; a null Enabled is still compared.
                 if (element.Enabled != null && (bool) element.Enabled == false)
                 {
-                    // BCWIPE-2050 This check is required after fixing BCWIPE-3268 and in case a user has a "blocked" (i.e. unchangeable) record
+                    // This check is required in case a user has a "blocked" (i.e. unchangeable) record
                     // in operating.hive json for a key that does not exist in category.json, therefore a new element for this key has been added
                     // in loadFile(category.bcwipe)
                     // However, since element is enabled in highify.html (i.e. everything looks good from the user point of view), the element's value
                     // is saved in browsers.json file. It leads to the situation when the element will be registrered as changed value on exit PG and
-                    // and WIPEr will think that the "changed" state is chosen in settings, particularly, it prevents the start of snapshot depending on PG state
-                    // (see also BCWIPE-3446 to understand alarm window logic).
+                    // and WIPEr will think that the "changed" state is chosen in settings, particularly, it prevents the start of snapshot depending on PG state.
                     continue;
                 }
 
