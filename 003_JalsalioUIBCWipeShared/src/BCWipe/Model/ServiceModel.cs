@@ -1399,8 +1399,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
         /// </summary>
         private string JsonProcessingTestMethod(string originalReceivedString)
         {
-            string resultingJson = originalReceivedString;
-            return resultingJson;
+            return originalReceivedString;
         }
 
         private void ParseTaskMethod()

@@ -407,7 +407,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                     DebugLogger.Instance.Log("Reading Privacy Guard JSON configuration...");
                     PrivacyGuard.ExecuteExported((System.Action)(() =>
                     {
-                        getConfigReturnValue = (IntPtr)PrivacyGuard.GetConfig(userSid, ref buf, ref bufSize);
+                        getConfigReturnValue = PrivacyGuard.GetConfig(userSid, ref buf, ref bufSize);
                     }));
                     DebugLogger.Instance.Log("Privacy Guard JSON configuration read");
                 }
@@ -468,7 +468,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                                 // released through its own FreeBuffer rather than
                                 // Marshal.FreeHGlobal. A nonzero result code is treated as
                                 // failure.
-                                resultCodeObj = (Object)(IntPtr)PrivacyGuard.FreeBuffer(buf);
+                                resultCodeObj = PrivacyGuard.FreeBuffer(buf);
                             }));
 
                             if (resultCodeObj is IntPtr resultCode)
@@ -617,7 +617,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                         // Same native buffer protocol as ReadConfiguration: validate the return
                         // value, copy out at most bufSize ANSI characters, then free the buffer
                         // through the native component.
-                        getStateResult = (Object)(IntPtr)PrivacyGuard.GetState(userSid, ref buf, ref bufSize);
+                        getStateResult = PrivacyGuard.GetState(userSid, ref buf, ref bufSize);
                     }));
 
                     // This is set once GetState returns, before validation, so a later null JSON
@@ -645,7 +645,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model
                             Object resultCodeObj = null;
                             PrivacyGuard.ExecuteExported((System.Action)(() =>
                             {
-                                resultCodeObj = (Object)(IntPtr)PrivacyGuard.FreeBuffer(buf);
+                                resultCodeObj = PrivacyGuard.FreeBuffer(buf);
                             }));
 
                             if (resultCodeObj is IntPtr resultCode)

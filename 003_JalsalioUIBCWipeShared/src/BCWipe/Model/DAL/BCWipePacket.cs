@@ -109,8 +109,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 
         protected override JsonDalObject[] ParseToken(string tokenName, JToken token)
         {
-            var result = ParseBCWipeToken(tokenName, token);
-            return result;
+            return ParseBCWipeToken(tokenName, token);
         }
     }
 }

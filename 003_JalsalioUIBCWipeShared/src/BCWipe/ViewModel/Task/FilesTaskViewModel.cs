@@ -490,7 +490,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
                     elements.Add(element);
                 }
 
-                ((BCWipeMainViewModel)MainViewModel).Model.SendEventElementEstimatedTime(TaskSetViewModel.ViewModelId, elements);
+                MainViewModel.Model.SendEventElementEstimatedTime(TaskSetViewModel.ViewModelId, elements);
             }
             catch (Exception ex)
             {

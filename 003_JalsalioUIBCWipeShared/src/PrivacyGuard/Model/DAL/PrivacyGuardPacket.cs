@@ -29,8 +29,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.Model.DAL
 
         protected override JsonDalObject[] ParseToken(string tokenName, JToken token)
         {
-            var objectArray = ParsePrivacyGuardToken(tokenName, token);
-            return objectArray;
+            return ParsePrivacyGuardToken(tokenName, token);
         }
 
 

@@ -89,7 +89,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
                 if (element.SubElements != null)
                     foreach (var tse in element.SubElements)
                     {
-                        ((TaskElement) te).AddSubElement(tse.Clone());
+                        te.AddSubElement(tse.Clone());
                     }
             }
         }

@@ -77,7 +77,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
             }
             // Setting goes through Unix milliseconds, so anything finer than a millisecond is lost
             // when the value is read back.
-            set { JsonAssignedDate = (long)DateTimeUtils.LocalDateTimeToUnixTimeMs(value); }
+            set { JsonAssignedDate = DateTimeUtils.LocalDateTimeToUnixTimeMs(value); }
         }
 
         /// <summary>
