@@ -273,7 +273,7 @@ namespace Jalsalio.UI.PrivacyGuardGui
                     // Both the view model and its service model may still be null this early,
                     // hence the null-conditional calls. The short sleep gives the event time to be
                     // sent before shutdown.
-                    ViewModel?.ServiceModel?.SendEventPrivacyGuardModeOff(-1001L);
+                    ViewModel?.ServiceModel?.SendEventPrivacyGuardModeOff(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard);
                     System.Threading.Thread.Sleep(100);
                 });
 
@@ -292,7 +292,7 @@ namespace Jalsalio.UI.PrivacyGuardGui
             // Try to EnsurePrivacyState
             DebugLogger.Instance.Try(() =>
             {
-                ViewModel?.ServiceModel?.SendEventPrivacyGuardModeOff(-1001L);
+                ViewModel?.ServiceModel?.SendEventPrivacyGuardModeOff(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard);
                 System.Threading.Thread.Sleep(100);
             }, ex => true, () =>
             {

@@ -968,7 +968,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
                             {
                                 // A percent of -1 is ignored entirely, and this return also skips
                                 // PacketReceived.
-                                if ((obj as Progress).Percent == -1)
+                                if ((obj as Progress).Percent == Progress.InternalPercent)
                                     return;
 
                                 // The user lookup only gates the update; the task set is always

@@ -151,7 +151,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 										// Only the SSD manager view model with the fixed id -1131
 										// goes down this path. Any other id is resolved as a task
 										// set or as a schedule that belongs to one.
-										if (viewModel is SsdManagerViewModel ssd && ssd.ViewModelId == -1131)
+										if (viewModel is SsdManagerViewModel ssd && ssd.ViewModelId == AppSettingsViewModel.ViewModelIdSsdManager)
 										{
 											// The service sends the Unix epoch when no run is
 											// scheduled. It is turned into the "not assigned"

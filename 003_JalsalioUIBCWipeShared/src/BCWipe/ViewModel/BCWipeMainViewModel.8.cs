@@ -542,8 +542,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel {
 					i++;
 					// At most 9 notifications are shown, taken from the start of the sorted list.
 					// Corrupted entries count toward this limit.
-					const int maximumNotifications = 9; // To display from top
-					if (i >= maximumNotifications) {
+					if (i >= NotificationsMaxDisplayedCount) {
 						break;
 					}
 				}

@@ -134,7 +134,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
         {
             get
             {
-                return -1131;
+                return AppSettingsViewModel.ViewModelIdSsdManager;
             }
 
             set

@@ -1170,7 +1170,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                                 // Write log is always true
                                 if (_taskSetSentToService.Options.LogFilePath == null)
                                 {
-                                    model.SendSaveTaskSet(-1002, _taskSetSentToService);
+                                    model.SendSaveTaskSet(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuardNoResponse, _taskSetSentToService);
                                     DebugLogger.Instance.Log("Save task set packet sent to Task Manager service with no logging set due to application settings get event processing timeout elapsed or log file path not set");
                                 }
                             }
@@ -1268,7 +1268,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                 _taskSetSentToService.Id = computerState.CurrentUser.GetNewTaskSetId();
 
                 // get log location string so if value is logs are going, otherwise no logging will be set
-                MainViewModel.ServiceModel.SendEventAppSettingsUserGet(-1001);
+                MainViewModel.ServiceModel.SendEventAppSettingsUserGet(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard);
             }
             else
             {
@@ -1288,7 +1288,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                             _taskSetSentToService.Options.LogFilePath = System.IO.Path.Combine(appSettingsEvent.AppSettingsStructure.LogsLocation, fileName);
 
                             var saved = true;
-                            DebugLogger.Instance.Try(() => MainViewModel.ServiceModel.SendSaveTaskSet(-1002, _taskSetSentToService),
+                            DebugLogger.Instance.Try(() => MainViewModel.ServiceModel.SendSaveTaskSet(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuardNoResponse, _taskSetSentToService),
                                                      ex => {
                                                          saved = false;
                                                          MainViewModel.RaiseViewMessageNeededError("Failed to create BCWipe wiping task.");
@@ -1354,7 +1354,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
 
             try
             {
-               MainViewModel.ServiceModel.SendEventPrivacyGuardModeOn(-1001);
+               MainViewModel.ServiceModel.SendEventPrivacyGuardModeOn(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard);
 
                 return true;
             }

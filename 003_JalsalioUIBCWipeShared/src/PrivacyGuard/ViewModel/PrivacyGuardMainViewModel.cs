@@ -646,7 +646,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
                     TriggerId = NotificationTriggerType.StateIsChanged,
                     State = NotificationState.TriggerOff,
                 };
-                ServiceModel.SendEventSetNotificationTriggerState(-1001, notification, false);
+                ServiceModel.SendEventSetNotificationTriggerState(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard, notification, false);
             }
             else
                 DebugLogger.Instance.Log("BCWipe service model is null", DebugLogger.LogLevel.Notice);
@@ -921,7 +921,7 @@ namespace Jalsalio.UI.BCWipe.Shared.PrivacyGuard.ViewModel
             {
                 // A null ServiceModel also ends up here, because NullReferenceException is a
                 // SystemException and is wrapped.
-                ServiceModel.SendEventPrivacyGuardModeOff(-1001);
+                ServiceModel.SendEventPrivacyGuardModeOff(Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events.Event.EventIdPrivacyGuard);
 
                 // Give service some time to process the event
                 System.Threading.Thread.Sleep(100);

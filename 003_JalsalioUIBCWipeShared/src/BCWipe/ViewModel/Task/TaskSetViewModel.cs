@@ -221,7 +221,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 										+ " " + taskSetState.LastStatusDateTime.Value.ToString("g");
 									// -2 means "not started": the progress handler resets it to 0
 									// on the first report of a running set.
-									ProgressPercent = -2; // It is a trick to avoid displaying the progress bar and percents
+									ProgressPercent = JalsalioBCWipeTasks.TaskSet.PercentUninitialized; // It is a trick to avoid displaying the progress bar and percents
 								}
 								else if (taskSetState.Status == JalsalioBCWipeTasks.TaskSetStatus.Paused)
 								{
@@ -322,7 +322,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 								|| Status == JalsalioBCWipeTasks.TaskSetStatus.Resumed)
 							{
 								// Start from 0%
-								if (ProgressPercent == -2)
+								if (ProgressPercent == JalsalioBCWipeTasks.TaskSet.PercentUninitialized)
 									ProgressPercent = 0;
 
 								// Once the percent reaches 100, further percent reports are
@@ -420,7 +420,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 							else
 							{
 								// Transition from not started state to 0% state: also change state
-								if (ProgressPercent == -2 && taskSetProgress.Percent == 0)
+								if (ProgressPercent == JalsalioBCWipeTasks.TaskSet.PercentUninitialized && taskSetProgress.Percent == 0)
 								{
 									Status = JalsalioBCWipeTasks.TaskSetStatus.Started;
 									StatusDisplay = StatusDisplayRunningPercent;
