@@ -45,7 +45,7 @@ namespace Jalsalio.UI.UserControls
                 ViewModel.TheFourth = value.Contains(4);
                 ViewModel.RaisePropertyChanged("TheFourth");
                 // 100001 marks the last position, apart from the ordinals 1 to 4.
-                ViewModel.TheLast = value.Contains(100001);
+                ViewModel.TheLast = value.Contains((int)ItemInARowEnum.Last);
                 ViewModel.RaisePropertyChanged("TheLast");
                 return value;
             }
@@ -64,7 +64,7 @@ namespace Jalsalio.UI.UserControls
                 ViewModel.TheFourth = value.Contains(4);
                 ViewModel.RaisePropertyChanged("TheFourth");
                 ViewModel.RaisePropertyChanged("AfterThird");
-                ViewModel.TheLast = value.Contains(100001);
+                ViewModel.TheLast = value.Contains((int)ItemInARowEnum.Last);
                 ViewModel.RaisePropertyChanged("TheLast");
                 ViewModel.RaisePropertyChanged("AfterFourth");
                 // Stored only after the flags are set, and in-place changes to the collection do

@@ -93,7 +93,7 @@ namespace Jalsalio.UI.UserControls
                             break;
                         // The Last button is stored as 100001, not 5. Keep this in step with
                         // UpdateValues and with whatever reads the values.
-                        case 100001:
+                        case (int)ItemInARowEnum.Last:
                             ButtonLast.IsChecked = true;
                             break;
                     }
@@ -125,7 +125,7 @@ namespace Jalsalio.UI.UserControls
 
             if (ButtonLast.IsChecked != null)
                 if ((bool) ButtonLast.IsChecked)
-                    ViewModel.Values.Add(100001);
+                    ViewModel.Values.Add((int)ItemInARowEnum.Last);
 
             ViewModel.RaisePropertyChanged("Values");
 

@@ -238,25 +238,25 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
             // Regedit is started first so the user can browse to and copy the key path before
             // typing it into the dialog.
             PathUtils.ExecuteCommandLine(RegeditPath, "");
-            string decision;
-            var result = ShowDialogKey(out decision);
+            string keyPath;
+            var result = ShowDialogKey(out keyPath);
             //If the user pressed OK (not the X icon in the window's corner).
             while (result == true)
             {
                 //If the user did not write in anything in the key field.
-                if (String.Empty == decision)
+                if (String.Empty == keyPath)
                 {
                     MessageBox.Show(String.Format(DisplayString.ErrorEntityEmpty, String.Empty, DisplayString.EntityNames.Key),
                         MessageBoxImage.Error);
-                    result = ShowDialogKey(out decision);
+                    result = ShowDialogKey(out keyPath);
                 }
                 else
                     //If the user did not write proper registry key address.
-                    if (!decision.StartsWith("HKEY_"))
+                    if (!keyPath.StartsWith("HKEY_"))
                     {
                         MessageBox.Show(DisplayString.ErrorInvalidString,
                             MessageBoxImage.Error);
-                        result = ShowDialogKey(out decision);
+                        result = ShowDialogKey(out keyPath);
                     }
                     else
                     {
@@ -264,15 +264,15 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                         // subkey path after the root; "HKEY_CURRENT_USER" alone or with only a
                         // trailing backslash fails the length test before OpenSubKey is called, so
                         // Substring never gets an empty or out-of-range start.
-                        var rootKeyName = decision.Split('\\')[0];
+                        var rootKeyName = keyPath.Split('\\')[0];
                         //If the registry key is not under the current user, has no subkey path or does not exist.
                         if (rootKeyName.ToUpper() != "HKEY_CURRENT_USER"
-                            || decision.Length <= rootKeyName.Length + 1
-                            || Registry.CurrentUser.OpenSubKey(decision.Substring(rootKeyName.Length + 1), false) == null)
+                            || keyPath.Length <= rootKeyName.Length + 1
+                            || Registry.CurrentUser.OpenSubKey(keyPath.Substring(rootKeyName.Length + 1), false) == null)
                         {
                             MessageBox.Show(DisplayString.ErrorBadOrNotAllowedRegistryKey,
                                 MessageBoxImage.Error);
-                            result = ShowDialogKey(out decision);
+                            result = ShowDialogKey(out keyPath);
                         }
                         else
                         {
@@ -286,7 +286,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                             {
                                 //If the value is not existing in the entered registry key.
                                 if (!String.IsNullOrEmpty(value)
-                                    && Registry.GetValue(decision, value, null) == null)
+                                    && Registry.GetValue(keyPath, value, null) == null)
                                 {
                                     MessageBox.Show(DisplayString.ErrorInvalidString,
                                         MessageBoxImage.Error);
@@ -300,7 +300,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                                 {
                                     //The moment the value name is verifyied to be existing the application waits for name input.
                                     string name;
-                                    var nameResult = ShowDialogName(decision, out name);
+                                    var nameResult = ShowDialogName(keyPath, out name);
                                     //If the user closes the window of name (x icon in the window's corner).
                                     if (nameResult == false)
                                         return;
@@ -311,7 +311,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                                         {
                                             MessageBox.Show(String.Format(DisplayString.ErrorEntityEmpty, DisplayString.Name),
                                                 MessageBoxImage.Error);
-                                            nameResult = ShowDialogName(decision, out name);
+                                            nameResult = ShowDialogName(keyPath, out name);
                                             //The user pressed Cancel.
                                             if (nameResult == false)
                                                 return;
@@ -336,7 +336,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                                             {
                                                 MessageBox.Show(String.Format(DisplayString.ErrorRecordAlreadyExists, DisplayString.EntityNames.Key, name),
                                                     MessageBoxImage.Error);
-                                                nameResult = ShowDialogName(decision, out name);
+                                                nameResult = ShowDialogName(keyPath, out name);
                                                 //The user pressed Cancel.
                                                 if (nameResult == false)
                                                     return;
@@ -345,7 +345,7 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties
                                             //The custom registry key entered is valid.
                                             {
                                                 //Add custom registry key to the list of files and folders.
-                                                ViewModel.AddCustomRegistryKey(name, RegistryUtils.ShortenRegistryKeyDisplayName(decision), value);
+                                                ViewModel.AddCustomRegistryKey(name, RegistryUtils.ShortenRegistryKeyDisplayName(keyPath), value);
                                                 //Rebind the data context on the main thread after this thread is done with execution
                                                 //so that the treeview could be updated.
                                                 //Refresh Internet History element list.

@@ -174,8 +174,8 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls.TaskProperties.Schedule
 
         private void DateTimePickerDefinedTime_SelectedTimeChanged(object sender, SelectedTimeChangedEventArgs e)
         {
-            var selectedIndex = (Parent as System.Windows.Controls.TabItem)?.IsSelected;
-            if (selectedIndex != null && !(bool)selectedIndex)
+            var isTabSelected = (Parent as System.Windows.Controls.TabItem)?.IsSelected;
+            if (isTabSelected != null && !(bool)isTabSelected)
             {
                 return;
             }
