@@ -318,7 +318,7 @@ namespace Jalsalio.UI.Utils
                         }
                         else if (currentRule.AccessControlType.Equals(AccessControlType.Allow))
                         {
-                            // An allow also counts only if it covers every requested bit; rights
+                            // An allow counts only if it covers every requested bit; rights
                             // spread across several allow rules are not combined.
                             if ((currentRule.FileSystemRights & right) == right)
                             {
