@@ -234,7 +234,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model
             catch (Exception e)
             {
                 DebugLogger.Instance.Log(
-                    "Exception when trying to give pipe rights to AUTORITY NT NETWORK. " + e.Message);
+                    "Exception when trying to deny pipe rights to AUTORITY NT NETWORK. " + e.Message);
             }
 
             //tray to give rights to BUILTIN USER
