@@ -29,21 +29,29 @@ namespace Jalsalio.UI.UserControls
             if (value == null)
                 return;
 
-            control.ViewModel.OnSunday = value.Contains(DayOfWeek.Sunday);
-            control.ViewModel.OnMonday = value.Contains(DayOfWeek.Monday);
-            control.ViewModel.OnTuesday = value.Contains(DayOfWeek.Tuesday);
-            control.ViewModel.OnWednesday = value.Contains(DayOfWeek.Wednesday);
-            control.ViewModel.OnThursday = value.Contains(DayOfWeek.Thursday);
-            control.ViewModel.OnFriday = value.Contains(DayOfWeek.Friday);
-            control.ViewModel.OnSaturday = value.Contains(DayOfWeek.Saturday);
+            control.UpdateDayFlags(value);
+        }
 
-            control.ViewModel.RaisePropertyChanged("OnSunday");
-            control.ViewModel.RaisePropertyChanged("OnMonday");
-            control.ViewModel.RaisePropertyChanged("OnTuesday");
-            control.ViewModel.RaisePropertyChanged("OnWednesday");
-            control.ViewModel.RaisePropertyChanged("OnThursday");
-            control.ViewModel.RaisePropertyChanged("OnFriday");
-            control.ViewModel.RaisePropertyChanged("OnSaturday");
+        /// <summary>
+        /// Sets the seven day flags of the view model from the days given and announces them.
+        /// </summary>
+        private void UpdateDayFlags(ObservableCollection<DayOfWeek> days)
+        {
+            ViewModel.OnSunday = days.Contains(DayOfWeek.Sunday);
+            ViewModel.OnMonday = days.Contains(DayOfWeek.Monday);
+            ViewModel.OnTuesday = days.Contains(DayOfWeek.Tuesday);
+            ViewModel.OnWednesday = days.Contains(DayOfWeek.Wednesday);
+            ViewModel.OnThursday = days.Contains(DayOfWeek.Thursday);
+            ViewModel.OnFriday = days.Contains(DayOfWeek.Friday);
+            ViewModel.OnSaturday = days.Contains(DayOfWeek.Saturday);
+
+            ViewModel.RaisePropertyChanged("OnSunday");
+            ViewModel.RaisePropertyChanged("OnMonday");
+            ViewModel.RaisePropertyChanged("OnTuesday");
+            ViewModel.RaisePropertyChanged("OnWednesday");
+            ViewModel.RaisePropertyChanged("OnThursday");
+            ViewModel.RaisePropertyChanged("OnFriday");
+            ViewModel.RaisePropertyChanged("OnSaturday");
         }
 
         public ObservableCollection<DayOfWeek> DaysOfWeek
@@ -54,21 +62,7 @@ namespace Jalsalio.UI.UserControls
                 // reading this property has side effects on the view model.
                 ObservableCollection<DayOfWeek> daysOfWeek = (ObservableCollection<DayOfWeek>)GetValue(DaysOfWeekProperty);
 
-                ViewModel.OnSunday = daysOfWeek.Contains(DayOfWeek.Sunday);
-                ViewModel.OnMonday = daysOfWeek.Contains(DayOfWeek.Monday);
-                ViewModel.OnTuesday = daysOfWeek.Contains(DayOfWeek.Tuesday);
-                ViewModel.OnWednesday = daysOfWeek.Contains(DayOfWeek.Wednesday);
-                ViewModel.OnThursday = daysOfWeek.Contains(DayOfWeek.Thursday);
-                ViewModel.OnFriday = daysOfWeek.Contains(DayOfWeek.Friday);
-                ViewModel.OnSaturday = daysOfWeek.Contains(DayOfWeek.Saturday);
-
-                ViewModel.RaisePropertyChanged("OnSunday");
-                ViewModel.RaisePropertyChanged("OnMonday");
-                ViewModel.RaisePropertyChanged("OnTuesday");
-                ViewModel.RaisePropertyChanged("OnWednesday");
-                ViewModel.RaisePropertyChanged("OnThursday");
-                ViewModel.RaisePropertyChanged("OnFriday");
-                ViewModel.RaisePropertyChanged("OnSaturday");
+                UpdateDayFlags(daysOfWeek);
 
                 return daysOfWeek;
             }
@@ -76,21 +70,7 @@ namespace Jalsalio.UI.UserControls
             {
                 // Only Contains is checked, so duplicate days and their order make no difference.
                 // Flags are announced before the value is stored.
-                ViewModel.OnSunday = value.Contains(DayOfWeek.Sunday);
-                ViewModel.OnMonday = value.Contains(DayOfWeek.Monday);
-                ViewModel.OnTuesday = value.Contains(DayOfWeek.Tuesday);
-                ViewModel.OnWednesday = value.Contains(DayOfWeek.Wednesday);
-                ViewModel.OnThursday = value.Contains(DayOfWeek.Thursday);
-                ViewModel.OnFriday = value.Contains(DayOfWeek.Friday);
-                ViewModel.OnSaturday = value.Contains(DayOfWeek.Saturday);
-
-                ViewModel.RaisePropertyChanged("OnSunday");
-                ViewModel.RaisePropertyChanged("OnMonday");
-                ViewModel.RaisePropertyChanged("OnTuesday");
-                ViewModel.RaisePropertyChanged("OnWednesday");
-                ViewModel.RaisePropertyChanged("OnThursday");
-                ViewModel.RaisePropertyChanged("OnFriday");
-                ViewModel.RaisePropertyChanged("OnSaturday");
+                UpdateDayFlags(value);
 
                 SetValue(DaysOfWeekProperty, value);
             }
