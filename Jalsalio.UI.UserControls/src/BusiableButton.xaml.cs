@@ -35,8 +35,7 @@ namespace Jalsalio.UI.UserControls
         {
             get
             {
-                var value = (bool)GetValue(IsBusyProperty);
-                return value;
+                return (bool)GetValue(IsBusyProperty);
             }
             set
             {

@@ -325,20 +325,13 @@ namespace Jalsalio.UI.Windows
             // It returns without waiting; the redirected output is drained and the Process is
             // disposed once it exits.
             bool started = process.Start();
-            if (started)
+            process.BeginOutputReadLine();
+            process.Exited += (sender, e) =>
             {
-                process.BeginOutputReadLine();
-                process.Exited += (sender, e) =>
-                {
-                    process.WaitForExit();
-                    process.Dispose();
-                };
-                process.EnableRaisingEvents = true;
-            }
-            else
-            {
+                process.WaitForExit();
                 process.Dispose();
-            }
+            };
+            process.EnableRaisingEvents = true;
             return started;
         }
 
