@@ -654,25 +654,16 @@ namespace Jalsalio.UI.BCWipeGUI.View.Controls
             {
                 string oldTitle = selectedItem.Title;
                 selectedItem.Title = inputBox.Answer;
-                if (_treeViewItemFileFilterInclude.Items.Contains(selectedItem))
+                FileListViewModel fileList = ViewModel.FileListViewModelCommon;
+                IList<string> list = _treeViewItemFileFilterInclude.Items.Contains(selectedItem) ? fileList.FilesIncluded
+                    : _treeViewItemFileFilterExclude.Items.Contains(selectedItem) ? fileList.FilesExcluded
+                    : _treeViewItemAppFilterInclude.Items.Contains(selectedItem) ? fileList.AppsIncluded
+                    : _treeViewItemAppFilterExclude.Items.Contains(selectedItem) ? fileList.AppsExcluded
+                    : null;
+                if (list != null)
                 {
-                    ViewModel.FileListViewModelCommon.FilesIncluded.Remove(oldTitle);
-                    ViewModel.FileListViewModelCommon.FilesIncluded.Add(inputBox.Answer);
-                }
-                else if (_treeViewItemFileFilterExclude.Items.Contains(selectedItem))
-                {
-                    ViewModel.FileListViewModelCommon.FilesExcluded.Remove(oldTitle);
-                    ViewModel.FileListViewModelCommon.FilesExcluded.Add(inputBox.Answer);
-                }
-                else if (_treeViewItemAppFilterInclude.Items.Contains(selectedItem))
-                {
-                    ViewModel.FileListViewModelCommon.AppsIncluded.Remove(oldTitle);
-                    ViewModel.FileListViewModelCommon.AppsIncluded.Add(inputBox.Answer);
-                }
-                else if (_treeViewItemAppFilterExclude.Items.Contains(selectedItem))
-                {
-                    ViewModel.FileListViewModelCommon.AppsExcluded.Remove(oldTitle);
-                    ViewModel.FileListViewModelCommon.AppsExcluded.Add(inputBox.Answer);
+                    list.Remove(oldTitle);
+                    list.Add(inputBox.Answer);
                 }
                 TreeViewExceptions.Items.Refresh();
                 StartEditing();
