@@ -61,6 +61,18 @@ namespace Jalsalio.UI.Tests
             Assert.Equal("B", taskSets[2].DisplayName);
             Assert.Equal(TaskSetStatus.Deleted, taskSets[2].Status);
             Assert.Equal("C", taskSets[3].DisplayName);
+            Assert.Equal(3, model.ComputerState.LocalUser.Collection.Count);
+        }
+
+        // A received event converted to its own type, as ParsePacket converts it, keeps what
+        // identifies it.
+        [Fact]
+        public void ConvertedCheckSystemRestoreEventKeepsItsNameAndIds()
+        {
+            var read = (Event)new BCWipePacket("{\"event\":{\"eventId\":7,\"event\":\"checkSystemRestore\",\"userId\":\"S-1\",\"checkSystemRestore\":{}}}").Object;
+            var converted = new CheckSystemRestoreEvent(read);
+            Assert.Equal((EventName.CheckSystemRestore, 7L, "S-1"), (converted.EventName, converted.Id, converted.UserId));
+            Assert.NotNull(converted.SystemRestoreSetting);
         }
 
         // As the registry history search merges found keys into the fixed element: a later key
@@ -83,6 +95,8 @@ namespace Jalsalio.UI.Tests
             Assert.Null(task.GetElement("additionalRegistryKeys"));
             task.AddElement(new TaskElement { Id = "additionalRegistryKeys" });
             Assert.NotNull(task.GetElement("additionalRegistryKeys"));
+            // A new SSD volumes task is an elements task of its kind from the start.
+            Assert.True(new PhysicalDiskVolumesTask().IsElementsTask);
         }
 
         private static void Receive(TaskManagerServiceModel model, string data)

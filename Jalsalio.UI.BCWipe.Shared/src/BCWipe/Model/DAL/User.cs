@@ -40,9 +40,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL
 		{
 			get
 			{
-				// TaskSet does not derive from the collection's element type in a way this cast
-				// accepts unless the list itself implements it; otherwise this returns null.
-				return TaskSets as ICollection<BCWipeFamilyJsonDalObject>;
+				return TaskSets?.Cast<BCWipeFamilyJsonDalObject>().ToList();
 			}
 		}
 		

@@ -21,8 +21,8 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
         /// <param name="e">Event.</param>
         public CheckSystemRestoreEvent(Event e)
         {
-            // Only reference properties are copied here, so EventName and the other value fields
-            // keep their defaults.
+            // Values (the event name and ids) come from the source event, then the restore settings.
+            UpdateValuePublicPropertiesFrom(e);
             UpdateReferencePublicPropertiesFrom(e);
             SetParent(e.Parent);
         }

@@ -17,8 +17,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Events {
         /// </summary>
         /// <param name="e">Another event (most likely a base class instance)</param>
         public CheckSystemRestoreEvent(Event e) {
-            // Unlike the other event types, only reference members are copied here, and no event
-            // name is set in either constructor.
+            // As for the other event types, the values (event name, ids, message type) are copied
+            // first, then the restore setting.
+            this.UpdateValuePublicPropertiesFrom(e);
             this.UpdateReferencePublicPropertiesFrom(e);
             this.SetParent(e.Parent);
         }

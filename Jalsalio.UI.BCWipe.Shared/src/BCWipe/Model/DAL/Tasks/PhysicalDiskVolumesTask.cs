@@ -45,7 +45,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Tasks
         /// The default constructor.
         /// </summary>
         public PhysicalDiskVolumesTask() : base()
-        { }
+        {
+            Type = TaskType.PhysicalDiskVolumes;
+        }
 
         /// <summary>
         /// Copy constructor.
