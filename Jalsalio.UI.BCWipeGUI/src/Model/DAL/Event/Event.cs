@@ -286,6 +286,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Event
             this.AuxNextExecutionTimeStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxNextExecutionTimeStructure);
             this.AuxReservedSpaceStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxReservedSpaceStructure);
             this.AuxAppSettingsStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxAppSettingsStructure);
+            this.AuxElementEstimatedTimeStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxElementEstimatedTimeStructure);
         }
 
         public override void UpdateValuePublicPropertiesFrom(Event anotherObj)

@@ -465,6 +465,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Event
 			AuxNextExecutionTimeStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxNextExecutionTimeStructure);
 			AuxReservedSpaceStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxReservedSpaceStructure);
 			AuxAppSettingsStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxAppSettingsStructure);
+			AuxElementEstimatedTimeStructure?.UpdateReferencePublicPropertiesFrom(anotherObj.AuxElementEstimatedTimeStructure);
 		}
 
 		public override void UpdateValuePublicPropertiesFrom(Event anotherObj)
