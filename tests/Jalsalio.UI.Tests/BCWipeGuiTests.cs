@@ -170,6 +170,7 @@ namespace Jalsalio.UI.Tests
             var weekday = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { DaysOfWeek = new[] { DayOfWeek.Monday }, ItemsInARow = new[] { 1, 100001 } } }).ScheduleMonthly;
             Assert.Equal(0, weekday.EveryDays);
             Assert.Equal(new[] { 1, 100001 }, weekday.ItemsInARow);
+            Assert.False(weekday.IsOn(DayOfWeek.Sunday) || weekday.IsInMonth(2) || new ScheduleWeekly().IsOn(DayOfWeek.Tuesday));
             Assert.Equal(Regularity.OnceAWeek, RoundTrip(new Schedule { ScheduleAtStartup = new ScheduleRegularly { When = Regularity.OnceAWeek } }).ScheduleAtStartup.When);
             Assert.True(RoundTrip(new Schedule { ScheduleOnce = new ScheduleOnce { Asap = true } }).ScheduleOnce.Asap);
         }

@@ -364,59 +364,59 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         }
 
         /// <summary>
-        /// Casting a null flag throws InvalidOperationException. Values outside the seven DayOfWeek
-        /// members fall through to the ArgumentException.
+        /// A null flag reads as off. Values outside the seven DayOfWeek members fall through to the
+        /// ArgumentException.
         /// </summary>
         public bool IsOn(DayOfWeek dayOfWeek) {
             switch (dayOfWeek) {
                 case DayOfWeek.Monday:
-                    return (bool) OnMonday;
+                    return OnMonday == true;
                 case DayOfWeek.Tuesday:
-                    return (bool) OnTuesday;
+                    return OnTuesday == true;
                 case DayOfWeek.Wednesday:
-                    return (bool) OnWednesday;
+                    return OnWednesday == true;
                 case DayOfWeek.Thursday:
-                    return (bool) OnThursday;
+                    return OnThursday == true;
                 case DayOfWeek.Friday:
-                    return (bool) OnFriday;
+                    return OnFriday == true;
                 case DayOfWeek.Saturday:
-                    return (bool) OnSaturday;
+                    return OnSaturday == true;
                 case DayOfWeek.Sunday:
-                    return (bool) OnSunday;
+                    return OnSunday == true;
             }
             throw new ArgumentException("Invalid value", nameof(dayOfWeek));
         }
 
         /// <summary>
         /// Takes the numeric value of DateTimeUtils.MonthOfYear. Numbers that match no month throw
-        /// ArgumentException, and a null flag throws InvalidOperationException.
+        /// ArgumentException, and a null flag reads as off.
         /// </summary>
         public bool IsInMonth(int monthNumber) {
             switch (monthNumber) {
                 case (int)DateTimeUtils.MonthOfYear.January:
-                    return (bool)InJanuary;
+                    return InJanuary == true;
                 case (int)DateTimeUtils.MonthOfYear.February:
-                    return (bool)InFebruary;
+                    return InFebruary == true;
                 case (int)DateTimeUtils.MonthOfYear.March:
-                    return (bool)InMarch;
+                    return InMarch == true;
                 case (int)DateTimeUtils.MonthOfYear.April:
-                    return (bool)InApril;
+                    return InApril == true;
                 case (int)DateTimeUtils.MonthOfYear.May:
-                    return (bool)InMay;
+                    return InMay == true;
                 case (int)DateTimeUtils.MonthOfYear.June:
-                    return (bool)InJune;
+                    return InJune == true;
                 case (int)DateTimeUtils.MonthOfYear.July:
-                    return (bool)InJuly;
+                    return InJuly == true;
                 case (int)DateTimeUtils.MonthOfYear.August:
-                    return (bool)InAugust;
+                    return InAugust == true;
                 case (int)DateTimeUtils.MonthOfYear.September:
-                    return (bool)InSeptember;
+                    return InSeptember == true;
                 case (int)DateTimeUtils.MonthOfYear.October:
-                    return (bool)InOctober;
+                    return InOctober == true;
                 case (int)DateTimeUtils.MonthOfYear.November:
-                    return (bool)InNovember;
+                    return InNovember == true;
                 case (int)DateTimeUtils.MonthOfYear.December:
-                    return (bool)InDecember;
+                    return InDecember == true;
             }
             throw new ArgumentException("Invalid value", nameof(monthNumber));
         }

@@ -98,7 +98,7 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
                 return res;
             }
             // Days missing from the list are stored as null rather than false, which keeps them
-            // out of the JSON. After that, IsOn throws on those days until they are set again.
+            // out of the JSON; IsOn reads them as off.
             set {
                 OnSunday = value.Contains(DayOfWeek.Sunday);
                 OnMonday = value.Contains(DayOfWeek.Monday);
@@ -132,25 +132,24 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         }
 
         /// <summary>
-        /// Casting a null flag throws InvalidOperationException. Undefined DayOfWeek values throw
-        /// ArgumentException.
+        /// A null flag reads as off. Undefined DayOfWeek values throw ArgumentException.
         /// </summary>
         public bool IsOn(DayOfWeek dayOfWeek) {
             switch (dayOfWeek) {
                 case DayOfWeek.Monday:
-                    return (bool) OnMonday;
+                    return OnMonday == true;
                 case DayOfWeek.Tuesday:
-                    return (bool) OnTuesday;
+                    return OnTuesday == true;
                 case DayOfWeek.Wednesday:
-                    return (bool) OnWednesday;
+                    return OnWednesday == true;
                 case DayOfWeek.Thursday:
-                    return (bool) OnThursday;
+                    return OnThursday == true;
                 case DayOfWeek.Friday:
-                    return (bool) OnFriday;
+                    return OnFriday == true;
                 case DayOfWeek.Saturday:
-                    return (bool) OnSaturday;
+                    return OnSaturday == true;
                 case DayOfWeek.Sunday:
-                    return (bool) OnSunday;
+                    return OnSunday == true;
             }
             throw new ArgumentException("Invalid value", nameof(dayOfWeek));
         }
