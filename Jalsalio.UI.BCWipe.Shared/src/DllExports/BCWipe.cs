@@ -27,13 +27,13 @@ namespace Jalsalio.UI.BCWipe.Shared.DllExports {
     #region Imports
 
     /// <summary>
-    /// On return, the scheme name buffer is passed as a string marshalled to LPWStr. buffSize is
-    /// the size the native side is told it may use.
+    /// The native editor writes the chosen scheme name into schemeNameBuffer, which is copied back
+    /// on return. buffSize is the size the native side is told it may use.
     /// </summary>
     [System.Obsolete("Should be used within P/Invoke errors handling code, for example Jalsalio.UI.BCWipe.Shared.DllExports.BCWipe.ExecuteExported()")]
     [DllImport(@"Shared\BCWipe.dll", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = false,
       CallingConvention = CallingConvention.Cdecl)]
-    public static extern System.IntPtr EditSchemeT(System.IntPtr parentWindowHandle, [MarshalAs(UnmanagedType.LPWStr)] string schemeNameBuffer, int buffSize);
+    public static extern System.IntPtr EditSchemeT(System.IntPtr parentWindowHandle, [MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder schemeNameBuffer, int buffSize);
 
     /// <summary>
     /// The managed name differs from the exported entry point, which is spelled
