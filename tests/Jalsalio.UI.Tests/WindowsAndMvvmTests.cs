@@ -74,13 +74,14 @@ namespace Jalsalio.UI.Tests
         [Fact]
         public void ViewMessageSurvivesTheCommandLineAndReadsBack()
         {
-            string text = new ViewMessage("Line 1\nLine 2", ViewMessage.MessageKind.Warning, "Caption").ToString();
             // As a command line hands it on: \" becomes ", other quotes are dropped.
-            string arg = Regex.Replace(text, "\\\\\"|\"", m => m.Value == "\"" ? "" : "\"");
-            ViewMessage message = ViewMessage.FromString(arg);
+            ViewMessage ThroughCommandLine(ViewMessage sent) =>
+                ViewMessage.FromString(Regex.Replace(sent.ToString(), "\\\\\"|\"", m => m.Value == "\"" ? "" : "\""));
+            ViewMessage message = ThroughCommandLine(new ViewMessage("Line 1\nLine 2", ViewMessage.MessageKind.Warning, "Caption"));
             Assert.Equal("Caption", message.Caption);
             Assert.Equal("Line 1\nLine 2", message.Text);
             Assert.Equal(ViewMessage.MessageKind.Warning, message.Kind);
+            Assert.Equal(@"C:\new\temp", ThroughCommandLine(new ViewMessage(@"C:\new\temp", ViewMessage.MessageKind.Info)).Text);
             Assert.Equal(ViewMessage.MessageKind.Info, ViewMessage.FromString("{\"kind\":100}").Kind);
         }
 

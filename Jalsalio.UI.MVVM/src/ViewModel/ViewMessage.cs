@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
 
 namespace Jalsalio.UI.MVVM.ViewModel
 {
@@ -118,9 +119,9 @@ namespace Jalsalio.UI.MVVM.ViewModel
             // backslash escaping. A null caption becomes the literal string null, never a null
             // reference, so the guards below always pass.
             var message = JsonConvert.ToString(Caption, '"').Replace(@"\\", @"\");
-            // Control-character escapes are turned back into real newlines and tabs so the text
-            // reads as typed.
-            var text = JsonConvert.ToString(Text, '"').Replace(@"\\", @"\").Replace(@"\r", "\r").Replace(@"\n", "\n").Replace(@"\t", "\t");
+            // Backslash and control-character escapes are undone in one pass, so the text reads as
+            // typed and a backslash followed by n, r or t stays as it is.
+            var text = Regex.Replace(JsonConvert.ToString(Text, '"'), @"\\[\\rnt]", m => Regex.Unescape(m.Value));
 
             JObject j = new JObject();
             // Property names include literal quote characters, so the output keys differ from the
