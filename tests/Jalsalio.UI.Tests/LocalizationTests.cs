@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Jalsalio.UI.Resources.Strings.Localization;
 using Xunit;
@@ -66,7 +67,11 @@ namespace Jalsalio.UI.Tests
             Assert.Equal("OK", displayString.Ok);
 
             StringLocalizer.ResetLocalizationDictionary(dictionary);
+            // A failed translation leaves the caller's UI culture in place.
+            CultureInfo previous = CultureInfo.CurrentUICulture, culture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             Assert.Throws<System.NotSupportedException>(() => StringLocalizer.TranslateUsingDictionary("Close", dictionary));
+            Assert.Same(culture, CultureInfo.CurrentUICulture);
+            CultureInfo.CurrentUICulture = previous;
         }
     }
 }

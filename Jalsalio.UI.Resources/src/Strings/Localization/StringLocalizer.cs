@@ -457,6 +457,8 @@ namespace Jalsalio.UI.Resources.Strings.Localization {
                 throw new TargetInvocationException("Failed to apply given string current(" + dictionary.Name + ") localization: \"" + stringToTranslate + "\"", ex);
             }
             finally {
+                // Restored first, so a throw below leaves the caller's culture in place.
+                Thread.CurrentThread.CurrentUICulture = previousCultureInfo;
 
                 // Inside finally, so this throw replaces any exception from the try block.
                 if (returnValue == null) {
@@ -484,10 +486,6 @@ namespace Jalsalio.UI.Resources.Strings.Localization {
                         throw;
                     }
                 }
-
-                // Skipped whenever an earlier line in this finally throws, leaving the invariant
-                // culture set.
-                Thread.CurrentThread.CurrentUICulture = previousCultureInfo;
             }
 
             return returnValue as string;
