@@ -57,9 +57,8 @@ namespace Jalsalio.UI.UserControls
             {
                 SetValue(ValuesProperty, value);
 
-                // Passing null throws here, because the ObservableCollection constructor rejects
-                // it.
-                ViewModel.Values = new ObservableCollection<int>(value);
+                // A null value leaves the view model with an empty collection, as in the getter.
+                ViewModel.Values = value == null ? new ObservableCollection<int>() : new ObservableCollection<int>(value);
                 // Calls the getter, which copies the collection into the view model a second time
                 // and re-syncs the buttons.
                 UpdateButtons(Values);

@@ -41,7 +41,7 @@ namespace Jalsalio.UI.UserControls
             {
                 SetValue(ValuesProperty, value);
 
-                ViewModel.Values = new ObservableCollection<int>(value);
+                ViewModel.Values = value == null ? new ObservableCollection<int>() : new ObservableCollection<int>(value);
 
                 // Reads through the getter, which copies into the view model a second time before
                 // syncing the buttons.

@@ -279,17 +279,17 @@ namespace Jalsalio.UI.UserControls
         public static bool? Show(string messageBoxText, string caption = null, MessageBoxImage icon = MessageBoxImage.Information, bool isCheckBoxVisible = false, string checkBoxText = "", bool? isChecked = null, string technicalText = null, int showTimeMs = -1, bool topmost = false)
         {
             bool? ret = null;
-            // isChecked is not passed here; it is applied inside the dispatcher call instead,
-            // after construction.
-            MessageBox messageBox = new MessageBox(isCheckBoxVisible, checkBoxText, techicalText: technicalText, showTimeMs: showTimeMs)
-            {
-                Topmost = topmost
-            };
 
-            // Everything that touches the window runs through the application dispatcher, and
-            // Invoke blocks until the dialog closes, so ret is set before it is returned.
+            // Everything that touches the window, its construction included, runs through the
+            // application dispatcher, and Invoke blocks until the dialog closes, so ret is set
+            // before it is returned.
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
+                // isChecked is not passed here; it is applied below, after construction.
+                MessageBox messageBox = new MessageBox(isCheckBoxVisible, checkBoxText, techicalText: technicalText, showTimeMs: showTimeMs)
+                {
+                    Topmost = topmost
+                };
                 var pathPng = @"pack://application:,,,/Jalsalio.UI.UserControls;component/Images/";
                 ((Window)messageBox).Icon = Icon ?? new BitmapImage(new Uri(pathPng + "Jalsalio.png"));
                 messageBox.Title = caption;
