@@ -515,17 +515,18 @@ namespace Jalsalio.UI.Windows
 
                 foreach (var reg in toWatch)
                 {
-                    // GetHive throws for any hive other than HKCU or HKLM. Nothing catches that
-                    // here, so the timer callback fails and the timer is never re-armed.
                     string path = GetKeyPathInsideHive(reg.Item1);
                     string name = reg.Item2;
-                    var hive = GetHive(reg.Item1);
+                    RegistryHive hive = default(RegistryHive);
 
                     object newValue = null;
                     DebugLogger.Instance.Try<ArgumentException, SecurityException>(
                         // try
                         () =>
                         {
+                            // GetHive throws for any hive other than HKCU or HKLM; such a value is
+                            // dropped from the watch list like one that cannot be read.
+                            hive = GetHive(reg.Item1);
                             // Reads through the 64-bit view. The seed in the constructor used
                             // Registry.GetValue, which uses the default view, so the first
                             // comparison may see a different key.
@@ -554,16 +555,16 @@ namespace Jalsalio.UI.Windows
 
                         if (newValue.GetType() == typeof(byte[]))
                         {
-                            // The stored value may be null when it was missing at start-up, and
-                            // the casts assume the stored value has the same type as the new one.
-                            if (!((byte[])_currentRegValues[reg]).SequenceEqual((byte[])newValue))
+                            // The stored value may be null when it was missing at start-up, or of
+                            // another type; either counts as a change.
+                            if (!(_currentRegValues[reg] is byte[] currentBytes && currentBytes.SequenceEqual((byte[])newValue)))
                             {
                                 changed = true;
                             }
                         }
                         else if (newValue.GetType() == typeof(string))
                         {
-                            if (((string)_currentRegValues[reg]) != ((string)newValue))
+                            if ((_currentRegValues[reg] as string) != ((string)newValue))
                             {
                                 changed = true;
                             }
@@ -593,7 +594,11 @@ namespace Jalsalio.UI.Windows
                     toWatch = toWatch.Except(absent).ToArray();
                 }
 
-                timer.Change(TimeoutCheckMs, -1);
+                try
+                {
+                    timer.Change(TimeoutCheckMs, -1);
+                }
+                catch (ObjectDisposedException) { } // disposed while this check ran: polling has stopped
             }
 
             /// <summary>
