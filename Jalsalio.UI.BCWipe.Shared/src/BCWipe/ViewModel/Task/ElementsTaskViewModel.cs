@@ -976,11 +976,11 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 
 					if (sourceElement.IsChecked.HasValue)
 					{
-						// The merge only ever checks: an element or sub-element unchecked in the
-						// source stays checked here if it already was.
-						if (sourceElement.IsChecked.Value)
+						// When checked elements are preserved the merge only checks: an element or
+						// sub-element unchecked in the source stays checked here if it already was.
+						if (sourceElement.IsChecked.Value || !preserveCheckedElements)
 						{
-							element.IsChecked = true;
+							element.IsChecked = sourceElement.IsChecked.Value;
 						}
 					}
 					else
@@ -988,9 +988,9 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task
 						foreach (TreeViewSubElementViewModel sourceSubElement in sourceElement.SubElements)
 						{
 							TreeViewSubElementViewModel subElement = element.SubElements.FirstOrDefault(sel => sel.Id == sourceSubElement.Id);
-							if (subElement != null && sourceSubElement.IsChecked)
+							if (subElement != null && (sourceSubElement.IsChecked || !preserveCheckedElements))
 							{
-								subElement.IsChecked = true;
+								subElement.IsChecked = sourceSubElement.IsChecked;
 							}
 						}
 					}
