@@ -786,13 +786,14 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel
 
         public static void InitializeShortcutOptions(TaskSetViewModel taskSetViewModel)
         {
-            // The most recent wiping options are reused when present, but the scheme is always
-            // reset to the shortcut scheme, or the default when none is set.
+            // A copy of the most recent wiping options is used when present, but the scheme is
+            // always reset to the shortcut scheme, or the default when none is set.
             Recent recent = SimpleIoc.Default.GetInstance<Recent>();
 
             if (recent.WipingOptions != null)
             {
-                taskSetViewModel.OptionsViewModel = recent.WipingOptions;
+                taskSetViewModel.OptionsViewModel = new TaskSetOptionsViewModel();
+                taskSetViewModel.OptionsViewModel.UpdateFrom(recent.WipingOptions);
                 if (MainViewModel.AppSettingsViewModel.WipingSchemeNameShortcut != null)
                 {
                     taskSetViewModel.OptionsViewModel.SelectedWipingSchemeName = MainViewModel.AppSettingsViewModel.WipingSchemeNameShortcut;

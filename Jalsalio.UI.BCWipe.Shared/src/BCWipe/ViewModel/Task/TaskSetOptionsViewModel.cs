@@ -462,7 +462,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task {
                     SkippedList.Add(skippedElement);
                 }
             } else {
-                SkippedList = Recent.WipingOptions.SkippedList;
+                SkippedList = new List<string>(Recent.WipingOptions.SkippedList);
             }
         }
 
@@ -560,7 +560,7 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.ViewModel.Task {
                 WriteLog = taskSetOptionsViewModel.WriteLog;
                 LogFilePath = taskSetOptionsViewModel.LogFilePath;
                 IsViewLogEnabled = taskSetOptionsViewModel.IsViewLogEnabled;
-                SkippedList = taskSetOptionsViewModel.SkippedList;
+                SkippedList = new List<string>(taskSetOptionsViewModel.SkippedList);
 
             }
         }
