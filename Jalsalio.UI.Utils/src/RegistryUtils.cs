@@ -208,8 +208,8 @@ namespace Jalsalio.UI.Utils
         /// setting Key/Value properties with overridden ACLs.
         /// </summary>
         /// <remarks>
-        /// Function is to be called from x86 built code only. The hive path is built manually, switching
-        /// between HKEY_LOCAL_MACHINE and HKEY_CURRENT_USER.
+        /// Function is to be called from x86 built code only. It writes the 64-bit view of
+        /// HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER.
         /// </remarks>
         /// <param name="keyPath">The registry key path inside the hive.</param>
         /// <param name="name">The name of the registry value.</param>
@@ -219,8 +219,7 @@ namespace Jalsalio.UI.Utils
         public static void SetValueDataIntRegistry64(string keyPath, string name, long value,
             RegistryHive hive = RegistryHive.CurrentUser)
         {
-            // Registry.SetValue takes a full key name that includes the hive, so only these two
-            // hives are mapped to their names.
+            // Only these two hives are supported.
             string hiveName = String.Empty;
             switch (hive)
             {
@@ -236,9 +235,12 @@ namespace Jalsalio.UI.Utils
 
             try
             {
-                // Creates the key if it is missing. The value kind is given explicitly so that a
-                // DWORD is written, and the view follows the process bitness rather than a chosen view.
-                Registry.SetValue(hiveName + "\\" + keyPath, name, value, RegistryValueKind.DWord);
+                // Creates the key if it is missing, in the 64-bit view whatever the process bitness.
+                // The value kind is given explicitly so that a DWORD is written.
+                using (var key = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    key.SetValue(name, value, RegistryValueKind.DWord);
+                }
             }
             catch (System.UnauthorizedAccessException uaexc)
             {
@@ -302,8 +304,8 @@ namespace Jalsalio.UI.Utils
         /// setting Key/Value properties with overridden ACLs.
         /// </summary>
         /// <remarks>
-        /// Function is to be called from x86 built code only. The hive path is built manually, switching
-        /// between HKEY_LOCAL_MACHINE and HKEY_CURRENT_USER.
+        /// Function is to be called from x86 built code only. It writes the 64-bit view of
+        /// HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER.
         /// </remarks>
         /// <param name="keyPath">The registry key path inside the hive.</param>
         /// <param name="name">The name of the registry value.</param>
@@ -328,9 +330,10 @@ namespace Jalsalio.UI.Utils
 
             try
             {
-                // The hive name and key path are joined with one backslash, so keyPath must not
-                // begin with one.
-                Registry.SetValue(hiveName + "\\" + keyPath, name, value);
+                using (var key = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    key.SetValue(name, value);
+                }
             }
             catch (System.UnauthorizedAccessException uaexc)
             {
@@ -395,8 +398,8 @@ namespace Jalsalio.UI.Utils
         /// properties with overridden ACLs.
         /// </summary>
         /// <remarks>
-        /// Function is to be called from x86 built code only. The hive path is built manually, switching
-        /// between HKEY_LOCAL_MACHINE and HKEY_CURRENT_USER.
+        /// Function is to be called from x86 built code only. It writes the 64-bit view of
+        /// HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER.
         /// </remarks>
         /// <param name="keyPath">The registry key path inside the hive.</param>
         /// <param name="name">The name of the registry value.</param>
@@ -422,7 +425,10 @@ namespace Jalsalio.UI.Utils
             try
             {
                 // A byte array is written as REG_BINARY.
-                Registry.SetValue(hiveName + "\\" + keyPath, name, value);
+                using (var key = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    key.SetValue(name, value);
+                }
             }
             catch (System.UnauthorizedAccessException uaexc)
             {

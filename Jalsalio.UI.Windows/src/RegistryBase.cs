@@ -136,8 +136,8 @@ namespace Jalsalio.UI.Windows
         }
 
         /// <summary>
-        /// Registry.SetValue has no view parameter, so in a 32-bit process the write lands wherever
-        /// the process is redirected. Only HKCU and HKLM can be named.
+        /// The write goes to the 64-bit view, also from a 32-bit process. Only HKCU and HKLM can be
+        /// named.
         /// </summary>
         [Obsolete("Function is to be called from non-x64 built code only")]
         public static void SetValueDataIntRegistry64(string keyPath, string name, long value, RegistryHive hive = RegistryHive.CurrentUser)
@@ -154,9 +154,12 @@ namespace Jalsalio.UI.Windows
             }
             try
             {
-                // Registry.SetValue creates the key if it is missing. The kind is given so that
-                // a REG_DWORD is stored, which GetValueDataInt reads back.
-                Registry.SetValue(hiveName + @"\" + keyPath, name, value, RegistryValueKind.DWord);
+                // CreateSubKey creates the key if it is missing, in the 64-bit view that the readers
+                // use. The kind is given so that a REG_DWORD is stored, which GetValueDataInt reads back.
+                using (RegistryKey registryKey = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    registryKey.SetValue(name, value, RegistryValueKind.DWord);
+                }
             }
             catch (UnauthorizedAccessException uax)
             {
@@ -228,7 +231,10 @@ namespace Jalsalio.UI.Windows
             }
             try
             {
-                Registry.SetValue(hiveName + @"\" + keyPath, name, value);
+                using (RegistryKey registryKey = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    registryKey.SetValue(name, value);
+                }
             }
             catch (UnauthorizedAccessException uax)
             {
@@ -297,7 +303,10 @@ namespace Jalsalio.UI.Windows
             }
             try
             {
-                Registry.SetValue(hiveName + @"\" + keyPath, name, value);
+                using (RegistryKey registryKey = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).CreateSubKey(keyPath))
+                {
+                    registryKey.SetValue(name, value);
+                }
             }
             catch (UnauthorizedAccessException uax)
             {
