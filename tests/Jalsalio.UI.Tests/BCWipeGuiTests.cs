@@ -167,6 +167,8 @@ namespace Jalsalio.UI.Tests
 
             var onDay = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { EveryDays = 15 } }).ScheduleMonthly;
             Assert.Equal(15, onDay.EveryDays);
+            // A monthly schedule stored without a start time shows five minutes from now, not 1970.
+            Assert.True(onDay.StartTime > DateTime.Now);
             var weekday = RoundTrip(new Schedule { ScheduleMonthly = new ScheduleMonthly { DaysOfWeek = new[] { DayOfWeek.Monday }, ItemsInARow = new[] { 1, 100001 } } }).ScheduleMonthly;
             Assert.Equal(0, weekday.EveryDays);
             Assert.Equal(new[] { 1, 100001 }, weekday.ItemsInARow);

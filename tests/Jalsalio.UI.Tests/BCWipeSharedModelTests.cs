@@ -140,6 +140,7 @@ namespace Jalsalio.UI.Tests
             Assert.Equal(start, ((ScheduleOnce)read.GetScheduleKind()).StartTime);
             Assert.Equal(new[] { DayOfWeek.Tuesday, DayOfWeek.Friday }, read.ScheduleWeekly.DaysOfWeek);
             Assert.Equal(new[] { 2, 100001 }, read.ScheduleMonthly.ItemsInARow);
+            Assert.True(read.ScheduleMonthly.StartTime > DateTime.Now);
             read.ScheduleOnce.Asap = true;
             Assert.Null(read.ScheduleOnce.JsonStartTime);
         }

@@ -23,17 +23,16 @@ namespace Jalsalio.UI.BCWipeGUI.Model.DAL.Schedule {
         [Obsolete("A low level JSON serialization code, should not be called directly")]
         public long? JsonStartTime { get; set; }
         /// <summary>
-        /// Unlike the weekly and one-time schedules, a failed conversion here falls back to five
-        /// minutes from now instead of throwing.
+        /// Unlike the weekly and one-time schedules, a missing time or a failed conversion here
+        /// falls back to five minutes from now instead of the epoch or throwing.
         /// </summary>
         [JsonIgnore]
         public DateTime StartTime {
             get {
                 DateTime res = DateTime.Now.AddMinutes(5);
                 try {
-                    // A missing stored time is read as zero milliseconds, which is the Unix epoch
-                    // shown in local time, not the fallback.
-                    res = DateTimeUtils.UnixTimeMsToLocalDateTime(JsonStartTime != null ? (long) JsonStartTime : 0);
+                    // A missing stored time keeps the fallback.
+                    res = JsonStartTime != null ? DateTimeUtils.UnixTimeMsToLocalDateTime((long) JsonStartTime) : res;
                 } catch (ArgumentException) {
                 }
                 return res;

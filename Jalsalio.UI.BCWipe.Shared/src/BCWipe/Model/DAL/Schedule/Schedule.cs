@@ -195,12 +195,12 @@ namespace Jalsalio.UI.BCWipe.Shared.BCWipe.Model.DAL.Schedule
 		{
 			get
 			{
-				// This fallback, five minutes from now, is used only if the conversion throws
-				// ArgumentException. A missing value still converts as Unix time 0.
+				// This fallback, five minutes from now, is used if no value is stored or the
+				// conversion throws ArgumentException.
 				var startTime = DateTime.Now.AddMinutes(5);
 				try
 				{
-					startTime = DateTimeUtils.UnixTimeMsToLocalDateTime(JsonStartTime.HasValue ? JsonStartTime.Value : 0);
+					startTime = JsonStartTime.HasValue ? DateTimeUtils.UnixTimeMsToLocalDateTime(JsonStartTime.Value) : startTime;
 				}
 				catch (ArgumentException e)
 				{
