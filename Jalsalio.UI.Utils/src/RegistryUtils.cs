@@ -220,14 +220,10 @@ namespace Jalsalio.UI.Utils
             RegistryHive hive = RegistryHive.CurrentUser)
         {
             // Only these two hives are supported.
-            string hiveName = String.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = RegistryUtils.HiveNameCurrentUser;
-                    break;
                 case RegistryHive.LocalMachine:
-                    hiveName = RegistryUtils.HiveNameLocalMachine;
                     break;
                 default: // Let's not support other ones, those are rare in Jalsalio.
                     throw new ArgumentException("Parameter value is not supported", "hive");
@@ -315,14 +311,10 @@ namespace Jalsalio.UI.Utils
         public static void SetValueDataStringRegistry64(string keyPath, string name, string value,
             RegistryHive hive = RegistryHive.CurrentUser)
         {
-            string hiveName = String.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = RegistryUtils.HiveNameCurrentUser;
-                    break;
                 case RegistryHive.LocalMachine:
-                    hiveName = RegistryUtils.HiveNameLocalMachine;
                     break;
                 default: // Let's not support other ones, those are rare in Jalsalio.
                     throw new ArgumentException("Parameter value is not supported", "hive");
@@ -409,14 +401,10 @@ namespace Jalsalio.UI.Utils
         public static void SetValueDataBinaryRegistry64(string keyPath, string name, byte[] value,
             RegistryHive hive = RegistryHive.CurrentUser)
         {
-            string hiveName = String.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = RegistryUtils.HiveNameCurrentUser;
-                    break;
                 case RegistryHive.LocalMachine:
-                    hiveName = RegistryUtils.HiveNameLocalMachine;
                     break;
                 default: // Let's not support other ones, those are rare in Jalsalio.
                     throw new ArgumentException("Parameter value is not supported", "hive");

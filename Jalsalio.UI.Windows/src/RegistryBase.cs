@@ -142,13 +142,11 @@ namespace Jalsalio.UI.Windows
         [Obsolete("Function is to be called from non-x64 built code only")]
         public static void SetValueDataIntRegistry64(string keyPath, string name, long value, RegistryHive hive = RegistryHive.CurrentUser)
         {
-            string hiveName = string.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = HiveNameCurrentUser; break;
                 case RegistryHive.LocalMachine:
-                    hiveName = HiveNameLocalMachine; break;
+                    break;
                 default:
                     throw new ArgumentException("Parameter value is not supported", "hive");
             }
@@ -219,13 +217,11 @@ namespace Jalsalio.UI.Windows
         [Obsolete("Function is to be called from non-x64 built code only")]
         public static void SetValueDataStringRegistry64(string keyPath, string name, string value, RegistryHive hive = RegistryHive.CurrentUser)
         {
-            string hiveName = string.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = HiveNameCurrentUser; break;
                 case RegistryHive.LocalMachine:
-                    hiveName = HiveNameLocalMachine; break;
+                    break;
                 default:
                     throw new ArgumentException("Parameter value is not supported", "hive");
             }
@@ -291,13 +287,11 @@ namespace Jalsalio.UI.Windows
         [Obsolete("Function is to be called from non-x64 built code only")]
         public static void SetValueDataBinaryRegistry64(string keyPath, string name, byte[] value, RegistryHive hive = RegistryHive.CurrentUser)
         {
-            string hiveName = string.Empty;
             switch (hive)
             {
                 case RegistryHive.CurrentUser:
-                    hiveName = HiveNameCurrentUser; break;
                 case RegistryHive.LocalMachine:
-                    hiveName = HiveNameLocalMachine; break;
+                    break;
                 default:
                     throw new ArgumentException("Parameter value is not supported", "hive");
             }
